@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Unity attaches this component only while the class name matches its file name.
+/// </summary>
+public class TestAsyncAwait : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+namespace talnorio.Mainlobby
+{
+    /// <summary>
+    /// Holds no members. It has no state or behaviour.
+    /// </summary>
+    public class CheckSimulationCondition
+    {
+    }
+}

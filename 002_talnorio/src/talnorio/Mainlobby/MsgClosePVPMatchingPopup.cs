@@ -1,0 +1,9 @@
+namespace talnorio.Mainlobby
+{
+    /// <summary>
+    /// Carries no data; receiving it is the whole signal.
+    /// </summary>
+    public class MsgClosePVPMatchingPopup
+    {
+    }
+}
