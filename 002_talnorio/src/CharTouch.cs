@@ -178,7 +178,7 @@ public class CharTouchManager : MonoBehaviour
             {
                 if (string.Compare(hit.collider.gameObject.tag, "MainLobbyChar") == 0)
                 {
-                    if (scene_mainlobby.Instance.NowPage != EStatePage.Lobby)
+                    if (scene_mainlobby.Instance.NowPage != PageName.Main)
                     {
                         return;
                     }

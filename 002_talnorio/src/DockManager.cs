@@ -12,7 +12,7 @@ using talnorio.Global.UI;
 using talnorio.Global.Util;
 using talnorio.Global.Tutorial;
 using talnorio.Mainlobby;
-using talnorio.Mainlobby.Ship_Building;
+using static talnorio.Mainlobby.Ship_Building;
 
 // 함대 제작 Dock 호실 정보
 public class DockManager : MonoBehaviour

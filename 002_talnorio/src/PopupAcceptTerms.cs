@@ -5,7 +5,7 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using System;
-using scene_title;
+using static scene_title;
 
 public class PopupAcceptTerms : MonoBehaviour
 {

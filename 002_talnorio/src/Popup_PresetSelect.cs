@@ -4,7 +4,7 @@ using UniRx.Triggers;
 
 using talnorio.Global.Util;
 using talnorio.Global;
-using talnorio.Mainlobby.Ship_Building;
+using static talnorio.Mainlobby.Ship_Building;
 
 /// <summary>
 /// buildIdx is the build identifier the preset image stands for.

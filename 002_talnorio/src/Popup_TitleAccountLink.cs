@@ -6,7 +6,7 @@ using UniRx.Triggers;
 using UnityEngine;
 using System;
 using talnorio.Global;
-using scene_title;
+using static scene_title;
 
 public class Popup_TitleAccountLink : MonoBehaviour
 {

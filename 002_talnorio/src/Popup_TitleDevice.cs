@@ -8,7 +8,7 @@ using System;
 using arpeggio.net;
 using arpeggio.net.protocol;
 using talnorio.Global.UI;
-using scene_title;
+using static scene_title;
 
 public class Popup_TitleDevice : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.Util;
 using UniRx.Triggers;
 using UniRx;

@@ -454,7 +454,7 @@ namespace arpeggio.net {
                         observer.OnNext(response(resJson));
                         observer.OnCompleted();
                     }
-                    else if (ret == protocol.Code.FAILED_TO_GET_SESSION_BY_SID) {
+                    else if (ret == (int)protocol.Code.FAILED_TO_GET_SESSION_BY_SID) {
                         Debug.Log(string.Format("protocol.Code.FAILED_TO_GET_SESSION_BY_SID: {0}, Application.internetReachability: {1} ", protocol.Code.FAILED_TO_GET_SESSION_BY_SID, Application.internetReachability));
                         MessageBroker.Default.Publish(new talnorio.Global.scene_global.MsgSessionFailed());
                     }
@@ -776,13 +776,22 @@ namespace arpeggio.net {
         }
 
         /// <summary>
-        /// The values are single bits: 1, 2, 4, 8.
+        /// The values are single bits: 1, 2, 4, 8 and on.
         /// </summary>
         public enum QueryCmd {
             Add = 1,
             Get = 2,
             Update = 4,
-            Delete = 8
+            Delete = 8,
+            MODIFY = 16,
+            Sell = 32,
+            item_storage = 64,
+            battle = 128,
+            Complete = 256,
+            Challenge = 512,
+            REWARD = 1024,
+            query_direct_buy = 2048,
+            Set = 4096
         }
 
         /** 쿼리 결과에 대한 훅 **/

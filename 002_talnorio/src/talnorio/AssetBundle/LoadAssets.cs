@@ -51,7 +51,7 @@ namespace talnorio.AssetBundle
         protected IEnumerator Initialize()
         {
             // Resets the counter so a second call restarts from the manifest.
-            bundleNameList[0] = Utility.GetPlatformName();
+            bundleNameList[0] = AssetBundles.Utility.GetPlatformName();
             isLoading = true;
             curBundle = 0;
 

@@ -4,7 +4,6 @@ namespace talnorio.Battle
     using light;
     using System;
     using System.Collections.Generic;
-    using System.Data;
     using System.Linq;
     using talnorio.Battle.Skill;
     using talnorio.Battle.UI;
@@ -2897,14 +2896,17 @@ namespace talnorio.Battle
             skill01_idx,
             skill02_idx,
             special_skill_idx,
-            passive_skill_idx
+            passive_skill_idx,
+            ALL,
+            SpecialSkill
         }
 
         public enum eSTATE
         {
             NONE,
             LIVE,
-            DEATH
+            DEATH,
+            HIDE
         }
 
         public enum eTYPE

@@ -1,3 +1,4 @@
+using TALNORIO.SQLQuery;
 namespace talnorio.Battle
 {
 	public class ControllerShipRaidBoss : ControllerShip

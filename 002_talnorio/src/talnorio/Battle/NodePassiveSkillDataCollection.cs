@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using UniRx;
 using UniRx.Diagnostics;
+using MsgAddBuff = talnorio.Battle.NodeTurretProjectile.MsgAddBuff;
 namespace talnorio.Battle
 {
 	public class NodePassiveSkillDataCollection : NodePassiveSkillBase

@@ -152,7 +152,7 @@ namespace talnorio.Battle
             anim.Play("end");
             // One frame passes so the "end" state is active before WaitForAnimation checks it.
             yield return null;
-            yield return new MethodExtensionForMonoBehaviourTransform.WaitForAnimation(anim);
+            yield return new MethodExtensionForMonoBehaviourTransform.WaitForAnimation(anim, 0);
             yield return new WaitForSeconds(0.3f);
             GameObject.Destroy(currFx);
             currFx = null;

@@ -100,7 +100,7 @@ namespace talnorio.Battle
             Animator anim = currFx.GetComponent<Animator>();
             anim.Play("end");
             yield return null;
-            yield return new MethodExtensionForMonoBehaviourTransform.WaitForAnimation(anim);
+            yield return new MethodExtensionForMonoBehaviourTransform.WaitForAnimation(anim, 0);
             yield return new WaitForSeconds(0.3f);
             GameObject.Destroy(currFx);
             currFx = null;

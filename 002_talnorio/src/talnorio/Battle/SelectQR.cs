@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace talnorio.Battle
 {
-    static public class SelectQR
+    static public partial class SelectQR
     {
         /// <summary>
         /// int value version

@@ -578,7 +578,7 @@ namespace talnorio.Global {
 		public void ToggleShipAttk(string toggle)
 		{
 			// Only the exact string "1" enables; any other value switches off.
-			MessageBroker.Default.Publish(new NodeTurretBase.MsgToggleShoot() { isToggleOn = toggle == "1" ? NodeTurretBase.Switch.auto : NodeTurretBase.Switch.off, receiver = null});
+			MessageBroker.Default.Publish(new NodeTurretBase.MsgToggleShoot() { isToggleOn = toggle == "1" ? NodeTurretBase.Switch.ON : NodeTurretBase.Switch.OFF, receiver = null});
 		}
 
 		public void ToggleShipMove(string toggle)

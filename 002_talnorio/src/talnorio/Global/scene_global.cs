@@ -221,7 +221,7 @@ namespace talnorio.Global
                         if ( Connector.instance.sid == null )
                             return;     //서버로부터 접속이 끊겼을 경우 아래 Connector는 호출하면 안됨.
 
-                        IObservable<ReturnedData> observable = Connector.instance.logInstantly("client.exception", new JsonObject {
+                        System.IObservable<ReturnedData> observable = Connector.instance.logInstantly("client.exception", new JsonObject {
                             { "message", condition + ":" + stackTrace.Replace('\r', ' ').Replace('\n', ' ') } });
                         observable.Subscribe(_ =>
                         {

@@ -1,5 +1,5 @@
 using talnorio.Global;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.SmallDialog;
 using talnorio.Global.Tutorial;
 using talnorio.Global.UI;

@@ -1,7 +1,7 @@
 namespace talnorio.Mainlobby
 {
 	using talnorio.Global;
-	using talnorio.Global.ControllerDialog;
+	using static talnorio.Global.ControllerDialog;
 	using talnorio.Global.UI;
 	using talnorio.Global.Util;
 	using SimpleGoogJson;

@@ -9,6 +9,7 @@ namespace talnorio.Mainlobby
     using System.Linq;
     using UniRx;
     using UnityEngine;
+    using Unity.Linq;
 
     /// <summary>
     /// Simulation stage page: shows up to three enemy ships, checks the stage's unlock goal against

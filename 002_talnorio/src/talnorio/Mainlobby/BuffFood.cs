@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using talnorio.Global;
 using talnorio.Global.Scene.DataBackup;
 using talnorio.Global.Util;
-using Dormitory.Kitchen;
+using static talnorio.Mainlobby.Dormitory.Kitchen;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

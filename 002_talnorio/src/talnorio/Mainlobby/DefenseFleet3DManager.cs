@@ -7,6 +7,7 @@ namespace talnorio.Mainlobby
     using System.Linq;
     using UniRx;
     using UnityEngine;
+    using Unity.Linq;
 
     /// <summary>
     /// Shows the PvP defense fleet's three ship models. Models are parked under the pool object and

@@ -122,7 +122,7 @@ namespace talnorio.Mainlobby
             
             // Outside free play every button starts locked. Tutorial messages unlock them one at a
             // time by hierarchy path, and MsgNowIsFreePlay unlocks them all.
-            if( !Singleton<Tutorial.TutorialPlayer>.Instance.IsFreePlay() )
+            if( !Singleton<TutorialPlayer>.Instance.IsFreePlay() )
             {
                 for (int i = 0; i < listBtn.Count; i++)
                 {
@@ -132,7 +132,7 @@ namespace talnorio.Mainlobby
                 this.GetComponent<UIButton>().enabled = false;
                 this.GetComponent<UIButton>().gameObject.GetComponent<BoxCollider>().enabled = false;
 
-                MessageBroker.Default.Receive<Tutorial.Msg_Tutorial_BtnOpen>()
+                MessageBroker.Default.Receive<Msg_Tutorial_BtnOpen>()
                 .TakeUntilDestroy(this)
                 .Where(_x => _x.tutorialPage == this.tutorialPage && gameObject.activeSelf == true) // 현재 페이지의 튜토리얼만 발동되도록
                 .Subscribe(_x =>

@@ -1,6 +1,6 @@
 using talnorio.Global.Util;
 using talnorio.Global.DataTable;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.ControllerPopup;
 using talnorio.Global.SocketController;
 using talnorio.Mainlobby;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic; 
 using UnityEngine.SceneManagement; 
 using System.Linq; 
-using System.Runtime.Remoting.Contexts; 
 using System; 
 using Unity.Linq;
 using Battlehub.RTSaveLoad2;
@@ -19,12 +18,12 @@ using talnorio.Mainlobby;
 using talnorio.Global.UI; 
 using talnorio.Global.Debuger; 
 using talnorio.Global.Util; 
-using talnorio.Global.ControllerDialog; 
+using static talnorio.Global.ControllerDialog; 
 using talnorio.Global.Tutorial;
 using talnorio.Global.delegateExtension; 
 using talnorio.Mainlobby.Build; 
 using talnorio.Mainlobby.Popup; 
-using Dormitory; 
+using static talnorio.Mainlobby.Dormitory; 
 namespace talnorio.Mainlobby 
 { 
     /// <summary>

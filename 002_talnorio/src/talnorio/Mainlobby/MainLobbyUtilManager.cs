@@ -8,6 +8,13 @@ namespace talnorio.Mainlobby
 {
     public class MainLobbyUtilManager : Singleton<MainLobbyUtilManager>
     {
+        /// <summary>ReplaceString index of a placeholder: first is %v0%, second %v1%, third %v2%.</summary>
+        public enum eReplace
+        {
+            first,
+            second,
+            third,
+        }
 
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace talnorio.Mainlobby
         [SerializeField] private System.Collections.Generic.List<BattlePageManager> listBattlePageObj = new System.Collections.Generic.List<BattlePageManager>();
 
         [HideInInspector]
-        public PageName nowPage = global::PageName.None;
+        public PageName nowPage = PageName.None;
         //timespan
         private System.TimeSpan timeSpan;
         private System.DateTime refreshTime;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using talnorio.Global.Util;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.ControllerPopup;
 using talnorio.Global.SocketController;
 using talnorio.Global.DataTable;

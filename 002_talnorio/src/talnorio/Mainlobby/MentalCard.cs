@@ -1,6 +1,6 @@
 namespace talnorio.Mainlobby
 {
-    using talnorio.Global.ControllerDialog;
+    using static talnorio.Global.ControllerDialog;
     using talnorio.Global.Tutorial;
     using talnorio.Global.UI;
     using talnorio.Global.Util;

@@ -170,7 +170,7 @@ namespace talnorio.Mainlobby
             {                
                 // Each new mission is added once, unless it is already pending or already seen;
                 // final-reward missions are skipped.
-                int questId = _NewListMissionInfo[i].mission_idx; // pp에 저장할 미션 idx 값
+                int questId = (int)_NewListMissionInfo[i].mission_idx; // pp에 저장할 미션 idx 값
                 
                 // eEventMissionType.finalreward는 최종보상 이므로 알림에 넣지 않는다.
                 if( _NewListMissionInfo[i].eventMissionType == eEventMissionType.finalreward )
@@ -451,7 +451,7 @@ namespace talnorio.Mainlobby
                     continue;
                 }
 
-                int questId = _NewListMissionInfo[i].mission_idx; // pp에 저장할 미션 idx 값
+                int questId = (int)_NewListMissionInfo[i].mission_idx; // pp에 저장할 미션 idx 값
                 
                 //기존에 알림에 있는 미션은 넘어간다!
                 bool isContainMission = false;

@@ -21,7 +21,13 @@ namespace talnorio.Mainlobby
       /// </summary>
       Cancel_MentalList,
       /** 본선 편성에서 마음의 장을 해제하는 순간 */
-      Blank_MentalList
+      Blank_MentalList,
+      /// <summary>
+      /// Other names of Open_MentalList, as heard by the PvP matching popup (a slot was picked)
+      /// and by the ship list (open the list).
+      /// </summary>
+      Selected = Open_MentalList,
+      OpenList = Open_MentalList
     }
     public MsgType msgType;
     public long selectedShipUID = 0;

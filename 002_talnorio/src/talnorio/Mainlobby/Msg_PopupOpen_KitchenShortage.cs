@@ -1,6 +1,6 @@
 using UnityEngine;
 using UniRx;
-using Dormitory;
+using static talnorio.Mainlobby.Dormitory;
 
 
 namespace talnorio.Mainlobby

@@ -17,7 +17,7 @@ using talnorio.Characters;
 using arpeggio.net;
 using talnorio.Global;
 using talnorio.Global.Sound;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.ControllerInput;
 using talnorio.Global.Tutorial;
 

@@ -8,7 +8,7 @@ namespace talnorio.Mainlobby {
     using UniRx.Triggers;
     using talnorio.Global.Tutorial;
     using talnorio.Global.UI;
-    using talnorio.Global.ControllerDialog;
+    using static talnorio.Global.ControllerDialog;
 
     /// <summary>
     /// Lobby page for the challenge modes. Each mode has an open button and a "close" button that

@@ -11,7 +11,7 @@ namespace talnorio.Mainlobby
     using arpeggio.net;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using talnorio.Global.ControllerDialog;
+    using static talnorio.Global.ControllerDialog;
     using talnorio.Global.Tutorial;
     using talnorio.Global.UI;
     using talnorio.Global.Util;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
+using Unity.Linq;
 using talnorio.Global;
 using talnorio.Global.Util;
 

@@ -1,6 +1,6 @@
 namespace talnorio.Mainlobby
 {
-    using Global.ControllerDialog;
+    using static Global.ControllerDialog;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -1,5 +1,4 @@
-using arpeggio.net.Connector;
-using BH.Manager;
+using static arpeggio.net.Connector;
 using talnorio.Global;
 using talnorio.Global.Tutorial;
 using talnorio.Global.UI;
@@ -109,7 +108,7 @@ namespace talnorio.Mainlobby
             MessageBroker.Default.Receive<MsgServerDataChange>().TakeUntilDestroy(this).
                 Where(a => ((a.key == EServerDataKey.challenge && a.challengekey == EServerDataChallengeKey.pvp) || a.key == EServerDataKey.None && scene_mainlobby.Instance.NowPage == PageName.BattlePVP)).Subscribe(_x =>
             {
-                    if (BH.Manager.scene_mainlobby.Instance.server_account == null)
+                    if (scene_mainlobby.Instance.server_account == null)
                     {
                         return;
                     }

@@ -2,7 +2,7 @@ namespace talnorio.Mainlobby
 {
 	using arpeggio.net;
 	using talnorio.Global;
-	using talnorio.Global.ControllerDialog;
+	using static talnorio.Global.ControllerDialog;
     using talnorio.Global.Message;
 	using talnorio.Global.Tutorial;
 	using talnorio.Global.UI;

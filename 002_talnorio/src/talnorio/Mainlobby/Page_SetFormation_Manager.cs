@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using arpeggio.net;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.Tutorial;
 using talnorio.Global.UI;
 using talnorio.Global.Util;
@@ -817,7 +817,7 @@ namespace talnorio.Mainlobby
 			GameObject warehouse = GameObject.Find("UIPage_Warehouse");
 			if (!(warehouse == null))
 			{
-				warehouse.GetComponent<Page_Warehouse_Manager>().SelectFormationItem_Crew(nowSelectFleet, _ShipOrder, EFormationType.Mental, nowFleetUID.arrayVesselUID[_ShipOrder].shipUID);
+				warehouse.GetComponent<Page_Warehouse_Manager>().SelectFormationItem_Crew(nowSelectFleet, _ShipOrder, EFormationType.Mental, nowFleetUID.arrayVesselUID[_ShipOrder].shipUID, 0);
 				MsgMainLobbyChangePage changePageMsg = new MsgMainLobbyChangePage();
 				changePageMsg.ChangeToPage = PageName.Hanger;
 				MessageBroker.Default.Publish<MsgMainLobbyChangePage>(changePageMsg);

@@ -1,6 +1,6 @@
-using Chapter;
+using static talnorio.Mainlobby.Chapter;
 using talnorio.Global;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.Tutorial;
 using talnorio.Global.UI;
 using talnorio.Global.Util;

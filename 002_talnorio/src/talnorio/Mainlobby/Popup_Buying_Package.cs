@@ -105,7 +105,7 @@ namespace talnorio.Mainlobby
 			{
 				string qury = "select product_1_type, product_1_idx, product_1_value, product_2_type, product_2_idx, product_2_value, product_3_type, product_3_idx, product_3_value, product_4_type, product_4_idx, product_4_value, product_5_type, product_5_idx, product_5_value, product_6_type, product_6_idx, product_6_value, product_7_type, product_7_idx, product_7_value, product_8_type, product_8_idx, product_8_value, product_9_type, product_9_idx, product_9_value, product_10_type, product_10_idx, product_10_value from package_info where idx =" + PackageIdx;
 				List<long> listReturn = new List<long>();
-				SQLMainLobbyQuery.GetSQLData(qury, out listReturn);
+				SQLMainLobbyQuery.GetSQLData(qury, ref listReturn);
 
 				listPackageItem.Clear();
 				// Each slot is a type, idx, value triple, so slot i uses entries i*3, i*3+1 and

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using arpeggio.Common.DataInfo;
 using talnorio.Chat;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.Tutorial;
 using talnorio.Global.UI;
 using Newtonsoft.Json;

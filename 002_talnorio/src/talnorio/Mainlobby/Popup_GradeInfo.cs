@@ -8,7 +8,7 @@ using System;
 using talnorio.Global;
 using talnorio.Global.Util;
 using talnorio.Mainlobby;
-using talnorio.Mainlobby.Ship_Building;
+using static talnorio.Mainlobby.Ship_Building;
 
 // 등급 정보
 namespace talnorio.Mainlobby

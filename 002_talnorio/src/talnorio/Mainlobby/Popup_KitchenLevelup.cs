@@ -5,7 +5,7 @@ using Unity.Linq;
 using UnityEngine;
 using UniRx;
 using talnorio.Global.Util;
-using Dormitory;
+using static talnorio.Mainlobby.Dormitory;
 
 
 namespace talnorio.Mainlobby

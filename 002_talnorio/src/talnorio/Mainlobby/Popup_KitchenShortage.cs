@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using talnorio.Global.DataManager;
-using Dormitory;
+using static talnorio.Mainlobby.Dormitory;
 using Unity.Linq;
 using UniRx;
 using UniRx.Triggers;

@@ -124,7 +124,7 @@ namespace talnorio.Mainlobby
 
         protected void CheckPageShopWebView()
         {
-            if (scene_mainlobby.Instance.NowPage != scene_mainlobby.ePage.lobby || objView.activeInHierarchy == false)
+            if (scene_mainlobby.Instance.NowPage != PageName.Main || objView.activeInHierarchy == false)
                 ClosePopup();
         }
 

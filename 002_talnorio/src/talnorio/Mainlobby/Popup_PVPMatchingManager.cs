@@ -7,7 +7,7 @@ using UniRx;
 using UniRx.Triggers;
 using Unity.Linq;
 using talnorio.Global;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.Tutorial;
 using talnorio.Global.UI;
 using talnorio.Mainlobby.Sample;

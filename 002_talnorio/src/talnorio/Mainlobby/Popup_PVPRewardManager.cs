@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UniRx;
 using talnorio.Global.UI;
-using Challenge.Pvp;
+using static talnorio.Mainlobby.Challenge.Pvp;
 
 namespace talnorio.Mainlobby
 {

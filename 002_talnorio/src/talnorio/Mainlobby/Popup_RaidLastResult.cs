@@ -109,7 +109,7 @@ namespace talnorio.Mainlobby
 					{
 						scene_mainlobby.Instance.packetManager.PvpRaid_Request_RewardReply();
 						ViewObj.SetActive(false);
-					});
+					}, arpeggio.net.Connector.QueryCmd.Update);
 				});
 
 			btn_DetailRanking.OnClickAsObservable()

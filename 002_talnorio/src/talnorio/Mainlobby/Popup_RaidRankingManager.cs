@@ -1,5 +1,5 @@
 using System;
-using arpeggio.net.Connector;
+using static arpeggio.net.Connector;
 using talnorio.Global.Util;
 using talnorio.LocalDataSheet;
 using UnityEngine;

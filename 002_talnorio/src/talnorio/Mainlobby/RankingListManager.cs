@@ -4,6 +4,7 @@ namespace talnorio.Mainlobby
     using System.Collections.Generic;
     using System.Linq;
     using UnityEngine;
+    using Unity.Linq;
 
     /// <summary>
     /// Endless-mode ranking list. Pos rows and their Ranking children are moved between pool

@@ -5,7 +5,7 @@ using System.Linq;
 using System;
 using UniRx;
 using Unity.Linq;
-using DormitoryLevelUp;
+using static talnorio.Mainlobby.DormitoryLevelUp;
 
 namespace talnorio.Mainlobby
 {

@@ -40,7 +40,7 @@ namespace talnorio.Mainlobby {
                     flag = SQLMainLobbyQuery.IsHardStage(this.stageIDX);
                 }
                 MessageBroker.Default.Publish<Msg_ClickStage>(new Msg_ClickStage {
-                    hierarchy = this.gameObject.GetHierarchy<GameObject>("/"),
+                    hierarchy = this.gameObject.GetHierarchy("/"),
                     stageIdx = this.stageIDX,
                     isHard = flag
                 });

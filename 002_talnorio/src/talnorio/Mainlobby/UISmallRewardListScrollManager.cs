@@ -16,14 +16,6 @@ namespace talnorio.Mainlobby
         Arrive
     }
 
-    public class MsgMailScroll
-    {
-        public int listIndex;
-        public long mailUID;
-        public float listWidth;
-        public MsgTypeMailScroll msgType;
-    }
-
     public class SmallRewardListScrollManager : MonoBehaviour
     {
         [SerializeField] private int listIndex;

@@ -1,5 +1,5 @@
 using talnorio.Global;
-using talnorio.Global.scene_global;
+using static talnorio.Global.scene_global;
 using talnorio.Global.Tutorial;
 using Newtonsoft.Json.Linq;
 using System;

@@ -71,6 +71,8 @@ namespace talnorio.Mainlobby.Warehouse
         Specialty3,
         Specialty4,
         Specialty5,
+        /// <summary>Ship list filter.</summary>
+        Cross,
     }
 
     /// <summary>
@@ -84,6 +86,10 @@ namespace talnorio.Mainlobby.Warehouse
         R,
         SR,
         SSR,
+        /// <summary>Ship and crew list filters.</summary>
+        Commander,
+        CrewCharacter,
+        GradeAll,
     }
 
     /// <summary>
@@ -99,6 +105,16 @@ namespace talnorio.Mainlobby.Warehouse
         Cannon,
         Missile,
         Laser,
+        /// <summary>Sort keys of the info list (cost and the four stats), the growth lists and the
+        /// user info list.</summary>
+        Cost,
+        AtkValue,
+        DefValue,
+        SpdValue,
+        NavValue,
+        Grade,
+        SortNum,
+        DEFAULT,
     }
 
     /// <summary>
@@ -109,5 +125,8 @@ namespace talnorio.Mainlobby.Warehouse
         None,
         ASC,
         DESC,
+        /// <summary>Neither ascending nor descending: the list keeps its order.</summary>
+        All,
+        No,
     }
 }

@@ -875,7 +875,7 @@ namespace talnorio.Mainlobby
         /// is updated first. If parsing fails, the exception is swallowed, server_ships keeps its
         /// old list, and the change message is still sent.
         /// </summary>
-        public void InitShip_AfterData(string StrShipData, bool _NeedAbilityUpdate)
+        public void InitShip_AfterData(string StrShipData, bool _NeedAbilityUpdate = true)
         {
             if (!databox.Core.data["ships"].Equals(StrShipData))
             {

@@ -4,7 +4,8 @@ using UnityEngine;
 namespace talnorio.Strategy
 {
     /// <summary>
-    /// None is 0; Control through Lure take 1 to 5 in order.
+    /// None is 0; Control through Lure take 1 to 5 in order; Near, the enemy's default choice of
+    /// the nearest target, is 6.
     /// </summary>
     public enum AtkType
     {
@@ -13,6 +14,7 @@ namespace talnorio.Strategy
         Rush,
         Guard,
         Stop,
-        Lure
+        Lure,
+        Near
     }
 }

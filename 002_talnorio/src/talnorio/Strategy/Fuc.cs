@@ -11,7 +11,7 @@ using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using talnorio.Mainlobby.Warehouse;
 using talnorio.Mainlobby.SkillLab;
-using talnorio.Battle.scene_battle;
+using static talnorio.Battle.scene_battle;
 
 using UniRx;
 

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using UniRx;
 using arpeggio.net;
 using arpeggio.net.protocol;
-using talnorio.Battle.scene_battle;
+using static talnorio.Battle.scene_battle;
 using talnorio.databox;
 using talnorio.Mainlobby.Warehouse;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using talnorio.Global.Util;
-using talnorio.Battle.scene_battle;
+using static talnorio.Battle.scene_battle;
 
 namespace talnorio.Strategy
 {
@@ -27,7 +27,7 @@ namespace talnorio.Strategy
         {
             // The collision is ignored while stopped, while idle, or when the other object is not
             // tagged as a ship.
-            if (IsStop == false && fsm.CurStateType() != StrategyShipState.Idle && _other.gameObject.CompareTag("StrategyShip")) {
+            if (IsStop == false && fsm.CurStateType() != ShipMoveType.None && _other.gameObject.CompareTag("StrategyShip")) {
                 StrategyShip ship = _other.gameObject.GetComponent<StrategyShip>();
 
                 switch ((ShipType)ship.Data.Value<int>("ship_type")) {

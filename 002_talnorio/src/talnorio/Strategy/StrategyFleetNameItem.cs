@@ -4,7 +4,7 @@ using talnorio.Global.Model;
 using talnorio.Global.Net;
 using talnorio.Mainlobby;
 using talnorio.Naming;
-using talnorio.Battle.scene_battle;
+using static talnorio.Battle.scene_battle;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -6,10 +6,10 @@ using System.Runtime.CompilerServices;
 using arpeggio.manager;
 using arpeggio.net;
 using arpeggio.net.protocol;
-using talnorio.Battle.scene_battle;
+using static talnorio.Battle.scene_battle;
 using talnorio.databox;
 using talnorio.Global;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.strategyshuttle;
 using talnorio.Global.UI;
 using talnorio.Strategy;
@@ -569,7 +569,7 @@ namespace talnorio.Strategy
 				case 5:
 				{
 					JArray jArray = component2.Data["ship_info"] as JArray;
-					using (JArray.Enumerator enumerator = jArray.GetEnumerator())
+					using (IEnumerator<JToken> enumerator = jArray.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
@@ -1184,7 +1184,7 @@ namespace talnorio.Strategy
 									camScript.ChangeState(CameraMoveType.Control, Vector3.zero, null);
 									this.ChangeState(MainStateType.SelectMyShip);
 								};
-								PopupBase<PopupYesNo>.Instance.Open(null);
+								PopupBase<PopupYesNo>.Instance.Open();
 							}
 							else
 							{
@@ -1201,7 +1201,7 @@ namespace talnorio.Strategy
 									camScript.ChangeState(CameraMoveType.Control, Vector3.zero, null);
 									this.ChangeState(MainStateType.SelectMyShip);
 								};
-								PopupBase<PopupOk>.Instance.Open(null);
+								PopupBase<PopupOk>.Instance.Open();
 							}
 						}
 						else

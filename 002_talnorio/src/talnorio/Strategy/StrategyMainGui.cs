@@ -9,7 +9,7 @@ namespace talnorio.Strategy
 	using arpeggio.net.protocol;
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
-	using talnorio.Global.ControllerDialog;
+	using static talnorio.Global.ControllerDialog;
 
 	public class StrategyMainGui : MonoBehaviour {
 

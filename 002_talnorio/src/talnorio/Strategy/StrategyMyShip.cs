@@ -3,7 +3,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using talnorio.Global.Util;
-using talnorio.Battle.scene_battle;
+using static talnorio.Battle.scene_battle;
 
 namespace talnorio.Strategy
 {
@@ -23,7 +23,7 @@ namespace talnorio.Strategy
         {
             // Only enemy ships start a battle from this side, which keeps it from matching other
             // player ships.
-            if (IsStop == false && fsm.CurStateType() != StrategyShipState.Idle && _other.gameObject.CompareTag("StrategyShip")) {
+            if (IsStop == false && fsm.CurStateType() != ShipMoveType.None && _other.gameObject.CompareTag("StrategyShip")) {
                 StrategyEnemyShip ship = _other.gameObject.GetComponent<StrategyEnemyShip>();
 
                 if (ship != null) {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using talnorio.Global.Util;
 using Newtonsoft.Json.Linq;
-using talnorio.Battle.scene_battle;
+using static talnorio.Battle.scene_battle;
 
 
 namespace talnorio.Strategy

@@ -14,10 +14,9 @@ using RSG;
 
 using arpeggio.net.protocol;
 
-using Debug = UnityEngine.Debug;
-
 namespace arpeggio.net.test
 {
+  using Debug = UnityEngine.Debug;
   public class UnitTest : MonoBehaviour {
 
     /// <summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace talnorio.Battle.Skill
 {
-    public class SkillBase
+    public partial class SkillBase
     {
         public enum SkillType
         {
@@ -12,6 +12,7 @@ namespace talnorio.Battle.Skill
             /// </summary>
             NONE = -1,
             AUTOCANNON = 0,
+            NORMAL = AUTOCANNON,
             CANNON = 1,
             LASER = 2,
             MISSILE = 3,

@@ -8,7 +8,7 @@ using talnorio.Mainlobby;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UniRx;
 using Newtonsoft.Json.Linq;
-using KeyValuePair = System.Collections.Generic.KeyValuePair<string, ControllerShip>;
+using KeyValuePair = System.Collections.Generic.KeyValuePair<string, talnorio.Battle.ControllerShip>;
 using talnorio.Global.Util;
 using talnorio.Global.UI;
 using arpeggio;
@@ -1162,7 +1162,7 @@ namespace talnorio.Battle.UI
 
             var _firtst = _query.FirstOrDefault().Value;
 
-            JObject _shipData = _firtst.GetShipInfo();
+            JObject _shipData = (JObject)_firtst.GetShipInfo();
             int _breakthrough = _shipData.Value<int>("breakthrough");
 
             string _cond = string.Format("ship_idx={0} and breakthrough_count={1}", shipIdx, _breakthrough + 1);

@@ -34,7 +34,7 @@ namespace talnorio.Global.UI
                 if (!Singleton<Tutorial.TutorialPlayer>.Instance.iscomplete)
                     Singleton<Tutorial.TutorialPlayer>.Instance.EndTutorial();
 
-                Singleton<SceneManager>.Instance.LoadScene(SceneManager.eSCENENAMES.scene_title, isReload: true, isFocus: false, onComplete: new SceneManager.OnComplete()
+                Singleton<SceneManager>.Instance.LoadScene(SceneManager.eSCENENAMES.scene_title, true, false, new SceneManager.OnComplete()
                 {
                     onComplete =  (() =>
                     {

@@ -2,6 +2,7 @@ using System;
 using arpeggio.OrgNGUI;
 using Prime31.ZestKit;
 using talnorio.Battle;
+using TALNORIO.SQLQuery;
 using talnorio.Global.Util;
 using UnityEngine;
 using UniRx;

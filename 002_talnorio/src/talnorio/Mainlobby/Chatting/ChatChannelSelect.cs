@@ -87,7 +87,7 @@ namespace talnorio.Mainlobby.Chatting
         {
             // Join replies come through the message broker; the subscription ends when this object
             // is destroyed.
-            var _ = MessageBroker.Default.Receive<MsgOnJoin>()
+            var __ = MessageBroker.Default.Receive<MsgOnJoin>()
                 .TakeUntilDestroy(this)
                 .Subscribe(_x =>
                 {

@@ -9,7 +9,7 @@ using UniRx;
 using UniRx.Async;
 using UniRx.Triggers;
 using UnityEngine;
-using Store;
+using static talnorio.Mainlobby.Store;
 
 namespace talnorio.Mainlobby.ItemStorage
 {

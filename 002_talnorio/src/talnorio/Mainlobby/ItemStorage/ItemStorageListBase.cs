@@ -6,8 +6,6 @@ using UniRx.Triggers;
 using UnityEngine;
 
 namespace talnorio.Mainlobby.ItemStorage {
-    using UseType = ItemStorageDef.UseType;
-    using SelectType = ItemStorageDef.SelectType;
 
     /// <summary>
     /// Base for one tab's item list. orgItemList holds every item object the tab owns; viewItemList

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 namespace talnorio.Mainlobby.ItemStorage {
-    using UseType = ItemStorageDef.UseType;
-    using SelectType = ItemStorageDef.SelectType;
 
     /// <summary>
     /// Screen root. It wires the top, middle and bottom panels plus the info and sell popups, and

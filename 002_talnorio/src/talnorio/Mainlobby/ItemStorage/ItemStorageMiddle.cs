@@ -120,7 +120,7 @@ namespace talnorio.Mainlobby.ItemStorage {
         /// <summary>
         /// Changing the select mode always resets the screen to the Material tab.
         /// </summary>
-        public void OnChangeSelectType(ItemStorageDef.SelectType _type) {
+        public void OnChangeSelectType(SelectType _type) {
             viewList.ForEach(obj => {
                 obj.GetComponent<ItemStorageListBase>().OnChangeSelectType(_type);
                 if(obj.GetComponent<ItemStorageListBase>().Type == TabType.Material) {

@@ -46,7 +46,7 @@ namespace talnorio.Mainlobby.ItemStorage {
             ctrl.OnSelectTab(_obj);
         }
 
-        public void OnChangeSelectType(ItemStorageDef.SelectType _type) {
+        public void OnChangeSelectType(SelectType _type) {
             btnList.ForEach(btn => {
                 // All buttons are shown again first, so a later switch back to One mode restores
                 // any tabs hidden in Multi mode.
@@ -60,7 +60,7 @@ namespace talnorio.Mainlobby.ItemStorage {
             });
 
             // 複数選択ではタブを絞る
-            if(_type == ItemStorageDef.SelectType.Multi) {
+            if(_type == SelectType.Multi) {
                 btnList.ForEach(btn => {
                     var script = btn.GetComponent<ItemStorageTabBtn>();
                     // In Multi mode only the Material and Reinforce tabs stay visible.

@@ -4,7 +4,7 @@ using talnorio.Mainlobby.Warehouse;
 using UniRx;
 using UniRx.Triggers;
 using System;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 
 namespace talnorio.Mainlobby.SkillLab
 {

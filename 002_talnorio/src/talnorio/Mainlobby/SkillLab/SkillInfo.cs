@@ -3,9 +3,10 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using System;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using talnorio.Global.Util;
 
 namespace talnorio.Mainlobby.SkillLab
 {

@@ -1,4 +1,5 @@
 using arpeggio.net;
+using arpeggio.net.protocol;
 using talnorio.databox;
 using talnorio.Global.UI;
 using talnorio.Global.Util;

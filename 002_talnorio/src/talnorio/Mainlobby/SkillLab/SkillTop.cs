@@ -1,4 +1,4 @@
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Global.GameData;
 using talnorio.Mainlobby.Warehouse;
 using System;

@@ -1,7 +1,7 @@
 namespace talnorio.Mainlobby.SkillLab {
     using talnorio.databox;
     using talnorio.Global;
-    using talnorio.Global.ControllerDialog;
+    using static talnorio.Global.ControllerDialog;
     using talnorio.Global.Tutorial;
     using talnorio.Global.Util;
     using talnorio.Mainlobby;
@@ -59,7 +59,7 @@ namespace talnorio.Mainlobby.SkillLab {
                     return item.GetComponent<UIButton>().enabled;
                 }).ThrottleFirst<Unit>(TimeSpan.FromSeconds(0.5)).Subscribe<Unit>(delegate (Unit _) {
                     MessageBroker.Default.Publish<MsgResume>(new MsgResume {
-                        btnFullPath = item.GetHierarchy<GameObject>("/")
+                        btnFullPath = item.GetHierarchy("/")
                     });
                     // Clear every icon before marking this one, so at most one icon shows as
                     // chosen.

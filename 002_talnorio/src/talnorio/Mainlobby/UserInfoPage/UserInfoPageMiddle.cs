@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UniRx;
 using Newtonsoft.Json.Linq;
 using talnorio.databox;
 using talnorio.Mainlobby.Warehouse;

@@ -88,7 +88,8 @@ namespace talnorio.Mainlobby.Warehouse
         public enum MODE
         {
             NORMAL, // 強化・懲罰
-            GREATE  // 大成功
+            GREATE, // 大成功
+            SUCCESS = GREATE
         }
 
         /// <summary>

@@ -10,7 +10,9 @@ namespace talnorio.Mainlobby.Warehouse
     {
         None,
         Ship,
-        Crew
+        Crew,
+        /// <summary>An item shown under every tab.</summary>
+        All
     }
 
     /// <summary>

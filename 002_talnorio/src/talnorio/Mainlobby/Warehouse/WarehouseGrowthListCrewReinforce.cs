@@ -35,7 +35,7 @@ namespace talnorio.Mainlobby.Warehouse
             foreach (JObject crew in crews)
             {
 
-                var item = CreateItem(WarehouseGrowthListBase.ItemType.Char);
+                var item = CreateItem(ItemType.Char);
 
 
                 item.transform.parent = transform;
@@ -69,7 +69,7 @@ namespace talnorio.Mainlobby.Warehouse
                     // appended as digits, e.g. uid 12 with i = 3 gives 123.
                     for (var i = 0; i < info.Value<int>("count"); i++)
                     {
-                        var item = CreateItem(WarehouseGrowthListBase.ItemType.Growth);
+                        var item = CreateItem(ItemType.Growth);
                         item.transform.parent = transform;
                         var rscript = item.GetComponent<WarehouseGrowthItem>();
                         rscript.Refresh(info, long.Parse(info.Value<string>("uid") + i));
@@ -92,7 +92,7 @@ namespace talnorio.Mainlobby.Warehouse
                 {
                     for (var i = 0; i < info.Value<int>("count"); i++)
                     {
-                        var item = CreateItem(WarehouseGrowthListBase.ItemType.Growth);
+                        var item = CreateItem(ItemType.Growth);
                         item.transform.parent = transform;
                         var rscript = item.GetComponent<WarehouseGrowthItem>();
                         rscript.Refresh(info, long.Parse(info.Value<string>("uid") + i));

@@ -121,7 +121,7 @@ namespace talnorio.Mainlobby.Warehouse
 			long[] source_item_ids = param.Where(x => x.Contains("i:")).Select(x => Convert.ToInt64(x.Split(':')[1])).ToArray();
 			// Repeated item ids are folded into one entry per id with its count, e.g.
 			// "i:7,i:7,i:9" becomes (7,2) and (9,1).
-			List<aqh<long, int>> items = source_item_ids.GroupBy(oid => oid).Select(group => new aqh<long, int>(group.Key, source_item_ids.Count(id => id == group.Key))).ToList();
+			List<(long idx, int count)> items = source_item_ids.GroupBy(oid => oid).Select(group => new ValueTuple<long, int>(group.Key, source_item_ids.Count(id => id == group.Key))).ToList();
 
 			// Old values are captured before the request so the result popup can compare them with
 			// the server's new values.
@@ -248,7 +248,7 @@ namespace talnorio.Mainlobby.Warehouse
 				// the target is never sent as its own source.
 				long[] source_ship_uids = param.Skip(1).Where(x => x.Contains("s:")).Select(x => Convert.ToInt64(x.Split(':')[1])).ToArray();
 				long[] source_item_ids = param.Where(x => x.Contains("i:")).Select(x => Convert.ToInt64(x.Split(':')[1])).ToArray();
-				List<aqh<long, int>> items = source_item_ids.GroupBy(oid => oid).Select(group => new aqh<long, int>(group.Key, source_item_ids.Count(id => id == group.Key))).ToList();
+				List<(long idx, int count)> items = source_item_ids.GroupBy(oid => oid).Select(group => new ValueTuple<long, int>(group.Key, source_item_ids.Count(id => id == group.Key))).ToList();
 
 				long shipUid = wItem.Uid;
 				int shipIdx = wItem.JData.Value<int>("ship_idx");

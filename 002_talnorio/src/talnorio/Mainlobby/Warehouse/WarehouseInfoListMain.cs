@@ -1,7 +1,8 @@
 using System;
 using UnityEngine;
 using UniRx;
-using talnorio.Global.ControllerDialog;
+using UniRx.Triggers;
+using static talnorio.Global.ControllerDialog;
 using talnorio.Mainlobby.uc;
 
 namespace talnorio.Mainlobby.Warehouse {

@@ -1,6 +1,6 @@
 namespace talnorio.Mainlobby.Warehouse
 {
-    using talnorio.Global.ControllerDialog;
+    using static talnorio.Global.ControllerDialog;
     using talnorio.Global.UI;
     using Newtonsoft.Json.Linq;
     using System;

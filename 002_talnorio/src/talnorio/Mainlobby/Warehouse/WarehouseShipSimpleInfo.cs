@@ -4,7 +4,7 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using Newtonsoft.Json.Linq;
-using talnorio.Global.ControllerDialog;
+using static talnorio.Global.ControllerDialog;
 
 namespace talnorio.Mainlobby.Warehouse {
     /// <summary>

@@ -4,24 +4,6 @@ using TMPro;
 namespace talnorio.Mainlobby.Warehouse
 {
     /// <summary>
-    /// Option values for the warehouse sort list. Sort2_N items are positional: their label depends
-    /// on the tab, so the same value means a different grade for ships and for crew.
-    /// </summary>
-    public enum SortItemType
-    {
-        None,
-        Sort1,  //전체
-        Sort2_1,
-        Sort2_2,
-        Sort2_3,
-        Sort2_4,
-        Sort2_5,
-        Sort2_6,
-        Sort2_7,
-        Sort2_8,
-    }
-
-    /// <summary>
     /// Sort list box whose items are built per tab type; Init and Reload both rebuild the items and
     /// then refresh.
     /// </summary>

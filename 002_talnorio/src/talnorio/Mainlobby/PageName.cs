@@ -1,0 +1,41 @@
+namespace talnorio.Mainlobby
+{
+    /// <summary>The lobby's pages; battles send the page they started from as an int "mode".</summary>
+    public enum PageName
+    {
+        None,
+        Base,
+        Common,
+        Main,
+        MainChallenge,
+        MissionSelect,
+        ScenarioSelect,
+        ScenarioSelect_Hard,
+        StageSelect,
+        StageSelectHard,
+        StageDetail,
+        StageDetailHard,
+        SetFormation,
+        BattleFormationCheck,
+        BattleFormationHardCheck,
+        BattleDaily,
+        BattleInfinite,
+        BattleSimulation,
+        BattlePVP,
+        BattleRaid,
+        BattlePlunder,
+        Warehouse,
+        ItemStorage,
+        SkillLab,
+        Hanger,
+        Lodging,
+        ShipBuilding,
+        Gacha,
+        Shop,
+        Mail,
+        FriendList,
+        UserPage,
+        MiniGame1,
+        MiniGame2,
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the ProGameUtility helper library: the build's files only name the namespace.
+namespace ProGameUtility
+{
+    internal static class NamespacePlaceholder { }
+}

@@ -1,0 +1,333 @@
+// Stands in for the game server: a local HTTP server on 127.0.0.1 answering the client's named functions from one player's JSON file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.Data.Sqlite;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace StandIn.Servers
+{
+    public sealed class GameServerStandIn : IDisposable
+    {
+        public const int FailedToGetSessionBySid = 101;
+        private const string Prefix = "crimis-arpeggio-game_server_";
+        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8;
+
+        private readonly object sync = new object();
+        private readonly HashSet<string> sids = new HashSet<string>();
+        private readonly string dataPath;
+        private readonly int requestedPort;
+        private HttpListener listener;
+        private bool ownsWorkDir;
+        private JObject data;
+
+        /// <param name="dataPath">The player's JSON file; created with defaults if missing.</param>
+        /// <param name="port">0 picks a free port.</param>
+        /// <param name="sqlScriptPath">SQL script (schema + rows) for the master DB; null gives an empty DB.</param>
+        public GameServerStandIn(string dataPath, int port = 0, string sqlScriptPath = null)
+        {
+            this.dataPath = Path.GetFullPath(dataPath);
+            requestedPort = port;
+            SqlScriptPath = sqlScriptPath;
+            Logs = new List<JObject>();
+        }
+
+        public string SqlScriptPath { get; set; }
+        /// <summary>Folder whose files are served at GET {Address}/files/{name}.</summary>
+        public string FilesDir { get; set; }
+        /// <summary>Folder where arpeggio.db and arpeggio.zip are built; a temp folder (removed at Stop) if unset.</summary>
+        public string WorkDir { get; set; }
+        public string Address { get; private set; }
+        public int Port { get; private set; }
+        public string DbHash { get; private set; }
+        public string DbZipUrl { get { return Address + "/files/arpeggio.zip"; } }
+        /// <summary>Entries received by the log function, each {sid, log_type, entry}.</summary>
+        public List<JObject> Logs { get; private set; }
+        /// <summary>A copy of the stored player data.</summary>
+        public JObject Data { get { lock (sync) return (JObject)data.DeepClone(); } }
+
+        public void Start()
+        {
+            if (listener != null) return;
+            data = LoadData();
+            if (string.IsNullOrEmpty(WorkDir))
+            {
+                WorkDir = Path.Combine(Path.GetTempPath(), "standin-gameserver-" + Guid.NewGuid().ToString("N"));
+                ownsWorkDir = true;
+            }
+            Directory.CreateDirectory(WorkDir);
+            BuildMasterDb();
+
+            Port = requestedPort != 0 ? requestedPort : FreePort();
+            Address = "http://127.0.0.1:" + Port;
+            listener = new HttpListener();
+            listener.Prefixes.Add(Address + "/");
+            listener.Start();
+            Task.Run(AcceptLoop);
+        }
+
+        public void Stop()
+        {
+            var l = listener;
+            listener = null;
+            if (l != null) { try { l.Close(); } catch { } }
+            if (ownsWorkDir && WorkDir != null)
+            {
+                try { Directory.Delete(WorkDir, true); } catch { }
+                WorkDir = null;
+                ownsWorkDir = false;
+            }
+        }
+
+        public void Dispose() { Stop(); }
+
+        /// <summary>The stored account section when sid is a live session, else null (the chat stand-in uses it).</summary>
+        public JObject AccountBySid(string sid)
+        {
+            lock (sync)
+            {
+                if (sid == null || !sids.Contains(sid)) return null;
+                return (data["account"] as JObject)?.DeepClone() as JObject;
+            }
+        }
+
+        internal static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        private JObject LoadData()
+        {
+            if (File.Exists(dataPath)) return JObject.Parse(File.ReadAllText(dataPath));
+            var d = JObject.Parse("{\"account\":{\"username\":null,\"nickname\":\"\",\"uid\":1001,\"social_id\":\" \"}}");
+            var dir = Path.GetDirectoryName(dataPath);
+            if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
+            File.WriteAllText(dataPath, d.ToString(Formatting.Indented));
+            return d;
+        }
+
+        private void Save() { File.WriteAllText(dataPath, data.ToString(Formatting.Indented)); }
+
+        private void BuildMasterDb()
+        {
+            string db = Path.Combine(WorkDir, "arpeggio.db"), zip = Path.Combine(WorkDir, "arpeggio.zip");
+            if (File.Exists(db)) File.Delete(db);
+            using (var c = new SqliteConnection("Data Source=" + db + ";Pooling=False"))
+            {
+                c.Open();
+                var script = string.IsNullOrEmpty(SqlScriptPath) ? null : File.ReadAllText(SqlScriptPath);
+                if (!string.IsNullOrWhiteSpace(script))
+                {
+                    using (var cmd = c.CreateCommand())
+                    {
+                        cmd.CommandText = script;
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                else
+                {
+                    using (var cmd = c.CreateCommand()) { cmd.CommandText = "PRAGMA user_version = 1;"; cmd.ExecuteNonQuery(); }
+                }
+            }
+            var bytes = File.ReadAllBytes(db);
+            using (var md5 = MD5.Create())
+                DbHash = BitConverter.ToString(md5.ComputeHash(bytes)).Replace("-", "").ToLowerInvariant();
+            if (File.Exists(zip)) File.Delete(zip);
+            using (var z = ZipFile.Open(zip, ZipArchiveMode.Create)) z.CreateEntryFromFile(db, "arpeggio.db");
+        }
+
+        private async Task AcceptLoop()
+        {
+            var l = listener;
+            while (l != null && l.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = await l.GetContextAsync().ConfigureAwait(false); }
+                catch { return; }
+                var _ = Task.Run(() => Handle(ctx));
+            }
+        }
+
+        private void Handle(HttpListenerContext ctx)
+        {
+            var res = ctx.Response;
+            try
+            {
+                var path = Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/');
+                if (ctx.Request.HttpMethod == "GET" && path.StartsWith("files/", StringComparison.Ordinal))
+                {
+                    ServeFile(res, path.Substring(6));
+                    return;
+                }
+                string body;
+                using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
+                JObject req = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
+                JObject answer;
+                lock (sync) answer = Answer(path, req);
+                Write(res, 200, "application/json", Encoding.UTF8.GetBytes(answer.ToString(Formatting.None)));
+            }
+            catch (Exception ex)
+            {
+                try { Write(res, 200, "application/json", Encoding.UTF8.GetBytes(new JObject { { "ret_code", 1 }, { "message", ex.Message } }.ToString(Formatting.None))); }
+                catch { }
+            }
+        }
+
+        private void ServeFile(HttpListenerResponse res, string name)
+        {
+            string file = null;
+            if (name == "arpeggio.zip") file = Path.Combine(WorkDir, name);
+            else if (!string.IsNullOrEmpty(FilesDir) && name.Length > 0 && !name.Contains(".."))
+                file = Path.Combine(FilesDir, name);
+            if (file == null || !File.Exists(file)) { Write(res, 404, "text/plain", Encoding.UTF8.GetBytes("not found")); return; }
+            Write(res, 200, "application/octet-stream", File.ReadAllBytes(file));
+        }
+
+        private static void Write(HttpListenerResponse res, int status, string type, byte[] bytes)
+        {
+            res.StatusCode = status;
+            res.ContentType = type;
+            res.ContentLength64 = bytes.Length;
+            res.OutputStream.Write(bytes, 0, bytes.Length);
+            res.Close();
+        }
+
+        // Runs under the lock.
+        private JObject Answer(string function, JObject req)
+        {
+            switch (function.StartsWith(Prefix, StringComparison.Ordinal) ? function.Substring(Prefix.Length) : function)
+            {
+                case "preload": return Preload();
+                case "is_registered": return IsRegistered(req);
+                case "login": return Login(req);
+                case "query_data": return QueryData(req);
+                case "log": return Log(req);
+                default: return new JObject { { "ret_code", 1 }, { "message", "unknown function: " + function } };
+            }
+        }
+
+        private JObject Preload()
+        {
+            return new JObject
+            {
+                { "ret_code", 0 }, { "protocol_version", "1" },
+                { "sqlite3_version", DbHash.Substring(0, 8) }, { "sqlite3_url", DbZipUrl }, { "sqlite3_hash", DbHash },
+                { "asset_bundle_version", "0" }, { "asset_bundle_size", "0" }, { "asset_bundle_url", "" },
+            };
+        }
+
+        private JObject Account()
+        {
+            var a = data["account"] as JObject;
+            if (a == null) data["account"] = a = new JObject();
+            return a;
+        }
+
+        private bool Registered(string username, string socialId)
+        {
+            var a = Account();
+            var stored = (string)a["username"];
+            if (username != null) return stored != null && stored == username;
+            return !string.IsNullOrWhiteSpace(socialId) && (string)a["social_id"] == socialId;
+        }
+
+        private JObject IsRegistered(JObject req)
+        {
+            string username = (string)req["username"];
+            bool reg = Registered(username, (string)req["social_id"]);
+            var res = new JObject { { "ret_code", 0 }, { "registered", reg } };
+            if (reg) res["username"] = Account()["username"];
+            return res;
+        }
+
+        private JObject Login(JObject req)
+        {
+            var a = Account();
+            string username = (string)req["username"];
+            if (!Registered(username, (string)req["social_id"]))
+            {
+                a["username"] = username;
+                var nick = (string)req["nickname"];
+                if (!string.IsNullOrEmpty(nick)) a["nickname"] = nick;
+                var social = (string)req["social_id"];
+                if (!string.IsNullOrEmpty(social) && !string.IsNullOrWhiteSpace(social)) a["social_id"] = social;
+                if (a["uid"] == null || a["uid"].Type != JTokenType.Integer || (long)a["uid"] <= 0) a["uid"] = 1001;
+                a["registered_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            }
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            a["last_login_time"] = now;
+            Save();
+            var sid = Guid.NewGuid().ToString();
+            sids.Add(sid);
+            return new JObject
+            {
+                { "ret_code", 0 }, { "protocol_version", "1" }, { "last_login_time", now }, { "uid", (long)a["uid"] },
+                { "sid", sid }, { "social_id", (string)a["social_id"] ?? " " }, { "nickname", (string)a["nickname"] ?? "" },
+            };
+        }
+
+        private JObject QueryData(JObject req)
+        {
+            if (!sids.Contains((string)req["sid"] ?? "")) return NoSession();
+            int cmd = req["cmd"] != null ? (int)req["cmd"] : CmdGet;
+            var query = req["query"] as JObject ?? new JObject();
+            var res = new JObject { { "ret_code", 0 } };
+            bool changed = false;
+            if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
+            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); changed = true; }
+            if (changed) Save();
+            foreach (var p in query.Properties())
+                res[p.Name] = data[p.Name] != null ? data[p.Name].DeepClone() : new JObject();
+            return res;
+        }
+
+        private JObject Log(JObject req)
+        {
+            var sid = (string)req["sid"];
+            if (!sids.Contains(sid ?? "")) return NoSession();
+            var entries = req["data"] as JArray ?? new JArray();
+            foreach (var e in entries) Logs.Add(new JObject { { "sid", sid }, { "log_type", req["log_type"] }, { "entry", e.DeepClone() } });
+            return new JObject { { "ret_code", 0 } };
+        }
+
+        private static JObject NoSession()
+        {
+            return new JObject { { "ret_code", FailedToGetSessionBySid }, { "message", "FAILED_TO_GET_SESSION_BY_SID" } };
+        }
+
+        // Objects merge key by key; any other value replaces.
+        private static void Merge(JObject target, JObject source)
+        {
+            foreach (var p in source.Properties())
+            {
+                var t = target[p.Name] as JObject;
+                var s = p.Value as JObject;
+                if (t != null && s != null) Merge(t, s);
+                else target[p.Name] = p.Value.DeepClone();
+            }
+        }
+
+        // An empty object (or a non-object) removes the key; a non-empty object removes the nested keys it names.
+        private static void DeleteFrom(JObject target, JObject names)
+        {
+            foreach (var p in names.Properties())
+            {
+                var s = p.Value as JObject;
+                var t = target[p.Name] as JObject;
+                if (s != null && s.Count > 0 && t != null) DeleteFrom(t, s);
+                else target.Remove(p.Name);
+            }
+        }
+    }
+}

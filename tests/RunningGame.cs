@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using arpeggio.net;
+using NUnit.Framework;
+using StandIn.Servers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// One running game for the whole test run, started as the start program starts it: the stand-in
+/// servers on 127.0.0.1, the scene contents the flow needs, scene_preload loaded and frames run.
+/// (The game's Connector is a process-wide singleton, so the game boots once.)
+/// </summary>
+[SetUpFixture]
+public class RunningGame
+{
+    public static GameServerStandIn Game;
+    public static ChatServerStandIn Chat;
+    public static string Dir;
+
+    [OneTimeSetUp]
+    public void Boot()
+    {
+        Dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = Path.Combine(Dir, "persistent");
+        string repo = TestContext.CurrentContext.TestDirectory;
+        while (!Directory.Exists(Path.Combine(repo, "002_talnorio"))) repo = Path.GetDirectoryName(repo);
+        Application.streamingAssetsPath = Path.Combine(repo, "002_talnorio", "StreamingAssets");
+        Game = new GameServerStandIn(Path.Combine(Dir, "player.json"), 0, Path.Combine(repo, "002_talnorio", "data", "master_db.sql"));
+        Game.Start();
+        Chat = new ChatServerStandIn();
+        Chat.AccountBySid = Game.AccountBySid;
+        Chat.Start();
+        StartScene.Hold(Game.Address, Chat.Address);
+        SceneManager.LoadScene("scene_preload");
+    }
+
+    /// <summary>Runs frames, with the player's part, until the condition holds.</summary>
+    public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+    {
+        for (int i = 0; i < maxFrames && !EngineLoop.QuitRequested; i++)
+        {
+            if (condition()) return true;
+            EngineLoop.RunFrame();
+            StartScene.Play();
+        }
+        return condition();
+    }
+
+    [OneTimeTearDown]
+    public void Stop()
+    {
+        Game.Dispose();
+        Chat.Dispose();
+    }
+}
