@@ -28,6 +28,7 @@ static class Program
             Console.WriteLine("stand-in game server: " + game.Address + ", chat server: " + chat.Address);
 
             UILabel.TextChanged += (label, text) => Console.WriteLine("[label " + label.name + "] " + text);
+            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene] " + scene.name + " loaded");
             StartScene.Hold(game.Address, chat.Address);
             SceneManager.LoadScene("scene_preload");
 
