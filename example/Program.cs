@@ -22,6 +22,7 @@ static class Program
         using (var game = new GameServerStandIn(Path.Combine(run, "player.json"), 0, Path.Combine(repo, "002_talnorio", "data", "master_db.sql")))
         using (var chat = new ChatServerStandIn())
         {
+            game.SeedDir = Path.Combine(repo, "002_talnorio", "data", "player");
             game.Start();
             chat.AccountBySid = game.AccountBySid;
             chat.Start();

@@ -9,8 +9,13 @@ using talnorio.Global.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class StartScene
+public static partial class StartScene
 {
+    // What the lobby, battle and strategy scenes held, in StartScene.Lobby.cs, .Battle.cs and .Strategy.cs.
+    static partial void OnLobbyLoaded(GameObject root);
+    static partial void OnBattleLoaded(GameObject root);
+    static partial void OnStrategyLoaded(GameObject root);
+
     static bool tapped;
 
     /// <summary>Sets up the connector object and the scene contents; call before loading scene_preload.</summary>
@@ -48,6 +53,15 @@ public static class StartScene
                 Add<LoadingMask>(Child(uiRoot, "LoadingMask/view").transform.parent.gameObject);
                 Add<LoadingSlider>(Child(uiRoot, "LoadingSlider/view").transform.parent.gameObject);
                 Child(root, "LoaderTitleScene").AddComponent<LoaderTitleScene>();
+                break;
+            case "scene_mainlobby":
+                OnLobbyLoaded(root);
+                break;
+            case "scene_battle":
+                OnBattleLoaded(root);
+                break;
+            case "scene_strategy":
+                OnStrategyLoaded(root);
                 break;
             case "scene_title":
                 var node = root.GetComponent<scene_title>().Node_Title.gameObject;

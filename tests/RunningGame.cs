@@ -27,6 +27,7 @@ public class RunningGame
         while (!Directory.Exists(Path.Combine(repo, "002_talnorio"))) repo = Path.GetDirectoryName(repo);
         Application.streamingAssetsPath = Path.Combine(repo, "002_talnorio", "StreamingAssets");
         Game = new GameServerStandIn(Path.Combine(Dir, "player.json"), 0, Path.Combine(repo, "002_talnorio", "data", "master_db.sql"));
+        Game.SeedDir = Path.Combine(repo, "002_talnorio", "data", "player");
         Game.Start();
         Chat = new ChatServerStandIn();
         Chat.AccountBySid = Game.AccountBySid;
@@ -45,6 +46,13 @@ public class RunningGame
             StartScene.Play();
         }
         return condition();
+    }
+
+    /// <summary>Runs the game on from wherever it stands until the main lobby is loaded and its data came back.</summary>
+    public static bool ReachLobby(int maxFrames = 6000)
+    {
+        return RunUntil(() => talnorio.Mainlobby.scene_mainlobby.Instance != null
+            && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, maxFrames);
     }
 
     [OneTimeTearDown]

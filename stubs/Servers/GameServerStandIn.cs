@@ -1,5 +1,6 @@
 // Stands in for the game server: a local HTTP server on 127.0.0.1 answering the client's named functions from one player's JSON file.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -42,6 +43,8 @@ namespace StandIn.Servers
         public string SqlScriptPath { get; set; }
         /// <summary>Folder whose files are served at GET {Address}/files/{name}.</summary>
         public string FilesDir { get; set; }
+        /// <summary>Folder of JSON files a new player's data starts from; set before Start.</summary>
+        public string SeedDir { get; set; }
         /// <summary>Folder where arpeggio.db and arpeggio.zip are built; a temp folder (removed at Stop) if unset.</summary>
         public string WorkDir { get; set; }
         public string Address { get; private set; }
@@ -111,6 +114,10 @@ namespace StandIn.Servers
         {
             if (File.Exists(dataPath)) return JObject.Parse(File.ReadAllText(dataPath));
             var d = JObject.Parse("{\"account\":{\"username\":null,\"nickname\":\"\",\"uid\":1001,\"social_id\":\" \"}}");
+            // A new player starts from the seed sections in SeedDir (one JSON object a file, merged in name order).
+            if (SeedDir != null && Directory.Exists(SeedDir))
+                foreach (var file in Directory.GetFiles(SeedDir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                    d.Merge(JObject.Parse(File.ReadAllText(file)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
             var dir = Path.GetDirectoryName(dataPath);
             if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
             File.WriteAllText(dataPath, d.ToString(Formatting.Indented));
