@@ -50,12 +50,14 @@ public static partial class StartScene
                 Popup<PopupYesNo>(uiRoot, "PopupYesNo");
                 Popup<PopupDisconnected>(uiRoot, "PopupDisconnected");
                 Popup<PopupSessionFail>(uiRoot, "PopupSessionFail");
+                AddToastPopup(uiRoot);
                 Add<LoadingMask>(Child(uiRoot, "LoadingMask/view").transform.parent.gameObject);
                 Add<LoadingSlider>(Child(uiRoot, "LoadingSlider/view").transform.parent.gameObject);
                 Child(root, "LoaderTitleScene").AddComponent<LoaderTitleScene>();
                 break;
             case "scene_mainlobby":
                 OnLobbyLoaded(root);
+                AddChatScene(root);
                 break;
             case "scene_battle":
                 OnBattleLoaded(root);

@@ -17,6 +17,8 @@ public class RunningGame
     public static GameServerStandIn Game;
     public static ChatServerStandIn Chat;
     public static string Dir;
+    /// <summary>Every scene loaded so far, in order.</summary>
+    public static readonly System.Collections.Generic.List<string> ScenesLoaded = new System.Collections.Generic.List<string>();
 
     [OneTimeSetUp]
     public void Boot()
@@ -32,6 +34,7 @@ public class RunningGame
         Chat = new ChatServerStandIn();
         Chat.AccountBySid = Game.AccountBySid;
         Chat.Start();
+        SceneManager.sceneLoaded += (scene, mode) => ScenesLoaded.Add(scene.name);
         StartScene.Hold(Game.Address, Chat.Address);
         SceneManager.LoadScene("scene_preload");
     }

@@ -51,13 +51,13 @@ public static class SQLMainLobbyQuery
     }
 
     /// <summary>
-    /// The first column of the first row as text, or an empty string when no row matches.
+    /// The first column of the first row as text, or an empty string when no row matches or it is NULL.
     /// </summary>
     public static string GetSQLData_One_ToString(string query)
     {
         Singleton<SqliteDBMgr>.Instance.Init();
         DataTable dbTable = Singleton<SqliteDBMgr>.Instance.Execute(query);
-        return dbTable.Rows.Count == 0 ? string.Empty : dbTable.Rows[0][dbTable.Columns[0]].ToString();
+        return dbTable.Rows.Count == 0 ? string.Empty : Convert.ToString(dbTable.Rows[0][dbTable.Columns[0]], CultureInfo.InvariantCulture);
     }
 
     /// <summary>

@@ -80,6 +80,7 @@ public class SqliteDBMgr : Singleton<SqliteDBMgr> {
             // newVer가 현재 버젼과 같을때
             var dbPath = Path.Combine(Application.persistentDataPath, dbName);
             if (isExactlyHashAnDB(dbPath, preload.resJson["sqlite3_hash"].ToString())) {
+              Init();
               delegateNotifyFunc(State.AVAILABLE, 1);
             } else {
               // 다른 pf로 받은거면 pref는 갱신되어 있어도, db는 다른 pf용일 수 있다. 

@@ -66,6 +66,14 @@ namespace StandIn.Servers
 
         public void Dispose() { Stop(); }
 
+        /// <summary>Disconnects every client (Socket.IO disconnect, then the connection closed); clients may connect again.</summary>
+        public void DropClients()
+        {
+            Client[] all;
+            lock (sync) all = clients.ToArray();
+            foreach (var c in all) { try { Send(c, "41").Wait(1000); c.Ws.Abort(); } catch { } }
+        }
+
         /// <summary>Sends "broadcast" {message, life_time} to every connected client.</summary>
         public void Broadcast(string message, float lifeTime)
         {
@@ -255,6 +263,8 @@ namespace StandIn.Servers
                 if (msg["nickname"] == null) msg["nickname"] = sender?["nickname"] ?? "";
                 if (msg["main_mentalmodel_idx"] == null) msg["main_mentalmodel_idx"] = sender?["main_mentalmodel_idx"] ?? 0;
             }
+            foreach (var k in new[] { "uid", "main_mentalmodel_idx" })                 // numbers go out as doubles, as the client reads them
+                if (msg[k] != null && msg[k].Type == JTokenType.Integer) msg[k] = (double)msg[k];
             foreach (var o in Snapshot(key)) Emit(o, "chat", msg);
         }
 

@@ -19,7 +19,7 @@ namespace StandIn.Servers
     {
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
-        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8;
+        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdComplete = 256;
 
         private readonly object sync = new object();
         private readonly HashSet<string> sids = new HashSet<string>();
@@ -292,11 +292,110 @@ namespace StandIn.Servers
             var res = new JObject { { "ret_code", 0 } };
             bool changed = false;
             if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
-            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); changed = true; }
+            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); changed = true; }
+            if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
             if (changed) Save();
             foreach (var p in query.Properties())
                 res[p.Name] = data[p.Name] != null ? data[p.Name].DeepClone() : new JObject();
             return res;
+        }
+
+        // A new strategy battle (the client sends its map and no enemies) gets the enemy fleets that the
+        // master DB places on that map: one fleet a position naming one, with its lead ship.
+        private void PlaceEnemyFleets(JObject query)
+        {
+            var map = query.SelectToken("battle.strategy.map_idx");
+            var fleets = data.SelectToken("battle.strategy.enemy_fleet") as JArray;
+            if (map == null || map.Type != JTokenType.Integer || (long)map <= 0 || fleets == null || fleets.Count > 0) return;
+            using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                cmd.CommandText = "SELECT p.enemy_fleet, s.idx, s.durability, s.operation, s.power FROM strategymap_position AS p JOIN fleet_info AS f ON f.idx = p.enemy_fleet "
+                    + "JOIN ship_info AS s ON s.idx = f.ship1_idx WHERE p.strategymap_idx = $map AND p.enemy_fleet > 0 ORDER BY p.number";
+                cmd.Parameters.AddWithValue("$map", (long)map);
+                using (var r = cmd.ExecuteReader())
+                    while (r.Read())
+                        fleets.Add(new JObject { { "fleet_idx", r.GetInt64(0) }, { "atk_type", 2 }, { "ship_info", new JArray(new JObject {
+                            { "uid", 0 }, { "idx", r.GetInt64(1) }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", r.GetInt64(4) },
+                            { "hp", r.GetInt64(2) }, { "maxHp", r.GetInt64(2) }, { "mp", r.GetInt64(3) }, { "maxMp", r.GetInt64(3) } }) } });
+            }
+        }
+
+        // A battle started straight from the lobby (no strategy map: challenge, PvP, raid) gets its enemy fleet from the
+        // master DB: the fleet_info row named like the stage (else the first row) with its lead ship; enemy uids are not
+        // positive (0, -1, ...). The battle map is the first tactics map; no placement buff.
+        private void PlaceBattleEnemies(JObject query)
+        {
+            var battle = data["battle"] as JObject;
+            var map = query.SelectToken("battle.strategy.map_idx");
+            var fleets = data.SelectToken("battle.strategy.enemy_fleet") as JArray;
+            if (battle == null || map == null || map.Type != JTokenType.Integer || (long)map != 0 || fleets == null || fleets.Count > 0 || !(battle["str_to_tac"] is JObject)) return;
+            using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                cmd.CommandText = "SELECT f.idx, s.idx, s.durability, s.operation, s.power FROM fleet_info AS f JOIN ship_info AS s ON s.idx = f.ship1_idx "
+                    + "ORDER BY f.idx = $stage DESC, f.idx LIMIT 1";
+                cmd.Parameters.AddWithValue("$stage", (long?)battle["stage_idx"] ?? 0);
+                using (var r = cmd.ExecuteReader())
+                    while (r.Read())
+                        fleets.Add(new JObject { { "fleet_idx", r.GetInt64(0) }, { "atk_type", 2 }, { "ship_info", new JArray(new JObject {
+                            { "uid", 0 }, { "idx", r.GetInt64(1) }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", r.GetInt64(4) },
+                            { "hp", r.GetInt64(2) }, { "maxHp", r.GetInt64(2) }, { "mp", r.GetInt64(3) }, { "maxMp", r.GetInt64(3) } }) } });
+                cmd.CommandText = "SELECT min(idx) FROM tacticsmap_info";
+                var mapIdx = cmd.ExecuteScalar();
+                battle["str_to_tac"]["tacticsmap_idx"] = mapIdx is long ? (long)mapIdx : 0;
+            }
+            battle["buff_idx"] = 0;
+        }
+
+        // The battle result (cmd Complete): a win (every red ship sunk, a blue one afloat) pays the enemy fleet's
+        // fleet_info rewards, currencies into finance. The answer's battle.tactics.result holds the user's and the
+        // ships' level/exp (unchanged here) and the rewards.
+        private void CompleteBattle(JObject sent)
+        {
+            var red = sent.SelectToken("ships.red") as JArray ?? new JArray();
+            var blue = sent.SelectToken("ships.blue") as JArray ?? new JArray();
+            bool win = red.All(s => (long)s["hp"] <= 0) && blue.Any(s => (long)s["hp"] > 0);
+            var reward = new JArray();
+            if (win)
+                using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+                using (var cmd = c.CreateCommand())
+                {
+                    c.Open();
+                    var fleet = data.SelectToken("battle.str_to_tac.enemy_fleet_idx");
+                    for (int i = 1; i <= 12; i++)
+                    {
+                        cmd.Parameters.Clear();
+                        cmd.CommandText = "SELECT reward" + i + "_type, reward" + i + "_idx, reward" + i + "_count, "
+                            + "(SELECT c.title FROM currency_info AS c, reward_info AS t WHERE t.idx = reward" + i + "_type AND t.table_name = 'currency_info' AND c.idx = reward" + i + "_idx) "
+                            + "FROM fleet_info WHERE idx = $fleet";
+                        cmd.Parameters.AddWithValue("$fleet", fleet != null ? (long)fleet : 0);
+                        using (var r = cmd.ExecuteReader())
+                            while (r.Read())
+                            {
+                                if (r.IsDBNull(0) || r.GetInt64(0) == 0) continue;
+                                reward.Add(new JObject { { "type", r.GetInt64(0) }, { "idx", r.GetInt64(1) }, { "count", r.GetInt64(2) } });
+                                var finance = data["finance"] as JObject;
+                                if (!r.IsDBNull(3) && finance != null) finance[r.GetString(3)] = ((long?)finance[r.GetString(3)] ?? 0) + r.GetInt64(2);
+                            }
+                    }
+                }
+            var account = Account();
+            var ships = new JObject();
+            foreach (var s in blue)
+            {
+                var stored = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (string)x["uid"] == (string)s["uid"]);
+                long level = stored != null ? (long?)stored["level"] ?? 1 : 1, exp = stored != null ? (long?)stored["exp"] ?? 0 : 0;
+                ships[(string)s["uid"]] = new JObject { { "level", new JObject { { "old", level }, { "new", level } } }, { "exp", new JObject { { "old", exp }, { "new", exp } } } };
+            }
+            long userLevel = (long?)account["level"] ?? 1, userExp = (long?)account["exp"] ?? 0;
+            var battle = data["battle"] as JObject;
+            if (battle == null) data["battle"] = battle = new JObject();
+            battle["tactics"] = new JObject { { "result", new JObject {
+                { "win", win ? 1 : 0 }, { "user", new JObject { { "level", new JObject { { "old", userLevel }, { "new", userLevel } } }, { "exp", new JObject { { "old", userExp }, { "new", userExp } } } } },
+                { "ships", ships }, { "reward", reward } } } };
         }
 
         private JObject Log(JObject req)

@@ -159,7 +159,7 @@ namespace UnityEngine
                 .Where(mb => mb.enabled && !mb.destroyed);
         }
 
-        /// <summary>Runs one frame: queued main-thread work, Start, Update, coroutines, LateUpdate, end of frame, destruction.</summary>
+        /// <summary>Runs one frame: queued main-thread work, Start, FixedUpdate (one step a frame), Update, coroutines, LateUpdate, end of frame, destruction.</summary>
         public static void RunFrame()
         {
             Time.BeginFrame(FrameSeconds);
@@ -185,6 +185,7 @@ namespace UnityEngine
             }
 
             var live = LiveBehaviours().ToList();
+            foreach (var mb in live) if (mb.started && mb.isActiveAndEnabled) Call(mb, "FixedUpdate");
             foreach (var mb in live) if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update");
             StepCoroutines(Coroutine.Phase.Update);
             foreach (var mb in live) if (mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");

@@ -35,7 +35,8 @@ namespace UnityEngine
         }
 
         /// <summary>A prefab-like asset: kept out of the scene, so nothing finds it and its life cycle waits for a copy.</summary>
-        internal static GameObject CreateAsset(string name) { var go = new GameObject(name, false); go.active = false; return go; }
+        internal static GameObject CreateAsset(string name) { var go = new GameObject(name, false); go.active = false; go.asset = true; return go; }
+        bool asset;   // a copy of an asset starts active, as a copy of a prefab does
 
         internal static GameObject Of(Object o)
         {
@@ -153,6 +154,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var pairs = new List<KeyValuePair<Component, Component>>();
             var copy = CloneShell(map, pairs);
+            if (asset) copy.active = true;
             foreach (var p in pairs) p.Value.CopyFrom(p.Key, map);
             copy.name = name + "(Clone)";
             if (parent != null) copy.transform.SetParentSilently(parent);

@@ -139,10 +139,24 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly && f.FieldType.IsValueType) continue;
+                    // A game script keeps only its serialized fields; the rest start fresh, as in Unity.
+                    if (t.Assembly != typeof(Component).Assembly && (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))) continue;
                     var v = f.GetValue(source);
                     var o = v as Object;
                     Object mapped;
                     if (o != null && map.TryGetValue(o, out mapped)) v = mapped;
+                    var list = v as System.Collections.IList;
+                    if (list != null && t.Assembly != typeof(Component).Assembly && typeof(Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : typeof(void)))
+                    {
+                        var copy = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(f.FieldType.GetElementType(), list.Count) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        for (int i = 0; i < list.Count; i++)
+                        {
+                            var e = list[i] as Object;
+                            var item = e != null && map.TryGetValue(e, out mapped) ? mapped : list[i];
+                            if (f.FieldType.IsArray) copy[i] = item; else copy.Add(item);
+                        }
+                        v = copy;
+                    }
                     f.SetValue(this, v);
                 }
             }

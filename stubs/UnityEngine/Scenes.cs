@@ -27,6 +27,9 @@ namespace UnityEngine.SceneManagement
         internal static string loadingScene = "StandInScene";
         internal static readonly List<string> loaded = new List<string>();
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        /// <summary>Stand-in only: raised when a scene's root is made and filled, before anything in it wakes, so the
+        /// objects its scene file would hold can be put in first (Unity loads them all before any Awake).</summary>
+        public static event UnityEngine.Events.UnityAction<Scene, GameObject> sceneBuilt;
         public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
         public static int sceneCount { get { return loaded.Count; } }
 
@@ -77,6 +80,7 @@ namespace UnityEngine.SceneManagement
             root.SetActive(false);
             if (type != null) Placeholders.Fill(root.AddComponent(type), 0);
             else Debug.LogWarning("Scene '" + name + "' has no component of that name in the build");
+            if (sceneBuilt != null) sceneBuilt(new Scene(name), root);
             root.SetActive(true);
             if (mode == LoadSceneMode.Additive) loadingScene = previous;
             if (sceneLoaded != null) sceneLoaded(new Scene(name), mode);

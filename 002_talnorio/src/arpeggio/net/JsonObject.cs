@@ -51,6 +51,12 @@ namespace arpeggio.net {
             return (T)Convert.ChangeType(value, typeof(T));
         }
 
+        /// <summary>The value under key; a missing key gives null (callers test for null).</summary>
+        public new object this[string key] {
+            get { object value; return TryGetValue(key, out value) ? value : null; }
+            set { base[key] = value; }
+        }
+
         /// <summary>Puts value under key, replacing any value already there.</summary>
         public void set(string key, object value) {
             this[key] = value;

@@ -37,7 +37,9 @@ namespace arpeggio.net.implement {
         }
 
         public void invokeFunction(string functionName, JsonObject reqJson, Action<Exception> onError) {
-            post(functionName, reqJson, resJson => responses[reqJson.instanceId] = resJson, onError);
+            // The answer is handed in on the main thread at a frame's start, as a network answer never
+            // comes back within the frame that sent the request.
+            post(functionName, reqJson, resJson => MainThreadDispatcher.Post(_ => responses[reqJson.instanceId] = resJson, null), onError);
         }
 
         public JsonObject getResJson(string functionName, JsonObject reqJson) {

@@ -6,7 +6,8 @@ namespace talnorio.Strategy.Fow{
 	/// Fog of war over the map's ground plane (x, z), kept as a grid of cells. Begin runs a new
 	/// sight pass: every cell within sightRadius cells of one of the player's ships, by the chosen
 	/// shape, counts as seen until the next pass. IsSeen tells whether a world position lies in a
-	/// seen cell.
+	/// seen cell. Each frame it runs a pass and tells the scene object it reports to
+	/// (OnFowSightCalculateEnd).
 	/// </summary>
 	public class Fow : MonoBehaviour
 	{
@@ -17,7 +18,19 @@ namespace talnorio.Strategy.Fow{
 		[SerializeField]
 		private fov_shape_type shape = fov_shape_type.FOV_SHAPE_CIRCLE_PRECALCULATE;
 
+		[SerializeField]
+		private GameObject sightCalculateEnd;
+
 		private readonly HashSet<long> seenCells = new HashSet<long>();
+
+		private void LateUpdate()
+		{
+			Begin();
+			if (sightCalculateEnd != null)
+			{
+				sightCalculateEnd.SendMessage("OnFowSightCalculateEnd", SendMessageOptions.DontRequireReceiver);
+			}
+		}
 
 		public void Begin()
 		{

@@ -1,0 +1,102 @@
+// What scene_battle held that the battle needs, put in as the scene file would: the 3D nodes (team
+// formations with their path movers and paths, the map node with its path list, the effects node),
+// the following camera, the UI root with its layers and the battle UI pieces, and the ship prefab
+// shape (ship controller, cameras, controller/effect nodes, turrets) on the blank ship models.
+using talnorio.Battle;
+using talnorio.Battle.UI;
+using UnityEngine;
+
+public static partial class StartScene
+{
+    static readonly bool battleSceneHeld = HoldBattleScene();
+
+    static bool HoldBattleScene()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneBuilt += (scene, root) => { if (scene.name == "scene_battle") BattleBeforeWake(root); };
+        return true;
+    }
+
+    static partial void OnBattleLoaded(GameObject root)
+    {
+    }
+
+    // The scene's objects, in before anything in it wakes (scene_battle's Awake finds its nodes).
+    static void BattleBeforeWake(GameObject root)
+    {
+        var battle = root.GetComponent<scene_battle>();
+        var world = Child(root, "node_root_3d");
+        foreach (var team in new[] { "node_blueteam", "node_redteam" })
+            for (int form = 1; form <= 3; form++)
+                for (int i = 0; i < 3; i++)
+                {
+                    var node = Child(world, "node_ships/" + team + "/node_form" + form + "/node_" + i);
+                    var path = Child(node, "path_1").AddComponent<MotionPath>();
+                    node.AddComponent<ControllerPathMove>().motionPath = path;
+                }
+        Child(world, "node_env/common/PathList");
+        Child(world, "node_fx");
+        var cam = Child(world, "CameraFollowShip");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        cam.AddComponent<Cinemachine.CinemachineBrain>();
+        cam.AddComponent<CameraSmoothFollow>();
+        Child(cam, "postfxProfile").AddComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>();
+
+        var ui = battle.uiRoot;
+        ui.AddComponent<UIPanel>();
+        Child(ui, "Camera").AddComponent<UICamera>();
+        Child(ui, "Layer_Depth_1").AddComponent<UIPanel>();
+        Child(ui, "Layer_Depth_2").AddComponent<UIPanel>();
+        var pause = Child(ui, "Layer_Depth_1/Top/right/btn_pause");
+        pause.AddComponent<UIButton>();
+        pause.AddComponent<TweenScale>();
+        Child(ui, "Layer_Depth_1/Middle/DamageText");
+        var auto = Child(ui, "Layer_Depth_1/Bottom/AutoMode");
+        auto.AddComponent<UIToggle>();
+        Add<ControllerToggleAutoMode>(auto);
+        Child(ui, "Layer_Depth_1/Top/TacticsTimer/View/Label_Time00").AddComponent<UILabel>();
+        Add<ControllerTacticsTimer>(Child(ui, "Layer_Depth_1/Top/TacticsTimer"));
+        var win = Child(ui, "Layer_Depth_2/ResultWin");
+        var view = Child(win, "View");
+        view.AddComponent<Animation>();
+        foreach (var label in new[] { "STAGE/Label_STAGE", "avatar/label_Level", "avatar/label_Nickname", "avatar/Label_EXP/Label_EXP001", "TeamInfo/Spr_team00/Label_team00" })
+            Child(view, label).AddComponent<UILabel>();
+        Child(view, "avatar/spr_exp_bg").AddComponent<UISlider>();
+        Child(view, "TeamInfo/Label_reward/rewarditemlist00/rewarditemlist01");
+        foreach (var button in new[] { "btn_Learnmore", "btn_Learnmore_Cancel" }) Child(view, button).AddComponent<UIButton>();
+        Add<ControllerResultWin>(win);
+        var lose = Child(ui, "Layer_Depth_2/ResultLose");
+        Child(lose, "View/Label_reward01").AddComponent<UILocalize>();
+        Add<ControllerResultLose>(lose);
+
+        foreach (var hp in new[] { battle.prefab_MyTeam_HPUI, battle.prefab_EnemyTeam_HPUI })
+        {
+            foreach (var name in new[] { "Img_Left", "Img_Right", "Img_Middle", "TargetMark" }) Child(hp, name);
+            var portrait = Child(hp, "TexPotrait");
+            portrait.AddComponent<UITexture>();
+            Add<ControllerPotrait>(portrait);
+        }
+
+        foreach (var idx in new[] { "1001", "1002", "1003", "1901" })
+            ShipPrefab(SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx));
+    }
+
+    /// <summary>The shape of a ship prefab on the blank model that Resources.Load gives for its path.</summary>
+    static void ShipPrefab(string path)
+    {
+        var ship = Resources.Load<GameObject>(path);
+        if (ship.GetComponent<ControllerShip>() != null) return;
+        ship.AddComponent<BoxCollider>().size = new Vector3(10, 5, 40);
+        var cams = Child(ship, "Node_Cameras");
+        foreach (var name in new[] { "Normal", "ZoomIn", "ZoomOut" }) Child(cams, name).AddComponent<Camera>();
+        cams.AddComponent<CameraOrbit>();
+        Child(ship, "Node_Controllers");
+        Child(ship, "Node_FX");
+        Child(ship, "Node_ModelData/model");
+        Child(ship, "Node_Turrets/cannon").AddComponent<NodeCannon>();
+        Child(ship, "Node_Turrets/autocannon").AddComponent<NodeAutocannon>();
+        var controller = ship.AddComponent<ControllerShip>();
+        controller.prefab_destroyEff = Resources.Load<GameObject>("prefab_destroyEff");
+        controller.prefab_bossDieEff = Resources.Load<GameObject>("prefab_bossDieEff");
+    }
+}

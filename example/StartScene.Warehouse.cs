@@ -1,0 +1,338 @@
+// What scene_mainlobby and its prefabs held for the warehouse (with its ship/crew growth), item
+// storage, skill lab and user info pages: the page objects in the lobby's page list, the panels
+// the page scripts are wired to, and the list-item prefabs they instantiate. Only the pieces the
+// game's own code reaches are put in; everything else is a blank placeholder (Placeholders.Fill).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using talnorio.Mainlobby;
+using talnorio.Mainlobby.ItemStorage;
+using talnorio.Mainlobby.SkillLab;
+using talnorio.Mainlobby.UserInfoPage;
+using talnorio.Mainlobby.Warehouse;
+using talnorio.Mainlobby.uc;
+using UnityEngine;
+
+public static partial class StartScene
+{
+    /// <summary>Puts the warehouse, item storage, skill lab and user info pages into the lobby scene.</summary>
+    internal static void AddWarehouseScene(GameObject root) { WarehouseParts.Add(root); }
+
+static class WarehouseParts
+{
+    const BindingFlags AnyField = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+    const string WarehouseUi = "Prefabs/scene_mainlobby/Page_Warehouse/ui/";
+
+    // The component each GameObject field held in the scene ("Declaring class.field").
+    static readonly Dictionary<string, Type[]> Held = new Dictionary<string, Type[]>
+    {
+        { "WarehouseMain.infoObj", new[] { typeof(WarehouseInfo) } },
+        { "WarehouseMain.growthObj", new[] { typeof(WarehouseGrowth) } },
+        { "WarehouseMain.reinforceResObj", new[] { typeof(ControllerGrowthResult) } },
+        { "WarehouseMain.breakthroughResObj", new[] { typeof(ControllerBreakThroughResult) } },
+        { "WarehouseInfo.model2d", new[] { typeof(Warehouse2DModel) } },
+        { "WarehouseInfo.mmodelSimpleInfo", new[] { typeof(WarehouseShipSimpleInfo) } },
+        { "WarehouseInfo.crewSimpleInfo", new[] { typeof(WarehouseCrewSimpleInfo) } },
+        { "WarehouseInfo.detailInfoMain", new[] { typeof(WarehouseDetailInfoMain), typeof(TweenPosition) } },
+        { "WarehouseInfo.infoListMain", new[] { typeof(WarehouseInfoListMain) } },
+        { "WarehouseInfoListMain.titleCtrl", new[] { typeof(WarehouseInfoListTitle) } },
+        { "WarehouseGrowthShipListMain.titleCtrl", new[] { typeof(WarehouseInfoListTitle) } },
+        { "WarehouseGrowthCrewListMain.titleCtrl", new[] { typeof(WarehouseInfoListTitle) } },
+        { "WarehouseInfoListView.sortView", new[] { typeof(WarehouseInfoListSort) } },
+        { "WarehouseInfoListSort.sortPopup", new[] { typeof(WarehouseInfoListSortPopup) } },
+        { "WarehouseGrowthListView.sortView", new[] { typeof(WarehouseGrowthListSort) } },
+        { "WarehouseGrowthInfoViewItem.listframeObj", new[] { typeof(WarehouseGrowthInfoListFrame) } },
+        { "WarehouseGrowthInfoListFrame.listObj", new[] { typeof(WarehouseGrowthInfoList), typeof(UIPanel), typeof(UIScrollView) } },
+        { "WarehouseGrowthInfoItemInfo.leftBtn", new[] { typeof(WarehouseGrowthInfoArrowBtn) } },
+        { "WarehouseGrowthInfoItemInfo.rightBtn", new[] { typeof(WarehouseGrowthInfoArrowBtn) } },
+        { "WarehouseDetailInfoSkill.itemList", new[] { typeof(WarehouseDetailInfoSkillItem) } },
+        { "WarehouseDetailInfoProfile.crewObjList", new[] { typeof(WarehouseDetailInfoCrewIcon) } },
+        { "WarehouseDetailInfoProfile.curSkillList", new[] { typeof(SkillCurIconInfo) } },
+        { "ItemStorageMain.top", new[] { typeof(ItemStorageTop) } },
+        { "ItemStorageMain.middle", new[] { typeof(ItemStorageMiddle) } },
+        { "ItemStorageMain.bottom", new[] { typeof(ItemStorageBottom) } },
+        { "ItemStorageMain.itemInfo", new[] { typeof(ItemStorageItemInfo) } },
+        { "ItemStorageMain.itemSell", new[] { typeof(ItemStorageItemSale) } },
+        { "ItemStorageTop.tab", new[] { typeof(ItemStorageTab) } },
+        { "SkillMiddle.top", new[] { typeof(SkillTop) } },
+        { "SkillMiddle.userInfo", new[] { typeof(SkillUserInfo) } },
+        { "SkillMiddle.skillInfo", new[] { typeof(SkillInfo) } },
+        { "SkillMiddle.skillStateInfo", new[] { typeof(SkillResarchStateInfo) } },
+        { "SkillMiddle.selectView", new[] { typeof(SkillCharSelectView) } },
+        { "SkillMiddle.skillStateFrame", new[] { typeof(SkillResarchStateFrame) } },
+        { "SkillMiddle.m3dView", new[] { typeof(WarehouseRTP) } },
+        { "SkillCharSelectView.sortView", new[] { typeof(SkillListSort) } },
+        { "SkillCurIconInfo.actObj", new[] { typeof(TweenPosition), typeof(TweenScale) } },
+        { "SkillInfo.skillAbilityInfo", new[] { typeof(UIPanel), typeof(UIScrollView) } },
+        { "SkillInfo.abilityInfoList", new[] { typeof(UIGrid) } },
+        { "UserInfoPageMain.top", new[] { typeof(UserInfoPageTop) } },
+        { "UserInfoPageMain.middle", new[] { typeof(UserInfoPageMiddle) } },
+        { "UserInfoPageMain.bottom", new[] { typeof(UserInfoPageBottom) } },
+        { "UserInfoPageMiddle.infoView", new[] { typeof(UserInfoPageInfoView) } },
+        { "UserInfoPageMiddle.selectView", new[] { typeof(UserInfoPageSelectView) } },
+        { "UserInfoPageMiddle.m3dView", new[] { typeof(WarehouseRTP) } },
+        { "UserInfoPageSelectView.sortView", new[] { typeof(UserInfoListSort) } },
+        { "WarehouseRTP.shipbg", new[] { typeof(MeshRenderer) } },
+    };
+
+    // Every other GameObject a field names: a plain NGUI widget (button, sprite, bar) as the panels hold.
+    static readonly Type[] Widget = { typeof(UISprite), typeof(UIButton), typeof(UIProgressBar), typeof(UIPanel), typeof(UIScrollView), typeof(UIGrid) };
+
+    internal static void Add(GameObject root)
+    {
+        var lobby = root.GetComponent<scene_mainlobby>();
+        var pages = (List<scene_mainlobby.LobbyPageManager>)typeof(scene_mainlobby).GetField("listPageObj", AnyField).GetValue(lobby);
+        if (pages.Any(p => p.pageName == PageName.Warehouse)) return;
+
+        WarehousePrefabs();
+
+        var warehouse = Page<Page_Warehouse_Manager, WarehouseMain>(root, "UIPage_Warehouse", pages, PageName.Warehouse, PageName.Hanger, PageName.Lodging);
+        var main = warehouse.GetComponent<WarehouseMain>();
+        var info = Held1<WarehouseInfo>(main, "infoObj");
+        Set(info, "camera3d", lobby.Copy3DCam);
+        Set(info, "rtp", Comp<WarehouseRTP>(info.gameObject, "rtp"));
+        var listMain = Held1<WarehouseInfoListMain>(info, "infoListMain");
+        Set(listMain, "tabCtrl", Tabs<WarehouseInfoListTabView, WarehouseInfoListTabBtn>(listMain.gameObject, 2).gameObject);
+        var listView = Comp<WarehouseInfoListView>(listMain.gameObject, "viewCtrl");
+        Set(listMain, "viewCtrl", listView.gameObject);
+        Set(listView, "viewList", new List<GameObject> { ListView<WarehouseInfoListShip>(listView.gameObject), ListView<WarehouseInfoListCrew>(listView.gameObject) });
+        var sort = Held1<WarehouseInfoListSort>(listView, "sortView");
+        Set(sort, "sortList", Enumerable.Range(0, 3).Select(i => SortBox(sort.gameObject, "sortBox" + i)).ToList());
+        var orderby = Node(sort.gameObject, "orderbyBtn", typeof(UIButton));
+        Node(orderby, "Label", typeof(UILabel)); Node(orderby, "desc"); Node(orderby, "asc");
+        Set(sort, "orderbyBtn", orderby);
+        var popup = Held1<WarehouseInfoListSortPopup>(sort, "sortPopup");
+        Set(popup, "rootCtrl", info);
+        // Buttons in enum order: sort Rare..Laser, filter1 All/CA/BC/SS, filter2 All/R/SR/SSR.
+        Set(popup, "sortList", Checks(popup.gameObject, "sort", 7));
+        Set(popup, "filter1List", Checks(popup.gameObject, "filter1", 4));
+        Set(popup, "filter2List", Checks(popup.gameObject, "filter2", 4));
+        var detail = Held1<WarehouseDetailInfoMain>(info, "detailInfoMain");
+        Set(detail, "tabCtrl", Tabs<WarehouseDetailInfoTabView, WarehouseDetailInfoTabBtn>(detail.gameObject, 2).gameObject);
+        var detailView = Comp<WarehouseDetailInfoView>(detail.gameObject, "viewCtrl");
+        Set(detail, "viewCtrl", detailView.gameObject);
+        Set(detailView, "viewList", new List<GameObject> { Node(detailView.gameObject, "none", typeof(UCInfoViewItem<DetailTabType>), typeof(UIScrollView)),
+            Node(detailView.gameObject, "profile", typeof(WarehouseDetailInfoProfile), typeof(UIScrollView)), Node(detailView.gameObject, "skill", typeof(WarehouseDetailInfoSkill), typeof(UIScrollView)) });
+
+        foreach (var result in new[] { "reinforceResObj", "breakthroughResObj" })
+        {
+            var view = Node((GameObject)FieldOf(typeof(WarehouseMain), result).GetValue(main) ?? Held1<Transform>(main, result).gameObject, "View", typeof(Animation));
+            foreach (var n in new[] { "Label_Title_Greatsuccess", "Spr_GreatFrame", "Label_Title_success", "Spr_NormalFrame" }) Node(view, n);
+            foreach (var n in new[] { "btn_Close", "btn_Learnmore", "btn_Learnmore_Cancel", "btn_MoreOK" }) Node(view, n, typeof(UIButton));
+        }
+        var growth = Held1<WarehouseGrowth>(main, "growthObj");
+        var shipGrowth = Growth<WarehouseGrowthShipMain, WarehouseGrowthShipInfoMain, WarehouseGrowthInfoShipInfo, WarehouseGrowthShipListMain, WarehouseGrowthShipListView>(growth.gameObject, "ship",
+            typeof(WarehouseGrowthListShipReinforce), typeof(WarehouseGrowthListShipBreakthrough));
+        var crewGrowth = Growth<WarehouseGrowthCrewMain, WarehouseGrowthCrewInfoMain, WarehouseGrowthInfoCrewInfo, WarehouseGrowthCrewListMain, WarehouseGrowthCrewListView>(growth.gameObject, "crew",
+            typeof(WarehouseGrowthListCrewReinforce));
+        Set(growth, "mainList", new List<GameObject> { shipGrowth, crewGrowth });
+        Fill(warehouse);
+        warehouse.SetActive(true);
+    }
+
+    static GameObject Growth<TMain, TInfoMain, TItemInfo, TListMain, TListView>(GameObject parent, string name, params Type[] lists)
+        where TMain : Component where TInfoMain : Component where TItemInfo : Component where TListMain : Component where TListView : Component
+    {
+        var go = Node(parent, name, typeof(TMain));
+        var infoMain = Comp<TInfoMain>(go, "infoMain");
+        Set(go.GetComponent<TMain>(), "infoMain", infoMain.gameObject);
+        Set(infoMain, "tabCtrl", Tabs<WarehouseGrowthInfoTabView, WarehouseGrowthInfoTabBtn>(infoMain.gameObject, 2).gameObject);
+        var infoView = Comp<WarehouseGrowthInfoView>(infoMain.gameObject, "viewCtrl");
+        Set(infoMain, "viewCtrl", infoView.gameObject);
+        var viewItem = Comp<WarehouseGrowthInfoViewItem>(infoView.gameObject, "item");
+        Set(infoView, "viewList", new List<GameObject> { viewItem.gameObject });
+        Set(viewItem, "infoObj", Comp<TItemInfo>(viewItem.gameObject, "infoObj").gameObject);
+        var listMain = Comp<TListMain>(go, "listMain");
+        Set(go.GetComponent<TMain>(), "listMain", listMain.gameObject);
+        var listView = Comp<TListView>(listMain.gameObject, "viewCtrl");
+        Set(listMain, "viewCtrl", listView.gameObject);
+        Set(listView, "viewList", lists.Select(t => ListView(listView.gameObject, t)).ToList());
+        var sort = Comp<WarehouseGrowthListSort>(listView.gameObject, "sortView");
+        Set(listView, "sortView", sort.gameObject);
+        Set(sort, "sortList", new List<GameObject> { SortBox(sort.gameObject, "sortBox") });
+        return go;
+    }
+
+    static bool prefabsHeld;
+
+    static void WarehousePrefabs()
+    {
+        if (prefabsHeld) return;
+        prefabsHeld = true;
+        Prefab(WarehouseUi + "charItem", typeof(WarehouseCharItem), typeof(UIDragScrollView));
+        Prefab(WarehouseUi + "GrowthItem", typeof(WarehouseGrowthItem), typeof(UIDragScrollView));
+        Prefab(WarehouseUi + "charEmptyItem", typeof(WarehouseEmptyItem), typeof(UIDragScrollView));
+        var sortItem = Prefab(WarehouseUi + "sortTextItem", typeof(UIDragScrollView));
+        Node(sortItem, "Label_Typelist00", typeof(UILabel)); Node(sortItem, "choiceObj");
+        foreach (var effect in new[] { "ef_ui_reinforce_00", "ef_ui_breakthrough_00", "ef_ui_touch_reinforce_00", "ef_ui_panel_reinforce_00", "ef_ui_panel_breakthrough_00" })
+            Node(Prefab(WarehouseUi + effect), "effect", typeof(ParticleSystem));
+    }
+
+    /// <summary>A prefab asset as Resources.Load hands it out, with the components the prefab held.</summary>
+    static GameObject Prefab(string path, params Type[] types)
+    {
+        var asset = Resources.Load<GameObject>(path);
+        foreach (var t in types) if (asset.GetComponent(t) == null) Placeholders.Fill(asset.AddComponent(t));
+        Fill(asset);
+        return asset;
+    }
+
+    static GameObject Page<TPage, TView>(GameObject root, string name, List<scene_mainlobby.LobbyPageManager> pages, params PageName[] names)
+        where TPage : Page_Manager where TView : Component
+    {
+        var page = new GameObject(name);
+        page.SetActive(false);
+        page.transform.SetParent(root.transform, false);
+        var manager = page.AddComponent<TPage>();
+        var view = Node(page, "view", typeof(TView));
+        Node(view, "Layer_Depth_1");
+        Set(manager, "viewObj", view);
+        Set(manager, "listRenderTargetView", new List<GameObject>());
+        foreach (var n in names) pages.Add(new scene_mainlobby.LobbyPageManager { pageManager = manager, pageName = n });
+        return view;
+    }
+
+    static GameObject ListView<T>(GameObject parent) where T : Component { return ListView(parent, typeof(T)); }
+    static GameObject ListView(GameObject parent, Type t)
+    {
+        var go = Node(parent, t.Name, t, typeof(UIPanel), typeof(UIScrollView));
+        Set(go.GetComponent(t), "list", Node(go, "list", typeof(UIGrid)));
+        return go;
+    }
+
+    static TView Tabs<TView, TBtn>(GameObject parent, int count) where TView : Component where TBtn : Component
+    {
+        var view = Comp<TView>(parent, "tabCtrl");
+        var buttons = new List<GameObject>();
+        for (int i = 0; i < count; i++)
+        {
+            var b = Node(view.gameObject, "tab" + i, typeof(TBtn));
+            Node(b, "Btn_on"); Node(b, "Btn_off", typeof(UIButton));
+            buttons.Add(b);
+        }
+        Set(view, "tabBtnList", buttons);
+        return view;
+    }
+
+    static GameObject SortBox(GameObject parent, string name)
+    {
+        var box = Node(parent, name);
+        Node(Node(box, "btn_Type00", typeof(UIButton)), "Label_Typelist00", typeof(UILabel));
+        Node(box, "showBtn", typeof(UIButton)); Node(box, "hideBtn", typeof(UIButton));
+        Node(Node(Node(box, "sortList"), "btn_Typelist00_more", typeof(UIScrollView)), "list", typeof(UIGrid));
+        return box;
+    }
+
+    static List<GameObject> Checks(GameObject parent, string name, int count)
+    {
+        return Enumerable.Range(0, count).Select(i =>
+        {
+            var b = Node(parent, name + i, typeof(UIButton));
+            Node(b, "Label", typeof(UILabel)); Node(b, "check");
+            return b;
+        }).ToList();
+    }
+
+    static GameObject Node(GameObject parent, string name, params Type[] types)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        foreach (var t in types) go.AddComponent(t);
+        return go;
+    }
+
+    static T Comp<T>(GameObject parent, string name) where T : Component { return Node(parent, name, typeof(T)).GetComponent<T>(); }
+
+    static T Held1<T>(Component owner, string field) where T : Component
+    {
+        var f = FieldOf(owner.GetType(), field);
+        var go = f.GetValue(owner) as GameObject;
+        if (go == null) { go = MakeHeld(owner.gameObject, f); f.SetValue(owner, go); }
+        return go.GetComponent<T>() ?? (T)go.AddComponent(typeof(T));
+    }
+
+    static void Set(object owner, string field, object value) { FieldOf(owner.GetType(), field).SetValue(owner, value); }
+
+    static FieldInfo FieldOf(Type t, string name)
+    {
+        for (; t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, AnyField);
+            if (f != null) return f;
+        }
+        throw new MissingFieldException(name);
+    }
+
+    /// <summary>
+    /// Fills, level by level, the serialized fields still empty in the whole tree: a GameObject or list
+    /// of them gets the components the scene held there (Held, else plain widgets), a component field
+    /// a blank one, a list of components a row of blanks.
+    /// </summary>
+    static void Fill(GameObject top)
+    {
+        var done = new HashSet<Component>();
+        for (int pass = 0; pass < 8; pass++)
+        {
+            var todo = Tree(top.transform).SelectMany(g => g.GetComponents<MonoBehaviour>()).Where(c => !done.Contains(c)).ToList();
+            if (todo.Count == 0) break;
+            foreach (var c in todo)
+            {
+                done.Add(c);
+                if (c.GetType().Assembly == typeof(WarehouseMain).Assembly) { FillLists(c); FillObjects(c); }
+                Placeholders.Fill(c);
+            }
+        }
+    }
+
+    static IEnumerable<GameObject> Tree(Transform t)
+    {
+        yield return t.gameObject;
+        foreach (Transform child in t) foreach (var g in Tree(child)) yield return g;
+    }
+
+    static bool Serialized(FieldInfo f) { return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null); }
+
+    static string Key(FieldInfo f)
+    {
+        var n = f.DeclaringType.Name;
+        int tick = n.IndexOf('`');
+        return (tick < 0 ? n : n.Substring(0, tick)) + "." + f.Name;
+    }
+
+    static void FillObjects(Component c)
+    {
+        for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(AnyField).Where(f => Serialized(f) && f.FieldType == typeof(GameObject) && f.GetValue(c) == null))
+                f.SetValue(c, MakeHeld(c.gameObject, f));
+    }
+
+    static GameObject MakeHeld(GameObject parent, FieldInfo f)
+    {
+        Type[] types;
+        var elem = f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+        var go = Node(parent, f.Name, Held.TryGetValue(Key(f), out types) ? types : elem == typeof(GameObject) ? Widget : new Type[0]);
+        return go;
+    }
+
+    static void FillLists(Component c)
+    {
+        for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(AnyField).Where(f => Serialized(f) && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                var list = f.GetValue(c) as System.Collections.IList;
+                if (list != null && list.Count > 0) continue;
+                var item = f.FieldType.GetGenericArguments()[0];
+                if (item != typeof(GameObject) && !typeof(Component).IsAssignableFrom(item)) continue;
+                list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                for (int i = 0; i < 16; i++)
+                {
+                    var go = MakeHeld(c.gameObject, f);
+                    go.name = f.Name + i;
+                    list.Add(item == typeof(GameObject) ? (object)go : (go.GetComponent(item) ?? go.AddComponent(item)));
+                }
+                f.SetValue(c, list);
+            }
+    }
+}
+}
