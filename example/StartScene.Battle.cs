@@ -25,15 +25,17 @@ public static partial class StartScene
     {
         var battle = root.GetComponent<scene_battle>();
         var world = Child(root, "node_root_3d");
-        foreach (var team in new[] { "node_blueteam", "node_redteam" })
+        // Each ship node moves on its own path of the shared path list (a ship node's first child
+        // is its ship model, replaced on load); the path's name picks its route_info points.
+        var pathList = Child(world, "node_env/common/PathList");
+        foreach (var team in new[] { "blue", "red" })
             for (int form = 1; form <= 3; form++)
                 for (int i = 0; i < 3; i++)
                 {
-                    var node = Child(world, "node_ships/" + team + "/node_form" + form + "/node_" + i);
-                    var path = Child(node, "path_1").AddComponent<MotionPath>();
+                    var node = Child(world, "node_ships/node_" + team + "team/node_form" + form + "/node_" + i);
+                    var path = Child(pathList, "node_form" + form + "/path_" + team + "_" + i).AddComponent<MotionPath>();
                     node.AddComponent<ControllerPathMove>().motionPath = path;
                 }
-        Child(world, "node_env/common/PathList");
         Child(world, "node_fx");
         var cam = Child(world, "CameraFollowShip");
         cam.tag = "MainCamera";
@@ -93,10 +95,37 @@ public static partial class StartScene
         Child(ship, "Node_Controllers");
         Child(ship, "Node_FX");
         Child(ship, "Node_ModelData/model");
-        Child(ship, "Node_Turrets/cannon").AddComponent<NodeCannon>();
-        Child(ship, "Node_Turrets/autocannon").AddComponent<NodeAutocannon>();
+        ship.tag = "TacticsShip";
+        Child(ship, "Node_Turrets/cannon").AddComponent<NodeCannon>().prefabFlyFX = Projectile<ControllerProjectileCannon>("prefab_cannon_fly");
+        Child(ship, "Node_Turrets/autocannon").AddComponent<NodeAutocannon>().prefabFlyFX = Projectile<ControllerProjectileAutocannon>("prefab_autocannon_fly");
         var controller = ship.AddComponent<ControllerShip>();
         controller.prefab_destroyEff = Resources.Load<GameObject>("prefab_destroyEff");
         controller.prefab_bossDieEff = Resources.Load<GameObject>("prefab_bossDieEff");
+    }
+
+    /// <summary>A projectile prefab: the shell (a trigger sphere on a kinematic body, its View)
+    /// and its shoot, hit and miss effects, each a one-shot particle prefab.</summary>
+    static GameObject Projectile<T>(string path) where T : ControllerProjectileBase
+    {
+        var fly = Resources.Load<GameObject>(path);
+        if (fly.GetComponent<T>() != null) return fly;
+        Child(fly, "View");
+        var collider = fly.AddComponent<SphereCollider>();
+        collider.isTrigger = true;
+        collider.radius = 2f;
+        fly.AddComponent<Rigidbody>().isKinematic = true;
+        var shell = fly.AddComponent<T>();
+        foreach (var fx in new[] { "prefab_ShootFX", "prefab_bombFX", "prefab_MissfireFX" })
+        {
+            var effect = Resources.Load<GameObject>(path + "_" + fx);
+            if (effect.GetComponent<ParticleAutoDestroy>() == null)
+            {
+                effect.AddComponent<ParticleSystem>();
+                effect.AddComponent<ParticleAutoDestroy>();
+            }
+            typeof(ControllerProjectileBase).GetField(fx, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(shell, effect);
+        }
+        Placeholders.Fill(shell);
+        return fly;
     }
 }

@@ -49,6 +49,7 @@ public static partial class StartScene
         foreach (var list in new[] { "questObjlList", "questImgList", "questSucLabelList" }) StrategyItems(result, list, 3);
         StrategyPart(result, "retryBtn", typeof(UIButton));
         StrategyPart(result, "okBtn", typeof(UIButton));
+        result.gameObject.SetActive(false);
         StrategyPart(sm, "itemInfo", typeof(StrategyItemInfo));
         StrategyPart(sm, "sceneFadeInOut", typeof(UISprite), typeof(StrategySceneFadeInOut));
         // The turn-end button calls the main object, as its click delegate in the scene did.
@@ -90,7 +91,9 @@ public static partial class StartScene
         foreach (var icon in new[] { "shipPosition", "positionstart", "btn_standby" }) StrategyPrefab("Prefabs/scene_strategy/ui/" + icon, typeof(StrategyPosUIBase));
         StrategyPart(StrategyPrefab("Prefabs/scene_strategy/ui/positioninfo", typeof(StrategyPosUIInfo)).GetComponent<StrategyPosUIInfo>(), "orgPos", typeof(UIButton));
         StrategyPart(StrategyPrefab("Prefabs/scene_strategy/FX/prefab_ShipWave2", typeof(StrategyShipWave)).GetComponent<StrategyShipWave>(), "effect", typeof(ParticleSystem));
-        StrategyPart(StrategyPrefab("Prefabs/scene_strategy/FX/Prefab_ShipExplosion2", typeof(AudioSource), typeof(StrategyShipExplosion)).GetComponent<StrategyShipExplosion>(), "effect", typeof(ParticleSystem));
+        // The explosion plays once: its end hands the battle's result on.
+        var blast = StrategyPart(StrategyPrefab("Prefabs/scene_strategy/FX/Prefab_ShipExplosion2", typeof(AudioSource), typeof(StrategyShipExplosion)).GetComponent<StrategyShipExplosion>(), "effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>().main;
+        blast.loop = false;
         StrategyPrefab("Prefabs/scene_strategy/ui/shipInfo", typeof(UIButton), typeof(StrategyShipInfoFormBtn));
         StrategyPart(StrategyPrefab("Prefabs/scene_strategy/ui/buffFrame", typeof(StrategyShipBuffInfo)).GetComponent<StrategyShipBuffInfo>(), "iconObj", typeof(UISprite));
     }

@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using talnorio.Mainlobby;
-using talnorio.Mainlobby.ItemStorage;
 using talnorio.Mainlobby.SkillLab;
-using talnorio.Mainlobby.UserInfoPage;
 using talnorio.Mainlobby.Warehouse;
 using talnorio.Mainlobby.uc;
 using UnityEngine;
@@ -18,6 +16,14 @@ public static partial class StartScene
 {
     /// <summary>Puts the warehouse, item storage, skill lab and user info pages into the lobby scene.</summary>
     internal static void AddWarehouseScene(GameObject root) { WarehouseParts.Add(root); }
+
+    static readonly bool warehouseHeld = HoldWarehouse();
+
+    static bool HoldWarehouse()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneBuilt += (scene, root) => { if (scene.name == "scene_mainlobby") AddWarehouseScene(root); };
+        return true;
+    }
 
 static class WarehouseParts
 {
@@ -47,34 +53,13 @@ static class WarehouseParts
         { "WarehouseGrowthInfoItemInfo.leftBtn", new[] { typeof(WarehouseGrowthInfoArrowBtn) } },
         { "WarehouseGrowthInfoItemInfo.rightBtn", new[] { typeof(WarehouseGrowthInfoArrowBtn) } },
         { "WarehouseDetailInfoSkill.itemList", new[] { typeof(WarehouseDetailInfoSkillItem) } },
-        { "WarehouseDetailInfoProfile.crewObjList", new[] { typeof(WarehouseDetailInfoCrewIcon) } },
         { "WarehouseDetailInfoProfile.curSkillList", new[] { typeof(SkillCurIconInfo) } },
-        { "ItemStorageMain.top", new[] { typeof(ItemStorageTop) } },
-        { "ItemStorageMain.middle", new[] { typeof(ItemStorageMiddle) } },
-        { "ItemStorageMain.bottom", new[] { typeof(ItemStorageBottom) } },
-        { "ItemStorageMain.itemInfo", new[] { typeof(ItemStorageItemInfo) } },
-        { "ItemStorageMain.itemSell", new[] { typeof(ItemStorageItemSale) } },
-        { "ItemStorageTop.tab", new[] { typeof(ItemStorageTab) } },
-        { "SkillMiddle.top", new[] { typeof(SkillTop) } },
-        { "SkillMiddle.userInfo", new[] { typeof(SkillUserInfo) } },
-        { "SkillMiddle.skillInfo", new[] { typeof(SkillInfo) } },
-        { "SkillMiddle.skillStateInfo", new[] { typeof(SkillResarchStateInfo) } },
-        { "SkillMiddle.selectView", new[] { typeof(SkillCharSelectView) } },
-        { "SkillMiddle.skillStateFrame", new[] { typeof(SkillResarchStateFrame) } },
-        { "SkillMiddle.m3dView", new[] { typeof(WarehouseRTP) } },
-        { "SkillCharSelectView.sortView", new[] { typeof(SkillListSort) } },
         { "SkillCurIconInfo.actObj", new[] { typeof(TweenPosition), typeof(TweenScale) } },
-        { "SkillInfo.skillAbilityInfo", new[] { typeof(UIPanel), typeof(UIScrollView) } },
-        { "SkillInfo.abilityInfoList", new[] { typeof(UIGrid) } },
-        { "UserInfoPageMain.top", new[] { typeof(UserInfoPageTop) } },
-        { "UserInfoPageMain.middle", new[] { typeof(UserInfoPageMiddle) } },
-        { "UserInfoPageMain.bottom", new[] { typeof(UserInfoPageBottom) } },
-        { "UserInfoPageMiddle.infoView", new[] { typeof(UserInfoPageInfoView) } },
-        { "UserInfoPageMiddle.selectView", new[] { typeof(UserInfoPageSelectView) } },
-        { "UserInfoPageMiddle.m3dView", new[] { typeof(WarehouseRTP) } },
-        { "UserInfoPageSelectView.sortView", new[] { typeof(UserInfoListSort) } },
         { "WarehouseRTP.shipbg", new[] { typeof(MeshRenderer) } },
     };
+
+    // Lists the scene held with a set number of rows (read by index); others get 16.
+    static readonly Dictionary<string, int> Rows = new Dictionary<string, int> { { "WarehouseDetailInfoSkill.itemList", 4 } };
 
     // Every other GameObject a field names: a plain NGUI widget (button, sprite, bar) as the panels hold.
     static readonly Type[] Widget = { typeof(UISprite), typeof(UIButton), typeof(UIProgressBar), typeof(UIPanel), typeof(UIScrollView), typeof(UIGrid) };
@@ -128,7 +113,7 @@ static class WarehouseParts
             typeof(WarehouseGrowthListCrewReinforce));
         Set(growth, "mainList", new List<GameObject> { shipGrowth, crewGrowth });
         Fill(warehouse);
-        warehouse.SetActive(true);
+        warehouse.transform.parent.gameObject.SetActive(true);
     }
 
     static GameObject Growth<TMain, TInfoMain, TItemInfo, TListMain, TListView>(GameObject parent, string name, params Type[] lists)
@@ -163,8 +148,15 @@ static class WarehouseParts
         Prefab(WarehouseUi + "charItem", typeof(WarehouseCharItem), typeof(UIDragScrollView));
         Prefab(WarehouseUi + "GrowthItem", typeof(WarehouseGrowthItem), typeof(UIDragScrollView));
         Prefab(WarehouseUi + "charEmptyItem", typeof(WarehouseEmptyItem), typeof(UIDragScrollView));
+        Prefab(WarehouseUi + "crewInfoBtn", typeof(WarehouseDetailInfoCrewIcon), typeof(UIButton));
         var sortItem = Prefab(WarehouseUi + "sortTextItem", typeof(UIDragScrollView));
         Node(sortItem, "Label_Typelist00", typeof(UILabel)); Node(sortItem, "choiceObj");
+        foreach (var row in SqliteDBMgr.Instance.Execute("SELECT MM_model_3d, model_3D_warehouse FROM ship_info").Rows)
+            foreach (var path in new[] { row["MM_model_3d"].ToString(), row["model_3D_warehouse"].ToString() })
+            {
+                var model = Prefab(path, typeof(WarehouseObjRot));
+                Set(model.GetComponent<WarehouseObjRot>(), "target", model.transform);
+            }
         foreach (var effect in new[] { "ef_ui_reinforce_00", "ef_ui_breakthrough_00", "ef_ui_touch_reinforce_00", "ef_ui_panel_reinforce_00", "ef_ui_panel_breakthrough_00" })
             Node(Prefab(WarehouseUi + effect), "effect", typeof(ParticleSystem));
     }
@@ -173,7 +165,7 @@ static class WarehouseParts
     static GameObject Prefab(string path, params Type[] types)
     {
         var asset = Resources.Load<GameObject>(path);
-        foreach (var t in types) if (asset.GetComponent(t) == null) Placeholders.Fill(asset.AddComponent(t));
+        foreach (var t in types) if (asset.GetComponent(t) == null) asset.AddComponent(t);
         Fill(asset);
         return asset;
     }
@@ -226,9 +218,10 @@ static class WarehouseParts
 
     static List<GameObject> Checks(GameObject parent, string name, int count)
     {
+        var group = Node(parent, name);
         return Enumerable.Range(0, count).Select(i =>
         {
-            var b = Node(parent, name + i, typeof(UIButton));
+            var b = Node(group, name + i, typeof(UIButton));
             Node(b, "Label", typeof(UILabel)); Node(b, "check");
             return b;
         }).ToList();
@@ -325,7 +318,8 @@ static class WarehouseParts
                 var item = f.FieldType.GetGenericArguments()[0];
                 if (item != typeof(GameObject) && !typeof(Component).IsAssignableFrom(item)) continue;
                 list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
-                for (int i = 0; i < 16; i++)
+                int rows;
+                for (int i = 0; i < (Rows.TryGetValue(Key(f), out rows) ? rows : 16); i++)
                 {
                     var go = MakeHeld(c.gameObject, f);
                     go.name = f.Name + i;

@@ -3,6 +3,7 @@ using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
+using Newtonsoft.Json.Linq;
 
 /// <summary>The main lobby's jobs, driven through its pages' own buttons and messages against the stand-in server.</summary>
 public class LobbyTests
@@ -24,7 +25,7 @@ public class LobbyTests
 
     static void Tap(PageName page, string path)
     {
-        RunningGame.RunUntil(() => false, 10); // the lobby lets one tap a second through
+        RunningGame.RunUntil(() => false, 32); // the lobby lets one tap a second through (30 frames a second)
         Find(page, path).SendMessage("OnClick");
     }
 
@@ -61,5 +62,27 @@ public class LobbyTests
         Assert.That(RunningGame.RunUntil(() => PopupBase<PopupOk>.Instance.TEXT == Localization.Get("ui_948"), 300), "purchase failed popup");
         PopupBase<PopupOk>.Instance.Close();
         Assert.That((long)RunningGame.Game.Data["finance"]["diamond"], Is.EqualTo(diamonds));
+    }
+
+    [Test]
+    public void OptionsOkSavesTheChangedVolumeAndCancelPutsItBack()
+    {
+        Lobby();
+        var option = Object.FindObjectOfType<Popup_Option>().transform.Find("obj_p_view");
+        var bgm = option.Find("slider_p_01").GetComponent<UISlider>();
+        Tap(PageName.Main, "view/Layer_Depth_1/top/btn_p_option");
+        Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100), "the options popup opens");
+        float before = talnorio.Global.OptionManager.Instance.Volume_Bgm, changed = before > 0.5f ? 0.25f : 0.75f;
+        bgm.value = changed;
+        option.Find("btn_p_ok").SendMessage("OnClick");
+        Assert.That(RunningGame.RunUntil(() => !option.gameObject.activeSelf, 100), "OK closes it");
+        Assert.That((float)JObject.Parse(PlayerPrefs.GetString("option_info"))["system"]["volume_bgm"], Is.EqualTo(changed), "saved in the player prefs");
+
+        Tap(PageName.Main, "view/Layer_Depth_1/top/btn_p_option");
+        Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100) && bgm.value == changed, "opens again on the saved value");
+        bgm.value = before;
+        Assert.That(talnorio.Global.OptionManager.Instance.Volume_Bgm, Is.EqualTo(before), "the slider takes effect at once");
+        option.Find("btn_p_cancel").SendMessage("OnClick");
+        Assert.That(RunningGame.RunUntil(() => !option.gameObject.activeSelf, 100) && talnorio.Global.OptionManager.Instance.Volume_Bgm == changed, "cancel puts back the value the popup opened with");
     }
 }

@@ -673,8 +673,8 @@ CREATE TABLE "mentalmodel_skill" (
   "name" TEXT,
   "content" TEXT
 );
-INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ongoing_time", "ammo_count", "research_idx", "value_type", "value_reference", "type_ability", "node_prefab", "type_ability_target", "dot_count", "dot_interval", "is_stack", "area_size", "passive_condition", "passive_condition_value", "passive_rate", "cooltime") VALUES (1, 'skill_name_1', 'skill_desc_1', 'icon_skill_1', 100, 3000, 5, 1, 0, 'attack_cannon', 'attack', 'node_skill_1', 0, 0, 0, 0, 0, 0, 0, 0, 5000);
-INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ongoing_time", "ammo_count", "research_idx", "value_type", "value_reference", "type_ability", "node_prefab", "type_ability_target", "dot_count", "dot_interval", "is_stack", "area_size", "passive_condition", "passive_condition_value", "passive_rate", "cooltime") VALUES (2, 'skill_name_2', 'skill_desc_2', 'icon_skill_2', 100, 3000, 5, 1, 0, 'attack_laser', 'attack', 'node_skill_2', 0, 0, 0, 0, 0, 0, 0, 0, 5000);
+INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ongoing_time", "ammo_count", "research_idx", "value_type", "value_reference", "type_ability", "node_prefab", "type_ability_target", "dot_count", "dot_interval", "is_stack", "area_size", "passive_condition", "passive_condition_value", "passive_rate", "cooltime") VALUES (1, 'skill_name_1', 'skill_desc_1', 'icon_skill_1', 100, 3000, 5, 1, 0, 'attack_cannon', 'attack_cannon', 'node_skill_1', 0, 0, 0, 0, 0, 0, 0, 0, 5000);
+INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ongoing_time", "ammo_count", "research_idx", "value_type", "value_reference", "type_ability", "node_prefab", "type_ability_target", "dot_count", "dot_interval", "is_stack", "area_size", "passive_condition", "passive_condition_value", "passive_rate", "cooltime") VALUES (2, 'skill_name_2', 'skill_desc_2', 'icon_skill_2', 100, 3000, 5, 1, 0, 'attack_laser', 'attack_laser', 'node_skill_2', 0, 0, 0, 0, 0, 0, 0, 0, 5000);
 INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ongoing_time", "ammo_count", "research_idx", "value_type", "value_reference", "type_ability", "node_prefab", "type_ability_target", "dot_count", "dot_interval", "is_stack", "area_size", "passive_condition", "passive_condition_value", "passive_rate", "cooltime") VALUES (3, 'skill_name_3', 'skill_desc_3', 'icon_skill_3', 100, 3000, 5, 1, 0, 'attack_missile', 'special', 'node_skill_3', 0, 0, 0, 0, 0, 0, 0, 0, 5000);
 INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ongoing_time", "ammo_count", "research_idx", "value_type", "value_reference", "type_ability", "node_prefab", "type_ability_target", "dot_count", "dot_interval", "is_stack", "area_size", "passive_condition", "passive_condition_value", "passive_rate", "cooltime") VALUES (4, 'skill_name_4', 'skill_desc_4', 'icon_skill_4', 100, 3000, 5, 1, 0, 'attack_torpedo', 'passive', 'node_skill_4', 0, 0, 0, 0, 0, 0, 0, 0, 5000);
 
@@ -772,17 +772,23 @@ CREATE TABLE "nanomaterial_info" (
   "nanomaterial_level2" INTEGER,
   "nanomaterial_level3" INTEGER,
   "nanomaterial_level4" INTEGER,
-  "nanomaterial_level5" INTEGER
+  "nanomaterial_level5" INTEGER,
+  "breakthrough_consume0" INTEGER,
+  "breakthrough_consume1" INTEGER,
+  "breakthrough_consume2" INTEGER,
+  "breakthrough_consume3" INTEGER,
+  "breakthrough_consume4" INTEGER,
+  "breakthrough_consume5" INTEGER
 );
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (1, 'CA', 'R', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (2, 'CA', 'SR', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (3, 'CA', 'SSR', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (4, 'BC', 'R', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (5, 'BC', 'SR', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (6, 'BC', 'SSR', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (7, 'SS', 'R', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (8, 'SS', 'SR', 10, 5, 10, 15, 20, 25);
-INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5") VALUES (9, 'SS', 'SSR', 10, 5, 10, 15, 20, 25);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (1, 'CA', 'R', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (2, 'CA', 'SR', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (3, 'CA', 'SSR', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (4, 'BC', 'R', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (5, 'BC', 'SR', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (6, 'BC', 'SSR', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (7, 'SS', 'R', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (8, 'SS', 'SR', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
+INSERT INTO "nanomaterial_info" ("idx", "class", "grade", "grade_consume", "nanomaterial_level1", "nanomaterial_level2", "nanomaterial_level3", "nanomaterial_level4", "nanomaterial_level5", "breakthrough_consume0", "breakthrough_consume1", "breakthrough_consume2", "breakthrough_consume3", "breakthrough_consume4", "breakthrough_consume5") VALUES (9, 'SS', 'SSR', 10, 5, 10, 15, 20, 25, 0, 10, 20, 30, 40, 50);
 
 CREATE TABLE "order_event_page" (
   "open_order" INTEGER,
@@ -1011,6 +1017,66 @@ INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VAL
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_1', 1, 0, 0, 0);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_1', 1, 10, 0, 5);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_1', 1, 20, 0, 10);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -30, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -30, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -27, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -20, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -13, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -10, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -13, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -20, 0, -30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -27, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -30, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 0, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 0, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 3, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 10, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 17, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 20, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 17, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 10, 0, -30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 3, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 0, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 30, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 30, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 33, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 40, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 47, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 50, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 47, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 40, 0, -30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 33, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 30, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -30, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -30, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -27, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -20, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -13, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -10, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -13, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -20, 0, 30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -27, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -30, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 0, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 0, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 3, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 10, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 17, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 20, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 17, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 10, 0, 30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 3, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 0, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 30, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 30, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 33, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 40, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 47, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 50, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 47, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 40, 0, 30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 33, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 30, 0, 40);
 
 CREATE TABLE "scenario_text" (
   "code" TEXT,

@@ -19,7 +19,7 @@ namespace StandIn.Servers
     {
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
-        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdComplete = 256;
+        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdComplete = 256, CmdReward = 1024;
 
         private readonly object sync = new object();
         private readonly HashSet<string> sids = new HashSet<string>();
@@ -288,16 +288,66 @@ namespace StandIn.Servers
         {
             if (!sids.Contains((string)req["sid"] ?? "")) return NoSession();
             int cmd = req["cmd"] != null ? (int)req["cmd"] : CmdGet;
-            var query = req["query"] as JObject ?? new JObject();
+            var asked = req["query"] as JObject ?? new JObject();
+            // A section given as {"cmd":N} is that section's own command (2 = read it): it is answered, not merged.
+            var query = new JObject(asked.Properties().Where(p => !(p.Value is JObject && p.Value["cmd"] != null)));
             var res = new JObject { { "ret_code", 0 } };
             bool changed = false;
             if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
-            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); changed = true; }
+            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
+            JArray stageReward = null;
+            if ((cmd & CmdReward) != 0 && query.SelectToken("battle.strategy.result") != null) { stageReward = EndStrategy((int)query.SelectToken("battle.strategy.result")); changed = true; }
             if (changed) Save();
-            foreach (var p in query.Properties())
+            foreach (var p in asked.Properties())
                 res[p.Name] = data[p.Name] != null ? data[p.Name].DeepClone() : new JObject();
+            if (stageReward != null && res.SelectToken("battle.strategy") is JObject) res["battle"]["strategy"]["result"] = stageReward;
             return res;
+        }
+
+        // Ship growth (character_development enhance/breakthrough): the source ships and items the request
+        // names are used up, and the answer is the target ship as stored (the exp the real server works
+        // out from them is not reckoned here).
+        private void Develop(JObject query)
+        {
+            var dev = query["character_development"] as JObject;
+            var order = dev == null ? null : (dev["enhance"] ?? dev["breakthrough"]) as JObject;
+            var ships = data["ships"] as JArray;
+            if (order == null || ships == null) return;
+            var used = order["source_ship_uids"].Select(u => (long)u).ToList();
+            foreach (var ship in ships.Where(x => used.Contains((long)x["uid"])).ToList()) ship.Remove();
+            foreach (var item in (order["ship_fragment_items"] ?? order["hyuga_items"]).Children())
+                foreach (var kept in data["item_storage"].SelectTokens("*.list[?(@.idx == " + (long)item["idx"] + ")]").ToList())
+                    kept["count"] = (long)kept["count"] - (long)item["count"];
+            var target = ships.First(x => (long)x["uid"] == (long)order["target_ship_uid"]);
+            data["character_development"] = new JObject { { "ship_uid", target["uid"] }, { "exp", target["exp"] }, { "level", target["level"] },
+                { "breakthrough", target["breakthrough"] }, { "great_success", 0 } };
+        }
+
+        // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
+        // counter shows, 500 gold and 1 diamond for each enemy fleet sunk (all of the map's), and the stage joins the
+        // chapter's cleared stages with its first goal (the clear) earned. The answer's battle.strategy.result lists the rewards.
+        private JArray EndStrategy(int result)
+        {
+            var reward = new JArray();
+            var battle = data["battle"] as JObject;
+            if (result != 1 || battle == null) return reward;
+            long sunk = (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray()).Count;
+            var finance = data["finance"] as JObject;
+            foreach (var pay in new[] { new { idx = 101, key = "gold", count = 500 * sunk }, new { idx = 102, key = "diamond", count = sunk } })
+            {
+                if (finance != null) finance[pay.key] = ((long?)finance[pay.key] ?? 0) + pay.count;
+                reward.Add(new JObject { { "type", 1 }, { "idx", pay.idx }, { "count", pay.count } });
+            }
+            var chapter = data["chapter"] as JObject;
+            if (chapter == null) data["chapter"] = chapter = new JObject();
+            var cleared = chapter["cleared_stages"] as JArray;
+            if (cleared == null) chapter["cleared_stages"] = cleared = new JArray();
+            var stage = cleared.FirstOrDefault(x => (long)x["stage_idx"] == (long)battle["stage_idx"]);
+            if (stage == null) cleared.Add(stage = new JObject { { "stage_idx", battle["stage_idx"] }, { "stage_earn_trophy", new JArray(0, 0, 0) } });
+            stage["stage_earn_trophy"][0] = 1;
+            stage["destroyed_enemy_count"] = sunk;
+            return reward;
         }
 
         // A new strategy battle (the client sends its map and no enemies) gets the enemy fleets that the

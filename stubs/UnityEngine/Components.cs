@@ -188,13 +188,35 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+        /// <summary>World axis-aligned bounds of the shape (its local box turned and scaled by the transform).</summary>
+        public Bounds bounds { get { return WorldBounds(); } }
+        internal virtual Bounds WorldBounds() { var b = LocalBox(); return WorldBox(b.center, Vector3.Scale(b.size, transform.lossyScale)); }
+        /// <summary>As Unity: the Rigidbody on this object or the nearest one above it.</summary>
+        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+        internal virtual Bounds LocalBox() { return new Bounds(Vector3.zero, Vector3.zero); }
+        internal Bounds WorldBox(Vector3 localCenter, Vector3 size)
+        {
+            var r = transform.rotation;
+            Vector3 x = r * new Vector3(size.x * 0.5f, 0, 0), y = r * new Vector3(0, size.y * 0.5f, 0), z = r * new Vector3(0, 0, size.z * 0.5f);
+            var ext = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+            return new Bounds(transform.TransformPoint(localCenter), ext * 2f);
+        }
     }
-    public class BoxCollider : Collider { public Vector3 size { get; set; } = Vector3.one; public Vector3 center { get; set; } }
-    public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; public Vector3 center { get; set; } }
-    public class CapsuleCollider : Collider { public float radius { get; set; } = 0.5f; public float height { get; set; } = 2f; }
-    public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } }
+    public class BoxCollider : Collider { public Vector3 size { get; set; } = Vector3.one; public Vector3 center { get; set; } internal override Bounds LocalBox() { return new Bounds(center, size); } }
+    public class SphereCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f; public Vector3 center { get; set; }
+        internal float WorldRadius { get { var s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); } }
+        internal override Bounds WorldBounds() { return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * WorldRadius)); }
+    }
+    public class CapsuleCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f; public float height { get; set; } = 2f; public Vector3 center { get; set; }
+        /// <summary>The axis the capsule runs along: 0 X, 1 Y, 2 Z.</summary>
+        public int direction { get; set; } = 1;
+        internal override Bounds LocalBox() { float d = 2f * radius, h = Mathf.Max(height, d); return new Bounds(center, new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d)); }
+    }
+    public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } internal override Bounds LocalBox() { return sharedMesh != null ? sharedMesh.bounds : base.LocalBox(); } }
     public class Collider2D : Component { public bool enabled { get; set; } = true; public bool isTrigger { get; set; } }
     public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; }
     [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }

@@ -186,6 +186,7 @@ namespace UnityEngine
 
             var live = LiveBehaviours().ToList();
             foreach (var mb in live) if (mb.started && mb.isActiveAndEnabled) Call(mb, "FixedUpdate");
+            TriggerPass();
             foreach (var mb in live) if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update");
             StepCoroutines(Coroutine.Phase.Update);
             foreach (var mb in live) if (mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
