@@ -7,7 +7,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using talnorio.Mainlobby;
+using talnorio.Mainlobby.ItemStorage;
 using talnorio.Mainlobby.SkillLab;
+using talnorio.Mainlobby.UserInfoPage;
 using talnorio.Mainlobby.Warehouse;
 using talnorio.Mainlobby.uc;
 using UnityEngine;
@@ -56,6 +58,18 @@ static class WarehouseParts
         { "WarehouseDetailInfoProfile.curSkillList", new[] { typeof(SkillCurIconInfo) } },
         { "SkillCurIconInfo.actObj", new[] { typeof(TweenPosition), typeof(TweenScale) } },
         { "WarehouseRTP.shipbg", new[] { typeof(MeshRenderer) } },
+        { "ItemStorageMain.top", new[] { typeof(ItemStorageTop) } },
+        { "ItemStorageMain.middle", new[] { typeof(ItemStorageMiddle) } },
+        { "ItemStorageMain.bottom", new[] { typeof(ItemStorageBottom) } },
+        { "ItemStorageMain.itemInfo", new[] { typeof(ItemStorageItemInfo) } },
+        { "ItemStorageMain.itemSell", new[] { typeof(ItemStorageItemSale) } },
+        { "ItemStorageTop.tab", new[] { typeof(ItemStorageTab) } },
+        { "UserInfoPageMain.top", new[] { typeof(UserInfoPageTop) } },
+        { "UserInfoPageMain.middle", new[] { typeof(UserInfoPageMiddle) } },
+        { "UserInfoPageMain.bottom", new[] { typeof(UserInfoPageBottom) } },
+        { "UserInfoPageMiddle.infoView", new[] { typeof(UserInfoPageInfoView) } },
+        { "UserInfoPageMiddle.selectView", new[] { typeof(UserInfoPageSelectView) } },
+        { "UserInfoPageSelectView.sortView", new[] { typeof(UserInfoListSort) } },
     };
 
     // Lists the scene held with a set number of rows (read by index); others get 16.
@@ -76,7 +90,8 @@ static class WarehouseParts
         var main = warehouse.GetComponent<WarehouseMain>();
         var info = Held1<WarehouseInfo>(main, "infoObj");
         Set(info, "camera3d", lobby.Copy3DCam);
-        Set(info, "rtp", Comp<WarehouseRTP>(info.gameObject, "rtp"));
+        var rtp = Comp<WarehouseRTP>(info.gameObject, "rtp");
+        Set(info, "rtp", rtp);
         var listMain = Held1<WarehouseInfoListMain>(info, "infoListMain");
         Set(listMain, "tabCtrl", Tabs<WarehouseInfoListTabView, WarehouseInfoListTabBtn>(listMain.gameObject, 2).gameObject);
         var listView = Comp<WarehouseInfoListView>(listMain.gameObject, "viewCtrl");
@@ -106,6 +121,8 @@ static class WarehouseParts
             foreach (var n in new[] { "Label_Title_Greatsuccess", "Spr_GreatFrame", "Label_Title_success", "Spr_NormalFrame" }) Node(view, n);
             foreach (var n in new[] { "btn_Close", "btn_Learnmore", "btn_Learnmore_Cancel", "btn_MoreOK" }) Node(view, n, typeof(UIButton));
         }
+        var growthResult = Held1<ControllerGrowthResult>(main, "reinforceResObj");
+        Set(growthResult, "charItem", Comp<WarehouseCharItem>(growthResult.gameObject, "charItem"));
         var growth = Held1<WarehouseGrowth>(main, "growthObj");
         var shipGrowth = Growth<WarehouseGrowthShipMain, WarehouseGrowthShipInfoMain, WarehouseGrowthInfoShipInfo, WarehouseGrowthShipListMain, WarehouseGrowthShipListView>(growth.gameObject, "ship",
             typeof(WarehouseGrowthListShipReinforce), typeof(WarehouseGrowthListShipBreakthrough));
@@ -114,6 +131,32 @@ static class WarehouseParts
         Set(growth, "mainList", new List<GameObject> { shipGrowth, crewGrowth });
         Fill(warehouse);
         warehouse.transform.parent.gameObject.SetActive(true);
+
+        // The user info page shows the player's profile and picks the main ship on the same 3D view.
+        var user = Page<Page_UserPage_Manager, UserInfoPageMain>(root, "UIPage_UserPage", pages, PageName.UserPage);
+        var middle = Held1<UserInfoPageMiddle>(user.GetComponent<UserInfoPageMain>(), "middle");
+        Set(middle, "m3dView", rtp.gameObject);
+        var select = Held1<UserInfoPageSelectView>(middle, "selectView");
+        Set(select, "viewList", new List<GameObject> { ListView<UserInfoListShip>(select.gameObject) });
+        var userSort = Held1<UserInfoListSort>(select, "sortView");
+        Set(userSort, "sortList", new List<GameObject> { SortBox(userSort.gameObject, "sortBox") });
+        Fill(user);
+        user.transform.parent.gameObject.SetActive(true);
+
+        // The item storage: tabs Material/Reinforce/Consumption over one list each, the item info and sale panels.
+        var storage = Page<Page_ItemStorage_Manager, ItemStorageMain>(root, "UIPage_ItemStorage", pages, PageName.ItemStorage).GetComponent<ItemStorageMain>();
+        var tabs = Held1<ItemStorageTab>(Held1<ItemStorageTop>(storage, "top"), "tab");
+        Set(tabs, "btnList", new[] { TabType.Material, TabType.Reinforce, TabType.Consumption }.Select(t =>
+        {
+            var b = Node(tabs.gameObject, t.ToString(), typeof(ItemStorageTabBtn), typeof(UIButton));
+            Set(b.GetComponent<ItemStorageTabBtn>(), "type", t);
+            return b;
+        }).ToList());
+        var storageMiddle = Held1<ItemStorageMiddle>(storage, "middle");
+        Set(storageMiddle, "viewList", new[] { typeof(ItemStorageMaterialList), typeof(ItemStorageReinforceList), typeof(ItemStorageConsumptionList) }.Select(t => ListView(storageMiddle.gameObject, t)).ToList());
+        Prefab("Prefabs/scene_mainlobby/Page_ItemStorage/Spr_Item", typeof(ItemStorageItem), typeof(UIDragScrollView));
+        Fill(storage.gameObject);
+        storage.transform.parent.gameObject.SetActive(true);
     }
 
     static GameObject Growth<TMain, TInfoMain, TItemInfo, TListMain, TListView>(GameObject parent, string name, params Type[] lists)
@@ -189,7 +232,9 @@ static class WarehouseParts
     static GameObject ListView(GameObject parent, Type t)
     {
         var go = Node(parent, t.Name, t, typeof(UIPanel), typeof(UIScrollView));
-        Set(go.GetComponent(t), "list", Node(go, "list", typeof(UIGrid)));
+        var grid = Node(go, "list", typeof(UIGrid));
+        grid.GetComponent<UIGrid>().maxPerLine = 5;
+        Set(go.GetComponent(t), "list", grid);
         return go;
     }
 

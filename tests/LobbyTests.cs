@@ -1,3 +1,4 @@
+using System.Linq;
 using NUnit.Framework;
 using talnorio.Global.UI;
 using talnorio.Mainlobby;
@@ -84,5 +85,57 @@ public class LobbyTests
         Assert.That(talnorio.Global.OptionManager.Instance.Volume_Bgm, Is.EqualTo(before), "the slider takes effect at once");
         option.Find("btn_p_cancel").SendMessage("OnClick");
         Assert.That(RunningGame.RunUntil(() => !option.gameObject.activeSelf, 100) && talnorio.Global.OptionManager.Instance.Volume_Bgm == changed, "cancel puts back the value the popup opened with");
+    }
+
+    [Test]
+    public void MissionsListThePlayersMissionsAndTheFormationSwapIsSavedAndReadBack()
+    {
+        var lobby = Lobby();
+        Tap(PageName.Main, "view/Layer_Depth_1/middle/btn_p_mission");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MissionSelect, 300), "missions page open");
+        var rows = Find(PageName.MissionSelect, "view/Layer_Depth_1/Middle/obj_p_missionlist").GetComponentsInChildren<MissionManager>();
+        Assert.That(rows.Select(r => r.transform.Find("labelMissionName").GetComponent<UILabel>().text), Is.EqualTo(new[] { "Mission 1", "Mission 2" }), "the claimable mission first, then the one in progress");
+        Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_back");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+
+        Tap(PageName.Main, "view/Layer_Depth_1/bottom/btn_p_setformation");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "formation page open");
+        var navy = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).ToArray();
+        var lead = Find(PageName.SetFormation, "view/Layer_Depth_1/middle/info00/label_p_defaultpower").GetComponent<UILabel>();
+        for (int swap = 1; swap <= 2; swap++)
+        {
+            Tap(PageName.SetFormation, "view/Layer_Depth_1/middle/TeamChange/btn_p_teamchange0");
+            var expected = swap == 1 ? new[] { navy[1], navy[0], navy[2] } : navy;
+            Assert.That(RunningGame.RunUntil(() => lobby.server_main_lobby.setFormation.navy[0].SequenceEqual(expected), 300), "the game reads the saved fleet back");
+            Assert.That(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u), Is.EqualTo(expected), "saved on the server");
+            Assert.That(lead.text, Is.EqualTo(lobby.lobbyAblityManager.GetShipPower(expected[0]).ToString()), "the page shows the new lead ship");
+        }
+        Tap(PageName.SetFormation, "view/Layer_Depth_1/top/btn_p_back");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void StageSelectStageDetailAndItsGoBattleStartTheStageWithTheFirstFleet()
+    {
+        var lobby = Lobby();
+        // As the chapter list opens a chapter: the ships and the chapter are fetched, then its stage select.
+        lobby.packetManager.Ship_Request_Serverdata(false, () => lobby.packetManager.Scenario_Request_ChapterServerData(11000,
+            () => MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.StageSelect })));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageSelect, 300), "stage select open");
+        Tap(PageName.StageSelect, "view/Layer_Depth_1/road_1/Stage0");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
+        var detail = (Page_StageDetail_Manager)lobby.GetPageManager(PageName.StageDetail);
+        if (detail.CheckPlayStory) Tap(PageName.StageDetail, "btn_ChangePlayStory"); // the player skips the stage's story
+        Assert.That(detail.CheckPlayStory, Is.False);
+        Tap(PageName.StageDetail, "view/Layer_Depth_2/bottom/btn_Start");
+        Assert.That(RunningGame.RunUntil(() => Object.FindObjectOfType<talnorio.Strategy.StrategyMain>() != null && !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 6000), "the stage starts");
+        try
+        {
+            var battle = JObject.Parse(talnorio.databox.Core.data["battle"].Value);
+            Assert.That((long)battle["stage_idx"], Is.EqualTo(11001));
+            Assert.That(battle.SelectToken("strategy.my_fleet[0].ship_info").Select(s => (long)s["uid"]),
+                Is.EqualTo(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u)), "the stage's fleet is the first fleet");
+        }
+        finally { RunningGame.RunUntil(() => false, 60); StrategyTests.Retreat(); }
     }
 }

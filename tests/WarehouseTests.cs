@@ -1,6 +1,9 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using talnorio.Mainlobby;
+using talnorio.Mainlobby.ItemStorage;
+using talnorio.Mainlobby.UserInfoPage;
 using talnorio.Mainlobby.Warehouse;
 using UniRx;
 using UnityEngine;
@@ -46,5 +49,76 @@ public class WarehouseTests
         Assert.That(shown(), Is.EqualTo(new[] { 1001L }), "grade R only");
         sort.ResetSelect();
         Tap(sort, "orderbyBtn");
+    }
+
+    [Test]
+    public void ReinforceSendsTheChosenItemsAndTheResultShowsTheServersAnswer()
+    {
+        var page = OpenWarehouse();
+        Tap(page.GetComponentInChildren<WarehouseDetailInfoMain>(), "reinforceBtn");
+        var growth = page.GetComponentInChildren<WarehouseGrowthShipInfoMain>();
+        Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "growth page open");
+        Tap(growth, "reinforceAutoBtn");
+        var view = growth.GetComponentInChildren<WarehouseGrowthInfoView>();
+        Assert.That(view.GetSelectedItemUids(), Is.EqualTo("101,i:3004,i:3004"), "both enhancement items chosen");
+        // The real server works the new level out from the used items; the stand-in answers the stored ship, raised here.
+        var ships = (JArray)RunningGame.Game.Data["ships"];
+        ships.First(s => (long)s["uid"] == 101)["level"] = 2;
+        arpeggio.net.Connector.instance.queryGameData(new JObject { { "ships", ships } }.ToString(), arpeggio.net.Connector.QueryCmd.Update).Subscribe();
+        Tap(growth, "reinforceOkBtn");
+        var result = page.GetComponentInChildren<ControllerGrowthResult>(true);
+        Assert.That(RunningGame.RunUntil(() => result.gameObject.activeInHierarchy, 300), "result screen open");
+        Assert.That(result.GetComponentsInChildren<UILabel>(true).Select(l => l.text), Does.Contain("LV.1").And.Contain("LV.2"), "old level and the level the server answered");
+        Assert.That(RunningGame.Game.Data["item_storage"]["enhancement"]["list"].First(i => (long)i["idx"] == 3004)["count"].Value<long>(), Is.EqualTo(0), "items used up");
+        Tap(result, "View/btn_Close");
+        Tap(page.GetComponentInChildren<WarehouseGrowth>(), "backBtn");
+    }
+
+    static Transform OpenFromMain(string button, PageName page)
+    {
+        Assert.That(RunningGame.ReachLobby(), "lobby reached");
+        var lobby = scene_mainlobby.Instance;
+        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
+        Tap(lobby.GetPageManager(PageName.Main), "view/Layer_Depth_1/" + button);
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == page, 300), page + " open");
+        return lobby.GetPageManager(page).transform.Find("view");
+    }
+
+    [Test]
+    public void ItemStorageListsTheMaterialsAndSellsOne()
+    {
+        var view = OpenFromMain("middle/btn_p_itemstorage", PageName.ItemStorage);
+        var stored = RunningGame.Game.Data;
+        long count = (long)stored["item_storage"]["material"]["list"][0]["count"], gold = (long)stored["finance"]["gold"];
+        var item = view.Find("middle/ItemStorageMaterialList/list/item1").GetComponent<ItemStorageItem>();
+        Assert.That(item.Idx, Is.EqualTo(110017L), "the stored material listed");
+        Tap(item.transform.parent, item.name);
+        Tap(view, "itemInfo/sellBtn");
+        Tap(view, "itemSell/plus1Btn");
+        Tap(view, "itemSell/saleBtn");
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data["item_storage"]["material"]["list"][0]["count"] == count - 1, 100), "one sold");
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(gold + 400), "paid its price");
+        Assert.That(RunningGame.RunUntil(() => !view.Find("itemSell").gameObject.activeSelf, 100), "sale panel closed");
+        Assert.That(view.Find("middle/ItemStorageMaterialList/list/item1").GetComponent<ItemStorageItem>().Count, Is.EqualTo(count - 1), "the list shows the new count");
+        Tap(view, "top/backBtn");
+    }
+
+    [Test]
+    public void UserPageShowsTheProfileAndTheShips()
+    {
+        var view = OpenFromMain("top/btn_p_userpage", PageName.UserPage);
+        var lobby = scene_mainlobby.Instance;
+        var account = RunningGame.Game.Data["account"];
+        System.Func<string, string> label = path => view.Find(path).GetComponent<UILabel>().text;
+        Assert.That(RunningGame.RunUntil(() => label("middle/infoView/nameLabel") == (string)account["nickname"], 100), "nickname");
+        Assert.That(label("middle/infoView/lv"), Is.EqualTo(account["level"].ToString()));
+        Assert.That(label("top/nameLabel"), Is.EqualTo("Mental model 1001"), "the main ship's name");
+        Tap(view, "bottom/changeBtn");
+        var ships = view.GetComponentInChildren<UserInfoListShip>();
+        Assert.That(ships.GetComponentsInChildren<WarehouseCharItem>().Select(i => i.Uid), Is.EquivalentTo(RunningGame.Game.Data["ships"].Select(s => (long)s["uid"])), "the player's ships to choose from");
+        Tap(view, "middle/selectView/backBtn");
+        Tap(view, "top/backBtn");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 }

@@ -1,6 +1,6 @@
 -- Master DB for the .NET build: the plainest schema that the SQL in 001_part/002_talnorio runs against,
 -- with a small invented row set (no real game content). Run with: sqlite3 arpeggio.db < master_db.sql
--- Ids: ships 1001-1003 (player) and 1901 (enemy/boss); crews 2001-2003; items 3001-3003; package 4001;
+-- Ids: ships 1001-1003 (player) and 1901 (enemy/boss); crews 2001-2003; items 3001-3004; package 4001;
 -- randombox 5001; shop 6001-6005; chapter 11000 with stages 11001-11003; strategy maps 101-103;
 -- skills (mentalmodel_skill) 1-4; currencies 1 gold, 2 diamond, 3 nanomaterial; reward types 1-5.
 PRAGMA foreign_keys = OFF;
@@ -601,6 +601,7 @@ CREATE TABLE "item_info" (
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3001, 'item_3001', 'item_desc_3001', 1, 3, 'ui_item_category_1', 'icon_item_3001', 'mail_item_3001', 100, 'CA', 0, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3002, 'item_3002', 'item_desc_3002', 2, 4, 'ui_item_category_2', 'icon_item_3002', 'mail_item_3002', 200, 'CA', 0, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3003, 'item_3003', 'item_desc_3003', 3, 5, 'ui_item_category_3', 'icon_item_3003', 'mail_item_3003', 300, 'CA', 4001, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3004, 'item_3004', 'item_desc_3004', 1, 3, 'ui_item_category_1', 'icon_item_3004', 'mail_item_3004', 100, 'CA', 0, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (110017, 'item_110017', 'item_desc_110017', 4, 6, 'ui_item_category_4', 'icon_item_110017', 'mail_item_110017', 400, '', 0, 0);
 
 CREATE TABLE "item_text" (
@@ -616,6 +617,8 @@ INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('it
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3002', 'Item 3002 description', 'Item 3002 description', 'Item 3002 description', 'Item 3002 description');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3003', 'Item 3003', 'Item 3003', 'Item 3003', 'Item 3003');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3003', 'Item 3003 description', 'Item 3003 description', 'Item 3003 description', 'Item 3003 description');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3004', 'Item 3004', 'Item 3004', 'Item 3004', 'Item 3004');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3004', 'Item 3004 description', 'Item 3004 description', 'Item 3004 description', 'Item 3004 description');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_110017', 'Item 110017', 'Item 110017', 'Item 110017', 'Item 110017');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_110017', 'Item 110017 description', 'Item 110017 description', 'Item 110017 description', 'Item 110017 description');
 
@@ -725,8 +728,8 @@ CREATE TABLE "mission_info" (
   "count" INTEGER,
   "mission_contents" TEXT
 );
-INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (1, '1', 'mission_img_1', 'mission_name_1', 'mission_goal_1', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '1', 0);
-INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (2, '1', 'mission_img_2', 'mission_name_2', 'mission_goal_2', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '2', 0);
+INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (1, 'main', 'mission_img_1', 'mission_name_1', 'mission_goal_1', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '1', 0);
+INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (2, 'daily', 'mission_img_2', 'mission_name_2', 'mission_goal_2', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '2', 0);
 
 CREATE TABLE "mission_text" (
   "code" TEXT,

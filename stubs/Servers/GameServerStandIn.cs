@@ -19,7 +19,7 @@ namespace StandIn.Servers
     {
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
-        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdComplete = 256, CmdReward = 1024;
+        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdReward = 1024;
 
         private readonly object sync = new object();
         private readonly HashSet<string> sids = new HashSet<string>();
@@ -295,6 +295,7 @@ namespace StandIn.Servers
             bool changed = false;
             if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
             if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); changed = true; }
+            if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
             JArray stageReward = null;
             if ((cmd & CmdReward) != 0 && query.SelectToken("battle.strategy.result") != null) { stageReward = EndStrategy((int)query.SelectToken("battle.strategy.result")); changed = true; }
@@ -303,6 +304,31 @@ namespace StandIn.Servers
                 res[p.Name] = data[p.Name] != null ? data[p.Name].DeepClone() : new JObject();
             if (stageReward != null && res.SelectToken("battle.strategy") is JObject) res["battle"]["strategy"]["result"] = stageReward;
             return res;
+        }
+
+        // Selling items (cmd Sell / item_storage): each item_storage section sent lists {slotIdx, subtractionCount}, a slot
+        // being the index in that section's list; the count is taken off (an emptied slot goes) and the item_info price paid in gold.
+        private void Sell(JObject query)
+        {
+            foreach (var section in (query["item_storage"] as JObject ?? new JObject()).Properties().Where(p => p.Value is JArray))
+            {
+                var list = (JArray)data["item_storage"][section.Name]["list"];
+                foreach (var order in section.Value)
+                {
+                    var slot = list[(int)order["slotIdx"]];
+                    long count = (long)order["subtractionCount"];
+                    slot["count"] = (long)slot["count"] - count;
+                    using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+                    using (var cmd = c.CreateCommand())
+                    {
+                        c.Open();
+                        cmd.CommandText = "SELECT price FROM item_info WHERE idx = $idx";
+                        cmd.Parameters.AddWithValue("$idx", (long)slot["idx"]);
+                        data["finance"]["gold"] = (long)data["finance"]["gold"] + count * Convert.ToInt64(cmd.ExecuteScalar() ?? 0L);
+                    }
+                }
+                foreach (var empty in list.Where(x => (long)x["count"] <= 0).ToList()) empty.Remove();
+            }
         }
 
         // Ship growth (character_development enhance/breakthrough): the source ships and items the request

@@ -455,6 +455,12 @@ namespace UniRx
             var trigger = gameObject.GetComponent<Triggers.ObservableDestroyTrigger>();
             if (trigger == null) trigger = gameObject.AddComponent<Triggers.ObservableDestroyTrigger>();
             trigger.AddDisposableOnDestroy(disposable);
+            // As UniRx does: an object never activated gets no OnDestroy, so its destruction is watched for each frame.
+            if (!trigger.IsActivated && !trigger.IsMonitoredActivate)
+            {
+                trigger.IsMonitoredActivate = true;
+                Observable.EveryUpdate().Where(_ => trigger.IsActivated || gameObject == null).Take(1).Subscribe(_ => { if (gameObject == null) trigger.ForceRaiseOnDestroy(); });
+            }
             return disposable;
         }
         public static T AddTo<T>(this T disposable, Component gameObjectComponent) where T : IDisposable
