@@ -37,12 +37,36 @@ public static partial class StartScene
                     node.AddComponent<ControllerPathMove>().motionPath = path;
                 }
         Child(world, "node_fx");
+        // The hit flash on a ship's Klein field is a particle prefab (an asset, as the pool that
+        // copies it outlives the scene).
+        battle.prefab_kleinfield = Resources.Load<GameObject>("prefab_kleinfield");
+        if (battle.prefab_kleinfield.GetComponent<ControllerChangeGlowColor>() == null)
+        {
+            battle.prefab_kleinfield.AddComponent<ParticleSystem>();
+            battle.prefab_kleinfield.AddComponent<ParticleAutoDestroy>();
+            battle.prefab_kleinfield.AddComponent<ControllerChangeGlowColor>();
+        }
         var cam = Child(world, "CameraFollowShip");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
         cam.AddComponent<Cinemachine.CinemachineBrain>();
         cam.AddComponent<CameraSmoothFollow>();
         Child(cam, "postfxProfile").AddComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>();
+
+        // The floating damage number: a label per kind (and the critical hit's particles).
+        var dmg = Resources.Load<GameObject>("prefab_ui_dmg");
+        battle.prefab_ui_dmg = dmg.GetComponent<ControllerDamageText>();
+        if (battle.prefab_ui_dmg == null)
+        {
+            battle.prefab_ui_dmg = dmg.AddComponent<ControllerDamageText>();
+            foreach (var kind in new[] { "normal", "healing", "def", "critical" })
+            {
+                var label = Child(dmg, kind);
+                Child(label, "singleLabel").AddComponent<UILabel>();
+                typeof(ControllerDamageText).GetField(kind, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(battle.prefab_ui_dmg, label);
+            }
+            Child(dmg, "critical/ef_critical_00/hit_00").AddComponent<ParticleSystem>();
+        }
 
         var ui = battle.uiRoot;
         ui.AddComponent<UIPanel>();

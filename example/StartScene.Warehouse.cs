@@ -33,7 +33,7 @@ static class WarehouseParts
     const string WarehouseUi = "Prefabs/scene_mainlobby/Page_Warehouse/ui/";
 
     // The component each GameObject field held in the scene ("Declaring class.field").
-    static readonly Dictionary<string, Type[]> Held = new Dictionary<string, Type[]>
+    internal static readonly Dictionary<string, Type[]> Held = new Dictionary<string, Type[]>
     {
         { "WarehouseMain.infoObj", new[] { typeof(WarehouseInfo) } },
         { "WarehouseMain.growthObj", new[] { typeof(WarehouseGrowth) } },
@@ -73,7 +73,7 @@ static class WarehouseParts
     };
 
     // Lists the scene held with a set number of rows (read by index); others get 16.
-    static readonly Dictionary<string, int> Rows = new Dictionary<string, int> { { "WarehouseDetailInfoSkill.itemList", 4 } };
+    internal static readonly Dictionary<string, int> Rows = new Dictionary<string, int> { { "WarehouseDetailInfoSkill.itemList", 4 } };
 
     // Every other GameObject a field names: a plain NGUI widget (button, sprite, bar) as the panels hold.
     static readonly Type[] Widget = { typeof(UISprite), typeof(UIButton), typeof(UIProgressBar), typeof(UIPanel), typeof(UIScrollView), typeof(UIGrid) };
@@ -205,7 +205,7 @@ static class WarehouseParts
     }
 
     /// <summary>A prefab asset as Resources.Load hands it out, with the components the prefab held.</summary>
-    static GameObject Prefab(string path, params Type[] types)
+    internal static GameObject Prefab(string path, params Type[] types)
     {
         var asset = Resources.Load<GameObject>(path);
         foreach (var t in types) if (asset.GetComponent(t) == null) asset.AddComponent(t);
@@ -213,7 +213,7 @@ static class WarehouseParts
         return asset;
     }
 
-    static GameObject Page<TPage, TView>(GameObject root, string name, List<scene_mainlobby.LobbyPageManager> pages, params PageName[] names)
+    internal static GameObject Page<TPage, TView>(GameObject root, string name, List<scene_mainlobby.LobbyPageManager> pages, params PageName[] names)
         where TPage : Page_Manager where TView : Component
     {
         var page = new GameObject(name);
@@ -228,8 +228,8 @@ static class WarehouseParts
         return view;
     }
 
-    static GameObject ListView<T>(GameObject parent) where T : Component { return ListView(parent, typeof(T)); }
-    static GameObject ListView(GameObject parent, Type t)
+    internal static GameObject ListView<T>(GameObject parent) where T : Component { return ListView(parent, typeof(T)); }
+    internal static GameObject ListView(GameObject parent, Type t)
     {
         var go = Node(parent, t.Name, t, typeof(UIPanel), typeof(UIScrollView));
         var grid = Node(go, "list", typeof(UIGrid));
@@ -252,7 +252,7 @@ static class WarehouseParts
         return view;
     }
 
-    static GameObject SortBox(GameObject parent, string name)
+    internal static GameObject SortBox(GameObject parent, string name)
     {
         var box = Node(parent, name);
         Node(Node(box, "btn_Type00", typeof(UIButton)), "Label_Typelist00", typeof(UILabel));
@@ -272,7 +272,7 @@ static class WarehouseParts
         }).ToList();
     }
 
-    static GameObject Node(GameObject parent, string name, params Type[] types)
+    internal static GameObject Node(GameObject parent, string name, params Type[] types)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
@@ -280,7 +280,7 @@ static class WarehouseParts
         return go;
     }
 
-    static T Comp<T>(GameObject parent, string name) where T : Component { return Node(parent, name, typeof(T)).GetComponent<T>(); }
+    internal static T Comp<T>(GameObject parent, string name) where T : Component { return Node(parent, name, typeof(T)).GetComponent<T>(); }
 
     static T Held1<T>(Component owner, string field) where T : Component
     {
@@ -290,7 +290,7 @@ static class WarehouseParts
         return go.GetComponent<T>() ?? (T)go.AddComponent(typeof(T));
     }
 
-    static void Set(object owner, string field, object value) { FieldOf(owner.GetType(), field).SetValue(owner, value); }
+    internal static void Set(object owner, string field, object value) { FieldOf(owner.GetType(), field).SetValue(owner, value); }
 
     static FieldInfo FieldOf(Type t, string name)
     {
@@ -307,7 +307,7 @@ static class WarehouseParts
     /// of them gets the components the scene held there (Held, else plain widgets), a component field
     /// a blank one, a list of components a row of blanks.
     /// </summary>
-    static void Fill(GameObject top)
+    internal static void Fill(GameObject top)
     {
         var done = new HashSet<Component>();
         for (int pass = 0; pass < 8; pass++)

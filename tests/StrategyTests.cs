@@ -1,7 +1,10 @@
 using System.Linq;
 using NUnit.Framework;
+using talnorio.Battle;
+using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using talnorio.Strategy;
+using UniRx;
 using UnityEngine;
 
 /// <summary>The strategy scene, started as the lobby starts a scenario stage.</summary>
@@ -39,8 +42,8 @@ public class StrategyTests
     {
         if (Main == null) return;
         Main.transform.Find("retreatBtn").SendMessage("OnClick");
-        Assert.That(RunningGame.RunUntil(() => talnorio.Global.UI.PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "retreat asks");
-        talnorio.Global.UI.PopupYesNo.Instance.OnClickYes();
+        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "retreat asks");
+        PopupYesNo.Instance.OnClickYes();
         Assert.That(RunningGame.RunUntil(() => Main == null, 3000) && RunningGame.ReachLobby(), "back in the lobby");
     }
 
@@ -88,5 +91,35 @@ public class StrategyTests
         Main.transform.Find("btn_turn").SendMessage("OnClick");
         Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 1, 3000), "the enemy turn ran and the player's turn is back");
         Assert.That(enemy.CurPosIdx(), Is.EqualTo(2), "the enemy sailed its route onto the fleet's node");
+    }
+
+    /// <summary>The attack on an enemy that closed in on the fleet, won in the battle scene, ends the stage: its result is asked of the server, which pays it, and the result's OK goes back to the lobby.</summary>
+    [Test]
+    public void AnAttackWonInBattleEndsTheStageWithItsResultAndRewardAndLeadsBackToTheLobby()
+    {
+        StartStage();
+        Main.OnSelectPosNode(Node(2).gameObject);
+        Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["my_fleet"][0]["pos_idx"] == 2, 1500), "the fleet sailed to node 2");
+        Main.transform.Find("btn_turn").SendMessage("OnClick");
+        Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 1, 3000), "the enemy closed in");
+        RunningGame.RunUntil(() => false, 30);
+        // The player picks the fleet, taps the enemy on its node and confirms the attack.
+        Main.OnSelectMyShip(Ships.MyShipList.Single());
+        Main.OnSelectPosNode(Node(2).gameObject);
+        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the attack asks");
+        PopupYesNo.Instance.OnClickYes();
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
+        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
+        Assert.That(RunningGame.RunUntil(() => RunningGame.Game.Data.SelectToken("battle.tactics.result.win") != null, 2000), "the battle result reached the server");
+        long gold = (long)RunningGame.Game.Data["finance"]["gold"];
+        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
+        scene_battle.Instance.OnClick_resultOk();
+        Assert.That(RunningGame.RunUntil(() => Main != null && Main.transform.Find("result").gameObject.activeSelf, 3000), "back on the map, the enemy sunk, the result shows");
+        Assert.That(Ships.EnemyShipList, Is.Empty);
+        Assert.That((int)RunningGame.Game.Data["chapter"]["cleared_stages"].Single(s => (long)s["stage_idx"] == 11001)["stage_earn_trophy"][0], Is.EqualTo(1), "the server entered the stage as cleared");
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(gold + 500), "and paid the stage's gold");
+        Main.transform.Find("result/okBtn").SendMessage("OnClick");
+        Assert.That(RunningGame.RunUntil(() => Main == null, 3000) && RunningGame.ReachLobby(), "back in the lobby");
+        Assert.That((int)RunningGame.Game.Data["battle"]["is_save"], Is.EqualTo(0), "the finished stage is not kept");
     }
 }

@@ -294,7 +294,7 @@ namespace StandIn.Servers
             var res = new JObject { { "ret_code", 0 } };
             bool changed = false;
             if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
-            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); changed = true; }
+            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); Research(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
             JArray stageReward = null;
@@ -348,6 +348,19 @@ namespace StandIn.Servers
             var target = ships.First(x => (long)x["uid"] == (long)order["target_ship_uid"]);
             data["character_development"] = new JObject { { "ship_uid", target["uid"] }, { "exp", target["exp"] }, { "level", target["level"] },
                 { "breakthrough", target["breakthrough"] }, { "great_success", 0 } };
+        }
+
+        // Skill research (ship_skill_research): the ship's skill named by research_target keeps the research tree nodes
+        // sent, and the answer lists them under that skill (the material the real server takes for them is not reckoned here).
+        private void Research(JObject query)
+        {
+            var order = query["ship_skill_research"] as JObject;
+            var ships = data["ships"] as JArray;
+            if (order == null || order["research_target"] == null || ships == null) return;
+            string skill = (string)order["research_target"];
+            var nodes = order["research_tree_indices"];
+            ships.First(x => (long)x["uid"] == (long)order["ship_uid"])[skill]["research_tree_indices"] = nodes.DeepClone();
+            data["ship_skill_research"] = new JObject { { skill, new JObject { { "research_tree_indices", nodes.DeepClone() } } } };
         }
 
         // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
