@@ -1,5 +1,5 @@
 // What scene_mainlobby and its prefabs held for the warehouse (with its ship/crew growth), item
-// storage, skill lab and user info pages: the page objects in the lobby's page list, the panels
+// storage and user info pages (the skill lab's own page is in StartScene.SkillLab.cs): the page objects in the lobby's page list, the panels
 // the page scripts are wired to, and the list-item prefabs they instantiate. Only the pieces the
 // game's own code reaches are put in; everything else is a blank placeholder (Placeholders.Fill).
 using System;
