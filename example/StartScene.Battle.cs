@@ -82,6 +82,10 @@ public static partial class StartScene
         Add<ControllerToggleAutoMode>(auto);
         Child(ui, "Layer_Depth_1/Top/TacticsTimer/View/Label_Time00").AddComponent<UILabel>();
         Add<ControllerTacticsTimer>(Child(ui, "Layer_Depth_1/Top/TacticsTimer"));
+        var stageInfo = Child(ui, "Layer_Depth_1/Top/StageInfo");
+        Child(stageInfo, "View/Label_info").AddComponent<UILabel>();
+        foreach (var label in new[] { "Label_Level", "Label_Name" }) Child(stageInfo, "View/PvP_Match/MatchInfo/" + label).AddComponent<UILabel>();
+        Add<ControllerStageInfo>(stageInfo);
         var win = Child(ui, "Layer_Depth_2/ResultWin");
         var view = Child(win, "View");
         view.AddComponent<Animation>();
@@ -90,6 +94,30 @@ public static partial class StartScene
         Child(view, "avatar/spr_exp_bg").AddComponent<UISlider>();
         Child(view, "TeamInfo/Label_reward/rewarditemlist00/rewarditemlist01");
         foreach (var button in new[] { "btn_Learnmore", "btn_Learnmore_Cancel" }) Child(view, button).AddComponent<UIButton>();
+        foreach (var label in new[] { "STAGE/Battle_victory01/Battle_Victory00", "STAGE/Battle_victory01/Battle_Victory01", "STAGE/TextMesh_victory/Label_Victory00", "STAGE/TextMesh_victory/Label_Victory01" })
+            Child(view, label).AddComponent<UILabel>().transform.parent.gameObject.AddComponent<UILabel>();
+        Child(view, "Tex_Char00/Tex_Char01").AddComponent<UITexture>().transform.parent.gameObject.AddComponent<UITexture>();
+        for (int i = 0; i < 4; i++)
+        {
+            var item = Child(view, "TeamInfo/Label_reward/rewarditemlist00/rewarditemlist01/rewarditem0" + i);
+            item.AddComponent<UISprite>();
+            item.AddComponent<UIButton>();
+            Child(item, "Spr_rewarditemBG").AddComponent<UISprite>();
+            Child(item, "Label_rewarditem").AddComponent<UILabel>();
+        }
+        // A fleet slot per ship: its character card, level, stars and exp bar.
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = Child(view, "TeamInfo/Spr_team00/Char0" + i);
+            var card = Child(slot, "Tex_Char0" + i + "/charItem");
+            foreach (var label in new[] { "Panel/Label_name", "info/Label_Level", "info/Label_reinforce" }) Child(card, label).AddComponent<UILabel>();
+            for (int star = 0; star < 6; star++) Child(card, "info/Spr_star/Spr_star0" + star).SetActive(false);
+            Child(card, "Tex_Char").AddComponent<UITexture>();
+            Add<talnorio.Mainlobby.Warehouse.WarehouseCharItem>(card);
+            Child(slot, "EXP").AddComponent<UISlider>();
+            foreach (var label in new[] { "EXP/Label_EXP/Label_EXP001", "EXP/Label_EXP/Label_mvpEXP001" }) Child(slot, label).AddComponent<UILabel>();
+            Child(slot, "Spr_MVP0" + i);
+        }
         Add<ControllerResultWin>(win);
         var lose = Child(ui, "Layer_Depth_2/ResultLose");
         Child(lose, "View/Label_reward01").AddComponent<UILocalize>();
@@ -122,6 +150,9 @@ public static partial class StartScene
         ship.tag = "TacticsShip";
         Child(ship, "Node_Turrets/cannon").AddComponent<NodeCannon>().prefabFlyFX = Projectile<ControllerProjectileCannon>("prefab_cannon_fly");
         Child(ship, "Node_Turrets/autocannon").AddComponent<NodeAutocannon>().prefabFlyFX = Projectile<ControllerProjectileAutocannon>("prefab_autocannon_fly");
+        var laser = Projectile<ControllerProjectileLaser>("prefab_laser");
+        if (laser.GetComponentInChildren<LineRenderer>() == null) Child(laser, "beam").AddComponent<LineRenderer>();
+        Child(ship, "Node_Turrets/laser").AddComponent<NodeLaser>().prefabLaser = laser;
         var controller = ship.AddComponent<ControllerShip>();
         controller.prefab_destroyEff = Resources.Load<GameObject>("prefab_destroyEff");
         controller.prefab_bossDieEff = Resources.Load<GameObject>("prefab_bossDieEff");

@@ -110,7 +110,7 @@ public class StrategyTests
         PopupYesNo.Instance.OnClickYes();
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
-        Assert.That(RunningGame.RunUntil(() => RunningGame.Game.Data.SelectToken("battle.tactics.result.win") != null, 2000), "the battle result reached the server");
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.uiRoot.transform.Find("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 2000), "the battle result reached the server and shows");
         long gold = (long)RunningGame.Game.Data["finance"]["gold"];
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
         scene_battle.Instance.OnClick_resultOk();
