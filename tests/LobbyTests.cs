@@ -115,6 +115,34 @@ public class LobbyTests
     }
 
     [Test]
+    public void ClaimingAMissionRewardAsksTheServerAndTheLobbyTakesItsAnswer()
+    {
+        var lobby = Lobby();
+        Tap(PageName.Main, "view/Layer_Depth_1/middle/btn_p_mission");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MissionSelect, 300), "missions page open");
+        var claim = Find(PageName.MissionSelect, "view/Layer_Depth_1/Middle/obj_p_missionlist").GetComponentsInChildren<MissionManager>()
+            .First(r => r.transform.Find("labelMissionName").GetComponent<UILabel>().text == "Mission 1").transform.Find("btnReward").gameObject;
+        Assert.That(claim.activeSelf, "the claimable mission shows its claim button");
+        var asked = lobby.server_missions;
+        int answers = 0;
+        RunningGame.RunUntil(() => false, 32);
+        using (MessageBroker.Default.Receive<MsgServerDataChange>().Where(m => m.key == EServerDataKey.mission).Subscribe(_ => answers++))
+        {
+            claim.SendMessage("OnClick");
+            Assert.That(RunningGame.RunUntil(() => lobby.server_missions != asked, 300), "the lobby took the server's answer");
+            RunningGame.RunUntil(() => false, 30);
+        }
+        Assert.That(answers, Is.EqualTo(1), "one claim for one tap");
+        var data = RunningGame.Game.Data;
+        Assert.That(JToken.DeepEquals(JObject.Parse(talnorio.databox.Core.data["finance"].Value), data["finance"]), "the currencies are the server's");
+        Assert.That(lobby.server_missions.list.Select(m => (long)m.state), Is.EqualTo(data.SelectToken("mission.list").Select(m => (long)m["state"])), "the missions are the server's");
+        var rows = Find(PageName.MissionSelect, "view/Layer_Depth_1/Middle/obj_p_missionlist").GetComponentsInChildren<MissionManager>();
+        Assert.That(rows.Length, Is.EqualTo(2), "the list is laid out again from the answer");
+        Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_back");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
     public void StageSelectStageDetailAndItsGoBattleStartTheStageWithTheFirstFleet()
     {
         var lobby = Lobby();

@@ -18,6 +18,20 @@ public class EventDelegate
     public bool oneShot = false;
 
     public EventDelegate() { }
+
+    /// <summary>A delegate list as Instantiate copies it (Unity serialises it): a list of its own with the
+    /// target-and-method delegates, the target pointed into the copy; callbacks added by code are not kept.</summary>
+    internal static List<EventDelegate> Copy(List<EventDelegate> list, Dictionary<UnityEngine.Object, UnityEngine.Object> map)
+    {
+        var copy = new List<EventDelegate>();
+        foreach (var d in list)
+        {
+            if (d == null || d.mRawDelegate || d.mTarget == null) continue;
+            UnityEngine.Object mapped;
+            copy.Add(new EventDelegate(map.TryGetValue(d.mTarget, out mapped) ? (MonoBehaviour)mapped : d.mTarget, d.mMethodName) { oneShot = d.oneShot });
+        }
+        return copy;
+    }
     public EventDelegate(Callback call) { Set(call); }
     public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
 

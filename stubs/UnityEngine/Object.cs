@@ -145,6 +145,7 @@ namespace UnityEngine
                     var o = v as Object;
                     Object mapped;
                     if (o != null && map.TryGetValue(o, out mapped)) v = mapped;
+                    if (v is List<EventDelegate>) v = EventDelegate.Copy((List<EventDelegate>)v, map);
                     var list = v as System.Collections.IList;
                     if (list != null && t.Assembly != typeof(Component).Assembly && typeof(Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : typeof(void)))
                     {
