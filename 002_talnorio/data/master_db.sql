@@ -105,7 +105,7 @@ INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (6, 'battle_reward_mail_text', 0, '', 'ui_mail_battle_text');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (7, 'chat_text_limit', 60, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (8, 'day_reset_time', 5, '', '');
-INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (9, 'week_reset_time', 5, '', '');
+INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (9, 'week_reset_time', 5, '', 'mon');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (10, 'fleet_expand_cost', 100, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (11, 'dock_expand_cost', 100, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (12, 'minigame2_durability', 3, '', '');
@@ -910,6 +910,8 @@ CREATE TABLE "raid_boss_info" (
   "weak_point_text" TEXT
 );
 INSERT INTO "raid_boss_info" ("idx", "name", "durability", "torpedo_playtime", "cannon_speed", "luck", "accuracy", "avoid", "tacticsmap_idx", "raid_phase", "time_limit", "boss_model", "boss_start", "boss_sugra", "weak_point_text", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo") VALUES (1901, 'raid_boss_1901', 100000, 1000, 1000, 10, 100, 10, 1, 1, 300, 'raid_boss_model_1', 'raid_boss_start_1', 'raid_boss_sugra_1', 'raid_weak_1901', 50, 50, 50, 50, 50);
+INSERT INTO "raid_boss_info" ("idx", "name", "durability", "torpedo_playtime", "cannon_speed", "luck", "accuracy", "avoid", "tacticsmap_idx", "raid_phase", "time_limit", "boss_model", "boss_start", "boss_sugra", "weak_point_text", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo") VALUES (1902, 'raid_boss_1902', 200000, 1000, 1000, 10, 100, 10, 1, 2, 300, 'raid_boss_model_1', 'raid_boss_start_1', 'raid_boss_sugra_1', 'raid_weak_1902', 50, 50, 50, 50, 50);
+INSERT INTO "raid_boss_info" ("idx", "name", "durability", "torpedo_playtime", "cannon_speed", "luck", "accuracy", "avoid", "tacticsmap_idx", "raid_phase", "time_limit", "boss_model", "boss_start", "boss_sugra", "weak_point_text", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo") VALUES (1903, 'raid_boss_1903', 300000, 1000, 1000, 10, 100, 10, 1, 3, 300, 'raid_boss_model_1', 'raid_boss_start_1', 'raid_boss_sugra_1', 'raid_weak_1903', 50, 50, 50, 50, 50);
 
 CREATE TABLE "raid_boss_pattern" (
   "idx" INTEGER,
@@ -935,6 +937,10 @@ CREATE TABLE "raid_boss_text" (
 );
 INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_boss_1901', 'Raid boss', 'Raid boss', 'Raid boss', 'Raid boss');
 INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_weak_1901', 'Weak point: stern', 'Weak point: stern', 'Weak point: stern', 'Weak point: stern');
+INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_boss_1902', 'Raid boss phase 2', 'Raid boss phase 2', 'Raid boss phase 2', 'Raid boss phase 2');
+INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_weak_1902', 'Weak point: core', 'Weak point: core', 'Weak point: core', 'Weak point: core');
+INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_boss_1903', 'Raid boss phase 3', 'Raid boss phase 3', 'Raid boss phase 3', 'Raid boss phase 3');
+INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_weak_1903', 'Weak point: core', 'Weak point: core', 'Weak point: core', 'Weak point: core');
 
 CREATE TABLE "raid_event_scene_info" (
   "prefab_name" TEXT,

@@ -1504,6 +1504,7 @@ namespace talnorio.Mainlobby
 			}
 			// The event coroutine uses the nowPhase from the most recent ShowRaidInfo.
 			this.StartCoroutine(PlayRaidEvent());
+			scene_mainlobby.Instance.packetManager.Challenge_Request_Serverdata(EServerDataChallengeKey.raid, null, Connector.QueryCmd.Get);
 		}
 	}
 }
