@@ -343,6 +343,8 @@ CREATE TABLE "dormitoryslot_info" (
 INSERT INTO "dormitoryslot_info" ("idx", "dia") VALUES (1, 10);
 INSERT INTO "dormitoryslot_info" ("idx", "dia") VALUES (2, 20);
 INSERT INTO "dormitoryslot_info" ("idx", "dia") VALUES (3, 30);
+INSERT INTO "dormitoryslot_info" ("idx", "dia") VALUES (4, 40);
+INSERT INTO "dormitoryslot_info" ("idx", "dia") VALUES (5, 50);
 
 CREATE TABLE "event_text" (
   "code" TEXT,
