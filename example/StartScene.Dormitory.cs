@@ -2,7 +2,7 @@
 // under obj_p_view named as the popup gathers them (in its enums' order), the five card anchors, the three
 // buff food widgets and the card template the popup copies into the anchors; and the scene's resource
 // linker the cards take their backgrounds from. The base page's dormitory button opens it after the
-// server refreshed the dormitory's exp; the kitchen and ship list it leads to are not put in.
+// server refreshed the dormitory's exp; the ship list it leads to is not put in (the kitchen is, in StartScene.Kitchen.cs).
 using System.Linq;
 using talnorio.Global.Util;
 using talnorio.Mainlobby;
