@@ -7,26 +7,16 @@ using UnityEngine;
 /// <summary>The main event popup, opened from the main page, showing the player's attendance from the stand-in server.</summary>
 public class AttendanceTests
 {
-    static void Tap(Transform button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.gameObject.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     [Test]
     public void AttendanceTabShowsTheServersAttendance()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
+        var lobby = RunningGame.MainPage();
         var main = lobby.GetPageManager(PageName.Main).transform;
         var popup = main.Find("view/Layer_Depth_10/Popup_Main_Event/view");
-        Tap(main.Find("view/Layer_Depth_1/middle/btn_p_event"));
+        RunningGame.Tap(main.Find("view/Layer_Depth_1/middle/btn_p_event"));
         Assert.That(RunningGame.RunUntil(() => popup.gameObject.activeSelf, 300), "event popup open");
 
-        Tap(popup.Find("EventFrame/btn_p_attendance"));
+        RunningGame.Tap(popup.Find("EventFrame/btn_p_attendance"));
         var view = popup.Find("View_Attendance/obj_p_view");
         Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "attendance view open");
         long total = (long)RunningGame.Game.Data["event"]["attendance"]["total"];
@@ -34,7 +24,7 @@ public class AttendanceTests
         Assert.That(Enumerable.Range(1, 21).Count(d => view.Find("day_p_" + d).gameObject.activeSelf), Is.EqualTo(System.Math.Min(total, 21)), "a mark a day attended");
         Assert.That(popup.Find("EventFrame/obj_p_attendance_on").gameObject.activeSelf, "attendance tab selected");
 
-        Tap(popup.Find("EventFrame/btn_p_cancel"));
+        RunningGame.Tap(popup.Find("EventFrame/btn_p_cancel"));
         Assert.That(popup.gameObject.activeSelf || view.gameObject.activeSelf, Is.False, "popup closed");
         Assert.That(lobby.NowPage, Is.EqualTo(PageName.Main));
     }

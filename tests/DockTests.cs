@@ -7,21 +7,11 @@ using UnityEngine;
 /// <summary>The ship building page, opened from the main page, showing the docks the stand-in server holds.</summary>
 public class DockTests
 {
-    static void Tap(GameObject button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     [Test]
     public void DockPageShowsTheServersDocks()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
-        Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_build").gameObject);
+        var lobby = RunningGame.MainPage();
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_build").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.ShipBuilding, 300), "ship building open");
 
         var page = lobby.GetPageManager(PageName.ShipBuilding);
@@ -34,7 +24,7 @@ public class DockTests
         Assert.That(shown.Length, Is.EqualTo(10));
         Assert.That(shown.Select(d => d.transform.Find("label_dp_dockindex").GetComponent<UILabel>().text), Is.EqualTo(Enumerable.Range(1, 10).Select(i => i.ToString())), "the docks numbered");
 
-        Tap(layer.Find("btn_p_back").gameObject);
+        RunningGame.Tap(layer.Find("btn_p_back").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 }

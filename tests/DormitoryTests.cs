@@ -7,29 +7,19 @@ using UnityEngine;
 /// <summary>The base's dormitory popup showing the server's slots: who rests where, at what level, and what a locked slot costs.</summary>
 public class DormitoryTests
 {
-    static void Tap(Transform button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.gameObject.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     [Test]
     public void DormitoryShowsTheServersSlots()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
+        var lobby = RunningGame.MainPage();
         float since = Time.time; // the main page's buttons take one tap a second between them
         RunningGame.RunUntil(() => Time.time > since + 1.1f, 1000);
-        Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_base"));
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_base"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Base, 300), "base open");
 
         var layer = lobby.GetPageManager(PageName.Base).transform.Find("view/Layer_Depth_1");
         var data = RunningGame.Game.Data["base"]["dormitory"];
         Assert.That(layer.Find("obj_p_dormitory_on").gameObject.activeSelf, Is.EqualTo((long)data["level"] > 0), "dormitory built");
-        Tap(layer.Find("btn_p_dormitory"));
+        RunningGame.Tap(layer.Find("btn_p_dormitory"));
         var view = GameObject.Find("Popup_Dormitory").transform.Find("obj_p_view");
         Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "dormitory open");
 
@@ -50,9 +40,9 @@ public class DormitoryTests
                 Assert.That(card.Find("label_u_opendia").GetComponent<UILabel>().text, Is.EqualTo(((i + 1) * 10).ToString()), "slot " + i + " price (dormitoryslot_info)");
         }
 
-        Tap(view.Find("btn_p_back"));
+        RunningGame.Tap(view.Find("btn_p_back"));
         Assert.That(view.gameObject.activeSelf, Is.False, "dormitory closed");
-        Tap(layer.Find("btn_p_back"));
+        RunningGame.Tap(layer.Find("btn_p_back"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 }

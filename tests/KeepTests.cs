@@ -7,26 +7,16 @@ using UnityEngine;
 /// <summary>The main event popup's keep (stay-online reward) tab, showing the player's keep data from the stand-in server.</summary>
 public class KeepTests
 {
-    static void Tap(Transform button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.gameObject.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     [Test]
     public void KeepTabShowsTheServersKeepData()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
+        var lobby = RunningGame.MainPage();
         var main = lobby.GetPageManager(PageName.Main).transform;
         var popup = main.Find("view/Layer_Depth_10/Popup_Main_Event/view");
-        Tap(main.Find("view/Layer_Depth_1/middle/btn_p_event"));
+        RunningGame.Tap(main.Find("view/Layer_Depth_1/middle/btn_p_event"));
         Assert.That(RunningGame.RunUntil(() => popup.gameObject.activeSelf, 300), "event popup open");
 
-        Tap(popup.Find("EventFrame/btn_p_keep"));
+        RunningGame.Tap(popup.Find("EventFrame/btn_p_keep"));
         var view = popup.Find("View_Keep/obj_p_view");
         var bubble = view.Find("label_p_bubble").GetComponent<UILabel>();
         Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf && bubble.text != "", 300), "keep view open and filled");
@@ -48,7 +38,7 @@ public class KeepTests
         Assert.That(Enumerable.Range(0, 4).Any(i => view.Find("slot_" + i + "/sprReady").gameObject.activeSelf), Is.False, "no slot claimable");
         Assert.That(bubble.text, Is.EqualTo(states.Count(s => s > 0) == 4 ? "All rewards received" : "Stay logged in for rewards"));
 
-        Tap(popup.Find("EventFrame/btn_p_cancel"));
+        RunningGame.Tap(popup.Find("EventFrame/btn_p_cancel"));
         Assert.That(popup.gameObject.activeSelf || view.gameObject.activeSelf, Is.False, "popup closed");
         Assert.That(lobby.NowPage, Is.EqualTo(PageName.Main));
     }

@@ -6,30 +6,20 @@ using UnityEngine;
 /// <summary>The kitchen popup, reached from the base's dormitory, showing the server's kitchen.</summary>
 public class KitchenTests
 {
-    static void Tap(Transform button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.gameObject.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     [Test]
     public void KitchenShowsTheServersKitchen()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
+        var lobby = RunningGame.MainPage();
         float since = Time.time; // the main page's buttons take one tap a second between them
         RunningGame.RunUntil(() => Time.time > since + 1.1f, 1000);
-        Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_base"));
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_base"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Base, 300), "base open");
 
         var layer = lobby.GetPageManager(PageName.Base).transform.Find("view/Layer_Depth_1");
-        Tap(layer.Find("btn_p_dormitory"));
+        RunningGame.Tap(layer.Find("btn_p_dormitory"));
         var dormitory = GameObject.Find("Popup_Dormitory").transform.Find("obj_p_view");
         Assert.That(RunningGame.RunUntil(() => dormitory.gameObject.activeSelf, 300), "dormitory open");
-        Tap(dormitory.Find("btn_p_kitchen"));
+        RunningGame.Tap(dormitory.Find("btn_p_kitchen"));
         var view = GameObject.Find("Popup_Kitchen").transform.Find("obj_p_view");
         Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "kitchen open");
 
@@ -38,10 +28,10 @@ public class KitchenTests
         Assert.That(view.Find("label_p_food_insertmax").GetComponent<UILabel>().text, Is.EqualTo(((long)kitchen["level"] * 10).ToString()), "food_max of the level (foodstorage_info)");
         Assert.That(view.Find("btn_p_levelup").gameObject.activeSelf, Is.True, "level-up offered below the top level");
 
-        Tap(view.Find("btn_p_cancel"));
+        RunningGame.Tap(view.Find("btn_p_cancel"));
         Assert.That(RunningGame.RunUntil(() => !view.gameObject.activeSelf, 300), "kitchen closed");
-        Tap(dormitory.Find("btn_p_back"));
-        Tap(layer.Find("btn_p_back"));
+        RunningGame.Tap(dormitory.Find("btn_p_back"));
+        RunningGame.Tap(layer.Find("btn_p_back"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 }

@@ -7,23 +7,13 @@ using UnityEngine;
 /// <summary>The PvP page, reached main page → challenge → PvP as the player taps, against the stand-in server.</summary>
 public class PvpTests
 {
-    static void Tap(GameObject button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     [Test]
     public void PvpPageShowsThePlayersLeagueData()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
-        Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);
+        var lobby = RunningGame.MainPage();
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "challenge page open");
-        Tap(lobby.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/btn_p_pvp").gameObject);
+        RunningGame.Tap(lobby.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/btn_p_pvp").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattlePVP, 300), "PvP page open");
 
         var page = lobby.GetPageManager(PageName.BattlePVP).transform.Find("view/Layer_Depth_1");
@@ -39,17 +29,17 @@ public class PvpTests
         Assert.That(label("label_p_fleetpower"), Is.EqualTo(fleet.Sum(u => lobby.lobbyAblityManager.GetShipPower(u)).ToString("#,##0")));
 
         // The start button asks the server for the opponent list and shows it, a row an opponent.
-        Tap(page.Find("btn_p_pvpstart").gameObject);
+        RunningGame.Tap(page.Find("btn_p_pvpstart").gameObject);
         var matching = Object.FindObjectOfType<Popup_PVPMatchingListManager>().transform;
         Assert.That(RunningGame.RunUntil(() => matching.Find("obj_p_view").gameObject.activeSelf, 300), "the opponent list opened");
         var rows = matching.GetComponentsInChildren<MatchingItemManager>().Where(r => r.transform.parent.name != "templates").ToArray();
         Assert.That(rows.Length, Is.EqualTo(RunningGame.Game.Data["challenge"]["pvp_opponent_list"]["list"].Count()));
         var labels = rows[0].GetComponentsInChildren<UILabel>(true).Select(l => l.text).ToArray();
         Assert.That(labels, Does.Contain("Rival").And.Contain("2,550"), "the opponent's name and the sum of its fleet's power");
-        Tap(matching.Find("btn_p_cancel").gameObject);
+        RunningGame.Tap(matching.Find("btn_p_cancel").gameObject);
         Assert.That(matching.Find("obj_p_view").gameObject.activeSelf, Is.False, "the list closed");
 
-        Tap(page.Find("btn_p_back").gameObject);
+        RunningGame.Tap(page.Find("btn_p_back").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "back to the challenge page");
         MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");

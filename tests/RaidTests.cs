@@ -7,23 +7,13 @@ using UnityEngine;
 /// <summary>The raid page, reached main page → challenge → raid as the player taps, against the stand-in server.</summary>
 public class RaidTests
 {
-    static void Tap(GameObject button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     [Test]
     public void RaidPageShowsTheRaidsPhaseAndDamage()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
-        Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);
+        var lobby = RunningGame.MainPage();
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "challenge page open");
-        Tap(lobby.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/btn_p_raid").gameObject);
+        RunningGame.Tap(lobby.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/btn_p_raid").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleRaid, 300), "raid page open");
 
         var page = lobby.GetPageManager(PageName.BattleRaid).transform.Find("view/Layer_Depth_1");
@@ -41,7 +31,7 @@ public class RaidTests
         // The raid fleet is formation navy[fleet_idx] (ships 101-103), its power the sum of theirs.
         Assert.That(label("label_p_defleetpower"), Is.EqualTo(new long[] { 101, 102, 103 }.Sum(lobby.lobbyAblityManager.GetShipPower).ToString("#,##0")));
 
-        Tap(page.Find("btn_p_back").gameObject);
+        RunningGame.Tap(page.Find("btn_p_back").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "back to the challenge page");
         MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");

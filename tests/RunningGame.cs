@@ -58,6 +58,27 @@ public class RunningGame
             && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, maxFrames);
     }
 
+    /// <summary>Reaches the lobby and shows its main page.</summary>
+    public static talnorio.Mainlobby.scene_mainlobby MainPage()
+    {
+        Assert.That(ReachLobby(), "lobby reached");
+        var lobby = talnorio.Mainlobby.scene_mainlobby.Instance;
+        if (lobby.NowPage != talnorio.Mainlobby.PageName.Main)
+            UniRx.MessageBroker.Default.Publish(new talnorio.Mainlobby.MsgMainLobbyChangePage { ChangeToPage = talnorio.Mainlobby.PageName.Main });
+        Assert.That(RunUntil(() => lobby.NowPage == talnorio.Mainlobby.PageName.Main, 300), "main page");
+        return lobby;
+    }
+
+    /// <summary>The player's tap on a button (the lobby's buttons let one tap a second through).</summary>
+    public static void Tap(Component button) { Tap(button.gameObject); }
+
+    public static void Tap(GameObject button)
+    {
+        RunUntil(() => false, 10);
+        button.SendMessage("OnClick");
+        RunUntil(() => false, 2);
+    }
+
     [OneTimeTearDown]
     public void Stop()
     {

@@ -9,13 +9,6 @@ using UnityEngine;
 /// <summary>The skill lab, opened from the main page and driven through its own buttons against the stand-in server.</summary>
 public class SkillLabTests
 {
-    static void Tap(GameObject button)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        button.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
-
     static int[] Stored(long shipUid)
     {
         var ship = RunningGame.Game.Data["ships"].First(s => (long)s["uid"] == shipUid);
@@ -25,18 +18,15 @@ public class SkillLabTests
     [Test]
     public void ResearchTreeShowsTheStoredResearchAndStartsTheChosenOne()
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
-        Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_lab").gameObject);
+        var lobby = RunningGame.MainPage();
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_lab").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SkillLab, 300), "skill lab open");
         var middle = lobby.GetPageManager(PageName.SkillLab).GetComponentInChildren<SkillMiddle>();
 
         // Ship 103 has broken through twice and researched node 1 of its first skill (player seed).
-        Tap(middle.GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == 103).gameObject);
-        Tap(middle.GetComponentsInChildren<SkillCurIconInfo>().Single(i => i.Idx == 0).gameObject);
-        Tap(middle.transform.Find("selectView/selectBtn").gameObject);
+        RunningGame.Tap(middle.GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == 103).gameObject);
+        RunningGame.Tap(middle.GetComponentsInChildren<SkillCurIconInfo>().Single(i => i.Idx == 0).gameObject);
+        RunningGame.Tap(middle.transform.Find("selectView/selectBtn").gameObject);
         var tree = middle.GetComponentInChildren<SkillResarchStateInfo>().BtnList.Select(b => b.GetComponent<SkillResarchIconInfo>()).ToArray();
         System.Func<int[]> active = () => tree.Where(t => t.Type == IconType.Active).Select(t => t.Idx + 1).ToArray();
         Assert.That(active(), Is.EqualTo(Stored(103)).And.EqualTo(new[] { 1 }), "the stored research is active");
@@ -47,18 +37,18 @@ public class SkillLabTests
         var frame = middle.transform.Find("skillStateFrame");
         System.Func<string, string> label = name => frame.GetComponentsInChildren<UILabel>(true).Single(l => l.name == name).text;
         long material = RunningGame.Game.Data["item_storage"]["material"]["list"].Where(i => (long)i["idx"] == 110017).Sum(i => (long)i["count"]);
-        Tap(tree[10].gameObject); // under node 5, not researched: refused
+        RunningGame.Tap(tree[10].gameObject); // under node 5, not researched: refused
         Assert.That(tree[10].Type, Is.EqualTo(IconType.None), "a node whose parent is not researched can't be chosen");
-        Tap(tree[3].gameObject); // under node 1
+        RunningGame.Tap(tree[3].gameObject); // under node 1
         Assert.That(tree[3].Type, Is.EqualTo(IconType.Choise));
         Assert.That(label("costLabel"), Is.EqualTo("1"), "its research_material_count");
-        Tap(frame.Find("cOkBtn").gameObject);
+        RunningGame.Tap(frame.Find("cOkBtn").gameObject);
         Assert.That(RunningGame.RunUntil(() => Stored(103).SequenceEqual(new[] { 1, 4 }), 300), "the chosen research reached the server");
         Assert.That(RunningGame.RunUntil(() => active().SequenceEqual(new[] { 1, 4 }), 100), "the tree shows the server's answer");
         Assert.That(label("materialCtnLabel"), Is.EqualTo(material.ToString()), "the material count the server answered");
         Assert.That(middle.GetComponentsInChildren<SkillCurIconInfo>().Single(i => i.Idx == 0).GetComponentsInChildren<UILabel>(true).Single(l => l.name == "baeakCntLabel").text, Is.EqualTo("2"), "two researches on the skill");
 
-        Tap(middle.transform.Find("top/backBtn").gameObject);
+        RunningGame.Tap(middle.transform.Find("top/backBtn").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 }

@@ -76,10 +76,7 @@ public class WarehouseTests
 
     static Transform OpenFromMain(string button, PageName page)
     {
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "main page");
+        var lobby = RunningGame.MainPage();
         Tap(lobby.GetPageManager(PageName.Main), "view/Layer_Depth_1/" + button);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == page, 300), page + " open");
         return lobby.GetPageManager(page).transform.Find("view");
