@@ -10,13 +10,7 @@ public class DormitoryTests
     [Test]
     public void DormitoryShowsTheServersSlots()
     {
-        var lobby = RunningGame.MainPage();
-        float since = Time.time; // the main page's buttons take one tap a second between them
-        RunningGame.RunUntil(() => Time.time > since + 1.1f, 1000);
-        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_base"));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Base, 300), "base open");
-
-        var layer = lobby.GetPageManager(PageName.Base).transform.Find("view/Layer_Depth_1");
+        var layer = BaseTests.OpenBase();
         var data = RunningGame.Game.Data["base"]["dormitory"];
         Assert.That(layer.Find("obj_p_dormitory_on").gameObject.activeSelf, Is.EqualTo((long)data["level"] > 0), "dormitory built");
         RunningGame.Tap(layer.Find("btn_p_dormitory"));
@@ -43,6 +37,6 @@ public class DormitoryTests
         RunningGame.Tap(view.Find("btn_p_back"));
         Assert.That(view.gameObject.activeSelf, Is.False, "dormitory closed");
         RunningGame.Tap(layer.Find("btn_p_back"));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
     }
 }

@@ -9,13 +9,7 @@ public class KitchenTests
     [Test]
     public void KitchenShowsTheServersKitchen()
     {
-        var lobby = RunningGame.MainPage();
-        float since = Time.time; // the main page's buttons take one tap a second between them
-        RunningGame.RunUntil(() => Time.time > since + 1.1f, 1000);
-        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_base"));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Base, 300), "base open");
-
-        var layer = lobby.GetPageManager(PageName.Base).transform.Find("view/Layer_Depth_1");
+        var layer = BaseTests.OpenBase();
         RunningGame.Tap(layer.Find("btn_p_dormitory"));
         var dormitory = GameObject.Find("Popup_Dormitory").transform.Find("obj_p_view");
         Assert.That(RunningGame.RunUntil(() => dormitory.gameObject.activeSelf, 300), "dormitory open");
@@ -32,6 +26,6 @@ public class KitchenTests
         Assert.That(RunningGame.RunUntil(() => !view.gameObject.activeSelf, 300), "kitchen closed");
         RunningGame.Tap(dormitory.Find("btn_p_back"));
         RunningGame.Tap(layer.Find("btn_p_back"));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
     }
 }
