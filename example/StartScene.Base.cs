@@ -1,6 +1,8 @@
 // What scene_mainlobby held for the base's lounge: the lounge popup under the UI root, its widgets
 // under obj_p_view named as the popup gathers them (in its enums' order). The base page's lounge
 // button opens it after the server's lounge data came back; the mini-game pages it leads to are not put in.
+// Beside it the base page's level-up popups, laid out the same way: the station's (the page's level-up
+// button) and the excavators' (each excavator's open and level-up buttons).
 using talnorio.Mainlobby;
 using UnityEngine;
 
@@ -10,7 +12,7 @@ public static partial class StartScene
 
     static bool HoldBase()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneBuilt += (scene, root) => { if (scene.name == "scene_mainlobby") AddLounge(root); };
+        UnityEngine.SceneManagement.SceneManager.sceneBuilt += (scene, root) => { if (scene.name == "scene_mainlobby") { AddLounge(root); AddBaseLevelups(root); } };
         return true;
     }
 
@@ -22,6 +24,25 @@ public static partial class StartScene
         var view = Child(popup, "obj_p_view");
         Widgets(view, typeof(Popup_Lounge), "eUIBtn", "eUILabel");
         Put<Popup_Lounge>(popup);
+        view.SetActive(false);
+    }
+
+    static void AddBaseLevelups(GameObject root)
+    {
+        var ui = Child(root, "UI Root");
+        if (ui.transform.Find("Popup_BaseLevelup") != null) return;
+        var station = Child(ui, "Popup_BaseLevelup");
+        var view = Child(station, "obj_p_view");
+        Widgets(view, typeof(Popup_BaseLevelup), "eUIBtn", "eUILabel");
+        Named(view, "obj_p_levelupdim");
+        Put<Popup_BaseLevelup>(station);
+        view.SetActive(false);
+
+        var excavator = Child(ui, "Popup_ExcavatorLevelup");
+        view = Child(excavator, "obj_p_view");
+        Widgets(view, typeof(Popup_ExcavatorLevelup), "eUIBtn", "eUILabel", "eUIProgress");
+        Named(view, "obj_p_afterlevel", "obj_p_max", "obj_p_leveluptime_title", "obj_p_levelupdim");
+        Put<Popup_ExcavatorLevelup>(excavator);
         view.SetActive(false);
     }
 }

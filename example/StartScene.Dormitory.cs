@@ -3,6 +3,9 @@
 // buff food widgets and the card template the popup copies into the anchors; and the scene's resource
 // linker the cards take their backgrounds from. The base page's dormitory button opens it after the
 // server refreshed the dormitory's exp; the ship list it leads to is not put in (the kitchen is, in StartScene.Kitchen.cs).
+// Beside it the rest result popup the dormitory opens when its ships ate and earned exp since the last
+// opening: its widgets, the five card anchors and the result card template (its exp bar, the battle's
+// exp bar component on a slider, with its max-level label and level-up effect).
 using System.Linq;
 using talnorio.Global.Util;
 using talnorio.Mainlobby;
@@ -43,6 +46,23 @@ public static partial class StartScene
         Put<MentalCard>(card, "arrayStar", stars);
 
         Put<Popup_Dormitory>(popup, "prefabMentalCard", card, "arrayMentalPos", anchors, "arrayBuffFood", foods);
+        view.SetActive(false);
+
+        var result = Child(ui, "Popup_DormitoryResult");
+        view = Child(result, "obj_p_view");
+        Widgets(view, typeof(Popup_DormitoryResult), "eUIBtn", "eUILabel", "eUIProgress", "eUITexture");
+        anchors = Enumerable.Range(0, 5).Select(i => Child(view, "pos_mental" + i)).ToArray();
+        prefabs = Child(result, "prefabs");
+        prefabs.SetActive(false);
+        var resultCard = Child(prefabs, "result_mentalcard");
+        Named(resultCard, "label_u_name", "label_u_level", "obj_u_empty", "obj_u_exist", "obj_u_expmanager", "spr_u_condition", "tex_u_char");
+        var bar = resultCard.transform.Find("obj_u_expmanager").gameObject;
+        bar.AddComponent<UISlider>();
+        Named(bar, "label_expmax");
+        Child(bar, "fx_levelup").AddComponent<ParticleSystem>();
+        Put<talnorio.Battle.UI.ControllerExpBarBase>(bar, "expMax", bar.transform.Find("label_expmax").GetComponent<UILabel>(), "levelUpFX", bar.transform.Find("fx_levelup").gameObject);
+        Put<Result_MentalCard>(resultCard, "arrayStar", Enumerable.Range(0, 5).Select(i => Child(resultCard, "star" + i)).ToArray());
+        Put<Popup_DormitoryResult>(result, "prefabMentalCard", resultCard, "arrayMentalPos", anchors);
         view.SetActive(false);
     }
 }

@@ -1,7 +1,12 @@
 // What scene_mainlobby held for the challenge battles' entry: the challenge page (a mode button and
 // a lock overlay each) and the PvP page with its widgets under view/Layer_Depth_1, found by the
-// names of the pages' own enums and listed on the lobby's page list, and the opponent list popup
-// its start button opens. Side panels and popups the PvP page's other buttons open are not put in.
+// names of the pages' own enums and listed on the lobby's page list; and the popups the PvP page's
+// buttons open: the opponent list (start button), the opponent's matching popup (a row's battle
+// button) with the ship list its fleet slots open and the ship filter that list's filter button
+// opens, the shop (shop button) with its buy popup (a shop row), the league tiers (reward list
+// button) and the league result with its reward (opened when the server's pvp data carries one).
+// The history, ranking and help side panels are not put in.
+using System.Linq;
 using talnorio.Mainlobby;
 using UnityEngine;
 
@@ -36,5 +41,90 @@ public static partial class StartScene
         row.transform.parent.gameObject.SetActive(false);
         Scroll(matching.transform.Find("obj_p_matchinglist").gameObject, Put<MatchingItemManager>(row).gameObject);
         Put<Popup_PVPMatchingListManager>(matching).transform.Find("obj_p_view").gameObject.SetActive(false);
+
+        // The matching popup: both fleets, a slot view copied from its template into each position.
+        var duel = Child(ui, "Popup_PVPMatching");
+        Widgets(duel, typeof(Popup_PVPMatchingManager), "eUIObj", "eUILabel", "eUIBtn", "eUISprite");
+        Child(duel, "tween_p_enemybg").AddComponent<TweenPosition>();
+        var slots = Child(ui, "Popup_PVPMatching_templates");
+        slots.SetActive(false);
+        var enemy = Child(slots, "Enemy_TeamChar");
+        Put<MatchingVersselManager_Enemy>(enemy, "arrayStar", StarsOf(enemy));
+        var mine = Child(slots, "My_TeamChar");
+        mine.AddComponent<TweenPosition>();
+        Put<MatchingVersselManager_My>(mine, "arrayStar", StarsOf(mine));
+        Put<Popup_PVPMatchingManager>(duel, "prefabEnemy", enemy, "prefabMy", mine).transform.Find("obj_p_view").gameObject.SetActive(false);
+        AddShipList(ui);
+
+        // The ship filter: sort, ship type and rarity marks under its view, in its enums' order.
+        var filter = Child(ui, "Popup_PVPFilter");
+        var filterView = Child(filter, "view");
+        Widgets(filterView, typeof(Popup_PVPFilterManager), "eUIBtn", "eUILabel", "eUIObj");
+        Put<Popup_PVPFilterManager>(filter, "viewObj", filterView);
+        filterView.SetActive(false);
+
+        BattleShop<Popup_PVPShopManager>(ui, "Popup_PVPShop");
+        Closed(Put<Popup_PVPShopBuyManager>(Child(ui, "Popup_PVPShopBuy")), "ViewObj");
+
+        // The league tiers: a row a tier with its two rewards.
+        Tiers<Popup_PVPRewardInfoManager, RewardItemManager>(ui, "Popup_PVPRewardInfo", "RewardItem", 2);
+
+        Closed(Put<Popup_PVPRewardManager>(Child(ui, "Popup_PVPReward")), "ViewObj");
+    }
+
+    // A league's tiers popup (named name): a row (a copy of the template row) a tier with its rewards.
+    static void Tiers<TPopup, TRow>(GameObject ui, string name, string row, int rewards) where TPopup : Component where TRow : Component
+    {
+        var tiers = Child(ui, name);
+        Widgets(tiers, typeof(TPopup), "eUIBtn", "eUIObj");
+        var tier = Child(tiers, "templates/" + row);
+        tier.transform.parent.gameObject.SetActive(false);
+        Scroll(tiers.transform.Find("obj_p_list").gameObject, Put<TRow>(tier, "arrayRewardObj", RewardSlots(tier, rewards)).gameObject);
+        Put<TPopup>(tiers).transform.Find("obj_p_view").gameObject.SetActive(false);
+    }
+
+    // The ship list a fleet slot opens (shared by the formation screens): its widgets, the slide-in
+    // tween and the list with a card a ship.
+    static void AddShipList(GameObject ui)
+    {
+        if (ui.transform.Find("Popup_ShipList") != null) return;
+        var ships = Child(ui, "Popup_ShipList");
+        Widgets(ships, typeof(Popup_ShipList), "eUIBtn", "eUILabel", "eUIObj");
+        Child(ships, "tween_p_crewlist").AddComponent<TweenPosition>();
+        var card = Child(ships, "templates/CharItem");
+        card.transform.parent.gameObject.SetActive(false);
+        card.AddComponent<BoxCollider>();
+        card.AddComponent<UIButton>();
+        Scroll(ships.transform.Find("obj_p_crewlist_manager").gameObject, Put<CharItemManager>(card, "arrayObjStar", StarsOf(card)).gameObject);
+        Put<Popup_ShipList>(ships).transform.Find("obj_p_view").gameObject.SetActive(false);
+    }
+
+    // A PvP or raid shop popup: its widgets, the list with a row an item on sale (the row is its buy button).
+    static void BattleShop<T>(GameObject ui, string name) where T : Component
+    {
+        var shop = Child(ui, name);
+        Widgets(shop, typeof(T), "eUIBtn", "eUILabel", "eUIObj", "eUISprite");
+        var item = Child(shop, "templates/ShopItem");
+        item.transform.parent.gameObject.SetActive(false);
+        item.AddComponent<BoxCollider>();
+        item.AddComponent<UIButton>();
+        Scroll(shop.transform.Find("obj_p_list").gameObject, Put<ShopItemManager>(item).gameObject);
+        Put<T>(shop).transform.Find("obj_p_view").gameObject.SetActive(false);
+    }
+
+    static GameObject[] StarsOf(GameObject owner)
+    {
+        return Enumerable.Range(0, 5).Select(i => Child(owner, "star" + i)).ToArray();
+    }
+
+    static RewardObj[] RewardSlots(GameObject owner, int count)
+    {
+        return Enumerable.Range(0, count).Select(i => Fields<RewardObj>(Child(owner, "Reward" + i))).ToArray();
+    }
+
+    // A popup whose view is a serialized field: hidden until opened.
+    static void Closed(Component popup, string view)
+    {
+        popup.transform.Find(view).gameObject.SetActive(false);
     }
 }

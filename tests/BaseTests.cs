@@ -3,7 +3,7 @@ using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The base page opened from the main page, and its lounge showing the server's mini-game tickets.</summary>
+/// <summary>The base page opened from the main page: its lounge showing the server's mini-game tickets, and its station's and excavators' level-ups.</summary>
 public class BaseTests
 {
     /// <summary>Taps the main page's base button (a second after the last tap: the main page takes one a second) and returns the open base page's layer.</summary>
@@ -37,5 +37,57 @@ public class BaseTests
         Assert.That(view.gameObject.activeSelf, Is.False, "lounge closed");
         RunningGame.Tap(layer.Find("btn_p_back"));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    /// <summary>The view of a popup under the lobby's UI root.</summary>
+    internal static Transform Popup(string name) { return GameObject.Find(name).transform.Find("obj_p_view"); }
+
+    [Test]
+    public void BaseLevelUpPaysTheNextLevelsGoldAndIsRefusedBelowItsPlayerLevel()
+    {
+        var layer = OpenBase();
+        var view = Popup("Popup_BaseLevelup");
+        long gold = (long)RunningGame.Game.Data["finance"]["gold"];
+        Assert.That((long)RunningGame.Game.Data["base"]["station"]["level"], Is.EqualTo(1), "the seed's station");
+        RunningGame.Tap(layer.Find("btn_p_baselevelup"));
+        Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "level-up popup open");
+        Assert.That(view.Find("label_p_conditiongold").GetComponent<UILabel>().text, Is.EqualTo("2000"), "level 2's gold (base_info)");
+        RunningGame.Tap(view.Find("btn_p_levelup"));
+        Assert.That(RunningGame.RunUntil(() => !view.gameObject.activeSelf, 300), "closed once the server answered");
+        Assert.That((long)RunningGame.Game.Data["base"]["station"]["level"], Is.EqualTo(2), "station raised on the server");
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(gold - 2000), "its gold paid");
+        Assert.That(scene_mainlobby.Instance.server_finance.gold, Is.EqualTo(gold - 2000), "the lobby took the new finance");
+        Assert.That(layer.Find("label_p_baselevel").GetComponent<UILabel>().text, Is.EqualTo("Lv.2"), "the page shows the new level");
+
+        // Level 3 asks for player level 3: the popup shows the requirement unmet and offers no level-up.
+        RunningGame.RunUntil(() => false, 20);
+        RunningGame.Tap(layer.Find("btn_p_baselevelup"));
+        Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "level-up popup open again");
+        Assert.That(view.Find("label_p_conditionlevel").GetComponent<UILabel>().text, Is.EqualTo("3"));
+        Assert.That(view.Find("btn_p_levelup").gameObject.activeSelf, Is.False, "refused below the player level");
+        Assert.That(view.Find("obj_p_levelupdim").gameObject.activeSelf, "dimmed");
+        RunningGame.Tap(view.Find("btn_p_cancel"));
+        Assert.That(view.gameObject.activeSelf, Is.False, "closed");
+    }
+
+    [Test]
+    public void ExcavatorLevelUpPaysItsGoldAndStartsTheExtension()
+    {
+        var layer = OpenBase();
+        var view = Popup("Popup_ExcavatorLevelup");
+        long gold = (long)RunningGame.Game.Data["finance"]["gold"];
+        Assert.That((long)RunningGame.Game.Data["base"]["excavator"]["gold"]["level"], Is.EqualTo(0), "the seed's gold excavator, not built");
+        RunningGame.Tap(layer.Find("btn_p_gold_levelup"));
+        Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "level-up popup open");
+        Assert.That(view.Find("label_p_uplevel").GetComponent<UILabel>().text, Is.EqualTo("1"));
+        Assert.That(view.Find("label_p_conditiongold").GetComponent<UILabel>().text, Is.EqualTo("500"), "level 1's gold (excavatorgold_info)");
+        RunningGame.Tap(view.Find("btn_p_levelup"));
+        Assert.That(RunningGame.RunUntil(() => !view.gameObject.activeSelf, 300), "closed once the server answered");
+        var excavator = RunningGame.Game.Data["base"]["excavator"]["gold"];
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(gold - 500), "its gold paid");
+        Assert.That((long)excavator["extension_end_time"], Is.GreaterThan((long)RunningGame.Game.Data["base"]["current_server_time"]), "the extension runs");
+        Assert.That(layer.Find("obj_p_gold_levelupani").gameObject.activeSelf, "the page shows the excavator extending");
+        var left = layer.Find("label_p_gold_levelup_time").GetComponent<UILabel>();
+        Assert.That(RunningGame.RunUntil(() => left.text != "", 100), "with its time left");
     }
 }

@@ -4,7 +4,8 @@ using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The base's dormitory popup showing the server's slots: who rests where, at what level, and what a locked slot costs.</summary>
+/// <summary>The base's dormitory popup showing the server's slots: who rests where, at what level, and what a locked slot costs;
+/// and, when its ships ate since the last opening, the rest result, then the food shortage warning leading to the kitchen.</summary>
 public class DormitoryTests
 {
     [Test]
@@ -36,6 +37,37 @@ public class DormitoryTests
 
         RunningGame.Tap(view.Find("btn_p_back"));
         Assert.That(view.gameObject.activeSelf, Is.False, "dormitory closed");
+        RunningGame.Tap(layer.Find("btn_p_back"));
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void DormitoryAfterARestShowsTheResultThenTheFoodShortageLeadingToTheKitchen()
+    {
+        var layer = BaseTests.OpenBase();
+        var meal = RunningGame.Game.Data["base"]["dormitory"]["kitchen"]["meal"];
+        Assert.That((long)meal["current_amount"], Is.EqualTo(2), "the seed's meal, not eaten yet (the run's first dormitory opening)");
+        RunningGame.Tap(layer.Find("btn_p_dormitory"));
+        var result = BaseTests.Popup("Popup_DormitoryResult");
+        var summary = result.Find("label_p_levelup_content").GetComponent<UILabel>();
+        Assert.That(RunningGame.RunUntil(() => result.gameObject.activeSelf && summary.text != "", 600), "the rest result shown once its exp bars ran");
+
+        // One ship rested hours ago on 2 food: it ate them in 2 hours, earning 60 exp an hour (level 3 + 120 exp: level 4, 20 exp).
+        var dormitory = RunningGame.Game.Data["base"]["dormitory"];
+        Assert.That((long)dormitory["kitchen"]["meal"]["current_amount"], Is.EqualTo(0), "eaten on the server");
+        Assert.That((long)dormitory["slots"][0]["level"], Is.EqualTo(4));
+        Assert.That(summary.text, Does.StartWith("2 food eaten in ").And.EndWith(", 120 exp earned"));
+        Assert.That(result.GetComponentsInChildren<Result_MentalCard>()[0].transform.Find("label_u_level").GetComponent<UILabel>().text, Is.EqualTo("4"), "the card ends on the new level");
+
+        var shortage = BaseTests.Popup("Popup_KitchenShortage");
+        RunningGame.Tap(result.Find("btn_p_yes"));
+        Assert.That(RunningGame.RunUntil(() => shortage.gameObject.activeSelf, 300) && !result.gameObject.activeSelf, "nothing left to eat: the shortage warning follows");
+        var kitchen = BaseTests.Popup("Popup_Kitchen");
+        RunningGame.Tap(shortage.Find("btn_p_ok"));
+        Assert.That(RunningGame.RunUntil(() => kitchen.gameObject.activeSelf, 300) && !shortage.gameObject.activeSelf, "its OK opens the kitchen");
+
+        RunningGame.Tap(kitchen.Find("btn_p_cancel"));
+        RunningGame.Tap(BaseTests.Popup("Popup_Dormitory").Find("btn_p_back"));
         RunningGame.Tap(layer.Find("btn_p_back"));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
     }

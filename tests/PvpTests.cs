@@ -1,41 +1,88 @@
 using System.Linq;
 using NUnit.Framework;
+using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The PvP page, reached main page → challenge → PvP as the player taps, against the stand-in server.</summary>
+/// <summary>The PvP page, reached main page → challenge → PvP as the player taps, and its popups, against the stand-in server.</summary>
 public class PvpTests
 {
+    /// <summary>Opens a challenge mode's page from the main page (a second after the last tap there) and returns its
+    /// layer once the server's answer filled the given label.</summary>
+    internal static Transform OpenMode(string button, PageName mode, string filled)
+    {
+        var lobby = RunningGame.MainPage();
+        float since = Time.time;
+        RunningGame.RunUntil(() => Time.time > since + 1.1f, 1000);
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "challenge page open");
+        RunningGame.Tap(lobby.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/" + button).gameObject);
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == mode, 300), mode + " page open");
+        var page = lobby.GetPageManager(mode).transform.Find("view/Layer_Depth_1");
+        Assert.That(RunningGame.RunUntil(() => Text(page, filled) != "", 300), "the server's answer reached the page");
+        RunningGame.RunUntil(() => false, 20);
+        return page;
+    }
+
+    static Transform OpenPvp() { return OpenMode("btn_p_pvp", PageName.BattlePVP, "label_p_score"); }
+
+    /// <summary>The rows a list shows: those in its slots (not its template, nor its pool of rows put by).</summary>
+    internal static T[] Rows<T>(Transform list) where T : Component
+    {
+        return list.GetComponentsInChildren<T>().Where(r => r.transform.parent.name.StartsWith("Pos")).ToArray();
+    }
+
+    internal static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }
+
+    internal static long Held(long idx) { return RunningGame.Game.Data["item_storage"].SelectTokens("*.list[?(@.idx == " + idx + ")].count").Sum(c => (long)c); }
+
     [Test]
     public void PvpPageShowsThePlayersLeagueData()
     {
-        var lobby = RunningGame.MainPage();
-        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "challenge page open");
-        RunningGame.Tap(lobby.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/btn_p_pvp").gameObject);
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattlePVP, 300), "PvP page open");
-
-        var page = lobby.GetPageManager(PageName.BattlePVP).transform.Find("view/Layer_Depth_1");
-        System.Func<string, string> label = name => page.Find(name).GetComponent<UILabel>().text;
+        var page = OpenPvp();
+        var lobby = scene_mainlobby.Instance;
         var pvp = RunningGame.Game.Data["challenge"]["pvp"];
-        Assert.That(RunningGame.RunUntil(() => label("label_p_score") != "", 300), "the pvp answer reached the page");
-        Assert.That(label("label_p_available_ticket"), Is.EqualTo((long)pvp["available_ticket"] + "/3"), "tickets over challenge_info's count");
-        StringAssert.StartsWith(((long)pvp["ranking"]).ToString(), label("label_p_ranking"));
-        StringAssert.StartsWith(((long)pvp["point"]).ToString("#,##0"), label("label_p_score"));
+        Assert.That(Text(page, "label_p_available_ticket"), Is.EqualTo((long)pvp["available_ticket"] + "/3"), "tickets over challenge_info's count");
+        StringAssert.StartsWith(((long)pvp["ranking"]).ToString(), Text(page, "label_p_ranking"));
+        StringAssert.StartsWith(((long)pvp["point"]).ToString("#,##0"), Text(page, "label_p_score"));
         Assert.That(page.Find("spr_p_grade").GetComponent<UISprite>().spriteName, Is.EqualTo("icon_league_silver"), "the grade's icon from pvpleague_info");
         // The defense fleet is formation navy[defense_fleet_idx] (ships 101-103), its power the sum of theirs.
         var fleet = RunningGame.Game.Data["main_lobby"]["setFormation"]["navy"][0].Select(u => (long)u).ToArray();
-        Assert.That(label("label_p_fleetpower"), Is.EqualTo(fleet.Sum(u => lobby.lobbyAblityManager.GetShipPower(u)).ToString("#,##0")));
+        Assert.That(Text(page, "label_p_fleetpower"), Is.EqualTo(fleet.Sum(u => lobby.lobbyAblityManager.GetShipPower(u)).ToString("#,##0")));
 
         // The start button asks the server for the opponent list and shows it, a row an opponent.
         RunningGame.Tap(page.Find("btn_p_pvpstart").gameObject);
         var matching = Object.FindObjectOfType<Popup_PVPMatchingListManager>().transform;
         Assert.That(RunningGame.RunUntil(() => matching.Find("obj_p_view").gameObject.activeSelf, 300), "the opponent list opened");
-        var rows = matching.GetComponentsInChildren<MatchingItemManager>().Where(r => r.transform.parent.name != "templates").ToArray();
+        var rows = Rows<MatchingItemManager>(matching);
         Assert.That(rows.Length, Is.EqualTo(RunningGame.Game.Data["challenge"]["pvp_opponent_list"]["list"].Count()));
         var labels = rows[0].GetComponentsInChildren<UILabel>(true).Select(l => l.text).ToArray();
         Assert.That(labels, Does.Contain("Rival").And.Contain("2,550"), "the opponent's name and the sum of its fleet's power");
+
+        // The row's battle button opens the matching popup: the opponent against the offense fleet. A slot's change
+        // button opens the ship list; its filter, set to battlecruisers, leaves the one BC (ship 102).
+        RunningGame.Tap(rows[0].transform.Find("ButtonBattle"));
+        var duel = GameObject.Find("Popup_PVPMatching").transform;
+        Assert.That(RunningGame.RunUntil(() => duel.Find("obj_p_view").gameObject.activeSelf, 300) && !matching.Find("obj_p_view").gameObject.activeSelf, "matching popup instead of the list");
+        Assert.That(Text(duel, "label_p_nickname_enemy") + " " + Text(duel, "label_p_teampower_enemy"), Is.EqualTo("Rival 2,550"));
+        Assert.That(Text(duel, "label_p_teampower_my"), Is.EqualTo(Text(page, "label_p_fleetpower")), "offense fleet: the same three ships");
+        RunningGame.Tap(duel.Find("obj_p_posc_my/My_TeamChar_c/btn_change"));
+        var ships = GameObject.Find("Popup_ShipList").transform;
+        Assert.That(RunningGame.RunUntil(() => ships.Find("obj_p_view").gameObject.activeSelf, 300), "ship list open");
+        Assert.That(Rows<CharItemManager>(ships).Length, Is.EqualTo(3));
+        RunningGame.Tap(ships.Find("btn_p_filter"));
+        var filter = GameObject.Find("Popup_PVPFilter").transform.Find("view");
+        Assert.That(RunningGame.RunUntil(() => filter.gameObject.activeSelf, 100), "filter open");
+        RunningGame.Tap(filter.Find("btn_p_bc_on"));
+        Assert.That(filter.Find("obj_p_bc_on").gameObject.activeSelf && !filter.Find("obj_p_all_on").gameObject.activeSelf, "BC marked");
+        RunningGame.Tap(filter.Find("btn_p_orderok"));
+        Assert.That(filter.gameObject.activeSelf, Is.False, "filter closed");
+        Assert.That(Rows<CharItemManager>(ships).Select(c => c.charItemInfo.charUID), Is.EqualTo(new[] { 102L }), "only the battlecruiser listed");
+
+        RunningGame.Tap(ships.Find("btn_p_cancel"));
+        RunningGame.Tap(duel.Find("btn_p_cancel"));
+        Assert.That(!duel.Find("obj_p_view").gameObject.activeSelf && matching.Find("obj_p_view").gameObject.activeSelf, "back to the list");
         RunningGame.Tap(matching.Find("btn_p_cancel").gameObject);
         Assert.That(matching.Find("obj_p_view").gameObject.activeSelf, Is.False, "the list closed");
 
@@ -43,5 +90,64 @@ public class PvpTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "back to the challenge page");
         MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void ShopSellsForPvpCoinsAndRefusesWhenShort()
+    {
+        var page = OpenPvp();
+        long coins = (long)RunningGame.Game.Data["finance"]["pvp_coin"], items = Held(3001);
+        RunningGame.Tap(page.Find("btn_p_shop"));
+        var shop = GameObject.Find("Popup_PVPShop").transform;
+        var buy = GameObject.Find("Popup_PVPShopBuy").transform;
+        Assert.That(RunningGame.RunUntil(() => shop.Find("obj_p_view").gameObject.activeSelf, 300), "shop open");
+        System.Func<string, ShopItemManager> row = name => Rows<ShopItemManager>(shop).Single(r => Text(r.transform, "label_d_itemname") == name);
+
+        // 500 coins for item 3002: more than held, so the buy popup gives way to a notice and nothing is sent.
+        RunningGame.Tap(row("Item 3002"));
+        Assert.That(RunningGame.RunUntil(() => buy.Find("ViewObj").gameObject.activeSelf, 100) && Text(buy, "label_Price") == "500", "buy popup");
+        RunningGame.Tap(buy.Find("btnOK"));
+        Assert.That(RunningGame.RunUntil(() => PopupBase<PopupOk>.Instance.TEXT == Localization.Get("ui_1121") && PopupBase<PopupOk>.Instance.gameObject.activeInHierarchy, 100), "coins short");
+        PopupBase<PopupOk>.Instance.Close();
+        Assert.That((long)RunningGame.Game.Data["finance"]["pvp_coin"], Is.EqualTo(coins), "nothing spent");
+
+        // Two of item 3001 at 20 each: 40 coins spent, two items stored, the row sold out, the shop's coins shown again.
+        RunningGame.Tap(row("Item 3001"));
+        Assert.That(RunningGame.RunUntil(() => buy.Find("ViewObj").gameObject.activeSelf, 100) && Text(buy, "label_Price") == "40" && Text(buy, "label_Count") == "2", "buy popup");
+        RunningGame.Tap(buy.Find("btnOK"));
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data["finance"]["pvp_coin"] == coins - 40, 300), "coins spent on the server");
+        Assert.That(Held(3001), Is.EqualTo(items + 2), "items stored");
+        Assert.That(RunningGame.RunUntil(() => row("Item 3001").transform.Find("obj_d_sellcomplete").gameObject.activeSelf, 100), "row sold out");
+        Assert.That(Text(shop, "label_p_pvpcoin"), Is.EqualTo((coins - 40).ToString()));
+        RunningGame.Tap(shop.Find("btn_p_cancel"));
+    }
+
+    [Test]
+    public void LeagueRewardIsClaimedAndTiersShown()
+    {
+        var page = OpenPvp();
+        // The finished league's result (rank 12, 1,500 points) opens with the pvp data while it holds rewards.
+        var result = GameObject.Find("Popup_PVPReward").transform;
+        Assert.That(RunningGame.RunUntil(() => result.Find("ViewObj").gameObject.activeSelf, 300), "league result open");
+        Assert.That(Text(result, "labelRanking") + " " + Text(result, "labelScore"), Is.EqualTo("12 1500"));
+        Assert.That(result.Find("sprPackageImg").GetComponent<UISprite>().spriteName, Is.EqualTo("icon_item_3002"), "first reward's icon");
+        long coins = (long)RunningGame.Game.Data["finance"]["pvp_coin"], items = Held(3002);
+        RunningGame.Tap(result.Find("btnOK"));
+        Assert.That(RunningGame.RunUntil(() => !result.Find("ViewObj").gameObject.activeSelf, 300), "claimed and closed");
+        Assert.That((long)RunningGame.Game.Data["finance"]["pvp_coin"], Is.EqualTo(coins + 50), "50 coins paid");
+        Assert.That(Held(3002), Is.EqualTo(items + 1), "the item paid");
+        Assert.That(RunningGame.Game.Data["challenge"]["pvp"]["league_result"]["rewards"], Is.Empty, "taken once");
+
+        // The tiers: a row a pvpleague_info league, its rank range running on from the tier before.
+        RunningGame.Tap(page.Find("btn_p_rewardlist"));
+        var tiers = GameObject.Find("Popup_PVPRewardInfo").transform;
+        Assert.That(RunningGame.RunUntil(() => tiers.Find("obj_p_view").gameObject.activeSelf, 100), "tiers open");
+        var rows = Rows<RewardItemManager>(tiers);
+        string rank = Localization.Get("ui_651");
+        Assert.That(rows.Select(r => Text(r.transform, "labelRankingSection")), Is.EquivalentTo(new[] { "100" + rank, "101~200" + rank, "201~300" + rank }));
+        var gold = rows.Single(r => Text(r.transform, "labelName") == "Gold").transform;
+        Assert.That(Text(gold, "Reward0/labelCount") + " " + Text(gold, "Reward1/labelCount"), Is.EqualTo("3000 3"), "its box's gold and items");
+        RunningGame.Tap(tiers.Find("btn_p_cancel"));
+        Assert.That(tiers.Find("obj_p_view").gameObject.activeSelf, Is.False);
     }
 }

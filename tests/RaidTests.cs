@@ -4,36 +4,97 @@ using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The raid page, reached main page → challenge → raid as the player taps, against the stand-in server.</summary>
+/// <summary>The raid page, reached main page → challenge → raid as the player taps, and its popups, against the stand-in server.</summary>
 public class RaidTests
 {
+    static Transform OpenRaid() { return PvpTests.OpenMode("btn_p_raid", PageName.BattleRaid, "label_p_attackamount"); }
+
+    static string Text(Transform t, string path) { return PvpTests.Text(t, path); }
+
+    static long Held(long idx) { return PvpTests.Held(idx); }
+
     [Test]
     public void RaidPageShowsTheRaidsPhaseAndDamage()
     {
-        var lobby = RunningGame.MainPage();
-        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "challenge page open");
-        RunningGame.Tap(lobby.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/btn_p_raid").gameObject);
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleRaid, 300), "raid page open");
-
-        var page = lobby.GetPageManager(PageName.BattleRaid).transform.Find("view/Layer_Depth_1");
-        System.Func<string, string> label = name => page.Find(name).GetComponent<UILabel>().text;
+        var page = OpenRaid();
+        var lobby = scene_mainlobby.Instance;
         var raid = RunningGame.Game.Data["challenge"]["raid"];
-        Assert.That(RunningGame.RunUntil(() => label("label_p_attackamount") != "", 300), "the raid answer reached the page");
         // 25,000 of phase 1's 100,000 dealt: phase 1, its one boss named from raid_boss_text, three quarters left.
-        Assert.That(label("label_p_attackamount"), Is.EqualTo(((long)raid["total_damages"][0]).ToString()));
+        Assert.That(Text(page, "label_p_attackamount"), Is.EqualTo(((long)raid["total_damages"][0]).ToString()));
         Assert.That(page.Find("spr_p_phaseicon").GetComponent<UISprite>().spriteName, Is.EqualTo("icon_phase_01"));
         Assert.That(page.Find("obj_p_phase01top").gameObject.activeSelf && !page.Find("obj_p_phase0203top").gameObject.activeSelf, "phase 1 panels");
-        Assert.That(label("label_p_attack01_name"), Is.EqualTo("Raid boss"));
-        Assert.That(label("label_p_attack01_weak"), Is.EqualTo("Weak point: stern"));
+        Assert.That(Text(page, "label_p_attack01_name"), Is.EqualTo("Raid boss"));
+        Assert.That(Text(page, "label_p_attack01_weak"), Is.EqualTo("Weak point: stern"));
         Assert.That(page.Find("pgs_p_attack01").GetComponent<UIProgressBar>().value, Is.EqualTo(0.75f).Within(1e-4));
         Assert.That(page.Find("pgs_p_phase01top").GetComponent<UIProgressBar>().value, Is.EqualTo(0.75f).Within(1e-4));
         // The raid fleet is formation navy[fleet_idx] (ships 101-103), its power the sum of theirs.
-        Assert.That(label("label_p_defleetpower"), Is.EqualTo(new long[] { 101, 102, 103 }.Sum(lobby.lobbyAblityManager.GetShipPower).ToString("#,##0")));
+        Assert.That(Text(page, "label_p_defleetpower"), Is.EqualTo(new long[] { 101, 102, 103 }.Sum(lobby.lobbyAblityManager.GetShipPower).ToString("#,##0")));
+
+        // The rank button: page 1 of the server's ranking, the player 5th by damage among the league's players.
+        RunningGame.Tap(page.Find("btn_p_rank"));
+        var ranking = GameObject.Find("Popup_RaidRanking").transform;
+        Assert.That(RunningGame.RunUntil(() => ranking.Find("objView").gameObject.activeSelf, 300), "ranking open");
+        Assert.That(Text(ranking, "labelPage"), Is.EqualTo("1/10"));
+        var rows = PvpTests.Rows<RankingItemManager>(ranking).Select(r => r.transform).ToArray();
+        Assert.That(rows.Length, Is.EqualTo(RunningGame.Game.Data["raid_league"]["players"].Count() + 1));
+        var top = rows.Single(r => Text(r, "labelName") == "Leviathan");
+        Assert.That(Text(top, "labelScore") + " " + top.Find("sprTopRanking").GetComponent<UISprite>().spriteName, Is.EqualTo("98,000 Icon_Ranking00"), "first, with the medal");
+        var me = rows.Single(r => Text(r, "labelScore") == "25,000");
+        Assert.That(Text(me, "labelNormalRanking"), Is.EqualTo("5" + Localization.Get("ui_1095")));
+        RunningGame.Tap(ranking.Find("btnClose"));
 
         RunningGame.Tap(page.Find("btn_p_back").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "back to the challenge page");
         MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void ShopSellsForRaidCoins()
+    {
+        var page = OpenRaid();
+        long coins = (long)RunningGame.Game.Data["finance"]["raid_coin"], items = Held(3002);
+        RunningGame.Tap(page.Find("btn_p_shop"));
+        var shop = GameObject.Find("Popup_RaidShop").transform;
+        var buy = GameObject.Find("Popup_RaidShopBuy").transform;
+        Assert.That(RunningGame.RunUntil(() => shop.Find("obj_p_view").gameObject.activeSelf, 300), "shop open");
+        System.Func<ShopItemManager> row = () => PvpTests.Rows<ShopItemManager>(shop).Single(r => Text(r.transform, "label_d_itemname") == "Item 3002");
+        // Item 3002 on sale at 60 raid coins (80 before).
+        Assert.That(Text(row().transform, "label_d_originprice") + " " + Text(row().transform, "label_d_price"), Is.EqualTo("80 60"));
+        RunningGame.Tap(row());
+        Assert.That(RunningGame.RunUntil(() => buy.Find("ViewObj").gameObject.activeSelf, 100) && Text(buy, "label_Price") == "60", "buy popup at the sale price");
+        RunningGame.Tap(buy.Find("btnOK"));
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data["finance"]["raid_coin"] == coins - 60, 300), "coins spent on the server");
+        Assert.That(Held(3002), Is.EqualTo(items + 1), "item stored");
+        Assert.That(RunningGame.RunUntil(() => row().transform.Find("obj_d_sellcomplete").gameObject.activeSelf, 100), "row sold out");
+        Assert.That(Text(shop, "label_p_raidcoin"), Is.EqualTo((coins - 60).ToString()));
+        RunningGame.Tap(shop.Find("btn_p_cancel"));
+    }
+
+    [Test]
+    public void LastResultRewardIsTakenAndTiersShown()
+    {
+        var page = OpenRaid();
+        // The finished league's result opens with the raid data while its reward waits: phase 1, 25,000 dealt, 5th.
+        var result = GameObject.Find("Popup_RaidLastResult").transform;
+        Assert.That(RunningGame.RunUntil(() => result.Find("ViewObj").gameObject.activeSelf, 300), "last result open");
+        Assert.That(result.Find("spr_Phase").GetComponent<UISprite>().spriteName, Is.EqualTo("icon_phase_01"));
+        Assert.That(Text(result, "label_LeftDamage") + " " + Text(result, "label_Ranking"), Is.EqualTo("25,000 5"));
+        long coins = (long)RunningGame.Game.Data["finance"]["raid_coin"], items = Held(3002);
+        RunningGame.Tap(result.Find("btnOK"));
+        Assert.That(RunningGame.RunUntil(() => !result.Find("ViewObj").gameObject.activeSelf, 300), "taken and closed");
+        Assert.That((long)RunningGame.Game.Data["finance"]["raid_coin"], Is.EqualTo(coins + 30), "30 coins paid");
+        Assert.That(Held(3002), Is.EqualTo(items + 1), "the item paid");
+        Assert.That((long)RunningGame.Game.Data["challenge"]["raid"]["league_result"]["got_reward"], Is.EqualTo(0), "taken once");
+
+        // The tiers: a row a raid_league_info league with its box's rewards.
+        RunningGame.Tap(page.Find("btn_p_rewardlist"));
+        var tiers = GameObject.Find("Popup_RaidRewardInfo").transform;
+        Assert.That(RunningGame.RunUntil(() => tiers.Find("obj_p_view").gameObject.activeSelf, 100), "tiers open");
+        var rows = PvpTests.Rows<RaidRewardItemManager>(tiers).Select(r => r.transform).ToArray();
+        Assert.That(rows.Select(r => Text(r, "labelRankingSection")), Is.EquivalentTo(new[] { "Rank 1-10", "Rank 11-100", "Rank 101+" }));
+        var first = rows.Single(r => Text(r, "labelRankingSection") == "Rank 1-10");
+        Assert.That(Enumerable.Range(0, 3).Select(i => Text(first, "Reward" + i + "/labelCount")), Is.EqualTo(new[] { "1000", "1", "10" }), "gold, items, diamonds");
+        RunningGame.Tap(tiers.Find("btn_p_cancel"));
     }
 }

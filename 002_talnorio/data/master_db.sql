@@ -1,8 +1,8 @@
 -- Master DB for the .NET build: the plainest schema that the SQL in 001_part/002_talnorio runs against,
 -- with a small invented row set (no real game content). Run with: sqlite3 arpeggio.db < master_db.sql
--- Ids: ships 1001-1003 (player) and 1901 (enemy/boss); crews 2001-2003; items 3001-3004; package 4001;
--- randombox 5001; shop 6001-6005; chapter 11000 with stages 11001-11003; strategy maps 101-103;
--- skills (mentalmodel_skill) 1-4; currencies 1 gold, 2 diamond, 3 nanomaterial; reward types 1-5.
+-- Ids: ships 1001-1003 (player) and 1901 (enemy/boss); crews 2001-2003; items 3001-3008, 110017-110020; packages 4001-4005;
+-- randombox 5001; shop 6001-6008; chapter 11000 with stages 11001-11003, its hard chapter 11100 with stages 11101-11103; strategy maps 101-103;
+-- skills (mentalmodel_skill) 1-4; currencies 1 gold, 2 diamond, 3 nanomaterial; reward types 1-5; ship building recipes 1-2.
 PRAGMA foreign_keys = OFF;
 BEGIN TRANSACTION;
 
@@ -26,7 +26,7 @@ CREATE TABLE "base_info" (
   "explanation_text" TEXT
 );
 INSERT INTO "base_info" ("idx", "user_level", "gold", "explanation_text") VALUES (1, 1, 1000, 'base_explain_1');
-INSERT INTO "base_info" ("idx", "user_level", "gold", "explanation_text") VALUES (2, 2, 2000, 'base_explain_2');
+INSERT INTO "base_info" ("idx", "user_level", "gold", "explanation_text") VALUES (2, 1, 2000, 'base_explain_2');
 INSERT INTO "base_info" ("idx", "user_level", "gold", "explanation_text") VALUES (3, 3, 3000, 'base_explain_3');
 
 CREATE TABLE "base_text" (
@@ -89,6 +89,7 @@ CREATE TABLE "chapter_info" (
   "idx" INTEGER
 );
 INSERT INTO "chapter_info" ("idx", "nod_idx", "name", "chapter_text", "difficulty") VALUES (11000, 'road_1', 'chapter_name_11000', 'chapter_num_11000', 'normal');
+INSERT INTO "chapter_info" ("idx", "nod_idx", "name", "chapter_text", "difficulty") VALUES (11100, 'road_1', 'chapter_name_11100', 'chapter_num_11100', 'hard');
 
 CREATE TABLE "common_info" (
   "value" INTEGER,
@@ -118,15 +119,15 @@ INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (19, 'building_ticket', 1, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (20, 'crew', 100, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (21, 'dmg_level_revision', 100, '', '');
-INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (22, 'event_final_reward_image', 1, '', 'img_event_final_reward');
+INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (22, 'event_final_reward_image', 37100, '', 'img_event_final_reward');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (23, 'global_cooltime_special', 3000, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (24, 'gold_amount_max', 999999, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (25, 'infinitestage_time', 180, '', '');
-INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (26, 'minigame_flip_time', 30, '', '');
+INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (26, 'minigame_flip_time', 3, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (27, 'nanomaterial', 100, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (28, 'nanomaterial_amount_max', 999999, '', '');
-INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (29, 'purchase_limit_15', 15, '', '');
-INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (30, 'purchase_limit_19', 19, '', '');
+INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (29, 'purchase_limit_15', 5000, '', '');
+INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (30, 'purchase_limit_19', 20000, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (31, 'pvp_coin', 10, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (32, 'pvp_limittime', 180, '', '');
 INSERT INTO "common_info" ("idx", "title", "value", "value1", "value2") VALUES (33, 'pvp_reset_price', 50, '', '');
@@ -289,11 +290,12 @@ CREATE TABLE "currency_info" (
   "grade" INTEGER
 );
 INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (101, 'currency_101', 'gold', 'currency_101_desc', 'icon_currency_101', 'mail_currency_101', 5);
-INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (102, 'currency_102', 'dia', 'currency_102_desc', 'icon_currency_102', 'mail_currency_102', 5);
+INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (102, 'currency_102', 'diamond', 'currency_102_desc', 'icon_currency_102', 'mail_currency_102', 5);
 INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (103, 'currency_103', 'nanomaterial', 'currency_103_desc', 'icon_currency_103', 'mail_currency_103', 5);
 INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (104, 'currency_104', 'building_ticket', 'currency_104_desc', 'icon_currency_104', 'mail_currency_104', 5);
 INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (105, 'currency_105', 'pvp_coin', 'currency_105_desc', 'icon_currency_105', 'mail_currency_105', 5);
 INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (106, 'currency_106', 'raid_coin', 'currency_106_desc', 'icon_currency_106', 'mail_currency_106', 5);
+INSERT INTO "currency_info" ("idx", "name", "title", "content", "img", "img_mailbox", "grade") VALUES (107, 'currency_107', 'cash', 'currency_107_desc', 'icon_currency_107', 'mail_currency_107', 5);
 
 CREATE TABLE "currency_text" (
   "code" TEXT,
@@ -314,6 +316,7 @@ INSERT INTO "currency_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES 
 INSERT INTO "currency_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('currency_105_desc', 'PvP coin (currency)', 'PvP coin (currency)', 'PvP coin (currency)', 'PvP coin (currency)');
 INSERT INTO "currency_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('currency_106', 'Raid coin', 'Raid coin', 'Raid coin', 'Raid coin');
 INSERT INTO "currency_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('currency_106_desc', 'Raid coin (currency)', 'Raid coin (currency)', 'Raid coin (currency)', 'Raid coin (currency)');
+INSERT INTO "currency_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('currency_107', 'Cash', 'Cash', 'Cash', 'Cash');
 
 CREATE TABLE "cv_name_text" (
   "code" TEXT,
@@ -381,6 +384,9 @@ CREATE TABLE "eventmission_info" (
 );
 INSERT INTO "eventmission_info" ("idx", "type", "event_time", "name", "mission_goal", "mission_contents", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count") VALUES (1, '1', 1, 'event_mission_1', 'event_goal_1', '1', 1, 101, 50, 0, 0, 0, 0, 0, 0, 'mission', 1);
 INSERT INTO "eventmission_info" ("idx", "type", "event_time", "name", "mission_goal", "mission_contents", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count") VALUES (2, '1', 1, 'event_mission_2', 'event_goal_2', '2', 1, 101, 50, 0, 0, 0, 0, 0, 0, 'mission', 1);
+INSERT INTO "eventmission_info" ("idx", "type", "event_time", "name", "mission_goal", "mission_contents", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count") VALUES (37001, 'day1', 1, 'event_mission_1', 'event_goal_1', '1', 1, 101, 300, 1, 103, 20, 0, 0, 0, 'mission', 1);
+INSERT INTO "eventmission_info" ("idx", "type", "event_time", "name", "mission_goal", "mission_contents", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count") VALUES (37002, 'day1', 1, 'event_mission_2', 'event_goal_2', '2', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 3);
+INSERT INTO "eventmission_info" ("idx", "type", "event_time", "name", "mission_goal", "mission_contents", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count") VALUES (37100, 'finalreward', 1, 'event_final_reward', 'event_goal_1', '1', 1, 101, 1000, 0, 0, 0, 0, 0, 0, '0', 2);
 
 CREATE TABLE "eventtime_info" (
   "start" TEXT,
@@ -398,6 +404,7 @@ CREATE TABLE "excavatordia_info" (
   "gold" INTEGER,
   "time" INTEGER
 );
+INSERT INTO "excavatordia_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (0, 0, 0, 0, 0, 0, 0);
 INSERT INTO "excavatordia_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (1, 1, 100, 10, 1000, 500, 60);
 INSERT INTO "excavatordia_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (2, 2, 200, 10, 2000, 1000, 60);
 INSERT INTO "excavatordia_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (3, 3, 300, 10, 3000, 1500, 60);
@@ -411,6 +418,7 @@ CREATE TABLE "excavatorgold_info" (
   "gold" INTEGER,
   "time" INTEGER
 );
+INSERT INTO "excavatorgold_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (0, 0, 0, 0, 0, 0, 0);
 INSERT INTO "excavatorgold_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (1, 1, 100, 10, 1000, 500, 60);
 INSERT INTO "excavatorgold_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (2, 2, 200, 10, 2000, 1000, 60);
 INSERT INTO "excavatorgold_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (3, 3, 300, 10, 3000, 1500, 60);
@@ -424,6 +432,7 @@ CREATE TABLE "excavatornano_info" (
   "gold" INTEGER,
   "time" INTEGER
 );
+INSERT INTO "excavatornano_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (0, 0, 0, 0, 0, 0, 0);
 INSERT INTO "excavatornano_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (1, 1, 100, 10, 1000, 500, 60);
 INSERT INTO "excavatornano_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (2, 2, 200, 10, 2000, 1000, 60);
 INSERT INTO "excavatornano_info" ("idx", "base_level", "mineral_per_hour", "min_mineral", "max_mineral", "gold", "time") VALUES (3, 3, 300, 10, 3000, 1500, 60);
@@ -499,6 +508,18 @@ CREATE TABLE "food_info" (
 INSERT INTO "food_info" ("idx", "name", "description", "buff_description", "food_amount", "food_image_sprite", "food_image_texture", "currency_type", "currency_price") VALUES (1, 'ui_food_1', 'ui_food_desc_1', 'ui_food_buff_1', 1, 'food_sprite_1', 'food_tex_1', 101, 100);
 INSERT INTO "food_info" ("idx", "name", "description", "buff_description", "food_amount", "food_image_sprite", "food_image_texture", "currency_type", "currency_price") VALUES (2, 'ui_food_2', 'ui_food_desc_2', 'ui_food_buff_2', 1, 'food_sprite_2', 'food_tex_2', 101, 100);
 
+CREATE TABLE "food_text" (
+  "code" TEXT,
+  "ko_kr" TEXT,
+  "ja_jp" TEXT,
+  "en_us" TEXT,
+  "ch_zn" TEXT
+);
+INSERT INTO "food_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_food_1', 'Ration', 'Ration', 'Ration', 'Ration');
+INSERT INTO "food_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_food_desc_1', 'Feeds a ship for an hour', 'Feeds a ship for an hour', 'Feeds a ship for an hour', 'Feeds a ship for an hour');
+INSERT INTO "food_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_food_2', 'Curry', 'Curry', 'Curry', 'Curry');
+INSERT INTO "food_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_food_desc_2', 'Feeds a ship for an hour', 'Feeds a ship for an hour', 'Feeds a ship for an hour', 'Feeds a ship for an hour');
+
 CREATE TABLE "foodstorage_info" (
   "food_max" INTEGER,
   "idx" INTEGER,
@@ -509,7 +530,7 @@ CREATE TABLE "foodstorage_info" (
   "time" INTEGER
 );
 INSERT INTO "foodstorage_info" ("idx", "storage_level", "base_level", "food_max", "currency_type", "currency_price", "time") VALUES (1, 1, 1, 10, 101, 100, 60);
-INSERT INTO "foodstorage_info" ("idx", "storage_level", "base_level", "food_max", "currency_type", "currency_price", "time") VALUES (2, 2, 2, 20, 101, 200, 60);
+INSERT INTO "foodstorage_info" ("idx", "storage_level", "base_level", "food_max", "currency_type", "currency_price", "time") VALUES (2, 2, 1, 20, 101, 200, 60);
 INSERT INTO "foodstorage_info" ("idx", "storage_level", "base_level", "food_max", "currency_type", "currency_price", "time") VALUES (3, 3, 3, 30, 101, 300, 60);
 
 CREATE TABLE "goal_info" (
@@ -521,6 +542,8 @@ CREATE TABLE "goal_info" (
 INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (1, '1', 1, 'goal_desc_1');
 INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (2, '2', 2, 'goal_desc_2');
 INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (3, '3', 3, 'goal_desc_3');
+INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (4, 'mental_model', 1, 'simul_comment_need_1002');
+INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (5, 'level', 1, 'simul_comment_need_level');
 
 CREATE TABLE "hiddenstage_info" (
   "idx" INTEGER,
@@ -542,11 +565,12 @@ CREATE TABLE "infinitestage_info" (
   "name" TEXT,
   "tacticsmap_idx" INTEGER,
   "next_idx" INTEGER,
-  "idx" INTEGER
+  "idx" INTEGER,
+  "fleet_idx" INTEGER
 );
-INSERT INTO "infinitestage_info" ("idx", "name", "tacticsmap_idx", "next_idx") VALUES (15001, 'infinite_name_1', 1, 15002);
-INSERT INTO "infinitestage_info" ("idx", "name", "tacticsmap_idx", "next_idx") VALUES (15002, 'infinite_name_2', 1, 15003);
-INSERT INTO "infinitestage_info" ("idx", "name", "tacticsmap_idx", "next_idx") VALUES (15003, 'infinite_name_3', 1, 0);
+INSERT INTO "infinitestage_info" ("idx", "name", "tacticsmap_idx", "next_idx", "fleet_idx") VALUES (15001, 'infinite_name_1', 1, 15002, 1);
+INSERT INTO "infinitestage_info" ("idx", "name", "tacticsmap_idx", "next_idx", "fleet_idx") VALUES (15002, 'infinite_name_2', 1, 15003, 2);
+INSERT INTO "infinitestage_info" ("idx", "name", "tacticsmap_idx", "next_idx", "fleet_idx") VALUES (15003, 'infinite_name_3', 1, 0, 3);
 
 CREATE TABLE "info_text" (
   "code" TEXT,
@@ -600,11 +624,21 @@ CREATE TABLE "item_info" (
   "price" INTEGER,
   "etc_status" TEXT
 );
-INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3001, 'item_3001', 'item_desc_3001', 1, 3, 'ui_item_category_1', 'icon_item_3001', 'mail_item_3001', 100, 'CA', 0, 0);
-INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3002, 'item_3002', 'item_desc_3002', 2, 4, 'ui_item_category_2', 'icon_item_3002', 'mail_item_3002', 200, 'CA', 0, 0);
-INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3003, 'item_3003', 'item_desc_3003', 3, 5, 'ui_item_category_3', 'icon_item_3003', 'mail_item_3003', 300, 'CA', 4001, 0);
-INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3004, 'item_3004', 'item_desc_3004', 1, 3, 'ui_item_category_1', 'icon_item_3004', 'mail_item_3004', 100, 'CA', 0, 0);
-INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (110017, 'item_110017', 'item_desc_110017', 4, 6, 'ui_item_category_4', 'icon_item_110017', 'mail_item_110017', 400, '', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3001, 'item_3001', 'item_desc_3001', 1, 3, 'expendable', 'icon_item_3001', 'mail_item_3001', 100, 'CA', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3002, 'item_3002', 'item_desc_3002', 2, 4, 'enhancement', 'icon_item_3002', 'mail_item_3002', 200, 'CA', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3003, 'item_3003', 'item_desc_3003', 3, 5, 'expendable', 'icon_item_3003', 'mail_item_3003', 300, 'CA', 4001, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3004, 'item_3004', 'item_desc_3004', 1, 3, 'enhancement', 'icon_item_3004', 'mail_item_3004', 100, 'CA', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (110017, 'item_110017', 'item_desc_110017', 4, 6, 'material', 'icon_item_110017', 'mail_item_110017', 400, '', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (110018, 'item_110018', 'item_desc_110018', 5, 6, 'material', 'icon_item_110018', 'mail_item_110018', 400, '', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (110019, 'item_110019', 'item_desc_110019', 5, 6, 'material', 'icon_item_110019', 'mail_item_110019', 400, '', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (110020, 'item_110020', 'item_desc_110020', 5, 6, 'material', 'icon_item_110020', 'mail_item_110020', 800, '', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3008, 'item_3008', 'item_desc_3008', 4, 5, 'expendable', 'icon_item_3008', 'mail_item_3008', 0, '', 4005, 1);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3005, 'item_3005', 'item_desc_3005', 3, 5, 'expendable', 'icon_item_3005', 'mail_item_3005', 0, '', 4002, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3006, 'item_3006', 'item_desc_3006', 3, 5, 'expendable', 'icon_item_3006', 'mail_item_3006', 0, '', 4003, 1);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3007, 'item_3007', 'item_desc_3007', 5, 5, 'expendable', 'icon_item_3007', 'mail_item_3007', 0, '', 4004, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3101, 'item_3101', 'item_desc_3101', 3, 5, 'ui_item_category_3', 'icon_item_3101', 'mail_item_3101', 0, '', 4101, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3102, 'item_3102', 'item_desc_3102', 4, 5, 'ui_item_category_3', 'icon_item_3102', 'mail_item_3102', 0, '', 4102, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3103, 'item_3103', 'item_desc_3103', 5, 5, 'ui_item_category_3', 'icon_item_3103', 'mail_item_3103', 0, '', 4103, 0);
 
 CREATE TABLE "item_text" (
   "code" TEXT,
@@ -623,6 +657,23 @@ INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('it
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3004', 'Item 3004 description', 'Item 3004 description', 'Item 3004 description', 'Item 3004 description');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_110017', 'Item 110017', 'Item 110017', 'Item 110017', 'Item 110017');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_110017', 'Item 110017 description', 'Item 110017 description', 'Item 110017 description', 'Item 110017 description');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_110018', 'Ship core', 'Ship core', 'Ship core', 'Ship core');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_110018', 'Core of a new ship', 'Core of a new ship', 'Core of a new ship', 'Core of a new ship');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_110019', 'Blueprint', 'Blueprint', 'Blueprint', 'Blueprint');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_110019', 'Plans of a new ship', 'Plans of a new ship', 'Plans of a new ship', 'Plans of a new ship');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_110020', 'Special core', 'Special core', 'Special core', 'Special core');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_110020', 'Core of a named ship', 'Core of a named ship', 'Core of a named ship', 'Core of a named ship');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3008', 'Crew contract', 'Crew contract', 'Crew contract', 'Crew contract');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3008', 'Hires one crew member', 'Hires one crew member', 'Hires one crew member', 'Hires one crew member');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3005', 'Supply pack', 'Supply pack', 'Supply pack', 'Supply pack');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3005', 'Supply pack description', 'Supply pack description', 'Supply pack description', 'Supply pack description');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3006', 'Crew box', 'Crew box', 'Crew box', 'Crew box');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3006', 'Crew box description', 'Crew box description', 'Crew box description', 'Crew box description');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3007', 'Diamond pack', 'Diamond pack', 'Diamond pack', 'Diamond pack');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3007', 'Diamond pack description', 'Diamond pack description', 'Diamond pack description', 'Diamond pack description');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3101', 'League box III', 'League box III', 'League box III', 'League box III');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3102', 'League box II', 'League box II', 'League box II', 'League box II');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3103', 'League box I', 'League box I', 'League box I', 'League box I');
 
 CREATE TABLE "login_maintain_reward_info" (
   "maintain_time_1" INTEGER,
@@ -652,8 +703,8 @@ CREATE TABLE "lounge_info" (
   "reward_type" INTEGER,
   "open_game" TEXT
 );
-INSERT INTO "lounge_info" ("open_game", "base_level", "reward_type") VALUES ('minimap_touch_game', 1, 1);
-INSERT INTO "lounge_info" ("open_game", "base_level", "reward_type") VALUES ('minigame_flip', 1, 1);
+INSERT INTO "lounge_info" ("open_game", "base_level", "reward_type") VALUES ('minimap_touch_game', 1, 101);
+INSERT INTO "lounge_info" ("open_game", "base_level", "reward_type") VALUES ('matching_card_game', 1, 101);
 
 CREATE TABLE "mentalmodel_skill" (
   "icon" TEXT,
@@ -684,15 +735,26 @@ INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ong
 INSERT INTO "mentalmodel_skill" ("idx", "name", "content", "icon", "value", "ongoing_time", "ammo_count", "research_idx", "value_type", "value_reference", "type_ability", "node_prefab", "type_ability_target", "dot_count", "dot_interval", "is_stack", "area_size", "passive_condition", "passive_condition_value", "passive_rate", "cooltime") VALUES (4, 'skill_name_4', 'skill_desc_4', 'icon_skill_4', 100, 3000, 5, 1, 0, 'attack_torpedo', 'passive', 'node_skill_4', 0, 0, 0, 0, 0, 0, 0, 0, 5000);
 
 CREATE TABLE "minigame1_info" (
-  "max_time" INTEGER
+  "max_time" INTEGER,
+  "reward_count" INTEGER
 );
-INSERT INTO "minigame1_info" ("max_time") VALUES (30);
+INSERT INTO "minigame1_info" ("max_time", "reward_count") VALUES (10, 300);
+INSERT INTO "minigame1_info" ("max_time", "reward_count") VALUES (20, 200);
+INSERT INTO "minigame1_info" ("max_time", "reward_count") VALUES (30, 100);
 
 CREATE TABLE "minigame1card_info" (
   "card_image_idx" INTEGER,
-  "background_image_idx" INTEGER
+  "background_image_idx" TEXT
 );
-INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (1, 1);
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (1, '255.0.0');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (2, '0.255.0');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (3, '0.0.255');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (4, '255.255.0');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (5, '255.0.255');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (6, '0.255.255');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (7, '255.128.0');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (8, '128.0.255');
+INSERT INTO "minigame1card_info" ("card_image_idx", "background_image_idx") VALUES (9, '255.255.255');
 
 CREATE TABLE "minigame2time_info" (
   "idx" INTEGER,
@@ -701,7 +763,17 @@ CREATE TABLE "minigame2time_info" (
   "missile_count" INTEGER,
   "missile_damage" INTEGER
 );
-INSERT INTO "minigame2time_info" ("idx", "time", "missile_duration", "missile_count", "missile_damage") VALUES (1, 60, 1000, 5, 1);
+INSERT INTO "minigame2time_info" ("idx", "time", "missile_duration", "missile_count", "missile_damage") VALUES (1, 20, 4, 1, 1);
+INSERT INTO "minigame2time_info" ("idx", "time", "missile_duration", "missile_count", "missile_damage") VALUES (2, 40, 3, 2, 1);
+INSERT INTO "minigame2time_info" ("idx", "time", "missile_duration", "missile_count", "missile_damage") VALUES (3, 60, 2, 3, 1);
+
+CREATE TABLE "minigame2_info" (
+  "score" INTEGER,
+  "reward_count" INTEGER
+);
+INSERT INTO "minigame2_info" ("score", "reward_count") VALUES (0, 100);
+INSERT INTO "minigame2_info" ("score", "reward_count") VALUES (10, 200);
+INSERT INTO "minigame2_info" ("score", "reward_count") VALUES (20, 300);
 
 CREATE TABLE "mission_contents" (
   "title" TEXT,
@@ -749,6 +821,7 @@ INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES (
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('mission_goal_2', 'Clear stage 2', 'Clear stage 2', 'Clear stage 2', 'Clear stage 2');
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('event_mission_2', 'Event mission 2', 'Event mission 2', 'Event mission 2', 'Event mission 2');
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('event_goal_2', 'Event goal 2', 'Event goal 2', 'Event goal 2', 'Event goal 2');
+INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('event_final_reward', 'Event final reward', 'Event final reward', 'Event final reward', 'Event final reward');
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('mission_contents_2', 'Contents 2', 'Contents 2', 'Contents 2', 'Contents 2');
 
 CREATE TABLE "MM_text" (
@@ -839,6 +912,13 @@ CREATE TABLE "package_info" (
   "grade" INTEGER
 );
 INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4001, 'package_4001', 'package_desc_4001', 'icon_package_4001', 3, 1, 101, 100, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4002, 'package_4002', 'package_desc_4002', 'icon_package_4002', 3, 1, 101, 500, 2, 3001, 2, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4003, 'package_4003', 'package_desc_4003', 'icon_package_4003', 3, 5, 5001, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4004, 'package_4004', 'package_desc_4004', 'icon_package_4004', 5, 1, 102, 10, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4005, 'package_4005', 'package_desc_4005', 'icon_package_4005', 4, 3, 2002, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4101, 'package_4101', 'package_desc_4101', 'icon_package_4101', 3, 1, 101, 1000, 2, 3001, 1, 1, 102, 10, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4102, 'package_4102', 'package_desc_4102', 'icon_package_4102', 3, 1, 101, 2000, 2, 3001, 2, 1, 102, 20, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO "package_info" ("idx", "name", "content", "img", "grade", "product_1_type", "product_1_idx", "product_1_value", "product_2_type", "product_2_idx", "product_2_value", "product_3_type", "product_3_idx", "product_3_value", "product_4_type", "product_4_idx", "product_4_value", "product_5_type", "product_5_idx", "product_5_value", "product_6_type", "product_6_idx", "product_6_value", "product_7_type", "product_7_idx", "product_7_value", "product_8_type", "product_8_idx", "product_8_value", "product_9_type", "product_9_idx", "product_9_value", "product_10_type", "product_10_idx", "product_10_value") VALUES (4103, 'package_4103', 'package_desc_4103', 'icon_package_4103', 3, 1, 101, 3000, 2, 3001, 3, 1, 102, 30, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 
 CREATE TABLE "package_text" (
   "code" TEXT,
@@ -849,6 +929,8 @@ CREATE TABLE "package_text" (
 );
 INSERT INTO "package_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('package_4001', 'Starter package', 'Starter package', 'Starter package', 'Starter package');
 INSERT INTO "package_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('package_desc_4001', 'A small package', 'A small package', 'A small package', 'A small package');
+INSERT INTO "package_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('package_4005', 'Crew contract', 'Crew contract', 'Crew contract', 'Crew contract');
+INSERT INTO "package_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('package_desc_4005', 'One crew member', 'One crew member', 'One crew member', 'One crew member');
 
 CREATE TABLE "position_buff_info" (
   "icon" TEXT,
@@ -856,10 +938,25 @@ CREATE TABLE "position_buff_info" (
   "buff_value" INTEGER,
   "buff_value_type" INTEGER,
   "idx" INTEGER,
-  "name" TEXT
+  "name" TEXT,
+  "content" TEXT,
+  "flavor_text" TEXT,
+  "unlock_condition" TEXT,
+  "unlock_condition_value" INTEGER,
+  "unlock_condition_text" TEXT,
+  "position_type" TEXT,
+  "match1_type" TEXT,
+  "match1_value" INTEGER,
+  "match1_icon" TEXT,
+  "match2_type" TEXT,
+  "match2_value" INTEGER,
+  "match2_icon" TEXT,
+  "match3_type" TEXT,
+  "match3_value" INTEGER,
+  "match3_icon" TEXT
 );
-INSERT INTO "position_buff_info" ("idx", "name", "icon", "buff_type", "buff_value", "buff_value_type") VALUES (1, 'position_buff_1', 'icon_buff_1', 1, 10, 0);
-INSERT INTO "position_buff_info" ("idx", "name", "icon", "buff_type", "buff_value", "buff_value_type") VALUES (2, 'position_buff_2', 'icon_buff_2', 2, 10, 0);
+INSERT INTO "position_buff_info" ("idx", "name", "icon", "buff_type", "buff_value", "buff_value_type", "content", "flavor_text", "unlock_condition", "unlock_condition_value", "unlock_condition_text", "position_type", "match1_type", "match1_value", "match1_icon", "match2_type", "match2_value", "match2_icon", "match3_type", "match3_value", "match3_icon") VALUES (1, 'position_buff_1', 'icon_buff_1', 1, 10, 0, 'position_buff_content_1', 'position_buff_flavor_1', 'user_level', 1, 'position_buff_lock_level', 'fixed', 'character', 1003, 'match_icon_1003', 'none', 0, 'match_icon_none', 'none', 0, 'match_icon_none');
+INSERT INTO "position_buff_info" ("idx", "name", "icon", "buff_type", "buff_value", "buff_value_type", "content", "flavor_text", "unlock_condition", "unlock_condition_value", "unlock_condition_text", "position_type", "match1_type", "match1_value", "match1_icon", "match2_type", "match2_value", "match2_icon", "match3_type", "match3_value", "match3_icon") VALUES (2, 'position_buff_2', 'icon_buff_2', 2, 10, 0, 'position_buff_content_2', 'position_buff_flavor_2', 'user_level', 10, 'position_buff_lock_level', 'flexible', 'none', 0, 'match_icon_none', 'none', 0, 'match_icon_none', 'none', 0, 'match_icon_none');
 
 CREATE TABLE "position_buff_text" (
   "code" TEXT,
@@ -870,6 +967,11 @@ CREATE TABLE "position_buff_text" (
 );
 INSERT INTO "position_buff_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('position_buff_1', 'Formation buff 1', 'Formation buff 1', 'Formation buff 1', 'Formation buff 1');
 INSERT INTO "position_buff_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('position_buff_2', 'Formation buff 2', 'Formation buff 2', 'Formation buff 2', 'Formation buff 2');
+INSERT INTO "position_buff_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('position_buff_content_1', 'Attack +%v0%%', 'Attack +%v0%%', 'Attack +%v0%%', 'Attack +%v0%%');
+INSERT INTO "position_buff_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('position_buff_content_2', 'Defense +%v0%%', 'Defense +%v0%%', 'Defense +%v0%%', 'Defense +%v0%%');
+INSERT INTO "position_buff_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('position_buff_flavor_1', 'Led by ship 1003', 'Led by ship 1003', 'Led by ship 1003', 'Led by ship 1003');
+INSERT INTO "position_buff_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('position_buff_flavor_2', 'Any three ships', 'Any three ships', 'Any three ships', 'Any three ships');
+INSERT INTO "position_buff_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('position_buff_lock_level', 'Opens at player level %v0%', 'Opens at player level %v0%', 'Opens at player level %v0%', 'Opens at player level %v0%');
 
 CREATE TABLE "pvpleague_info" (
   "icon" TEXT,
@@ -879,9 +981,9 @@ CREATE TABLE "pvpleague_info" (
   "league_reward_idx" INTEGER,
   "target_rate" INTEGER
 );
-INSERT INTO "pvpleague_info" ("pvp_group", "name", "icon", "target_rank", "target_rate", "league_reward_idx") VALUES ('bronze', 'pvp_league_bronze', 'icon_league_bronze', '100', 10, 1);
-INSERT INTO "pvpleague_info" ("pvp_group", "name", "icon", "target_rank", "target_rate", "league_reward_idx") VALUES ('silver', 'pvp_league_silver', 'icon_league_silver', '200', 20, 2);
-INSERT INTO "pvpleague_info" ("pvp_group", "name", "icon", "target_rank", "target_rate", "league_reward_idx") VALUES ('gold', 'pvp_league_gold', 'icon_league_gold', '300', 30, 3);
+INSERT INTO "pvpleague_info" ("pvp_group", "name", "icon", "target_rank", "target_rate", "league_reward_idx") VALUES ('bronze', 'pvp_league_bronze', 'icon_league_bronze', '100', 10, 3101);
+INSERT INTO "pvpleague_info" ("pvp_group", "name", "icon", "target_rank", "target_rate", "league_reward_idx") VALUES ('silver', 'pvp_league_silver', 'icon_league_silver', '200', 20, 3102);
+INSERT INTO "pvpleague_info" ("pvp_group", "name", "icon", "target_rank", "target_rate", "league_reward_idx") VALUES ('gold', 'pvp_league_gold', 'icon_league_gold', '300', 30, 3103);
 
 CREATE TABLE "pvptime_info" (
   "time" INTEGER,
@@ -943,6 +1045,9 @@ INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES
 INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_weak_1902', 'Weak point: core', 'Weak point: core', 'Weak point: core', 'Weak point: core');
 INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_boss_1903', 'Raid boss phase 3', 'Raid boss phase 3', 'Raid boss phase 3', 'Raid boss phase 3');
 INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_weak_1903', 'Weak point: core', 'Weak point: core', 'Weak point: core', 'Weak point: core');
+INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_league_1', 'Rank 1-10', 'Rank 1-10', 'Rank 1-10', 'Rank 1-10');
+INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_league_2', 'Rank 11-100', 'Rank 11-100', 'Rank 11-100', 'Rank 11-100');
+INSERT INTO "raid_boss_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('raid_league_3', 'Rank 101+', 'Rank 101+', 'Rank 101+', 'Rank 101+');
 
 CREATE TABLE "raid_event_scene_info" (
   "prefab_name" TEXT,
@@ -955,9 +1060,9 @@ CREATE TABLE "raid_league_info" (
   "name" TEXT,
   "league_reward_idx" INTEGER
 );
-INSERT INTO "raid_league_info" ("name", "icon", "league_reward_idx") VALUES ('raid_league_1', 'icon_raid_league_1', 1);
-INSERT INTO "raid_league_info" ("name", "icon", "league_reward_idx") VALUES ('raid_league_2', 'icon_raid_league_2', 2);
-INSERT INTO "raid_league_info" ("name", "icon", "league_reward_idx") VALUES ('raid_league_3', 'icon_raid_league_3', 3);
+INSERT INTO "raid_league_info" ("name", "icon", "league_reward_idx") VALUES ('raid_league_1', 'icon_raid_league_1', 3101);
+INSERT INTO "raid_league_info" ("name", "icon", "league_reward_idx") VALUES ('raid_league_2', 'icon_raid_league_2', 3102);
+INSERT INTO "raid_league_info" ("name", "icon", "league_reward_idx") VALUES ('raid_league_3', 'icon_raid_league_3', 3103);
 
 CREATE TABLE "randombox_group_info" (
   "reward_type_idx" INTEGER,
@@ -1173,6 +1278,52 @@ INSERT INTO "ship_building_group" ("ship_idx", "group_num") VALUES (1002, 1);
 INSERT INTO "ship_building_group" ("ship_idx", "group_num") VALUES (1003, 1);
 INSERT INTO "ship_building_group" ("ship_idx", "group_num") VALUES (1901, 1);
 
+-- Ship building recipes: the items a build takes (core and blueprint between count and max, three materials, the
+-- currency cost), its time in seconds, and the ship it makes: ship_idx, else one of its ship_building_group drawn by
+-- grade, the grade rates (per 10000) moving from rate_*_01 to _50 to _99 as the extra core and blueprint go from none to max.
+CREATE TABLE "ship_building_info" (
+  "idx" INTEGER,
+  "tab_order" INTEGER,
+  "is_event" INTEGER,
+  "list_type" TEXT,
+  "group_num" INTEGER,
+  "ship_idx" INTEGER,
+  "ship_class" TEXT,
+  "preset_img" TEXT,
+  "build_time" INTEGER,
+  "core_type" INTEGER,
+  "core_idx" INTEGER,
+  "core_count" INTEGER,
+  "core_max" INTEGER,
+  "blueprint_type" INTEGER,
+  "blueprint_idx" INTEGER,
+  "blueprint_count" INTEGER,
+  "blueprint_max" INTEGER,
+  "material1_type" INTEGER,
+  "material1_idx" INTEGER,
+  "material1_count" INTEGER,
+  "material2_type" INTEGER,
+  "material2_idx" INTEGER,
+  "material2_count" INTEGER,
+  "material3_type" INTEGER,
+  "material3_idx" INTEGER,
+  "material3_count" INTEGER,
+  "cost_type" INTEGER,
+  "cost_idx" INTEGER,
+  "cost_count" INTEGER,
+  "rate_r_01" INTEGER,
+  "rate_r_50" INTEGER,
+  "rate_r_99" INTEGER,
+  "rate_sr_01" INTEGER,
+  "rate_sr_50" INTEGER,
+  "rate_sr_99" INTEGER,
+  "rate_ssr_01" INTEGER,
+  "rate_ssr_50" INTEGER,
+  "rate_ssr_99" INTEGER
+);
+INSERT INTO "ship_building_info" ("idx", "tab_order", "is_event", "list_type", "group_num", "ship_idx", "ship_class", "preset_img", "build_time", "core_type", "core_idx", "core_count", "core_max", "blueprint_type", "blueprint_idx", "blueprint_count", "blueprint_max", "material1_type", "material1_idx", "material1_count", "material2_type", "material2_idx", "material2_count", "material3_type", "material3_idx", "material3_count", "cost_type", "cost_idx", "cost_count", "rate_r_01", "rate_r_50", "rate_r_99", "rate_sr_01", "rate_sr_50", "rate_sr_99", "rate_ssr_01", "rate_ssr_50", "rate_ssr_99") VALUES (1, 1, 0, 'building_group', 1, 0, '0', 'Textures/shipbuilding/preset_01', 3600, 2, 110018, 10, 30, 2, 110019, 1, 3, 2, 110017, 5, 1, 103, 100, 0, 0, 0, 1, 101, 1000, 7000, 5000, 3000, 2500, 3500, 4500, 500, 1500, 2500);
+INSERT INTO "ship_building_info" ("idx", "tab_order", "is_event", "list_type", "group_num", "ship_idx", "ship_class", "preset_img", "build_time", "core_type", "core_idx", "core_count", "core_max", "blueprint_type", "blueprint_idx", "blueprint_count", "blueprint_max", "material1_type", "material1_idx", "material1_count", "material2_type", "material2_idx", "material2_count", "material3_type", "material3_idx", "material3_count", "cost_type", "cost_idx", "cost_count", "rate_r_01", "rate_r_50", "rate_r_99", "rate_sr_01", "rate_sr_50", "rate_sr_99", "rate_ssr_01", "rate_ssr_50", "rate_ssr_99") VALUES (2, 2, 0, 'building', 0, 1003, 'SS', 'Textures/shipbuilding/preset_02', 7200, 2, 110020, 1, 1, 2, 110019, 1, 1, 2, 110017, 5, 1, 103, 300, 0, 0, 0, 1, 101, 3000, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+
 CREATE TABLE "ship_class_info" (
   "initial" TEXT,
   "idx" INTEGER
@@ -1356,11 +1507,18 @@ CREATE TABLE "shop_info" (
   "limited_quantity" INTEGER,
   "is_random" INTEGER
 );
-INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6001, 'dia_shop', 1, 3001, 1, 102, 10, 0, '0', 0, 0, 0, 0, 'aos');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6001, 'dia_shop', 1, 3007, 1, 107, 6000, 0, '0', 0, 0, 0, 0, 'aos');
 INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6002, 'package_shop', 2, 3001, 1, 102, 20, 0, '0', 0, 0, 0, 0, 'aos');
 INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6003, 'gold_shop', 3, 3001, 1, 102, 30, 0, '0', 0, 0, 0, 0, 'aos');
 INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6004, 'pvp_shop', 4, 3001, 1, 102, 40, 0, '0', 0, 0, 0, 0, 'aos');
 INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6005, 'raid_shop', 5, 3001, 1, 102, 50, 0, '0', 0, 0, 0, 0, 'aos');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6006, 'material_shop', 1, 3003, 1, 102, 10, 0, '0', 0, 0, 0, 0, 'all');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6007, 'material_shop', 2, 3005, 1, 101, 800, 600, '0', 0, 0, 0, 0, 'all');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6008, 'material_shop', 3, 3006, 1, 102, 30, 0, '0', 0, 0, 0, 1, 'all');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6011, 'pvp_shop', 11, 3001, 2, 105, 20, 0, 'hot', 0, 0, 0, 0, 'aos');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6012, 'pvp_shop', 12, 3002, 1, 105, 500, 0, '0', 0, 0, 0, 0, 'aos');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6013, 'raid_shop', 13, 3001, 1, 106, 30, 0, 'new', 0, 0, 0, 0, 'aos');
+INSERT INTO "shop_info" ("idx", "shop_type", "priority", "item_index", "item_count", "currency_type", "currency_price", "sale_price", "label", "is_limited", "limited_cycle", "limited_quantity", "is_random", "platform") VALUES (6014, 'raid_shop', 14, 3002, 1, 106, 80, 60, '0', 0, 0, 0, 0, 'aos');
 
 CREATE TABLE "shop_name_text" (
   "code" TEXT,
@@ -1374,6 +1532,7 @@ INSERT INTO "shop_name_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES
 INSERT INTO "shop_name_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('shop_name_gold_shop', 'gold shop', 'gold shop', 'gold shop', 'gold shop');
 INSERT INTO "shop_name_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('shop_name_pvp_shop', 'pvp shop', 'pvp shop', 'pvp shop', 'pvp shop');
 INSERT INTO "shop_name_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('shop_name_raid_shop', 'raid shop', 'raid shop', 'raid shop', 'raid shop');
+INSERT INTO "shop_name_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('shop_name_material_shop', 'material shop', 'material shop', 'material shop', 'material shop');
 
 CREATE TABLE "shop_type_info" (
   "shop_type" TEXT,
@@ -1383,20 +1542,25 @@ CREATE TABLE "shop_type_info" (
   "shop_order" INTEGER,
   "auto_package_open" INTEGER
 );
-INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('dia_shop', 'shop_name_dia_shop', 'icon_shop_dia_shop', '1', 1, 0);
-INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('package_shop', 'shop_name_package_shop', 'icon_shop_package_shop', '1', 2, 0);
-INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('gold_shop', 'shop_name_gold_shop', 'icon_shop_gold_shop', '1', 3, 0);
-INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('pvp_shop', 'shop_name_pvp_shop', 'icon_shop_pvp_shop', '1', 4, 0);
-INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('raid_shop', 'shop_name_raid_shop', 'icon_shop_raid_shop', '1', 5, 0);
+INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('dia_shop', 'shop_name_dia_shop', 'icon_shop_dia_shop', '4', 1, 0);
+INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('material_shop', 'shop_name_material_shop', 'icon_shop_material_shop', '3', 2, 0);
+INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('package_shop', 'shop_name_package_shop', 'icon_shop_package_shop', '1', 0, 0);
+INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('gold_shop', 'shop_name_gold_shop', 'icon_shop_gold_shop', '1', 0, 0);
+INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('pvp_shop', 'shop_name_pvp_shop', 'icon_shop_pvp_shop', '1', 0, 0);
+INSERT INTO "shop_type_info" ("shop_type", "name_text", "shop_icon", "list_type", "shop_order", "auto_package_open") VALUES ('raid_shop', 'shop_name_raid_shop', 'icon_shop_raid_shop', '1', 0, 0);
 
 CREATE TABLE "simulationstage_info" (
   "tacticsmap_idx" INTEGER,
   "name" TEXT,
-  "idx" INTEGER
+  "idx" INTEGER,
+  "goal" INTEGER,
+  "goal_value" TEXT,
+  "comment1" TEXT,
+  "comment2" TEXT
 );
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx") VALUES (14001, 'simul_name_1', 1);
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx") VALUES (14002, 'simul_name_2', 1);
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx") VALUES (14003, 'simul_name_3', 1);
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14001, 'simul_name_1', 1, 0, '', '', 'simul_comment_ready');
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14002, 'simul_name_2', 1, 4, '1002', 'simul_comment_need_1002', 'simul_comment_ready');
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14003, 'simul_name_3', 1, 5, '10', 'simul_comment_need_level', 'simul_comment_ready');
 
 CREATE TABLE "skill_research" (
   "idx" INTEGER,
@@ -1498,6 +1662,9 @@ CREATE TABLE "stage_info" (
 INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11001, 11000, 'stage_name_11001', 'stage_text_11001', 'chapter_num_11000', 'story_img_11001', '', '', 101, 1, 2, 3);
 INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11002, 11000, 'stage_name_11002', 'stage_text_11002', 'chapter_num_11000', 'story_img_11002', '', '', 102, 1, 2, 3);
 INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11003, 11000, 'stage_name_11003', 'stage_text_11003', 'chapter_num_11000', 'story_img_11003', '', '', 103, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11101, 11100, 'stage_name_11101', 'stage_text_11001', 'chapter_num_11100', 'story_img_11001', '', '', 101, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11102, 11100, 'stage_name_11102', 'stage_text_11002', 'chapter_num_11100', 'story_img_11002', '', '', 102, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11103, 11100, 'stage_name_11103', 'stage_text_11003', 'chapter_num_11100', 'story_img_11003', '', '', 103, 1, 2, 3);
 
 CREATE TABLE "stage_text" (
   "code" TEXT,
@@ -1508,6 +1675,11 @@ CREATE TABLE "stage_text" (
 );
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('chapter_name_11000', 'First Sea', 'First Sea', 'First Sea', 'First Sea');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('chapter_num_11000', '1', '1', '1', '1');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('chapter_name_11100', 'First Sea (Hard)', 'First Sea (Hard)', 'First Sea (Hard)', 'First Sea (Hard)');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('chapter_num_11100', 'H1', 'H1', 'H1', 'H1');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_name_11101', 'Hard 1-1', 'Hard 1-1', 'Hard 1-1', 'Hard 1-1');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_name_11102', 'Hard 1-2', 'Hard 1-2', 'Hard 1-2', 'Hard 1-2');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_name_11103', 'Hard 1-3', 'Hard 1-3', 'Hard 1-3', 'Hard 1-3');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_name_11001', 'Stage 1-1', 'Stage 1-1', 'Stage 1-1', 'Stage 1-1');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_text_11001', 'Stage 1', 'Stage 1', 'Stage 1', 'Stage 1');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('hidden_name_1', 'Hidden 1', 'Hidden 1', 'Hidden 1', 'Hidden 1');
@@ -1539,6 +1711,9 @@ INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('c
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('challenge_5', 'Challenge 5', 'Challenge 5', 'Challenge 5', 'Challenge 5');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('challenge_6', 'Challenge 6', 'Challenge 6', 'Challenge 6', 'Challenge 6');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_done', 'simul comment done', 'simul comment done', 'simul comment done', 'simul comment done');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_ready', 'Ready to sortie', 'Ready to sortie', 'Ready to sortie', 'Ready to sortie');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_need_1002', 'Sortie with ship_1002', 'Sortie with ship_1002', 'Sortie with ship_1002', 'Sortie with ship_1002');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_need_level', 'Reach level 10', 'Reach level 10', 'Reach level 10', 'Reach level 10');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('bonus_ship_attack', 'bonus ship attack', 'bonus ship attack', 'bonus ship attack', 'bonus ship attack');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('bonus_ship_defense', 'bonus ship defense', 'bonus ship defense', 'bonus ship defense', 'bonus ship defense');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('bonus_ship_recover', 'bonus ship recover', 'bonus ship recover', 'bonus ship recover', 'bonus ship recover');
@@ -1882,7 +2057,7 @@ INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1
 INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1205', 'ui_1205', 'ui_1205', 'ui_1205', 'ui_1205');
 INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1212', 'ui_1212', 'ui_1212', 'ui_1212', 'ui_1212');
 INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1213', 'ui_1213', 'ui_1213', 'ui_1213', 'ui_1213');
-INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1214', 'ui_1214', 'ui_1214', 'ui_1214', 'ui_1214');
+INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1214', '%v1% food eaten in %v0%, %v2% exp earned', '%v1% food eaten in %v0%, %v2% exp earned', '%v1% food eaten in %v0%, %v2% exp earned', '%v1% food eaten in %v0%, %v2% exp earned');
 INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1218', 'ui_1218', 'ui_1218', 'ui_1218', 'ui_1218');
 INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1219', 'ui_1219', 'ui_1219', 'ui_1219', 'ui_1219');
 INSERT INTO "ui_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ui_1220', 'ui_1220', 'ui_1220', 'ui_1220', 'ui_1220');

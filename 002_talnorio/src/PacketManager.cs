@@ -2682,9 +2682,8 @@ public class PacketManager {
 
                     JObject _Second = JObject.Parse(_Temp["dormitory"].ToString());
                     JObject _Third = JObject.Parse(_First["dormitory"].ToString());
-                    // _Second is a re-parsed copy of _Temp["dormitory"], so changing it does not
-                    // change _Temp. The serialized base therefore keeps its old kitchen.
                     _Second["kitchen"] = _Third["kitchen"];
+                    _Temp["dormitory"] = _Second;
 
                     databox.Core.data["base"].Value = JsonConvert.SerializeObject(_Temp);
 

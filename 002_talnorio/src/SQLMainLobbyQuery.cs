@@ -404,11 +404,12 @@ public static class SQLMainLobbyQuery
     }
 
     /// <summary>
-    /// The ship a building recipe (ship_building_group number) makes; the first ship of the group.
+    /// The ship a building recipe (ship_building_info) makes: its own ship, else the first ship of its group.
     /// </summary>
     public static long GetShipIdxInBuildingInfo(long buildingIdx)
     {
-        return QueryOneLong("select ship_idx from ship_building_group where group_num = ?1", buildingIdx);
+        return QueryOneLong("select case when b.ship_idx != 0 then b.ship_idx else (select min(g.ship_idx) from ship_building_group as g where g.group_num = b.group_num) end "
+            + "from ship_building_info as b where b.idx = ?1", buildingIdx);
     }
 
     /// <summary>
@@ -765,7 +766,8 @@ public static class SQLMainLobbyQuery
 
     /// <summary>
     /// The infinite mode page from the server's infinite data: the stage reached and the best
-    /// stage (infinitestage_info names), ships destroyed, today's ranking and tickets.
+    /// stage (infinitestage_info names), the best stage's enemy (its fleet's lead ship's picture),
+    /// ships destroyed, today's ranking and tickets.
     /// </summary>
     public static void GetBattleInfiniteUIInfo(ref BattleInfiniteUIInfo battleInfiniteUIInfo)
     {
@@ -776,6 +778,8 @@ public static class SQLMainLobbyQuery
 
         battleInfiniteUIInfo.nowStageName = LocalizeGet(QueryOneString("select name from infinitestage_info where idx = ?1", infinite.latest_stage_idx), "stage_text");
         battleInfiniteUIInfo.nextStageName = LocalizeGet(QueryOneString("select name from infinitestage_info where idx = ?1", infinite.max_stage_idx), "stage_text");
+        battleInfiniteUIInfo.pathEnemyShip = QueryOneString("select s.model_2D_strategy from infinitestage_info as i join fleet_info as f on f.idx = i.fleet_idx "
+            + "join ship_info as s on s.idx = f.ship1_idx where i.idx = ?1", infinite.max_stage_idx);
         battleInfiniteUIInfo.maxDestroyShip_Total = (int)infinite.max_destroyed_ship;
         battleInfiniteUIInfo.maxDestroyShip_Today = (int)infinite.todays_max_destroyed_ship;
         battleInfiniteUIInfo.myRanking_Today = (int)infinite.ranking;
@@ -811,12 +815,13 @@ public static class SQLMainLobbyQuery
 
     /// <summary>
     /// A simulation stage (simulationstage_info) and the one after it in idx order (0 after the
-    /// last). The table names no goal, so the stage opens without a condition.
+    /// last), with the goal that opens it (goal_info idx, 0 for none, and its value) and the
+    /// stage_text codes of its comments (comment1 while the goal is not met, comment2 once it is).
     /// </summary>
     public static void GetBattleSimulationUIInfo(ref BattleSimulationUIInfo battleSimulationUIInfo, long stageIdx)
     {
         battleSimulationUIInfo.Init();
-        DataTable dbTable = Query("select idx, name from simulationstage_info where idx = ?1", stageIdx);
+        DataTable dbTable = Query("select idx, name, goal, goal_value, comment1, comment2 from simulationstage_info where idx = ?1", stageIdx);
         if (dbTable.Rows.Count == 0)
         {
             battleSimulationUIInfo.comment2 = null;
@@ -827,10 +832,10 @@ public static class SQLMainLobbyQuery
         battleSimulationUIInfo.idx = stageIdx;
         battleSimulationUIInfo.next_idx = QueryOneLong("select min(idx) from simulationstage_info where idx > ?1", stageIdx);
         battleSimulationUIInfo.simulationLevel = LocalizeGet(Convert.ToString(row["name"]), "stage_text");
-        battleSimulationUIInfo.goal = 0;
-        battleSimulationUIInfo.goal_value = string.Empty;
-        battleSimulationUIInfo.comment1 = string.Empty;
-        battleSimulationUIInfo.comment2 = string.Empty;
+        battleSimulationUIInfo.goal = StringToLong(Convert.ToString(row["goal"]));
+        battleSimulationUIInfo.goal_value = Convert.ToString(row["goal_value"]);
+        battleSimulationUIInfo.comment1 = Convert.ToString(row["comment1"]);
+        battleSimulationUIInfo.comment2 = Convert.ToString(row["comment2"]);
     }
 
     static readonly string[] shipStatColumns = {
@@ -969,43 +974,78 @@ public static class SQLMainLobbyQuery
     }
 
     /// <summary>
-    /// The placement bonuses (position_buff_info): name, icon and the bonus each gives.
+    /// The placement bonuses (position_buff_info): name, icon and the bonus each gives, what unlocks
+    /// it, and the three ships it asks for (leader, left, right: a rule and its value each); its
+    /// texts localized from position_buff_text.
     /// </summary>
     public static void GetArrangeEffectData(List<CArrangeEffect> list)
     {
         list.Clear();
-        DataTable dbTable = Query("select idx, name, icon, buff_type, buff_value, buff_value_type from position_buff_info order by idx");
+        DataTable dbTable = Query("select * from position_buff_info order by idx");
         foreach (DataRow row in dbTable.Rows)
         {
             CArrangeEffect effect = new CArrangeEffect();
             effect.idx = StringToLong(Convert.ToString(row["idx"]));
-            effect.name = Convert.ToString(row["name"]);
+            effect.name = LocalizeGet(Convert.ToString(row["name"]), "position_buff_text");
             effect.icon = Convert.ToString(row["icon"]);
             effect.buff_type = Convert.ToString(row["buff_type"]);
             effect.buff_value = StringToLong(Convert.ToString(row["buff_value"]));
             effect.buff_value_type = StringToLong(Convert.ToString(row["buff_value_type"]));
             effect.priority = effect.idx;
+            effect.content = LocalizeGet(Convert.ToString(row["content"]), "position_buff_text");
+            effect.flavor_text = LocalizeGet(Convert.ToString(row["flavor_text"]), "position_buff_text");
+            effect.unlock_condition = Convert.ToString(row["unlock_condition"]);
+            effect.unlock_condition_value = StringToLong(Convert.ToString(row["unlock_condition_value"]));
+            effect.unlock_condition_text = LocalizeGet(Convert.ToString(row["unlock_condition_text"]), "position_buff_text");
+            effect.position_type = Convert.ToString(row["position_type"]);
+            for (int i = 0; i < 3; i++)
+            {
+                effect.arrayMatchType[i].match_type = Convert.ToString(row["match" + (i + 1) + "_type"]);
+                effect.arrayMatchType[i].match_value = StringToLong(Convert.ToString(row["match" + (i + 1) + "_value"]));
+                effect.arrayMatchType[i].match_icon = Convert.ToString(row["match" + (i + 1) + "_icon"]);
+            }
             list.Add(effect);
         }
     }
 
     /// <summary>
-    /// The building recipes of the ship building page, one per ship_building_group group: the
-    /// ship it makes and that ship's class. A frame passes after each recipe.
+    /// The building recipes of the ship building page (ship_building_info, in tab order): the core,
+    /// blueprint, materials and currency cost with their names and icons, the grade rates, and the
+    /// ship made (0: one of the recipe's group). A frame passes after each recipe.
     /// </summary>
     public static IEnumerator GetShipBuildInfo(Page_ShipBuilding_Manager manager)
     {
         manager.listShipBuildInfo.Clear();
-        DataTable dbTable = Query("select group_num, min(ship_idx) from ship_building_group group by group_num order by group_num");
-        int order = 0;
+        DataTable dbTable = Query("select * from ship_building_info order by tab_order, idx");
         foreach (DataRow row in dbTable.Rows)
         {
+            Func<string, long> num = column => StringToLong(Convert.ToString(row[column]));
             ShipBuildInfo info = new ShipBuildInfo();
-            info.groupNum = StringToInt(Convert.ToString(row[dbTable.Columns[0]]));
-            info.idx = info.groupNum;
-            info.tapOrder = order++;
-            info.shipIdx = StringToLong(Convert.ToString(row[dbTable.Columns[1]]));
-            info.shipClassName = QueryOneString("select class from ship_info where idx = ?1", info.shipIdx);
+            info.idx = num("idx");
+            info.tapOrder = num("tab_order");
+            info.isEvent = num("is_event") == 1;
+            info.listType = Convert.ToString(row["list_type"]);
+            info.groupNum = (int)num("group_num");
+            info.shipIdx = num("ship_idx");
+            info.shipClassName = Convert.ToString(row["ship_class"]);
+            info.presetImgName = Convert.ToString(row["preset_img"]);
+            string[] slots = { "core", "blueprint", "material1", "material2", "material3", "cost" };
+            ShipBuildingPopupItem[] items = { info.core, info.blueprint, info.arrayNeedMaterial[0], info.arrayNeedMaterial[1], info.arrayNeedMaterial[2], info.arrayNeedMaterial[3] };
+            for (int i = 0; i < slots.Length; i++)
+            {
+                items[i].type = num(slots[i] + "_type");
+                items[i].idx = num(slots[i] + "_idx");
+                items[i].needCount = num(slots[i] + "_count");
+                items[i].needMax = i < 2 ? num(slots[i] + "_max") : items[i].needCount;
+                GetRewardImgNText(items[i].type, items[i].idx, out items[i].itemName, out items[i].imgName, out items[i].imgBGName, out items[i].imgType);
+            }
+            string[] grades = { "r", "sr", "ssr" };
+            for (int i = 0; i < grades.Length; i++)
+            {
+                info.arrayBuildRate[i].rate01 = num("rate_" + grades[i] + "_01");
+                info.arrayBuildRate[i].rate50 = num("rate_" + grades[i] + "_50");
+                info.arrayBuildRate[i].rate99 = num("rate_" + grades[i] + "_99");
+            }
             manager.listShipBuildInfo.Add(info);
             yield return null;
         }

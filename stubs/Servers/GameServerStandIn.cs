@@ -19,7 +19,7 @@ namespace StandIn.Servers
     {
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
-        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdReward = 1024;
+        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
         private readonly object sync = new object();
         private readonly HashSet<string> sids = new HashSet<string>();
@@ -47,6 +47,9 @@ namespace StandIn.Servers
         public string SeedDir { get; set; }
         /// <summary>Folder where arpeggio.db and arpeggio.zip are built; a temp folder (removed at Stop) if unset.</summary>
         public string WorkDir { get; set; }
+
+        // The master DB the server built (what the client downloads), for the server's own lookups.
+        private string MasterDb { get { return "Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"; } }
         public string Address { get; private set; }
         public int Port { get; private set; }
         public string DbHash { get; private set; }
@@ -293,17 +296,353 @@ namespace StandIn.Servers
             var query = new JObject(asked.Properties().Where(p => !(p.Value is JObject && p.Value["cmd"] != null)));
             var res = new JObject { { "ret_code", 0 } };
             bool changed = false;
+            if (PlayChapter(query, (cmd & CmdUpdate) != 0)) changed = true;
+            // A mini game's round is named by its path (base.lounge.mini_gameN.result); it is worked out, not merged.
+            var round = query.Properties().FirstOrDefault(p => p.Name.StartsWith("base.lounge.mini_game") && p.Name.EndsWith(".result"));
+            JArray roundReward = null;
+            if (round != null) round.Remove();
+            if (round != null && (cmd & CmdUpdate) != 0) { roundReward = MiniGameResult(round.Name.Split('.')[2], (long)round.Value["score"]); changed = true; }
+            // The shop's functions (a store section's buy_item, an opened package, the device transfer) are worked out, not merged.
+            JObject shopAnswer = null;
+            if ((cmd & CmdUpdate) != 0)
+            {
+                int shopRefusal = Shop(query, out shopAnswer);
+                if (shopRefusal != 0) return new JObject { { "ret_code", shopRefusal }, { "message", "refused by the shop" } };
+                if (shopAnswer != null) changed = true;
+            }
+            // The docks' orders (a build started, sped up or taken, a dock added) are worked out, not merged; the docks are
+            // read against the server's clock.
+            JObject dockAnswer = null;
+            if (asked["ship_building"] != null)
+            {
+                string dockRefusal = Docks(query, cmd, out dockAnswer);
+                if (dockRefusal != null) return new JObject { { "ret_code", 1 }, { "message", dockRefusal } };
+                changed = true;
+            }
             if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
+            string refused = (cmd & (CmdAdd | CmdUpdate)) != 0 ? ChallengeOrders(query) : null;
+            if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0); changed = true; }
+            if (refused != null) return new JObject { { "ret_code", 1 }, { "message", refused } };
             if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); Research(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
             JArray stageReward = null;
             if ((cmd & CmdReward) != 0 && query.SelectToken("battle.strategy.result") != null) { stageReward = EndStrategy((int)query.SelectToken("battle.strategy.result")); changed = true; }
+            if (query.SelectToken("mission.reward.mission_idx") != null && ClaimEventMission((long)query.SelectToken("mission.reward.mission_idx"))) changed = true;
+            if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.infinite") != null)
+            {
+                if (!StartInfinite(query.SelectToken("challenge.infinite"))) return new JObject { { "ret_code", 305 }, { "message", "NOT_ENOUGH_TICKET" } };
+                changed = true;
+            }
+            if (query.SelectToken("challenge.infinite_ranking_list") != null) { RankInfinite(); changed = true; }
+            if (query.SelectToken("challenge.pvp_ranking_list") != null) { RankPvp((int)query.SelectToken("challenge.pvp_ranking_list")); changed = true; }
+            if (asked["challenge"] != null && data["challenge"] is JObject) Tick("challenge");
             if (changed) Save();
             foreach (var p in asked.Properties())
                 res[p.Name] = data[p.Name] != null ? data[p.Name].DeepClone() : new JObject();
+            if (roundReward != null)
+            {
+                res["base"] = data["base"].DeepClone(); // the round's answer: the base section, with the round's reward
+                res["base"]["lounge"][round.Name.Split('.')[2]]["result"] = roundReward;
+            }
             if (stageReward != null && res.SelectToken("battle.strategy") is JObject) res["battle"]["strategy"]["result"] = stageReward;
+            if (dockAnswer != null) res["ship_building"] = dockAnswer;
+            foreach (var part in shopAnswer != null ? shopAnswer.Properties() : Enumerable.Empty<JProperty>())
+                if (res[part.Name] is JObject) ((JObject)res[part.Name]).Merge(part.Value);
+            var rankingPage = asked.SelectToken("challenge.raid_ranking_list");
+            if (rankingPage != null && rankingPage.Type == JTokenType.Integer && res["challenge"] is JObject) res["challenge"]["raid_ranking_list"] = RaidRankingPage((int)rankingPage);
             return res;
+        }
+
+        // The shop. store.<section>.buy_item buys the section's list entry of that uid: shop_info (idx = uid) gives its price
+        // (the sale price when set) and currency and the item it gives. A cash price is paid only through the platform
+        // store's receipt, which no stand-in checks: such a buy is refused; asked about only (verification_only), the
+        // player's age bracket's monthly limit (common_info purchase_limit_15/19) must hold the price on top of
+        // purchased_real_money, else INVALID_CONDITION_AGE. Any other price comes out of finance (the currency_info title
+        // names the key; too little refuses), a limited entry needs a buy left, and the items go into the item storage list
+        // their item_info category_name names; the answer's store.<section>.bought_item names them. An opened package
+        // (item_storage.<list> [{itemIdx or slotIdx (its index in the list), subtractionCount}]) is taken from that list and
+        // pays its package_info products; the answer's item_storage.opened_packages lists them. The device transfer (account.transfer) keeps its password.
+        private int Shop(JObject query, out JObject answer)
+        {
+            answer = null;
+            var transfer = query.Property("account.transfer");
+            if (transfer != null)
+            {
+                transfer.Remove();
+                Account()["transfer_password"] = transfer.Value["newPassword"];
+                answer = new JObject();
+            }
+            var store = query["store"] as JObject;
+            var buy = store == null ? null : store.Properties().FirstOrDefault(p => p.Name.EndsWith(".buy_item"));
+            var storage = query["item_storage"] as JObject;
+            var open = storage == null ? null : storage.Properties().FirstOrDefault(p => p.Value is JArray && p.Value.Any(o => o["itemIdx"] != null || o["slotIdx"] != null));
+            if (buy == null && open == null) return 0;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var finance = (JObject)data["finance"];
+                if (buy != null)
+                {
+                    buy.Remove();
+                    string section = buy.Name.Substring(0, buy.Name.Length - ".buy_item".Length);
+                    var order = (JObject)buy.Value;
+                    var entry = (data.SelectToken("store." + section + ".list") as JArray ?? new JArray()).FirstOrDefault(e => (long)e["uid"] == (long)order["uid"]);
+                    var row = Row(c, "SELECT s.item_index, s.item_count, CASE WHEN s.sale_price != 0 THEN s.sale_price ELSE s.currency_price END, cu.title, "
+                        + "i.category_name, s.is_limited FROM shop_info AS s JOIN currency_info AS cu ON cu.idx = s.currency_type "
+                        + "LEFT JOIN item_info AS i ON i.idx = s.item_index WHERE s.idx = $a", order["uid"]);
+                    if (entry == null || row == null) return 1;
+                    string currency = (string)row[3];
+                    long price = Convert.ToInt64(row[2]), count = (long?)order["count"] ?? 1;
+                    if (currency == "cash")
+                    {
+                        if ((long?)order["verification_only"] != 1) return 1;
+                        long age = (long?)Account()["age_around"] ?? 0;
+                        var limit = age == 15 || age == 19 ? Row(c, "SELECT value FROM common_info WHERE title = $a", "purchase_limit_" + age) : null;
+                        if (limit != null && ((long?)Account()["purchased_real_money"] ?? 0) + price > Convert.ToInt64(limit[0])) return 201;
+                        return 0;
+                    }
+                    if (((long?)finance[currency] ?? 0) < price * count) return currency == "gold" ? 301 : currency == "diamond" ? 302 : currency == "nanomaterial" ? 303 : 1;
+                    if (Convert.ToInt64(row[5]) == 1 && (long)entry["limited_quantity"] < count) return 1;
+                    if ((long?)order["verification_only"] == 1) return 0;
+                    finance[currency] = (long)finance[currency] - price * count;
+                    if (Convert.ToInt64(row[5]) == 1) entry["limited_quantity"] = (long)entry["limited_quantity"] - count;
+                    AddItem((string)row[4], Convert.ToInt64(row[0]), Convert.ToInt64(row[1]) * count);
+                    answer = answer ?? new JObject();
+                    answer["store"] = new JObject { { section + ".bought_item", new JObject {
+                        { "uid", entry["uid"] }, { "idx", Convert.ToInt64(row[0]) }, { "count", Convert.ToInt64(row[1]) * count }, { "state", entry["state"] } } } };
+                }
+                if (open != null)
+                {
+                    open.Remove();
+                    var opened = new JArray();
+                    foreach (var order in open.Value)
+                    {
+                        var list = data.SelectToken("item_storage." + open.Name + ".list") as JArray ?? new JArray();
+                        int slot = order["slotIdx"] != null ? (int)order["slotIdx"] : -1;
+                        long idx = slot >= 0 && slot < list.Count ? (long)list[slot]["idx"] : (long?)order["itemIdx"] ?? 0, count = (long)order["subtractionCount"];
+                        var kept = list.Where((x, i) => (slot < 0 || i == slot) && (long)x["idx"] == idx && (long)x["count"] >= count).FirstOrDefault();
+                        var package = Row(c, "SELECT package_idx FROM item_info WHERE idx = $a", idx);
+                        if (kept == null || package == null || Convert.ToInt64(package[0]) == 0) return 1;
+                        kept["count"] = (long)kept["count"] - count;
+                        if ((long)kept["count"] == 0) kept.Remove();
+                        var items = new JArray();
+                        for (int i = 1; i <= 10; i++)
+                        {
+                            var product = Row(c, "SELECT product_" + i + "_type, product_" + i + "_idx, product_" + i + "_value FROM package_info WHERE idx = $a", package[0]);
+                            if (product != null && Convert.ToInt64(product[0]) != 0) Grant(c, Convert.ToInt64(product[0]), Convert.ToInt64(product[1]), Convert.ToInt64(product[2]) * count, items);
+                        }
+                        opened.Add(new JObject { { "package_idx", Convert.ToInt64(package[0]) }, { "items", items } });
+                    }
+                    answer = answer ?? new JObject();
+                    answer["item_storage"] = new JObject { { "opened_packages", opened } };
+                }
+            }
+            if (store != null && !store.HasValues) query.Remove("store");
+            if (storage != null && !storage.HasValues) query.Remove("item_storage");
+            return 0;
+        }
+
+        // One reward into the player's data by its reward_info table: a currency into finance, an item into its storage
+        // list, a crew as a new crew (count times), a random box as one of its randombox_group_info rows drawn by rate.
+        private void Grant(SqliteConnection c, long type, long idx, long count, JArray given)
+        {
+            string table = (string)(Row(c, "SELECT table_name FROM reward_info WHERE idx = $a", type) ?? new object[] { "" })[0];
+            if (table == "randombox_info")
+            {
+                var rows = new List<long[]>();
+                using (var cmd = c.CreateCommand())
+                {
+                    cmd.CommandText = "SELECT reward_type_idx, reward_idx, reward_rate FROM randombox_group_info WHERE randombox_group_idx = $a";
+                    cmd.Parameters.AddWithValue("$a", idx);
+                    using (var r = cmd.ExecuteReader()) while (r.Read()) rows.Add(new[] { r.GetInt64(0), r.GetInt64(1), r.GetInt64(2) });
+                }
+                for (long n = 0; n < count && rows.Count > 0; n++)
+                {
+                    long pick = (long)(random.NextDouble() * rows.Sum(x => x[2]));
+                    var drawn = rows.FirstOrDefault(x => (pick -= x[2]) < 0) ?? rows.Last();
+                    Grant(c, drawn[0], drawn[1], 1, given);
+                }
+                return;
+            }
+            if (table == "currency_info")
+            {
+                string key = (string)Row(c, "SELECT title FROM currency_info WHERE idx = $a", idx)[0];
+                data["finance"][key] = ((long?)data["finance"][key] ?? 0) + count;
+            }
+            else if (table == "item_info") AddItem((string)(Row(c, "SELECT category_name FROM item_info WHERE idx = $a", idx) ?? new object[] { "expendable" })[0], idx, count);
+            else if (table == "crew_info")
+            {
+                var crews = data["crews"] as JArray;
+                if (crews == null) data["crews"] = crews = new JArray();
+                for (long n = 0; n < count; n++)
+                    crews.Add(new JObject { { "uid", crews.Select(x => (long)x["uid"]).DefaultIfEmpty(0).Max() + 1 }, { "user_uid", Account()["uid"] }, { "crew_idx", idx },
+                        { "date", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }, { "level", 1 }, { "reinforcement_count", 0 }, { "is_locked", 0 } });
+            }
+            given.Add(new JObject { { "type", type }, { "idx", idx }, { "count", count } });
+        }
+
+        private readonly Random random = new Random();
+
+        // Items into the item storage list named (added to an entry of that idx, else a new entry).
+        private void AddItem(string list, long idx, long count)
+        {
+            var items = data.SelectToken("item_storage." + list + ".list") as JArray;
+            if (items == null) return;
+            var kept = items.FirstOrDefault(x => (long)x["idx"] == idx && x["uid"] == null);
+            if (kept != null) kept["count"] = (long)kept["count"] + count;
+            else items.Add(new JObject { { "type", 2 }, { "idx", idx }, { "count", count } });
+        }
+
+        // The first row of a query with one parameter ($a), or null.
+        private static object[] Row(SqliteConnection c, string sql, object a)
+        {
+            using (var cmd = c.CreateCommand())
+            {
+                cmd.CommandText = sql;
+                cmd.Parameters.AddWithValue("$a", a is JValue ? ((JValue)a).Value : a);
+                using (var r = cmd.ExecuteReader())
+                {
+                    if (!r.Read()) return null;
+                    var row = new object[r.FieldCount];
+                    r.GetValues(row);
+                    return row;
+                }
+            }
+        }
+
+        // The ship building docks. Read, the docks go by the server's clock: current_server_time is now, and a build whose
+        // complete_time has passed is complete (state 3). An order names its dock (ship_building.dock_idx): with
+        // ship_building_info_idx a build starts on a free dock (state 1), taking the recipe's items and currency (core and
+        // blueprint as many as sent), making its ship or one of its group's ships drawn by grade rate, done build_time
+        // seconds from now; build_fast takes a building ticket to complete a building dock now; move_ship puts a complete
+        // dock's ship among the player's ships and frees the dock. Added (cmd Add, ship_building 1), the first locked dock
+        // opens for dock_expand_cost diamonds. The answer of an order is that dock under its index.
+        private string Docks(JObject query, int cmd, out JObject answer)
+        {
+            answer = null;
+            var building = data["ship_building"] as JObject;
+            var docks = building == null ? null : building["docks"] as JArray;
+            if (docks == null) return null;
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            building["current_server_time"] = now;
+            foreach (var d in docks.Where(d => (long)d["state"] == 2 && (long)d["complete_time"] <= now)) d["state"] = 3;
+            var order = query["ship_building"] as JObject;
+            bool add = (cmd & CmdAdd) != 0 && query["ship_building"] != null && query["ship_building"].Type == JTokenType.Integer;
+            if ((order == null || order["dock_idx"] == null) && !add) return null;
+            query.Remove("ship_building");
+            var finance = (JObject)data["finance"];
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                int at = add ? docks.ToList().FindIndex(d => (long)d["state"] == 0) : (int)order["dock_idx"];
+                if (at < 0 || at >= docks.Count) return "no such dock";
+                var dock = docks[at];
+                long state = (long)dock["state"];
+                if (add)
+                {
+                    long cost = Convert.ToInt64(Row(c, "SELECT value FROM common_info WHERE title = $a", "dock_expand_cost")[0]);
+                    if ((long)finance["diamond"] < cost) return "not enough diamonds";
+                    finance["diamond"] = (long)finance["diamond"] - cost;
+                    dock["state"] = 1;
+                }
+                else if (order["ship_building_info_idx"] != null)
+                {
+                    if (state != 1) return "the dock is not free";
+                    var recipe = Row(c, "SELECT ship_idx, group_num, build_time, core_count, core_max, blueprint_count, blueprint_max, rate_r_01, rate_r_50, rate_r_99, "
+                        + "rate_sr_01, rate_sr_50, rate_sr_99, rate_ssr_01, rate_ssr_50, rate_ssr_99, core_type, core_idx, blueprint_type, blueprint_idx, "
+                        + "material1_type, material1_idx, material1_count, material2_type, material2_idx, material2_count, material3_type, material3_idx, "
+                        + "material3_count, cost_type, cost_idx, cost_count FROM ship_building_info WHERE idx = $a", order["ship_building_info_idx"]);
+                    if (recipe == null) return "no such recipe";
+                    Func<int, long> n = i => Convert.ToInt64(recipe[i]);
+                    long core = (long)order["core_item_count"], blueprint = (long)order["blueprint_item_count"];
+                    var spent = new[] { new[] { n(16), n(17), core }, new[] { n(18), n(19), blueprint }, new[] { n(20), n(21), n(22) }, new[] { n(23), n(24), n(25) },
+                        new[] { n(26), n(27), n(28) }, new[] { n(29), n(30), n(31) } }.Where(x => x[0] != 0 && x[2] > 0).ToList();
+                    if (core < n(3) || core > n(4) || blueprint < n(5) || blueprint > n(6) || spent.Any(x => Held(c, x[0], x[1]) < x[2])) return "not enough materials";
+                    foreach (var x in spent) Take(c, x[0], x[1], x[2]);
+                    long ship = n(0);
+                    if (ship == 0)
+                    {
+                        // The extra core and blueprint (0 to 1 each) set where the rates stand between _01, _50 and _99.
+                        double f = ((n(4) > n(3) ? (double)(core - n(3)) / (n(4) - n(3)) : 0) + (n(6) > n(5) ? (double)(blueprint - n(5)) / (n(6) - n(5)) : 0)) / 2;
+                        var rates = Enumerable.Range(0, 3).Select(g => f < 0.5 ? n(7 + g * 3) + (n(8 + g * 3) - n(7 + g * 3)) * f * 2 : n(8 + g * 3) + (n(9 + g * 3) - n(8 + g * 3)) * (f - 0.5) * 2).ToList();
+                        double pick = random.NextDouble() * rates.Sum();
+                        int grade = 0;
+                        while (grade < 2 && (pick -= rates[grade]) >= 0) grade++;
+                        var group = new List<object[]>();
+                        using (var cmd2 = c.CreateCommand())
+                        {
+                            cmd2.CommandText = "SELECT g.ship_idx, s.grade FROM ship_building_group AS g JOIN ship_info AS s ON s.idx = g.ship_idx WHERE g.group_num = $a";
+                            cmd2.Parameters.AddWithValue("$a", n(1));
+                            using (var r = cmd2.ExecuteReader()) while (r.Read()) group.Add(new object[] { r.GetInt64(0), r.GetString(1) });
+                        }
+                        var ofGrade = group.Where(x => (string)x[1] == new[] { "R", "SR", "SSR" }[grade]).ToList();
+                        if (ofGrade.Count == 0) ofGrade = group;
+                        if (ofGrade.Count == 0) return "the recipe's group has no ship";
+                        ship = (long)ofGrade[random.Next(ofGrade.Count)][0];
+                    }
+                    dock["state"] = 2;
+                    dock["ship_idx"] = ship;
+                    dock["complete_time"] = now + n(2) * 1000;
+                }
+                else if (order["build_fast"] != null)
+                {
+                    if (state != 2) return "the dock is not building";
+                    if ((long)finance["building_ticket"] < 1) return "no building ticket";
+                    finance["building_ticket"] = (long)finance["building_ticket"] - 1;
+                    dock["state"] = 3;
+                    dock["complete_time"] = now;
+                }
+                else if (order["move_ship"] != null)
+                {
+                    if (state != 3) return "the dock's ship is not built";
+                    var ships = data["ships"] as JArray;
+                    if (ships == null) data["ships"] = ships = new JArray();
+                    ships.Add(new JObject { { "uid", ships.Select(x => (long)x["uid"]).DefaultIfEmpty(0).Max() + 1 }, { "user_uid", Account()["uid"] },
+                        { "ship_idx", dock["ship_idx"] }, { "date", now }, { "level", 1 },
+                        { "max_level", Convert.ToInt64(Row(c, "SELECT value FROM common_info WHERE title = $a", "character_level_limit")[0]) },
+                        { "exp", 0 }, { "max_exp", Convert.ToInt64(Row(c, "SELECT experience_max FROM shiplevel_info WHERE level = $a", 1)[0]) },
+                        { "condition", 100 }, { "favorability", 0 }, { "breakthrough", 0 }, { "is_locked", 0 }, { "crew_list", new JArray(0, 0, 0, 0, 0) },
+                        { "skill01", new JObject { { "research_tree_indices", new JArray() } } }, { "skill02", new JObject { { "research_tree_indices", new JArray() } } },
+                        { "passive_skill", new JObject { { "research_tree_indices", new JArray() } } }, { "special_skill", new JObject { { "research_tree_indices", new JArray() } } } });
+                    dock["state"] = 1;
+                    dock["ship_idx"] = 0;
+                    dock["complete_time"] = 0;
+                }
+                answer = new JObject { { at.ToString(), dock.DeepClone() } };
+            }
+            return null;
+        }
+
+        // How much of a reward the player holds: a currency's finance key, else an item's stacks in the item storage.
+        private long Held(SqliteConnection c, long type, long idx)
+        {
+            string currency = Currency(c, type, idx);
+            if (currency != null) return (long?)data["finance"][currency] ?? 0;
+            return data["item_storage"].SelectTokens("*.list[?(@.idx == " + idx + ")]").Sum(x => (long)x["count"]);
+        }
+
+        // Takes a currency from finance, else an item from its stacks (an emptied stack goes).
+        private void Take(SqliteConnection c, long type, long idx, long count)
+        {
+            string currency = Currency(c, type, idx);
+            if (currency != null) { data["finance"][currency] = (long)data["finance"][currency] - count; return; }
+            foreach (var stack in data["item_storage"].SelectTokens("*.list[?(@.idx == " + idx + ")]").ToList())
+            {
+                long used = Math.Min(count, (long)stack["count"]);
+                stack["count"] = (long)stack["count"] - used;
+                count -= used;
+                if ((long)stack["count"] == 0) stack.Remove();
+            }
+        }
+
+        // The finance key of a currency reward, or null for any other reward type.
+        private static string Currency(SqliteConnection c, long type, long idx)
+        {
+            var table = Row(c, "SELECT table_name FROM reward_info WHERE idx = $a", type);
+            if (table == null || (string)table[0] != "currency_info") return null;
+            var title = Row(c, "SELECT title FROM currency_info WHERE idx = $a", idx);
+            return title == null ? null : (string)title[0];
         }
 
         // Selling items (cmd Sell / item_storage): each item_storage section sent lists {slotIdx, subtractionCount}, a slot
@@ -318,7 +657,7 @@ namespace StandIn.Servers
                     var slot = list[(int)order["slotIdx"]];
                     long count = (long)order["subtractionCount"];
                     slot["count"] = (long)slot["count"] - count;
-                    using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+                    using (var c = new SqliteConnection(MasterDb))
                     using (var cmd = c.CreateCommand())
                     {
                         c.Open();
@@ -363,6 +702,123 @@ namespace StandIn.Servers
             data["ship_skill_research"] = new JObject { { skill, new JObject { { "research_tree_indices", nodes.DeepClone() } } } };
         }
 
+        // An infinite run's start (cmd Challenge, challenge.infinite: 1 from the first stage, {max_stage_idx} to take
+        // up a broken-off run there) takes a ticket, an extra one when none is left; with neither it is refused.
+        private bool StartInfinite(JToken start)
+        {
+            var infinite = (JObject)data["challenge"]["infinite"];
+            string ticket = (long)infinite["available_ticket"] > 0 ? "available_ticket" : (long)infinite["available_extra_ticket"] > 0 ? "available_extra_ticket" : null;
+            if (ticket == null) return false;
+            infinite[ticket] = (long)infinite[ticket] - 1;
+            using (var c = new SqliteConnection(MasterDb))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                cmd.CommandText = "SELECT min(idx) FROM infinitestage_info";
+                infinite["latest_stage_idx"] = start is JObject ? (long)start["max_stage_idx"] : (long)cmd.ExecuteScalar();
+            }
+            return true;
+        }
+
+        // The infinite mode's ranking (challenge.infinite_ranking_list asked): the other captains on the stored board and
+        // the player's best (account nickname, level, main ship; infinite max_wave, max_destroyed_ship), most waves first,
+        // then most ships destroyed. The player's place becomes infinite.ranking.
+        private void RankInfinite()
+        {
+            var challenge = (JObject)data["challenge"];
+            var infinite = (JObject)challenge["infinite"];
+            var account = Account();
+            var me = new JObject { { "name", account["nickname"] }, { "level", account["level"] }, { "mental_model_idx", account["main_mentalmodel_idx"] },
+                { "max_wave", infinite["max_wave"] }, { "max_destroyed_ship", infinite["max_destroyed_ship"] } };
+            var board = (challenge["infinite_ranking_list"] as JArray ?? new JArray()).Where(e => (string)e["name"] != (string)me["name"]).Concat(new[] { me })
+                .OrderByDescending(e => (long)e["max_wave"]).ThenByDescending(e => (long)e["max_destroyed_ship"]).ToList();
+            infinite["ranking"] = board.IndexOf(me) + 1;
+            challenge["infinite_ranking_list"] = new JArray(board);
+        }
+
+        // A page of the PvP league's ranking (challenge.pvp_ranking_list = the page, ten a page): the captains the league
+        // matched the player with (pvp_opponent_list) and the player, most points first, each with its place and its
+        // defence fleet's power (an opponent's ships as listed; the player's pvp.defense_fleet ships by ship_info). The
+        // player's place becomes pvp.ranking.
+        private void RankPvp(int page)
+        {
+            var challenge = (JObject)data["challenge"];
+            var pvp = (JObject)challenge["pvp"];
+            var account = Account();
+            long power = 0;
+            using (var c = new SqliteConnection(MasterDb))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                cmd.CommandText = "SELECT power FROM ship_info WHERE idx = $idx";
+                foreach (var uid in pvp["defense_fleet"] ?? new JArray())
+                {
+                    var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (long)x["uid"] == (long)uid);
+                    cmd.Parameters.Clear();
+                    cmd.Parameters.AddWithValue("$idx", ship == null ? 0 : (long)ship["ship_idx"]);
+                    power += Convert.ToInt64(cmd.ExecuteScalar() ?? 0L);
+                }
+            }
+            var me = new JObject { { "username", account["username"] }, { "nickname", account["nickname"] }, { "level", account["level"] },
+                { "mental_model_idx", account["main_mentalmodel_idx"] }, { "point", pvp["point"] }, { "power", power }, { "grade", pvp["grade"] } };
+            var league = ((JArray)challenge.SelectToken("pvp_opponent_list.list") ?? new JArray()).Select(o => new JObject { { "username", o["username"] },
+                { "nickname", o["nickname"] }, { "level", o["level"] }, { "mental_model_idx", o["mental_model_idx"] }, { "point", o["point"] },
+                { "power", (o["defense_fleet"] ?? new JArray()).Sum(s => (long?)s["power"] ?? 0) }, { "grade", o["grade"] } })
+                .Concat(new[] { me }).OrderByDescending(e => (long)e["point"]).ToList();
+            for (int i = 0; i < league.Count; i++) league[i]["ranking"] = i + 1;
+            pvp["ranking"] = league.IndexOf(me) + 1;
+            challenge["pvp_ranking_list"] = new JArray(league.Skip((page - 1) * 10).Take(10));
+        }
+
+        // An event mission's reward claim (mission.reward.mission_idx, an event mission being idx 37000 and up): a mission
+        // the player's list holds as claimable (state 1) becomes received (state 2) and pays its eventmission_info rewards,
+        // currencies into finance. Anything else changes nothing.
+        private bool ClaimEventMission(long idx)
+        {
+            var mission = (data.SelectToken("mission.list") as JArray ?? new JArray()).FirstOrDefault(m => (long)m["mission_idx"] == idx);
+            var finance = data["finance"] as JObject;
+            if (idx < 37000 || mission == null || (long)mission["state"] != 1 || finance == null) return false;
+            mission["state"] = 2;
+            using (var c = new SqliteConnection(MasterDb))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                for (int i = 1; i <= 3; i++)
+                {
+                    cmd.CommandText = "SELECT c.title, e.reward" + i + "_count FROM eventmission_info AS e JOIN reward_info AS t ON t.idx = e.reward" + i + "_type "
+                        + "JOIN currency_info AS c ON t.table_name = 'currency_info' AND c.idx = e.reward" + i + "_idx WHERE e.idx = $idx";
+                    cmd.Parameters.Clear();
+                    cmd.Parameters.AddWithValue("$idx", idx);
+                    using (var r = cmd.ExecuteReader())
+                        while (r.Read()) finance[r.GetString(0)] = ((long?)finance[r.GetString(0)] ?? 0) + r.GetInt64(1);
+                }
+            }
+            return true;
+        }
+
+        // The chapter a query names (a chapter read, a stage's go battle) is the one in play, answered as "chapter": the one in
+        // play before is kept in chapter_progress under its idx, and the named one comes back from there (a chapter never played
+        // is its idx alone with max_stage_idx 0: the client opens it at its first stage). A go battle (an update naming the
+        // stage) is also the account's last chapter play.
+        private bool PlayChapter(JObject query, bool update)
+        {
+            var named = query.SelectToken("chapter.chapter_idx");
+            if (named == null || named.Type != JTokenType.Integer || (long)named == 0) return false;
+            var stage = query.SelectToken("chapter.latest_stage_idx");
+            var last = Account()["last_chapter_play"] as JObject;
+            if (update && stage != null && last != null) { last["chapter_idx"] = named; last["latest_stage_idx"] = stage; }
+            var current = data["chapter"] as JObject;
+            if (current != null && (long?)current["chapter_idx"] == (long)named) return update;
+            var kept = data["chapter_progress"] as JObject;
+            if (kept == null) data["chapter_progress"] = kept = new JObject();
+            if (current != null && current["chapter_idx"] != null) kept[(string)current["chapter_idx"]] = current.DeepClone();
+            var next = kept[named.ToString()] as JObject;
+            kept.Remove(named.ToString());
+            data["chapter"] = next ?? new JObject { { "chapter_idx", (long)named }, { "max_stage_idx", 0 }, { "latest_stage_idx", 0 }, { "hidden_stage_idx", 0 },
+                { "trophy_reward_states", new JArray(0, 0, 0) }, { "cleared_stages", new JArray() } };
+            return true;
+        }
+
         // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
         // counter shows, 500 gold and 1 diamond for each enemy fleet sunk (all of the map's), and the stage joins the
         // chapter's cleared stages with its first goal (the clear) earned. The answer's battle.strategy.result lists the rewards.
@@ -389,6 +845,42 @@ namespace StandIn.Servers
             return reward;
         }
 
+        // A mini game's round ends (mini_game1: the cards, scored in seconds taken, fewer is better; mini_game2: the
+        // missiles, scored in missiles caught, more is better): a ticket is spent, the best score kept, and the currency
+        // lounge_info names for the game paid, as much as the game's table gives for the score (minigame1_info: the
+        // shortest max_time the seconds reach; minigame2_info: the highest score reached; none, nothing).
+        private JArray MiniGameResult(string game, long score)
+        {
+            bool cards = game == "mini_game1";
+            var lounge = (JObject)data.SelectToken("base.lounge." + game);
+            lounge["available_ticket"] = Math.Max(0L, (long)lounge["available_ticket"] - 1);
+            long best = (long?)lounge["best_score"] ?? 0;
+            lounge["best_score"] = best == 0 ? score : cards ? Math.Min(best, score) : Math.Max(best, score);
+            long idx = 0, count = 0;
+            string currency = null;
+            using (var c = new SqliteConnection(MasterDb))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                cmd.CommandText = "SELECT l.reward_type, c.title, " + (cards
+                    ? "(SELECT reward_count FROM minigame1_info WHERE max_time >= $score ORDER BY max_time LIMIT 1)"
+                    : "(SELECT reward_count FROM minigame2_info WHERE score <= $score ORDER BY score DESC LIMIT 1)")
+                    + " FROM lounge_info AS l LEFT JOIN currency_info AS c ON c.idx = l.reward_type WHERE l.open_game = $game";
+                cmd.Parameters.AddWithValue("$score", score);
+                cmd.Parameters.AddWithValue("$game", cards ? "matching_card_game" : "minimap_touch_game");
+                using (var r = cmd.ExecuteReader())
+                    if (r.Read())
+                    {
+                        idx = r.GetInt64(0);
+                        currency = r.IsDBNull(1) ? null : r.GetString(1);
+                        count = r.IsDBNull(2) ? 0 : r.GetInt64(2);
+                    }
+            }
+            var finance = data["finance"] as JObject;
+            if (currency != null && finance != null) finance[currency] = ((long?)finance[currency] ?? 0) + count;
+            return new JArray(new JObject { { "type", 1 }, { "idx", idx }, { "count", count } });
+        }
+
         // A new strategy battle (the client sends its map and no enemies) gets the enemy fleets that the
         // master DB places on that map: one fleet a position naming one, with its lead ship.
         private void PlaceEnemyFleets(JObject query)
@@ -396,7 +888,7 @@ namespace StandIn.Servers
             var map = query.SelectToken("battle.strategy.map_idx");
             var fleets = data.SelectToken("battle.strategy.enemy_fleet") as JArray;
             if (map == null || map.Type != JTokenType.Integer || (long)map <= 0 || fleets == null || fleets.Count > 0) return;
-            using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+            using (var c = new SqliteConnection(MasterDb))
             using (var cmd = c.CreateCommand())
             {
                 c.Open();
@@ -420,7 +912,7 @@ namespace StandIn.Servers
             var map = query.SelectToken("battle.strategy.map_idx");
             var fleets = data.SelectToken("battle.strategy.enemy_fleet") as JArray;
             if (battle == null || map == null || map.Type != JTokenType.Integer || (long)map != 0 || fleets == null || fleets.Count > 0 || !(battle["str_to_tac"] is JObject)) return;
-            using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+            using (var c = new SqliteConnection(MasterDb))
             using (var cmd = c.CreateCommand())
             {
                 c.Open();
@@ -449,7 +941,7 @@ namespace StandIn.Servers
             bool win = red.All(s => (long)s["hp"] <= 0) && blue.Any(s => (long)s["hp"] > 0);
             var reward = new JArray();
             if (win)
-                using (var c = new SqliteConnection("Data Source=" + Path.Combine(WorkDir, "arpeggio.db") + ";Pooling=False"))
+                using (var c = new SqliteConnection(MasterDb))
                 using (var cmd = c.CreateCommand())
                 {
                     c.Open();
@@ -485,6 +977,242 @@ namespace StandIn.Servers
             battle["tactics"] = new JObject { { "result", new JObject {
                 { "win", win ? 1 : 0 }, { "user", new JObject { { "level", new JObject { { "old", userLevel }, { "new", userLevel } } }, { "exp", new JObject { { "old", userExp }, { "new", userExp } } } } },
                 { "ships", ships }, { "reward", reward } } } };
+        }
+
+        // PvP and raid orders under challenge, answered here and not stored as sent: a store's buy_item {uid, count} pays
+        // the shop_info price (its sale price if set) times count in the shop's currency, puts the item into the item
+        // storage and marks the store's row sold (state 1), named in the store's bought_item; a league_result claim
+        // (league_result: 1) pays the result's rewards and empties them (a raid's got_reward back to 0). Returns why a
+        // buy is refused (not on sale, sold, not enough currency), else null.
+        private string ChallengeOrders(JObject query)
+        {
+            foreach (var store in new[] { "pvp_store", "raid_store" })
+            {
+                var buy = query.SelectToken("challenge." + store + ".buy_item") as JObject;
+                if (buy == null) continue;
+                buy.Parent.Remove();
+                var row = (data.SelectToken("challenge." + store + ".list") as JArray ?? new JArray()).FirstOrDefault(x => (long)x["uid"] == (long)buy["uid"]);
+                if (row == null || (long)row["state"] == 1) return "not on sale: " + buy["uid"];
+                string currency;
+                long cost;
+                using (var c = new SqliteConnection(MasterDb))
+                using (var cmd = c.CreateCommand())
+                {
+                    c.Open();
+                    cmd.CommandText = "SELECT c.title, CASE WHEN s.sale_price <> 0 THEN s.sale_price ELSE s.currency_price END FROM shop_info AS s "
+                        + "JOIN currency_info AS c ON c.idx = s.currency_type WHERE s.idx = $uid";
+                    cmd.Parameters.AddWithValue("$uid", (long)row["uid"]);
+                    using (var r = cmd.ExecuteReader())
+                    {
+                        if (!r.Read()) return "not on sale: " + buy["uid"];
+                        currency = r.GetString(0);
+                        cost = r.GetInt64(1) * (long)buy["count"];
+                    }
+                }
+                var finance = data["finance"] as JObject;
+                if (finance == null || ((long?)finance[currency] ?? 0) < cost) return "not enough " + currency;
+                finance[currency] = (long)finance[currency] - cost;
+                AddItem((long)row["idx"], (long)buy["count"]);
+                row["state"] = 1;
+                data["challenge"][store]["bought_item"] = new JObject { { "uid", row["uid"] }, { "idx", row["idx"] }, { "count", buy["count"] } };
+            }
+            foreach (var mode in new[] { "pvp", "raid" })
+            {
+                var claim = query.SelectToken("challenge." + mode + ".league_result");
+                if (claim == null || claim.Type != JTokenType.Integer) continue;
+                claim.Parent.Remove();
+                var result = data.SelectToken("challenge." + mode + ".league_result") as JObject;
+                if (result == null) continue;
+                using (var c = new SqliteConnection(MasterDb))
+                using (var cmd = c.CreateCommand())
+                {
+                    c.Open();
+                    cmd.CommandText = "SELECT t.table_name, (SELECT title FROM currency_info WHERE idx = $idx) FROM reward_info AS t WHERE t.idx = $type";
+                    foreach (var reward in result["rewards"] as JArray ?? new JArray())
+                    {
+                        cmd.Parameters.Clear();
+                        cmd.Parameters.AddWithValue("$type", (long)reward["type"]);
+                        cmd.Parameters.AddWithValue("$idx", (long)reward["idx"]);
+                        using (var r = cmd.ExecuteReader())
+                        {
+                            if (!r.Read()) continue;
+                            if (r.GetString(0) == "currency_info" && !r.IsDBNull(1))
+                                data["finance"][r.GetString(1)] = ((long?)data["finance"][r.GetString(1)] ?? 0) + (long)reward["count"];
+                            else if (r.GetString(0) == "item_info") AddItem((long)reward["idx"], (long)reward["count"]);
+                        }
+                    }
+                }
+                result["rewards"] = new JArray();
+                if (mode == "raid") result["got_reward"] = 0;
+            }
+            return null;
+        }
+
+        // An item joins the slot holding it already, else the expendable items.
+        private void AddItem(long idx, long count)
+        {
+            var held = data["item_storage"].SelectTokens("*.list[?(@.idx == " + idx + ")]").FirstOrDefault();
+            AddItem(held == null ? "expendable" : held.Path.Split('.')[1], idx, count);
+        }
+
+        // A page of the raid ranking (ten a page): the league's other players (raid_league.players) and this player (the
+        // raid's delivered damage, the main fleet's lead ship) ranked by damage delivered.
+        private JArray RaidRankingPage(int page)
+        {
+            var players = (data.SelectToken("raid_league.players") as JArray ?? new JArray()).Select(p => (JObject)p.DeepClone()).ToList();
+            var raid = data.SelectToken("challenge.raid");
+            if (raid != null)
+            {
+                var a = Account();
+                var lead = data.SelectToken("main_lobby.setFormation.navy[" + ((long?)data.SelectToken("main_lobby.main_fleet_idx") ?? 0) + "][0]");
+                var ship = lead == null ? null : (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (long)x["uid"] == (long)lead);
+                players.Add(new JObject { { "username", a["username"] }, { "nickname", a["nickname"] }, { "level", a["level"] ?? 1 },
+                    { "mental_model_idx", ship == null ? 0 : ship["ship_idx"] }, { "delivered_damage", raid["delivered_damage"] }, { "cleared_time", raid["played_time"] } });
+            }
+            var ranked = players.OrderByDescending(p => (long)p["delivered_damage"]).ToList();
+            for (int i = 0; i < ranked.Count; i++) ranked[i]["ranking"] = i + 1;
+            return new JArray(ranked.Skip((page - 1) * 10).Take(10));
+        }
+
+        // A section's clock (its current_server_time) starts at the seeded time and runs on with real time while the
+        // server runs, so each answer carries the time it was given at.
+        private readonly Dictionary<string, long> clockSetAt = new Dictionary<string, long>();
+
+        private long Tick(string section)
+        {
+            long real = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), last;
+            long now = (long)data[section]["current_server_time"] + (clockSetAt.TryGetValue(section, out last) ? real - last : 0);
+            data[section]["current_server_time"] = now;
+            clockSetAt[section] = real;
+            return now;
+        }
+
+        // The base (asked for or ordered): on its clock (Tick), an extension whose time has run out (excavator or kitchen extension_end_time)
+        // raises that building a level. Orders (cmd Update) are carried out and left out of the merge; the answer is
+        // null, or why one is refused. extend_station, extend_excavator.<kind> and extend_kitchen pay the next level's row (base_info / excavator{gold,nano,dia}_info on idx % 10 = level, as the
+        // client reads them; foodstorage_info on storage_level) when the player's level (station) or the base's level
+        // allows: the station rises at once, the others after the row's time in minutes. dormitory.kitchen.buy_food
+        // {idx, count} pays food_info's price count times into the kitchen's storage (under 999 of a kind).
+        // dormitory.kitchen.calc_exp feeds the resting ships from the meal, one food a ship an hour since the last
+        // reckoning, each earning the dormitory's exp_per_hour an hour (a level's exp is shiplevel_info's step).
+        private string Base(JObject order, bool update)
+        {
+            var b = data["base"] as JObject;
+            if (b == null) return null;
+            long now = Tick("base"), baseLevel = (long)b["station"]["level"];
+            var kitchen = b.SelectToken("dormitory.kitchen") as JObject;
+            foreach (var building in ((JObject)b["excavator"]).Properties().Select(p => p.Value).Concat(new[] { kitchen }).OfType<JObject>())
+                if ((long)building["extension_end_time"] > 0 && (long)building["extension_end_time"] <= now) { building["level"] = (long)building["level"] + 1; building["extension_end_time"] = 0; }
+            if (!update) return null;
+            var finance = (JObject)data["finance"];
+            Func<string, long, string> pay = (key, price) =>
+            {
+                if ((long?)finance[key] < price) return "not enough " + key;
+                finance[key] = (long)finance[key] - price;
+                return null;
+            };
+            if (order.Remove("extend_station"))
+            {
+                var row = Row("SELECT user_level, gold FROM base_info WHERE idx % 10 = $a", baseLevel + 1);
+                if (row == null || (long)Account()["level"] < row[0]) return "station at its top or player level too low";
+                string refused = pay("gold", row[1]);
+                if (refused != null) return refused;
+                b["station"]["level"] = baseLevel + 1;
+            }
+            var excavators = order["extend_excavator"] as JObject;
+            order.Remove("extend_excavator");
+            var tables = new Dictionary<string, string> { { "gold", "excavatorgold_info" }, { "nanomaterial", "excavatornano_info" }, { "diamond", "excavatordia_info" } };
+            foreach (var kind in excavators == null ? new string[0] : excavators.Properties().Select(p => p.Name).Where(tables.ContainsKey))
+            {
+                var excavator = (JObject)b["excavator"][kind];
+                var row = Row("SELECT base_level, gold, time FROM " + tables[kind] + " WHERE idx % 10 = $a", (long)excavator["level"] + 1);
+                if (row == null || baseLevel < row[0] || (long)excavator["extension_end_time"] != 0) return "excavator at its top, base level too low or extension running";
+                string refused = pay("gold", row[1]);
+                if (refused != null) return refused;
+                excavator["extension_end_time"] = now + row[2] * 60000;
+            }
+            if (order.Remove("extend_kitchen"))
+            {
+                var row = Row("SELECT base_level, currency_price, time, currency_type FROM foodstorage_info WHERE storage_level = $a", (long)kitchen["level"] + 1);
+                if (row == null || baseLevel < row[0] || (long)kitchen["extension_end_time"] != 0) return "kitchen at its top, base level too low or extension running";
+                string refused = pay(Currency(row[3]), row[1]);
+                if (refused != null) return refused;
+                kitchen["extension_end_time"] = now + row[2] * 60000;
+            }
+            var kitchenOrder = order.SelectToken("dormitory.kitchen") as JObject;
+            var buy = kitchenOrder == null ? null : kitchenOrder["buy_food"] as JObject;
+            if (buy != null)
+            {
+                kitchenOrder.Remove("buy_food");
+                long idx = (long)buy["idx"], count = (long)buy["count"];
+                var row = Row("SELECT currency_price, currency_type FROM food_info WHERE idx = $a", idx);
+                var storage = (JArray)kitchen["storage"];
+                var kept = storage.FirstOrDefault(f => (long)f["idx"] == idx);
+                if (row == null || count <= 0 || (kept == null ? 0 : (long)kept["count"]) + count >= 999) return "no such food or too many";
+                string refused = pay(Currency(row[1]), row[0] * count);
+                if (refused != null) return refused;
+                if (kept == null) storage.Add(kept = new JObject { { "idx", idx }, { "count", 0 }, { "buff_start_time", 0 }, { "buff_end_time", 0 } });
+                kept["count"] = (long)kept["count"] + count;
+            }
+            if (kitchenOrder != null && kitchenOrder.Remove("calc_exp")) Feed((JObject)b["dormitory"], now);
+            return null;
+        }
+
+        private void Feed(JObject dormitory, long now)
+        {
+            const long Hour = 3600000;
+            var meal = (JObject)dormitory["kitchen"]["meal"];
+            var resting = ((JArray)dormitory["slots"]).Where(s => (long)s["state"] == 2 && (long)s["uid"] != 0).ToList();
+            long last = (long)meal["exp_refreshed_time"], amount = (long)meal["current_amount"];
+            long hours = last == 0 ? 0 : Math.Max(0, (now - last) / Hour), fed = resting.Count == 0 ? 0 : Math.Min(hours, amount / resting.Count);
+            long refreshed = last == 0 || fed < hours ? now : last + fed * Hour, left = amount - fed * resting.Count;
+            meal["last_exp_refreshed_time"] = last == 0 ? now : last;
+            meal["exp_refreshed_time"] = refreshed;
+            meal["last_current_amount"] = amount;
+            meal["current_amount"] = left;
+            meal["consuming_end_time"] = resting.Count == 0 || left == 0 ? 0 : refreshed + left / resting.Count * Hour;
+            foreach (var slot in resting)
+            {
+                long earned = fed * (long)dormitory["exp_per_hour"], level = (long)slot["level"], exp = (long)slot["exp"] + earned, step;
+                slot["old_level"] = level;
+                slot["old_exp"] = slot["exp"];
+                slot["old_accrued_exp"] = slot["accrued_exp"];
+                slot["earned_exp"] = earned;
+                slot["accrued_exp"] = (long)slot["accrued_exp"] + earned;
+                while ((step = LevelStep(level)) > 0 && exp >= step && LevelStep(level + 1) > 0) { exp -= step; level++; }
+                slot["level"] = level;
+                slot["exp"] = exp;
+                slot["max_exp"] = LevelStep(level);
+            }
+        }
+
+        // The exp a ship's level takes: shiplevel_info's experience_max runs on from level to level; 0 past the table.
+        private long LevelStep(long level)
+        {
+            var row = Row("SELECT a.experience_max - ifnull((SELECT b.experience_max FROM shiplevel_info AS b WHERE b.level = a.level - 1), 0) FROM shiplevel_info AS a WHERE a.level = $a", level);
+            return row == null ? 0 : row[0];
+        }
+
+        // The finance key of a currency_info idx (its title).
+        private string Currency(long idx)
+        {
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var title = Row(c, "SELECT title FROM currency_info WHERE idx = $a", idx);
+                return title == null ? "" : (string)title[0];
+            }
+        }
+
+        // The first row of a master DB query with one value ($a), as numbers; null when none.
+        private long[] Row(string sql, long value)
+        {
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var row = Row(c, sql, value);
+                return row == null ? null : row.Select(v => v is DBNull ? 0 : Convert.ToInt64(v)).ToArray();
+            }
         }
 
         private JObject Log(JObject req)

@@ -217,8 +217,26 @@ namespace UnityEngine
         internal override Bounds LocalBox() { float d = 2f * radius, h = Mathf.Max(height, d); return new Bounds(center, new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d)); }
     }
     public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } internal override Bounds LocalBox() { return sharedMesh != null ? sharedMesh.bounds : base.LocalBox(); } }
-    public class Collider2D : Component { public bool enabled { get; set; } = true; public bool isTrigger { get; set; } }
-    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; }
+    public class Collider2D : Component
+    {
+        public bool enabled { get; set; } = true; public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
+        /// <summary>As Unity: the Rigidbody2D on this object or the nearest one above it.</summary>
+        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+        internal Vector3 WorldCenter { get { return transform.TransformPoint(new Vector3(offset.x, offset.y, 0f)); } }
+        internal virtual Vector2 WorldSize { get { return Vector2.zero; } }
+    }
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        internal override Vector2 WorldSize { get { var s = transform.lossyScale; return new Vector2(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y)); } }
+    }
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+        internal float WorldRadius { get { var s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
+        internal override Vector2 WorldSize { get { return Vector2.one * (2f * WorldRadius); } }
+    }
     [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
     public class Rigidbody : Component
     {

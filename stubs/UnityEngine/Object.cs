@@ -106,7 +106,7 @@ namespace UnityEngine
         }
     }
 
-    public class Component : Object
+    public partial class Component : Object
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
@@ -146,21 +146,41 @@ namespace UnityEngine
                     Object mapped;
                     if (o != null && map.TryGetValue(o, out mapped)) v = mapped;
                     if (v is List<EventDelegate>) v = EventDelegate.Copy((List<EventDelegate>)v, map);
-                    var list = v as System.Collections.IList;
-                    if (list != null && t.Assembly != typeof(Component).Assembly && typeof(Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : typeof(void)))
-                    {
-                        var copy = f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(f.FieldType.GetElementType(), list.Count) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
-                        for (int i = 0; i < list.Count; i++)
-                        {
-                            var e = list[i] as Object;
-                            var item = e != null && map.TryGetValue(e, out mapped) ? mapped : list[i];
-                            if (f.FieldType.IsArray) copy[i] = item; else copy.Add(item);
-                        }
-                        v = copy;
-                    }
+                    else if (t.Assembly != typeof(Component).Assembly) v = CopySerialized(v, t.Assembly, map, 0);
                     f.SetValue(this, v);
                 }
             }
+        }
+    }
+
+    public partial class Component
+    {
+        // A game script's serialized value as Unity copies it: references into the copied tree point at the copy; lists,
+        // arrays and the game's [Serializable] classes are copied by value (to Unity's depth limit of 10).
+        static object CopySerialized(object v, System.Reflection.Assembly game, Dictionary<Object, Object> map, int depth)
+        {
+            Object mapped;
+            var o = v as Object;
+            if (o != null) return map.TryGetValue(o, out mapped) ? mapped : v;
+            if (v == null || depth > 10) return v;
+            var type = v.GetType();
+            var list = v as System.Collections.IList;
+            if (list != null && (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                var copy = type.IsArray ? (System.Collections.IList)Array.CreateInstance(type.GetElementType(), list.Count) : (System.Collections.IList)Activator.CreateInstance(type);
+                for (int i = 0; i < list.Count; i++)
+                {
+                    var item = CopySerialized(list[i], game, map, depth + 1);
+                    if (type.IsArray) copy[i] = item; else copy.Add(item);
+                }
+                return copy;
+            }
+            if (!type.IsClass || !type.IsSerializable || type.Assembly != game) return v;
+            var value = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(value, f.IsNotSerialized ? f.GetValue(v) : CopySerialized(f.GetValue(v), game, map, depth + 1));
+            return value;
         }
     }
 

@@ -197,7 +197,7 @@ namespace talnorio.Mainlobby
 			for(int i = 0; i < scene_mainlobby.Instance.server_pvp_store.list.Count; i++) 
 			{
 				BattleShopItemInfo itemInfo = new BattleShopItemInfo();
-				itemInfo.fmMode = FormationModifyMode.PVP_Defense;
+				itemInfo.fmMode = FormationModifyMode.PVP;
 				
 				Challenge.Store.StoreItem server_item = scene_mainlobby.Instance.server_pvp_store.list[i];
 				itemInfo.uid = server_item.uid;

@@ -29,12 +29,13 @@ namespace arpeggio.net.protocol {
     }
 
     /// <summary>
-    /// A response whose ret_code is not 0.
+    /// A response whose ret_code is not 0; its message names the code in parentheses, where the
+    /// lobby's error handling reads it, e.g. "error 301 (NOT_ENOUGH_GOLD)".
     /// </summary>
     public class Error : Exception {
         public int code { get; private set; }
 
-        public Error(int code) : base(codeStringOf(code) + " (" + code + ")") {
+        public Error(int code) : base("error " + code + " (" + codeStringOf(code) + ")") {
             this.code = code;
         }
 
