@@ -165,5 +165,10 @@ public class LobbyTests
                 Is.EqualTo(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u)), "the stage's fleet is the first fleet");
         }
         finally { RunningGame.RunUntil(() => false, 60); StrategyTests.Retreat(); }
+
+        lobby = RunningGame.MainPage();
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_gamestart"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.ScenarioSelect, 300), "the game start opens the last played chapter, a normal one");
+        Assert.That(lobby.server_chapter.chapter_idx, Is.EqualTo(11000));
     }
 }
