@@ -2,7 +2,8 @@
 // under obj_p_view named as the popup gathers them (in its enums' order). The base page's lounge
 // button opens it after the server's lounge data came back; the mini-game pages it leads to are not put in.
 // Beside it the base page's level-up popups, laid out the same way: the station's (the page's level-up
-// button) and the excavators' (each excavator's open and level-up buttons).
+// button) and the excavators' (each excavator's open and level-up buttons). And on the base page (once the lobby's pages are in):
+// a built excavator's open button blinks (an alpha tween) and its collected amount floats up (a position and an alpha tween).
 using talnorio.Mainlobby;
 using UnityEngine;
 
@@ -12,8 +13,28 @@ public static partial class StartScene
 
     static bool HoldBase()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneBuilt += (scene, root) => { if (scene.name == "scene_mainlobby") { AddLounge(root); AddBaseLevelups(root); } };
+        UnityEngine.SceneManagement.SceneManager.sceneBuilt += (scene, root) =>
+        {
+            if (scene.name != "scene_mainlobby") return;
+            AddLounge(root);
+            AddBaseLevelups(root);
+            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> pages = null;
+            pages = (loaded, mode) => { UnityEngine.SceneManagement.SceneManager.sceneLoaded -= pages; AddExcavatorTweens(root); };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += pages;
+        };
         return true;
+    }
+
+    static void AddExcavatorTweens(GameObject root)
+    {
+        var layer = root.transform.Find("UI Root/UIPage_Base/view/Layer_Depth_1");
+        foreach (var kind in new[] { "nano", "gold", "dia" })
+        {
+            layer.Find("btn_p_" + kind + "_open").gameObject.AddComponent<TweenAlpha>();
+            var rise = layer.Find("obj_p_" + kind + "_getani").gameObject;
+            rise.AddComponent<TweenPosition>();
+            rise.AddComponent<TweenAlpha>();
+        }
     }
 
     static void AddLounge(GameObject root)

@@ -2,7 +2,7 @@
 // under obj_p_view named as the popup gathers them (in its enums' order), the five card anchors, the three
 // buff food widgets and the card template the popup copies into the anchors; and the scene's resource
 // linker the cards take their backgrounds from. The base page's dormitory button opens it after the
-// server refreshed the dormitory's exp; the ship list it leads to is not put in (the kitchen is, in StartScene.Kitchen.cs).
+// server refreshed the dormitory's exp; the ship list a slot opens is the formation screens' (StartScene.Pvp.cs), the kitchen is in StartScene.Kitchen.cs.
 // Beside it the rest result popup the dormitory opens when its ships ate and earned exp since the last
 // opening: its widgets, the five card anchors and the result card template (its exp bar, the battle's
 // exp bar component on a slider, with its max-level label and level-up effect).

@@ -3,7 +3,7 @@ using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The base page opened from the main page: its lounge showing the server's mini-game tickets, and its station's and excavators' level-ups.</summary>
+/// <summary>The base page opened from the main page: its lounge showing the server's mini-game tickets, its station's and excavators' level-ups, and an excavator's collection.</summary>
 public class BaseTests
 {
     /// <summary>Taps the main page's base button (a second after the last tap: the main page takes one a second) and returns the open base page's layer.</summary>
@@ -89,5 +89,26 @@ public class BaseTests
         Assert.That(layer.Find("obj_p_gold_levelupani").gameObject.activeSelf, "the page shows the excavator extending");
         var left = layer.Find("label_p_gold_levelup_time").GetComponent<UILabel>();
         Assert.That(RunningGame.RunUntil(() => left.text != "", 100), "with its time left");
+    }
+
+    [Test]
+    public void NanoExcavatorsMinedAmountIsCollectedIntoFinance()
+    {
+        var layer = OpenBase();
+        var bubble = layer.Find("btn_p_nano_bubble");
+        long nano = (long)RunningGame.Game.Data["finance"]["nanomaterial"];
+        Assert.That(bubble.gameObject.activeSelf, "the seed's level 1 excavator mined for 2 hours");
+        Assert.That(long.Parse(layer.Find("label_p_nano_bubble").GetComponent<UILabel>().text), Is.InRange(200, 210), "100 an hour (excavatornano_info)");
+        RunningGame.Tap(bubble);
+        var got = layer.Find("label_p_nano_getani").GetComponent<UILabel>();
+        Assert.That(RunningGame.RunUntil(() => got.text.StartsWith("+"), 300), "the collected amount floats up");
+        long amount = long.Parse(got.text.Substring(1));
+        Assert.That(amount, Is.InRange(200, 210));
+        Assert.That((long)RunningGame.Game.Data["finance"]["nanomaterial"], Is.EqualTo(nano + amount), "paid into finance");
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_finance.nanomaterial == nano + amount, 300), "the lobby took it after the float");
+        var excavator = RunningGame.Game.Data["base"]["excavator"]["nanomaterial"];
+        Assert.That((long)excavator["mining_start_time"], Is.GreaterThan(1767225600000L).And.LessThanOrEqualTo((long)RunningGame.Game.Data["base"]["current_server_time"]), "mining starts again");
+        Assert.That((double)excavator["mined_mineral"], Is.LessThan(1), "nothing mined since");
+        Assert.That(bubble.gameObject.activeSelf, Is.False, "nothing to collect");
     }
 }

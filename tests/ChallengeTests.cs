@@ -22,8 +22,9 @@ public class ChallengeTests
     static Transform Part(scene_mainlobby lobby, string name) { return lobby.GetPageManager(PageName.BattleInfinite).transform.Find("view/Layer_Depth_1/" + name); }
     static string Text(Transform t, string name) { return t.Find(name).GetComponent<UILabel>().text; }
 
-    /// <summary>The page's go-battle: yes to its question, the battle scene in the page's mode, then back in the lobby.</summary>
-    static void GoBattle(Transform start, EChapterSpecies mode)
+    /// <summary>The page's go-battle: yes to its question, the battle scene in the page's mode (fought until the server
+    /// holds what a won end gives, when asked), then back in the lobby.</summary>
+    static void GoBattle(Transform start, EChapterSpecies mode, System.Func<bool> won = null)
     {
         RunningGame.Tap(start.gameObject);
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
@@ -31,6 +32,7 @@ public class ChallengeTests
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         Assert.That(scene_battle.Instance.CurrGameMode, Is.EqualTo(mode));
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
+        if (won != null) Assert.That(RunningGame.RunUntil(won, 3000) && StrToTacData.Instance.resultData.Value<int>("result") == 1, "the fleet won and the server took it");
         scene_battle.Instance.OnClick_resultOk();
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
         RunningGame.MainPage();
@@ -56,14 +58,15 @@ public class ChallengeTests
     }
 
     [Test]
-    public void SimulationPageOpensItsStartOnlyWhileTheFleetMeetsTheStagesGoal()
+    public void SimulationPageOpensItsStartOnlyWhileTheFleetMeetsTheStagesGoalAndShowsTheLastStageDoneOnceWon()
     {
         var lobby = Open("btn_p_simulation", PageName.BattleSimulation);
         var page = Part(lobby, "BattleSimulation");
         System.Func<bool> canStart = () => page.Find("btn_p_start").gameObject.activeSelf && !page.Find("obj_p_cantstart").gameObject.activeSelf;
-        // Stage 14002 (the server's max_stage_idx) asks for ship character 1002 in the fleet: fleet 1 has ship 102 (idx 1002).
+        // Stage 14003 (the server's max_stage_idx, the last, not cleared yet) asks for ship character 1002 in the fleet:
+        // fleet 1 has ship 102 (idx 1002).
         Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_comment") != "", 300), "the condition was checked");
-        Assert.That(Text(page, "label_p_level"), Is.EqualTo("Simulation 2"));
+        Assert.That(Text(page, "label_p_level"), Is.EqualTo("Simulation 3"));
         Assert.That(Text(page, "label_p_comment"), Is.EqualTo("Ready to sortie"));
         Assert.That(canStart(), "the goal is met");
 
@@ -76,7 +79,11 @@ public class ChallengeTests
         Assert.That(RunningGame.RunUntil(canStart, 60), "the ship back, the start opens again");
         Assert.That(Text(page, "label_p_comment"), Is.EqualTo("Ready to sortie"));
 
-        GoBattle(page.Find("btn_p_start"), EChapterSpecies.BattleSimulation);
+        // Won, the server enters the stage as cleared; the page then shows the last stage done, with no start.
+        GoBattle(page.Find("btn_p_start"), EChapterSpecies.BattleSimulation, () => RunningGame.Game.Data["challenge"]["simulation"]["cleared_stages"].Values<long>().Contains(14003L));
+        page = Part(Open("btn_p_simulation", PageName.BattleSimulation), "BattleSimulation");
+        Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_comment") == "simul comment done", 300), "the cleared stage is shown done");
+        Assert.That(!page.Find("btn_p_start").gameObject.activeSelf && page.Find("obj_p_cantstart").gameObject.activeSelf, "and cannot be started");
     }
 
     [Test]

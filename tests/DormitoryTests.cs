@@ -1,11 +1,13 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using NUnit.Framework;
+using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
 /// <summary>The base's dormitory popup showing the server's slots: who rests where, at what level, and what a locked slot costs;
-/// and, when its ships ate since the last opening, the rest result, then the food shortage warning leading to the kitchen.</summary>
+/// and, when its ships ate since the last opening, the rest result, then the food shortage warning leading to the kitchen; a closed slot opened for diamonds, a ship put into a blank one.</summary>
 public class DormitoryTests
 {
     [Test]
@@ -70,5 +72,55 @@ public class DormitoryTests
         RunningGame.Tap(BaseTests.Popup("Popup_Dormitory").Find("btn_p_back"));
         RunningGame.Tap(layer.Find("btn_p_back"));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    /// <summary>Opens the base's dormitory; returns its view.</summary>
+    static Transform OpenDormitory(out Transform layer)
+    {
+        layer = BaseTests.OpenBase();
+        RunningGame.Tap(layer.Find("btn_p_dormitory"));
+        var view = BaseTests.Popup("Popup_Dormitory");
+        Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "dormitory open");
+        return view;
+    }
+
+    static Transform Card(Transform view, int slot) { return view.GetComponentsInChildren<MentalCard>(true).Single(c => c.dormitoryIndex == slot).transform; }
+
+    [Test]
+    public void LockedSlotOpensForItsDiamonds()
+    {
+        Transform layer;
+        var view = OpenDormitory(out layer);
+        int slot = RunningGame.Game.Data["base"]["dormitory"]["slots"].Select(s => (long)s["state"]).ToList().IndexOf(0);
+        long diamonds = (long)RunningGame.Game.Data["finance"]["diamond"];
+        RunningGame.Tap(Card(view, slot).Find("btn_u_close"));
+        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.IsShow, 100), "asked to pay");
+        PopupYesNo.Instance.OnClickYes();
+        Assert.That(RunningGame.RunUntil(() => Card(view, slot).Find("btn_u_blank").gameObject.activeSelf, 300), "the card shows the slot open");
+        var data = RunningGame.Game.Data;
+        Assert.That((long)data["base"]["dormitory"]["slots"][slot]["state"], Is.EqualTo(1), "opened on the server");
+        Assert.That((long)data["finance"]["diamond"], Is.EqualTo(diamonds - (slot + 1) * 10), "its price paid (dormitoryslot_info)");
+        RunningGame.Tap(view.Find("btn_p_back"));
+        RunningGame.Tap(layer.Find("btn_p_back"));
+    }
+
+    [Test]
+    public void ShipChosenForABlankSlotRestsThere()
+    {
+        Transform layer;
+        var view = OpenDormitory(out layer);
+        System.Func<JToken> slots = () => RunningGame.Game.Data["base"]["dormitory"]["slots"];
+        int slot = slots().Select(s => (long)s["state"]).ToList().IndexOf(1);
+        RunningGame.Tap(Card(view, slot).Find("btn_u_blank"));
+        var ships = GameObject.Find("Popup_ShipList").transform;
+        Assert.That(RunningGame.RunUntil(() => ships.Find("obj_p_view").gameObject.activeSelf, 300), "ship list open");
+        var pick = ships.GetComponentsInChildren<CharItemManager>().First(c => !slots().Any(s => (long)s["uid"] == c.charItemInfo.charUID));
+        RunningGame.Tap(pick);
+        RunningGame.Tap(ships.Find("btn_p_ok"));
+        Assert.That(RunningGame.RunUntil(() => (long)slots()[slot]["state"] == 2, 300), "resting on the server");
+        Assert.That((long)slots()[slot]["uid"], Is.EqualTo(pick.charItemInfo.charUID));
+        Assert.That(Card(view, slot).Find("btn_u_exist").gameObject.activeSelf, "the card shows it resting");
+        RunningGame.Tap(view.Find("btn_p_back"));
+        RunningGame.Tap(layer.Find("btn_p_back"));
     }
 }

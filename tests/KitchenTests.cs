@@ -3,7 +3,7 @@ using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The kitchen popup, reached from the base's dormitory, showing the server's kitchen; its food purchase and its level-up.</summary>
+/// <summary>The kitchen popup, reached from the base's dormitory, showing the server's kitchen; its food purchase, food put into the meal, and its level-up.</summary>
 public class KitchenTests
 {
     /// <summary>Opens the base's dormitory and its kitchen; returns the kitchen's view.</summary>
@@ -71,5 +71,26 @@ public class KitchenTests
         RunningGame.Tap(dormitory.Find("btn_p_back"));
         RunningGame.Tap(layer.Find("btn_p_back"));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void FoodTappedGoesFromTheStorageIntoTheMeal()
+    {
+        Transform layer, dormitory;
+        var view = OpenKitchen(out layer, out dormitory);
+        System.Func<Newtonsoft.Json.Linq.JToken> kitchen = () => RunningGame.Game.Data["base"]["dormitory"]["kitchen"];
+        long stored = (long)kitchen()["storage"][1]["count"], meal = (long)kitchen()["meal"]["current_amount"];
+        Assert.That(stored, Is.GreaterThan(0), "the seed's curry");
+        RunningGame.Tap(view.GetComponentsInChildren<FoodCard>()[1]);
+        Assert.That(RunningGame.RunUntil(() => (long)kitchen()["storage"][1]["count"] == stored - 1, 300), "taken from the storage");
+        Assert.That((long)kitchen()["meal"]["current_amount"], Is.EqualTo(meal + 1), "one food_amount into the meal (food_info)");
+        Assert.That((long)kitchen()["meal"]["consuming_end_time"], Is.GreaterThan(0), "the resting ships eat it");
+        var have = view.GetComponentsInChildren<FoodCard>()[1].transform.Find("label_u_foodhave").GetComponent<UILabel>();
+        Assert.That(RunningGame.RunUntil(() => have.text == "X" + (stored - 1), 100), "the card shows what is left");
+        Assert.That(view.Find("label_p_food_insert").GetComponent<UILabel>().text, Is.EqualTo((meal + 1).ToString()), "and the kitchen the meal");
+
+        RunningGame.Tap(view.Find("btn_p_cancel"));
+        RunningGame.Tap(dormitory.Find("btn_p_back"));
+        RunningGame.Tap(layer.Find("btn_p_back"));
     }
 }

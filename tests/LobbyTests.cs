@@ -94,7 +94,15 @@ public class LobbyTests
         Tap(PageName.Main, "view/Layer_Depth_1/middle/btn_p_mission");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MissionSelect, 300), "missions page open");
         var rows = Find(PageName.MissionSelect, "view/Layer_Depth_1/Middle/obj_p_missionlist").GetComponentsInChildren<MissionManager>();
-        Assert.That(rows.Select(r => r.transform.Find("labelMissionName").GetComponent<UILabel>().text), Is.EqualTo(new[] { "Mission 1", "Mission 2" }), "the claimable mission first, then the one in progress");
+        // The server's missions (event missions are the event popup's): the claimable ones first, then the rest, each
+        // part by kind in the page's order. The seed holds both parts whichever missions a test claimed before.
+        var kinds = new[] { "event", "daily", "weekly", "main", "sub" };
+        var missions = RunningGame.Game.Data.SelectToken("mission.list").Where(m => (long)m["mission_idx"] < 37000).ToList();
+        Assert.That(missions.Select(m => (long)m["state"] == 1).Distinct().Count(), Is.EqualTo(2), "claimable missions and others");
+        var order = missions.OrderBy(m => (long)m["state"] == 1 ? 0 : 1)
+            .ThenBy(m => System.Array.IndexOf(kinds, SQLMainLobbyQuery.GetSQLData_One_ToString("select type from mission_info where idx = " + m["mission_idx"])))
+            .Select(m => "Mission " + m["mission_idx"]);
+        Assert.That(rows.Select(r => r.transform.Find("labelMissionName").GetComponent<UILabel>().text), Is.EqualTo(order), "the claimable missions first, then the rest");
         Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_back");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
 
@@ -123,9 +131,13 @@ public class LobbyTests
         var claim = Find(PageName.MissionSelect, "view/Layer_Depth_1/Middle/obj_p_missionlist").GetComponentsInChildren<MissionManager>()
             .First(r => r.transform.Find("labelMissionName").GetComponent<UILabel>().text == "Mission 1").transform.Find("btnReward").gameObject;
         Assert.That(claim.activeSelf, "the claimable mission shows its claim button");
+        long reward = long.Parse(claim.transform.parent.Find("Reward0/labelRewardCount").GetComponent<UILabel>().text); // mission 1 pays gold
+        long gold = (long)RunningGame.Game.Data["finance"]["gold"];
         var asked = lobby.server_missions;
         int answers = 0;
+        MsgMissionReward popup = null;
         RunningGame.RunUntil(() => false, 32);
+        using (MessageBroker.Default.Receive<MsgMissionReward>().Subscribe(m => popup = m))
         using (MessageBroker.Default.Receive<MsgServerDataChange>().Where(m => m.key == EServerDataKey.mission).Subscribe(_ => answers++))
         {
             claim.SendMessage("OnClick");
@@ -134,10 +146,24 @@ public class LobbyTests
         }
         Assert.That(answers, Is.EqualTo(1), "one claim for one tap");
         var data = RunningGame.Game.Data;
+        Assert.That((long)data["finance"]["gold"], Is.EqualTo(gold + reward), "the mission's reward paid");
+        Assert.That((long)data.SelectToken("mission.list").First(m => (long)m["mission_idx"] == 1)["state"], Is.EqualTo(2), "the mission received");
+        Assert.That(popup.msglistReward.Select(r => new[] { r.type, r.idx, r.count }), Is.EqualTo(new[] { new[] { 1L, 101L, reward } }), "the reward popup shows what was paid");
         Assert.That(JToken.DeepEquals(JObject.Parse(talnorio.databox.Core.data["finance"].Value), data["finance"]), "the currencies are the server's");
         Assert.That(lobby.server_missions.list.Select(m => (long)m.state), Is.EqualTo(data.SelectToken("mission.list").Select(m => (long)m["state"])), "the missions are the server's");
         var rows = Find(PageName.MissionSelect, "view/Layer_Depth_1/Middle/obj_p_missionlist").GetComponentsInChildren<MissionManager>();
-        Assert.That(rows.Length, Is.EqualTo(2), "the list is laid out again from the answer");
+        Assert.That(rows.Length, Is.EqualTo(data.SelectToken("mission.list").Count(m => (long)m["mission_idx"] < 37000)), "the list is laid out again from the answer");
+        var claimed = rows.First(r => r.transform.Find("labelMissionName").GetComponent<UILabel>().text == "Mission 1").transform;
+        Assert.That(claimed.Find("objReceived").gameObject.activeSelf && !claimed.Find("btnReward").gameObject.activeSelf, "the mission shows as received");
+
+        // The game offers no claim for an unfinished mission; asked anyway, the server pays nothing.
+        var unfinished = data.SelectToken("mission.list").First(m => (long)m["state"] == 0 && (long)m["mission_idx"] < 37000);
+        asked = lobby.server_missions;
+        lobby.packetManager.Mission_Request_GetReward((long)unfinished["mission_idx"]);
+        Assert.That(RunningGame.RunUntil(() => lobby.server_missions != asked, 300), "answered");
+        Assert.That(JToken.DeepEquals(RunningGame.Game.Data["finance"], data["finance"]), "nothing paid");
+        Assert.That((long)RunningGame.Game.Data.SelectToken("mission.list").First(m => m["mission_idx"].Equals(unfinished["mission_idx"]))["state"], Is.EqualTo(0), "still unfinished");
+        Assert.That(lobby.server_missions.reward, Is.Empty, "no reward to show");
         Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_back");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }

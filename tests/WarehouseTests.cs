@@ -77,6 +77,7 @@ public class WarehouseTests
     static Transform OpenFromMain(string button, PageName page)
     {
         var lobby = RunningGame.MainPage();
+        RunningGame.RunUntil(() => false, 32); // the main page lets one tap a second through, whichever button
         Tap(lobby.GetPageManager(PageName.Main), "view/Layer_Depth_1/" + button);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == page, 300), page + " open");
         return lobby.GetPageManager(page).transform.Find("view");
@@ -117,5 +118,27 @@ public class WarehouseTests
         Tap(view, "middle/selectView/backBtn");
         Tap(view, "top/backBtn");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void UserPageEditsTheNicknameAndTheGreetingOnTheServer()
+    {
+        var view = OpenFromMain("top/btn_p_userpage", PageName.UserPage);
+        var lobby = scene_mainlobby.Instance;
+        var edits = new[] { new { button = "nameBtn", label = "nameLabel", key = "nickname", typed = "Admiral" },
+            new { button = "commentBtn", label = "comment", key = "greetings", typed = "Fair winds to all" } };
+        foreach (var edit in edits)
+        {
+            Tap(view, "middle/infoView/" + edit.button);
+            TouchScreenKeyboard.LastOpened.text = edit.typed; // the player types and closes the keyboard
+            TouchScreenKeyboard.LastOpened.active = false;
+            var label = view.Find("middle/infoView/" + edit.label).GetComponent<UILabel>();
+            Assert.That(RunningGame.RunUntil(() => label.text == edit.typed, 300), edit.key + " shown from the server's answer");
+            Assert.That((string)RunningGame.Game.Data["account"][edit.key], Is.EqualTo(edit.typed), edit.key + " saved");
+        }
+        Tap(view, "top/backBtn");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+        Assert.That(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/label_p_nickname").GetComponent<UILabel>().text,
+            Is.EqualTo(edits[0].typed), "the main page reads the new nickname back");
     }
 }

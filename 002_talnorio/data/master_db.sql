@@ -15,9 +15,15 @@ INSERT INTO "albums" ("AlbumId", "Title", "ArtistId") VALUES (1, 'Sample', 1);
 
 CREATE TABLE "attendance_reward_info" (
   "event_start" TEXT,
-  "event_end" TEXT
+  "event_end" TEXT,
+  "day" INTEGER,
+  "reward_type" INTEGER,
+  "reward_idx" INTEGER,
+  "reward_count" INTEGER
 );
-INSERT INTO "attendance_reward_info" ("event_start", "event_end") VALUES ('2020-01-01 00:00:00', '2099-12-31 23:59:59');
+INSERT INTO "attendance_reward_info" ("event_start", "event_end", "day", "reward_type", "reward_idx", "reward_count") VALUES ('2020-01-01 00:00:00', '2099-12-31 23:59:59', 1, 1, 101, 100);
+INSERT INTO "attendance_reward_info" ("event_start", "event_end", "day", "reward_type", "reward_idx", "reward_count") VALUES ('2020-01-01 00:00:00', '2099-12-31 23:59:59', 2, 1, 102, 10);
+INSERT INTO "attendance_reward_info" ("event_start", "event_end", "day", "reward_type", "reward_idx", "reward_count") VALUES ('2020-01-01 00:00:00', '2099-12-31 23:59:59', 3, 1, 103, 50);
 
 CREATE TABLE "base_info" (
   "user_level" INTEGER,
@@ -544,6 +550,7 @@ INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (2
 INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (3, '3', 3, 'goal_desc_3');
 INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (4, 'mental_model', 1, 'simul_comment_need_1002');
 INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (5, 'level', 1, 'simul_comment_need_level');
+INSERT INTO "goal_info" ("idx", "type", "value1_count", "description") VALUES (6, 'stage_clear', 1, 'simul_comment_need_stage');
 
 CREATE TABLE "hiddenstage_info" (
   "idx" INTEGER,
@@ -804,6 +811,7 @@ CREATE TABLE "mission_info" (
 );
 INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (1, 'main', 'mission_img_1', 'mission_name_1', 'mission_goal_1', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '1', 0);
 INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (2, 'daily', 'mission_img_2', 'mission_name_2', 'mission_goal_2', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '2', 0);
+INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (3, 'sub', 'mission_img_3', 'mission_name_3', 'mission_goal_3', 1, 102, 10, 0, 0, 0, 0, 0, 0, 'mission', 1, '1', 0);
 
 CREATE TABLE "mission_text" (
   "code" TEXT,
@@ -823,6 +831,7 @@ INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES (
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('event_goal_2', 'Event goal 2', 'Event goal 2', 'Event goal 2', 'Event goal 2');
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('event_final_reward', 'Event final reward', 'Event final reward', 'Event final reward', 'Event final reward');
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('mission_contents_2', 'Contents 2', 'Contents 2', 'Contents 2', 'Contents 2');
+INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('mission_name_3', 'Mission 3', 'Mission 3', 'Mission 3', 'Mission 3');
 
 CREATE TABLE "MM_text" (
   "code" TEXT,
@@ -1559,8 +1568,8 @@ CREATE TABLE "simulationstage_info" (
   "comment2" TEXT
 );
 INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14001, 'simul_name_1', 1, 0, '', '', 'simul_comment_ready');
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14002, 'simul_name_2', 1, 4, '1002', 'simul_comment_need_1002', 'simul_comment_ready');
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14003, 'simul_name_3', 1, 5, '10', 'simul_comment_need_level', 'simul_comment_ready');
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14002, 'simul_name_2', 1, 6, '11001', 'simul_comment_need_stage', 'simul_comment_ready');
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14003, 'simul_name_3', 1, 4, '1002', 'simul_comment_need_1002', 'simul_comment_ready');
 
 CREATE TABLE "skill_research" (
   "idx" INTEGER,
@@ -1714,6 +1723,7 @@ INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('s
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_ready', 'Ready to sortie', 'Ready to sortie', 'Ready to sortie', 'Ready to sortie');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_need_1002', 'Sortie with ship_1002', 'Sortie with ship_1002', 'Sortie with ship_1002', 'Sortie with ship_1002');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_need_level', 'Reach level 10', 'Reach level 10', 'Reach level 10', 'Reach level 10');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('simul_comment_need_stage', 'Clear Stage 1-1', 'Clear Stage 1-1', 'Clear Stage 1-1', 'Clear Stage 1-1');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('bonus_ship_attack', 'bonus ship attack', 'bonus ship attack', 'bonus ship attack', 'bonus ship attack');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('bonus_ship_defense', 'bonus ship defense', 'bonus ship defense', 'bonus ship defense', 'bonus ship defense');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('bonus_ship_recover', 'bonus ship recover', 'bonus ship recover', 'bonus ship recover', 'bonus ship recover');

@@ -320,15 +320,30 @@ namespace StandIn.Servers
                 changed = true;
             }
             if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
+            // The attendance claim (event.attendance 1) is carried out, not merged.
+            var attendance = (cmd & CmdUpdate) != 0 ? query.SelectToken("event.attendance") as JValue : null;
+            JArray attendanceReward = null;
+            if (attendance != null) { attendance.Parent.Remove(); attendanceReward = ClaimAttendance(); changed = true; }
+            // The keep claim (event.connection 1, its slot under "connection.idx") likewise, on the keep's clock.
+            if (asked["event"] != null || asked["note"] != null) KeepTime();
+            var keep = (cmd & CmdUpdate) != 0 ? query.SelectToken("event.connection") as JValue : null;
+            JArray keepReward = null;
+            if (keep != null) { var slot = query["event"]["connection.idx"]; keep.Parent.Remove(); ((JObject)query["event"]).Remove("connection.idx"); keepReward = ClaimKeep((long?)slot ?? -1); changed = true; }
             string refused = (cmd & (CmdAdd | CmdUpdate)) != 0 ? ChallengeOrders(query) : null;
-            if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0); changed = true; }
+            JObject openedSlot = null;
+            if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0, out openedSlot); changed = true; }
+            if (refused == null && (cmd & CmdModify) != 0 && query["account"] is JObject) { refused = ModifyAccount((JObject)query["account"]); changed = true; }
             if (refused != null) return new JObject { { "ret_code", 1 }, { "message", refused } };
             if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); Research(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
+            if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject && (long?)query.SelectToken("battle.type") == 3) ClearSimulation(query["battle"]);
             JArray stageReward = null;
             if ((cmd & CmdReward) != 0 && query.SelectToken("battle.strategy.result") != null) { stageReward = EndStrategy((int)query.SelectToken("battle.strategy.result")); changed = true; }
             if (query.SelectToken("mission.reward.mission_idx") != null && ClaimEventMission((long)query.SelectToken("mission.reward.mission_idx"))) changed = true;
+            var missionClaim = query.SelectToken("mission.reward") as JObject;
+            JArray missionReward = missionClaim == null ? null : ClaimMissions(missionClaim);
+            if (missionReward != null && missionReward.Count > 0) changed = true;
             if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.infinite") != null)
             {
                 if (!StartInfinite(query.SelectToken("challenge.infinite"))) return new JObject { { "ret_code", 305 }, { "message", "NOT_ENOUGH_TICKET" } };
@@ -340,6 +355,12 @@ namespace StandIn.Servers
             if (changed) Save();
             foreach (var p in asked.Properties())
                 res[p.Name] = data[p.Name] != null ? data[p.Name].DeepClone() : new JObject();
+            // A clear check (challenge.simulation or chapter verify_cleared_stage_idx) is answered with the stage when it is cleared, else empty.
+            var verify = asked.SelectToken("challenge.simulation.verify_cleared_stage_idx");
+            if (verify != null) res["challenge"] = new JObject { { "simulation", Cleared("challenge.simulation.cleared_stages", (long)verify) ? new JObject { { "verify_cleared_stage_idx", verify } } : new JObject() } };
+            verify = asked.SelectToken("chapter.verify_cleared_stage_idx");
+            if (verify != null) res["chapter"] = Cleared("chapter.cleared_stages[*].stage_idx", (long)verify) || Cleared("chapter_progress.*.cleared_stages[*].stage_idx", (long)verify)
+                ? new JObject { { "verify_cleared_stage_idx", verify } } : new JObject();
             if (roundReward != null)
             {
                 res["base"] = data["base"].DeepClone(); // the round's answer: the base section, with the round's reward
@@ -347,6 +368,10 @@ namespace StandIn.Servers
             }
             if (stageReward != null && res.SelectToken("battle.strategy") is JObject) res["battle"]["strategy"]["result"] = stageReward;
             if (dockAnswer != null) res["ship_building"] = dockAnswer;
+            if (openedSlot != null) res["base"]["dormitory"]["slots"] = openedSlot; // a dormitory slot added: that slot alone, under its index
+            if (missionReward != null && res["mission"] is JObject) res["mission"]["reward"] = missionReward;
+            if (attendanceReward != null && res["event"] is JObject) res["event"]["attendance"] = attendanceReward;
+            if (keepReward != null && res["event"] is JObject) res["event"]["connection"] = keepReward;
             foreach (var part in shopAnswer != null ? shopAnswer.Properties() : Enumerable.Empty<JProperty>())
                 if (res[part.Name] is JObject) ((JObject)res[part.Name]).Merge(part.Value);
             var rankingPage = asked.SelectToken("challenge.raid_ranking_list");
@@ -796,6 +821,124 @@ namespace StandIn.Servers
             return true;
         }
 
+        // A mission's reward claim (mission.reward: its mission_idx, or types: every claimable mission of those mission_info
+        // types): a mission the player's list holds as claimable (state 1) becomes received (state 2) and pays its
+        // mission_info rewards. Event missions (37000 and up) are ClaimEventMission's. The answer's mission.reward lists
+        // what was paid: nothing for an unfinished or already received mission.
+        private JArray ClaimMissions(JObject claim)
+        {
+            var named = claim["mission_idx"];
+            if (named != null && (long)named >= 37000) return null;
+            var types = (claim["types"] as JArray ?? new JArray()).Select(t => (string)t).ToList();
+            var given = new JArray();
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                foreach (var mission in (data.SelectToken("mission.list") as JArray ?? new JArray()).Where(m => (long)m["state"] == 1 && (long)m["mission_idx"] < 37000))
+                {
+                    var row = Row(c, "SELECT type, reward1_type, reward1_idx, reward1_count, reward2_type, reward2_idx, reward2_count, reward3_type, reward3_idx, reward3_count "
+                        + "FROM mission_info WHERE idx = $a", mission["mission_idx"]);
+                    if (row == null || (named != null ? (long)named != (long)mission["mission_idx"] : !types.Contains((string)row[0]))) continue;
+                    mission["state"] = 2;
+                    for (int i = 1; i <= 7; i += 3)
+                        if (Convert.ToInt64(row[i]) != 0) Grant(c, Convert.ToInt64(row[i]), Convert.ToInt64(row[i + 1]), Convert.ToInt64(row[i + 2]), given);
+                }
+            }
+            return given;
+        }
+
+        // The attendance reward (event.attendance 1, sent when the note shows it due). As a day begins the server counts it
+        // in event.attendance.total and marks its reward due (note.news.events.attendance 1): the client reads the event
+        // before it claims, so the days shown already count today (this stand-in begins no day of its own: a new day is
+        // that stored change). The claim pays that day's attendance_reward_info row
+        // and marks the day's reward received (the note's mark back to 0). The answer's event.attendance lists what was
+        // paid: nothing when no reward is due.
+        private JArray ClaimAttendance()
+        {
+            var given = new JArray();
+            var events = data.SelectToken("note.news.events") as JObject;
+            if (events == null || (long?)events["attendance"] != 1) return given;
+            events["attendance"] = 0;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var row = Row(c, "SELECT reward_type, reward_idx, reward_count FROM attendance_reward_info WHERE day = $a", (long)data["event"]["attendance"]["total"]);
+                if (row != null) Grant(c, Convert.ToInt64(row[0]), Convert.ToInt64(row[1]), Convert.ToInt64(row[2]), given);
+            }
+            return given;
+        }
+
+        // The keep (stay-online) rewards of login_maintain_reward_info (the row the client reads, idx 1). The player's time online
+        // (event.connection.elapsed_time, ms) runs on with real time while the server runs; a slot (0-3) whose maintain_time
+        // (minutes) it has reached and whose reward_states entry is still 0 is due, and the note says so
+        // (note.news.events.connection 1). The claim pays a due slot's reward and marks it received (its state 1); the answer's
+        // event.connection lists what was paid: nothing for a slot not reached or already received.
+        private long keepClockAt;
+
+        private void KeepTime()
+        {
+            var keep = data.SelectToken("event.connection") as JObject;
+            if (keep == null) return;
+            long real = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            if (keepClockAt != 0) keep["elapsed_time"] = (long)keep["elapsed_time"] + real - keepClockAt;
+            keepClockAt = real;
+            var events = data.SelectToken("note.news.events") as JObject;
+            if (events == null) return;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                events["connection"] = Enumerable.Range(0, 4).Any(i => KeepReward(c, keep, i) != null) ? 1 : 0;
+            }
+        }
+
+        // A due slot's reward_type, reward_idx, reward_count, else null.
+        private object[] KeepReward(SqliteConnection c, JObject keep, long slot)
+        {
+            var states = keep["reward_states"] as JArray;
+            if (states == null || slot < 0 || slot >= states.Count || slot >= 4 || (long)states[(int)slot] != 0) return null;
+            var row = Row(c, "SELECT maintain_time_{0}, maintain_reward_type_{0}, maintain_reward_idx_{0}, maintain_reward_count_{0} FROM login_maintain_reward_info WHERE idx = $a"
+                .Replace("{0}", (slot + 1).ToString()), 1);
+            return row != null && (long)keep["elapsed_time"] >= Convert.ToInt64(row[0]) * 60000 ? row.Skip(1).ToArray() : null;
+        }
+
+        private JArray ClaimKeep(long slot)
+        {
+            var given = new JArray();
+            var keep = data.SelectToken("event.connection") as JObject;
+            if (keep == null) return given;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var reward = KeepReward(c, keep, slot);
+                if (reward == null) return given;
+                keep["reward_states"][(int)slot] = 1;
+                Grant(c, Convert.ToInt64(reward[0]), Convert.ToInt64(reward[1]), Convert.ToInt64(reward[2]), given);
+            }
+            KeepTime();
+            return given;
+        }
+
+        private const int CmdModify = 16;
+
+        // The user page's edits (cmd MODIFY, account {...}): the nickname, the greeting and the main ship (main_mentalmodel,
+        // a ship uid of the player's, whose ship_idx becomes main_mentalmodel_idx) take the values sent; nothing else in the
+        // account is the player's to set. Returns why an edit is refused (not the player's ship), else null.
+        private string ModifyAccount(JObject edit)
+        {
+            var a = Account();
+            var uid = edit["main_mentalmodel"];
+            if (uid != null)
+            {
+                var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(s => (long)s["uid"] == (long)uid);
+                if (ship == null) return "not the player's ship: " + uid;
+                a["main_mentalmodel"] = (long)uid;
+                a["main_mentalmodel_idx"] = ship["ship_idx"];
+            }
+            foreach (var key in new[] { "nickname", "greetings" })
+                if (edit[key] != null) a[key] = (string)edit[key];
+            return null;
+        }
+
         // The chapter a query names (a chapter read, a stage's go battle) is the one in play, answered as "chapter": the one in
         // play before is kept in chapter_progress under its idx, and the named one comes back from there (a chapter never played
         // is its idx alone with max_stage_idx 0: the client opens it at its first stage). A go battle (an update naming the
@@ -934,6 +1077,27 @@ namespace StandIn.Servers
         // The battle result (cmd Complete): a win (every red ship sunk, a blue one afloat) pays the enemy fleet's
         // fleet_info rewards, currencies into finance. The answer's battle.tactics.result holds the user's and the
         // ships' level/exp (unchanged here) and the rewards.
+        // Whether the stored values at a path (a JSON path, wildcards allowed) hold a stage idx.
+        private bool Cleared(string path, long stage) { return data.SelectTokens(path).SelectMany(t => t is JArray ? t.Children() : (IEnumerable<JToken>)new[] { t }).Any(t => (long)t == stage); }
+
+        // A won simulation battle (battle type 3; the result's win worked out by CompleteBattle) enters its stage_idx in
+        // challenge.simulation.cleared_stages and opens the next simulationstage_info stage as max_stage_idx.
+        private void ClearSimulation(JToken sent)
+        {
+            var simulation = data.SelectToken("challenge.simulation") as JObject;
+            if (simulation == null || (long?)data.SelectToken("battle.tactics.result.win") != 1) return;
+            long stage = (long)sent["stage_idx"];
+            var cleared = simulation["cleared_stages"] as JArray;
+            if (cleared == null) simulation["cleared_stages"] = cleared = new JArray();
+            if (!cleared.Any(x => (long)x == stage)) cleared.Add(stage);
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var next = Row(c, "SELECT min(idx) FROM simulationstage_info WHERE idx > $a", stage);
+                if (next != null && !(next[0] is DBNull) && Convert.ToInt64(next[0]) > ((long?)simulation["max_stage_idx"] ?? 0)) simulation["max_stage_idx"] = Convert.ToInt64(next[0]);
+            }
+        }
+
         private void CompleteBattle(JObject sent)
         {
             var red = sent.SelectToken("ships.red") as JArray ?? new JArray();
@@ -1088,21 +1252,42 @@ namespace StandIn.Servers
         }
 
         // The base (asked for or ordered): on its clock (Tick), an extension whose time has run out (excavator or kitchen extension_end_time)
-        // raises that building a level. Orders (cmd Update) are carried out and left out of the merge; the answer is
-        // null, or why one is refused. extend_station, extend_excavator.<kind> and extend_kitchen pay the next level's row (base_info / excavator{gold,nano,dia}_info on idx % 10 = level, as the
+        // raises that building a level (a new excavator mines from then on), and each built excavator's mined_mineral is its level row's
+        // mineral_per_hour for the time since its mining_start_time, up to the row's max_mineral. Orders (cmd Update or Add) are carried
+        // out and left out of the merge; the answer is null, or why one is refused. extend_station, extend_excavator.<kind> and extend_kitchen pay the next level's row (base_info / excavator{gold,nano,dia}_info on idx % 10 = level, as the
         // client reads them; foodstorage_info on storage_level) when the player's level (station) or the base's level
-        // allows: the station rises at once, the others after the row's time in minutes. dormitory.kitchen.buy_food
+        // allows: the station rises at once, the others after the row's time in minutes. gain.<kind> pays the excavator's whole mined
+        // amount (at least the row's min_mineral) into finance and starts its mining again. dormitory.kitchen.buy_food
         // {idx, count} pays food_info's price count times into the kitchen's storage (under 999 of a kind).
         // dormitory.kitchen.calc_exp feeds the resting ships from the meal, one food a ship an hour since the last
         // reckoning, each earning the dormitory's exp_per_hour an hour (a level's exp is shiplevel_info's step).
-        private string Base(JObject order, bool update)
+        // dormitory.kitchen.consume_food [{idx, count}] takes that food from the storage into the meal (food_info's food_amount
+        // each, the meal held to the storage level's food_max), after reckoning the meal so far. dormitory.slots.<index> {uid}
+        // puts that ship (or none, uid 0) into an open slot, after reckoning the meal so far; a ship rests in one slot at most.
+        // dormitory given as a plain value (cmd Add) opens the first closed slot for its dormitoryslot_info price (the rows in idx
+        // order, one a slot) in diamonds; slotAnswer is then that slot alone, under its index.
+        private string Base(JObject order, bool update, out JObject slotAnswer)
         {
+            slotAnswer = null;
+            const long Hour = 3600000;
             var b = data["base"] as JObject;
             if (b == null) return null;
             long now = Tick("base"), baseLevel = (long)b["station"]["level"];
             var kitchen = b.SelectToken("dormitory.kitchen") as JObject;
             foreach (var building in ((JObject)b["excavator"]).Properties().Select(p => p.Value).Concat(new[] { kitchen }).OfType<JObject>())
-                if ((long)building["extension_end_time"] > 0 && (long)building["extension_end_time"] <= now) { building["level"] = (long)building["level"] + 1; building["extension_end_time"] = 0; }
+                if ((long)building["extension_end_time"] > 0 && (long)building["extension_end_time"] <= now)
+                {
+                    building["level"] = (long)building["level"] + 1;
+                    if ((long?)building["mining_start_time"] == 0) building["mining_start_time"] = building["extension_end_time"];
+                    building["extension_end_time"] = 0;
+                }
+            var tables = new Dictionary<string, string> { { "gold", "excavatorgold_info" }, { "nanomaterial", "excavatornano_info" }, { "diamond", "excavatordia_info" } };
+            foreach (var kind in tables.Keys)
+            {
+                var excavator = b["excavator"][kind] as JObject;
+                var row = excavator == null || (long)excavator["level"] == 0 ? null : Row("SELECT mineral_per_hour, max_mineral FROM " + tables[kind] + " WHERE idx % 10 = $a", (long)excavator["level"]);
+                if (row != null) excavator["mined_mineral"] = Math.Min(row[1], row[0] * (double)(now - (long)excavator["mining_start_time"]) / Hour);
+            }
             if (!update) return null;
             var finance = (JObject)data["finance"];
             Func<string, long, string> pay = (key, price) =>
@@ -1121,7 +1306,6 @@ namespace StandIn.Servers
             }
             var excavators = order["extend_excavator"] as JObject;
             order.Remove("extend_excavator");
-            var tables = new Dictionary<string, string> { { "gold", "excavatorgold_info" }, { "nanomaterial", "excavatornano_info" }, { "diamond", "excavatordia_info" } };
             foreach (var kind in excavators == null ? new string[0] : excavators.Properties().Select(p => p.Name).Where(tables.ContainsKey))
             {
                 var excavator = (JObject)b["excavator"][kind];
@@ -1139,6 +1323,53 @@ namespace StandIn.Servers
                 if (refused != null) return refused;
                 kitchen["extension_end_time"] = now + row[2] * 60000;
             }
+            var gains = order["gain"] as JObject;
+            order.Remove("gain");
+            foreach (var kind in gains == null ? new string[0] : gains.Properties().Select(p => p.Name).Where(tables.ContainsKey))
+            {
+                var excavator = (JObject)b["excavator"][kind];
+                var row = Row("SELECT min_mineral FROM " + tables[kind] + " WHERE idx % 10 = $a", (long)excavator["level"]);
+                long mined = (long)Math.Floor((double)excavator["mined_mineral"]);
+                if ((long)excavator["level"] == 0 || row == null || mined < row[0] || mined == 0) return "nothing mined to collect";
+                finance[kind] = ((long?)finance[kind] ?? 0) + mined;
+                excavator["mined_mineral"] = 0;
+                excavator["mining_start_time"] = now;
+            }
+            var dormitory = b["dormitory"] as JObject;
+            if (order["dormitory"] != null && !(order["dormitory"] is JObject))
+            {
+                order.Remove("dormitory");
+                var slots = (JArray)dormitory["slots"];
+                var closed = slots.FirstOrDefault(s => (long)s["state"] == 0);
+                var row = closed == null ? null : Row("SELECT dia FROM dormitoryslot_info ORDER BY idx LIMIT 1 OFFSET $a", slots.IndexOf(closed));
+                if (row == null) return "no closed slot";
+                string refused = pay("diamond", row[0]);
+                if (refused != null) return refused;
+                closed["state"] = 1;
+                slotAnswer = new JObject { { slots.IndexOf(closed).ToString(), closed.DeepClone() } };
+            }
+            var placed = order.SelectToken("dormitory.slots") as JObject;
+            if (placed != null)
+            {
+                placed.Parent.Remove();
+                Feed(dormitory, now);
+                var slots = (JArray)dormitory["slots"];
+                foreach (var p in placed.Properties())
+                {
+                    int index;
+                    long uid = (long?)p.Value["uid"] ?? 0;
+                    var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(s => (long)s["uid"] == uid);
+                    if (!int.TryParse(p.Name, out index) || index < 0 || index >= slots.Count || (long)slots[index]["state"] == 0) return "no such open slot";
+                    if (uid != 0 && (ship == null || slots.Where((s, i) => i != index).Any(s => (long)s["uid"] == uid))) return "no such ship or resting elsewhere";
+                    var slot = (JObject)slots[index];
+                    long level = ship == null ? 0 : (long)ship["level"], exp = ship == null ? 0 : (long)ship["exp"];
+                    foreach (var value in new Dictionary<string, long> { { "state", uid == 0 ? 1 : 2 }, { "uid", uid }, { "level", level }, { "old_level", level }, { "exp", exp },
+                        { "old_exp", exp }, { "earned_exp", 0 }, { "max_exp", uid == 0 ? 0 : LevelStep(level) }, { "accrued_exp", 0 }, { "old_accrued_exp", 0 },
+                        { "accrued_earned_exp", 0 }, { "accrued_max_exp", uid == 0 ? 0 : LevelStep(level) }, { "usage_start_time", uid == 0 ? 0 : now } })
+                        slot[value.Key] = value.Value;
+                }
+                MealEnd(dormitory);
+            }
             var kitchenOrder = order.SelectToken("dormitory.kitchen") as JObject;
             var buy = kitchenOrder == null ? null : kitchenOrder["buy_food"] as JObject;
             if (buy != null)
@@ -1153,6 +1384,21 @@ namespace StandIn.Servers
                 if (refused != null) return refused;
                 if (kept == null) storage.Add(kept = new JObject { { "idx", idx }, { "count", 0 }, { "buff_start_time", 0 }, { "buff_end_time", 0 } });
                 kept["count"] = (long)kept["count"] + count;
+            }
+            var consumed = kitchenOrder == null ? null : kitchenOrder["consume_food"] as JArray;
+            if (consumed != null)
+            {
+                kitchenOrder.Remove("consume_food");
+                var storage = (JArray)kitchen["storage"];
+                var taken = consumed.Select(f => new { kept = storage.FirstOrDefault(s => (long)s["idx"] == (long)f["idx"]), count = (long)f["count"],
+                    row = Row("SELECT food_amount FROM food_info WHERE idx = $a", (long)f["idx"]) }).ToList();
+                if (taken.Any(f => f.kept == null || f.row == null || f.count <= 0 || (long)f.kept["count"] < f.count)) return "not so much of that food stored";
+                Feed(dormitory, now);
+                var meal = (JObject)kitchen["meal"];
+                var max = Row("SELECT food_max FROM foodstorage_info WHERE storage_level = $a", (long)kitchen["level"]);
+                foreach (var f in taken) f.kept["count"] = (long)f.kept["count"] - f.count;
+                meal["current_amount"] = Math.Min(max == null ? 0 : max[0], (long)meal["current_amount"] + taken.Sum(f => f.row[0] * f.count));
+                MealEnd(dormitory);
             }
             if (kitchenOrder != null && kitchenOrder.Remove("calc_exp")) Feed((JObject)b["dormitory"], now);
             return null;
@@ -1170,7 +1416,7 @@ namespace StandIn.Servers
             meal["exp_refreshed_time"] = refreshed;
             meal["last_current_amount"] = amount;
             meal["current_amount"] = left;
-            meal["consuming_end_time"] = resting.Count == 0 || left == 0 ? 0 : refreshed + left / resting.Count * Hour;
+            MealEnd(dormitory);
             foreach (var slot in resting)
             {
                 long earned = fed * (long)dormitory["exp_per_hour"], level = (long)slot["level"], exp = (long)slot["exp"] + earned, step;
@@ -1184,6 +1430,14 @@ namespace StandIn.Servers
                 slot["exp"] = exp;
                 slot["max_exp"] = LevelStep(level);
             }
+        }
+
+        // When the meal runs out: one food a resting ship an hour from the last reckoning (0 with no ship resting or no food).
+        private static void MealEnd(JObject dormitory)
+        {
+            var meal = (JObject)dormitory["kitchen"]["meal"];
+            long resting = ((JArray)dormitory["slots"]).Count(s => (long)s["state"] == 2 && (long)s["uid"] != 0), left = (long)meal["current_amount"];
+            meal["consuming_end_time"] = resting == 0 || left == 0 ? 0 : (long)meal["exp_refreshed_time"] + left / resting * 3600000;
         }
 
         // The exp a ship's level takes: shiplevel_info's experience_max runs on from level to level; 0 past the table.

@@ -516,12 +516,14 @@ namespace UnityEngine
 {
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumberPad = 4 }
 
-    /// <summary>No on-screen keyboard here: an opened keyboard holds its text until closed.</summary>
+    /// <summary>No on-screen keyboard here: an opened keyboard holds its text until closed (the player types into
+    /// the one last opened, <see cref="LastOpened"/>, and closes it).</summary>
     public class TouchScreenKeyboard
     {
         public enum Status { Visible, Done, Canceled, LostFocus }
+        public static TouchScreenKeyboard LastOpened { get; private set; }
         public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default); }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type) { return new TouchScreenKeyboard { text = text, active = true }; }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type) { return LastOpened = new TouchScreenKeyboard { text = text, active = true }; }
         public static bool hideInput { get; set; }
         public static bool isSupported { get { return false; } }
         public string text { get; set; }
