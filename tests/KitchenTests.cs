@@ -19,6 +19,16 @@ public class KitchenTests
         return view;
     }
 
+    /// <summary>Closes the kitchen, the dormitory and the base page, back to the main page.</summary>
+    static void CloseKitchen(Transform view, Transform dormitory, Transform layer)
+    {
+        RunningGame.Tap(view.Find("btn_p_cancel"));
+        Assert.That(RunningGame.RunUntil(() => !view.gameObject.activeSelf, 300), "kitchen closed");
+        RunningGame.Tap(dormitory.Find("btn_p_back"));
+        RunningGame.Tap(layer.Find("btn_p_back"));
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
     [Test]
     public void KitchenShowsTheServersKitchen()
     {
@@ -30,11 +40,7 @@ public class KitchenTests
         Assert.That(view.Find("label_p_food_insertmax").GetComponent<UILabel>().text, Is.EqualTo(((long)kitchen["level"] * 10).ToString()), "food_max of the level (foodstorage_info)");
         Assert.That(view.Find("btn_p_levelup").gameObject.activeSelf, Is.EqualTo((long)kitchen["extension_end_time"] == 0), "level-up offered below the top level, unless one runs");
 
-        RunningGame.Tap(view.Find("btn_p_cancel"));
-        Assert.That(RunningGame.RunUntil(() => !view.gameObject.activeSelf, 300), "kitchen closed");
-        RunningGame.Tap(dormitory.Find("btn_p_back"));
-        RunningGame.Tap(layer.Find("btn_p_back"));
-        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
+        CloseKitchen(view, dormitory, layer);
     }
 
     [Test]
@@ -67,10 +73,7 @@ public class KitchenTests
         var page = (Page_Base_Manager)scene_mainlobby.Instance.GetPageManager(PageName.Base);
         Assert.That(page.ServerDormitory.kitchen.extension_end_time, Is.EqualTo(end), "the base page keeps the answered kitchen");
 
-        RunningGame.Tap(view.Find("btn_p_cancel"));
-        RunningGame.Tap(dormitory.Find("btn_p_back"));
-        RunningGame.Tap(layer.Find("btn_p_back"));
-        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "back to the main page");
+        CloseKitchen(view, dormitory, layer);
     }
 
     [Test]
@@ -89,8 +92,6 @@ public class KitchenTests
         Assert.That(RunningGame.RunUntil(() => have.text == "X" + (stored - 1), 100), "the card shows what is left");
         Assert.That(view.Find("label_p_food_insert").GetComponent<UILabel>().text, Is.EqualTo((meal + 1).ToString()), "and the kitchen the meal");
 
-        RunningGame.Tap(view.Find("btn_p_cancel"));
-        RunningGame.Tap(dormitory.Find("btn_p_back"));
-        RunningGame.Tap(layer.Find("btn_p_back"));
+        CloseKitchen(view, dormitory, layer);
     }
 }
