@@ -1,7 +1,9 @@
 // What scene_battle held that the battle needs, put in as the scene file would: the 3D nodes (team
 // formations with their path movers and paths, the map node with its path list, the effects node),
 // the following camera, the UI root with its layers and the battle UI pieces, and the ship prefab
-// shape (ship controller, cameras, controller/effect nodes, turrets) on the blank ship models.
+// shape (ship controller, cameras, controller/effect nodes, turrets) on the blank ship models and
+// the raid bosses' models.
+using System.Linq;
 using talnorio.Battle;
 using talnorio.Battle.UI;
 using UnityEngine;
@@ -97,6 +99,11 @@ public static partial class StartScene
         foreach (var label in new[] { "STAGE/Battle_victory01/Battle_Victory00", "STAGE/Battle_victory01/Battle_Victory01", "STAGE/TextMesh_victory/Label_Victory00", "STAGE/TextMesh_victory/Label_Victory01" })
             Child(view, label).AddComponent<UILabel>().transform.parent.gameObject.AddComponent<UILabel>();
         Child(view, "Tex_Char00/Tex_Char01").AddComponent<UITexture>().transform.parent.gameObject.AddComponent<UITexture>();
+        // The PvP result's part: win/lose marks, the league's icon and name, the points and the points added or lost.
+        foreach (var mark in new[] { "PvPInfo/Spr_PvPWin", "PvPInfo/Spr_PvPLose", "VictoryEffect" }) Child(view, mark);
+        Child(view, "PvPInfo/Spr_PvPClass").AddComponent<UISprite>();
+        foreach (var label in new[] { "Label_PvPClassName", "Label_PvPClassName/Label_PvPClass_score", "Spr_PvPClass_Up/Label_PvPClass_Up", "Spr_PvPClass_Down/Label_PvPClass_Down" })
+            Child(view, "PvPInfo/Spr_PvPClass/" + label).AddComponent<UILabel>();
         for (int i = 0; i < 4; i++)
         {
             var item = Child(view, "TeamInfo/Label_reward/rewarditemlist00/rewarditemlist01/rewarditem0" + i);
@@ -133,16 +140,19 @@ public static partial class StartScene
 
         foreach (var idx in new[] { "1001", "1002", "1003", "1901" })
             ShipPrefab(SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx));
+        // The raid boss's model carries the boss's own ship controller.
+        foreach (var model in SelectQR.QR<string>("boss_model", "raid_boss_info", "1=1").Distinct())
+            ShipPrefab(model, true);
     }
 
     /// <summary>The shape of a ship prefab on the blank model that Resources.Load gives for its path.</summary>
-    static void ShipPrefab(string path)
+    static void ShipPrefab(string path, bool raidBoss = false)
     {
         var ship = Resources.Load<GameObject>(path);
         if (ship.GetComponent<ControllerShip>() != null) return;
         ship.AddComponent<BoxCollider>().size = new Vector3(10, 5, 40);
         var cams = Child(ship, "Node_Cameras");
-        foreach (var name in new[] { "Normal", "ZoomIn", "ZoomOut" }) Child(cams, name).AddComponent<Camera>();
+        foreach (var name in new[] { "Normal", "ZoomIn", "ZoomOut", "Raid" }) Child(cams, name).AddComponent<Camera>();
         cams.AddComponent<CameraOrbit>();
         Child(ship, "Node_Controllers");
         Child(ship, "Node_FX");
@@ -153,7 +163,7 @@ public static partial class StartScene
         var laser = Projectile<ControllerProjectileLaser>("prefab_laser");
         if (laser.GetComponentInChildren<LineRenderer>() == null) Child(laser, "beam").AddComponent<LineRenderer>();
         Child(ship, "Node_Turrets/laser").AddComponent<NodeLaser>().prefabLaser = laser;
-        var controller = ship.AddComponent<ControllerShip>();
+        var controller = raidBoss ? ship.AddComponent<ControllerShipRaidBoss>() : ship.AddComponent<ControllerShip>();
         controller.prefab_destroyEff = Resources.Load<GameObject>("prefab_destroyEff");
         controller.prefab_bossDieEff = Resources.Load<GameObject>("prefab_bossDieEff");
     }

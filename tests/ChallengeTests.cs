@@ -108,10 +108,13 @@ public class ChallengeTests
         var panel = pvp.Find("obj_p_rankinglist");
         Assert.That(RunningGame.RunUntil(() => panel.gameObject.activeSelf, 300), "the ranking panel opened");
         var rows = panel.GetComponentsInChildren<RankingItemManager>().Select(r => r.transform).ToArray();
-        Assert.That(rows.Select(r => Text(r, "labelName")), Is.EqualTo(new[] { lobby.server_account.nickname, "Rival" }), "1,500 points before 1,400");
-        Assert.That(rows.Select(r => Text(r, "labelScore")), Is.EqualTo(new[] { "1,500", "1,400" }));
-        Assert.That(Text(rows[1], "labelPower"), Is.EqualTo("2,550"), "the opponent's fleet power");
-        Assert.That((long)RunningGame.Game.Data["challenge"]["pvp"]["ranking"], Is.EqualTo(1));
+        var stored = RunningGame.Game.Data["challenge"];
+        var board = new[] { new { name = lobby.server_account.nickname, point = (long)stored["pvp"]["point"] }, new { name = "Rival", point = (long)stored.SelectToken("pvp_opponent_list.list[0].point") } }
+            .OrderByDescending(e => e.point).ToArray();
+        Assert.That(rows.Select(r => Text(r, "labelName")), Is.EqualTo(board.Select(e => e.name)), "by points");
+        Assert.That(rows.Select(r => Text(r, "labelScore")), Is.EqualTo(board.Select(e => e.point.ToString("N0"))));
+        Assert.That(Text(rows.Single(r => Text(r, "labelName") == "Rival"), "labelPower"), Is.EqualTo("2,550"), "the opponent's fleet power");
+        Assert.That((long)stored["pvp"]["ranking"], Is.EqualTo(board.Select(e => e.name).ToList().IndexOf(lobby.server_account.nickname) + 1));
         RunningGame.MainPage();
     }
 }

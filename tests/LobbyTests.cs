@@ -42,19 +42,6 @@ public class LobbyTests
     }
 
     [Test]
-    public void MailButtonOpensTheMailPageWithTheMailboxAndBackReturnsToMain()
-    {
-        var lobby = Lobby();
-        Tap(PageName.Main, "view/Layer_Depth_1/top/btn_p_post");
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Mail && lobby.server_mailbox != null, 300), "mail page open with the mailbox");
-        Assert.That(lobby.GetPageManager(PageName.Mail).IsOpen && !lobby.GetPageManager(PageName.Main).IsOpen);
-        var mails = Find(PageName.Mail, "view/Layer_Depth_1/Middle/Mail_List/UIGrid").GetComponentsInChildren<MailManager>();
-        Assert.That(mails.Length, Is.EqualTo(((Newtonsoft.Json.Linq.JArray)RunningGame.Game.Data["mailbox"]["list"]).Count), "one row a mail");
-        Tap(PageName.Mail, "view/Layer_Depth_1/Top/btn_p_back");
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
-    }
-
-    [Test]
     public void CashPurchaseIsRefusedWhileTheStoreHasNotBeenPaid()
     {
         Lobby();

@@ -3,6 +3,8 @@ using NUnit.Framework;
 using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using UniRx;
+using talnorio.Battle;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>The PvP page, reached main page → challenge → PvP as the player taps, and its popups, against the stand-in server.</summary>
@@ -90,6 +92,57 @@ public class PvpTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "back to the challenge page");
         MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    /// <summary>The page's start, the list's first opponent, then the matching popup's battle button; returns the popup.</summary>
+    static Transform GoBattle(Transform page)
+    {
+        RunningGame.Tap(page.Find("btn_p_pvpstart").gameObject);
+        var matching = Object.FindObjectOfType<Popup_PVPMatchingListManager>().transform;
+        Assert.That(RunningGame.RunUntil(() => matching.Find("obj_p_view").gameObject.activeSelf, 300), "the opponent list opened");
+        RunningGame.Tap(Rows<MatchingItemManager>(matching)[0].transform.Find("ButtonBattle"));
+        var duel = GameObject.Find("Popup_PVPMatching").transform;
+        Assert.That(RunningGame.RunUntil(() => duel.Find("obj_p_view").gameObject.activeSelf, 300), "matching popup open");
+        RunningGame.Tap(duel.Find("btn_p_pvpstart"));
+        return duel;
+    }
+
+    [Test]
+    public void BattleAgainstTheChosenOpponentSpendsTheLastTicketMovesThePointsAndThenIsRefused()
+    {
+        var page = OpenPvp();
+        System.Func<JToken> pvp = () => RunningGame.Game.Data["challenge"]["pvp"];
+        long points = (long)pvp()["point"], wins = (long)pvp()["win"];
+        Assert.That((long)pvp()["available_ticket"], Is.EqualTo(1), "one ticket left (seed)");
+        GoBattle(page);
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
+        var battle = scene_battle.Instance;
+        Assert.That(battle.CurrGameMode, Is.EqualTo(EChapterSpecies.BattlPVP));
+        Assert.That((long)pvp()["available_ticket"], Is.EqualTo(0), "the ticket spent");
+        var red = ControllerShip.table.Values.Where(s => s.myTeam == scene_battle.Team.RED).Select(s => s.idx).OrderBy(i => i);
+        Assert.That(red, Is.EqualTo(new[] { "1001", "1002", "1003" }), "the enemy is the opponent's defence fleet");
+        var match = Object.FindObjectOfType<talnorio.Battle.UI.ControllerStageInfo>().transform.Find("View/PvP_Match/MatchInfo");
+        Assert.That(RunningGame.RunUntil(() => Text(match, "Label_Level") + " " + Text(match, "Label_Name") == "Lv.5 Rival", 300), "shown as the match");
+
+        // The opponent's fleet goes down: a win, worth pvp_win_point on the server and on the result.
+        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
+        Assert.That(RunningGame.RunUntil(() => (long)pvp()["win"] == wins + 1, 2000), "the win reached the server");
+        Assert.That((long)pvp()["point"], Is.EqualTo(points + 30));
+        var shown = Object.FindObjectOfType<talnorio.Battle.UI.ControllerResultWin>().transform.Find("View/PvPInfo/Spr_PvPClass");
+        Assert.That(RunningGame.RunUntil(() => Text(shown, "Spr_PvPClass_Up/Label_PvPClass_Up") == "+30", 300), "the result shows the points won");
+        Assert.That(Text(shown, "Label_PvPClassName/Label_PvPClass_score"), Is.EqualTo((points + 30).ToString()));
+        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
+        battle.OnClick_resultOk();
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+        page = scene_mainlobby.Instance.GetPageManager(PageName.BattlePVP).transform.Find("view/Layer_Depth_1");
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.BattlePVP && Text(page, "label_p_score").StartsWith((points + 30).ToString("#,##0")), 600), "the PvP page shows the new points");
+
+        // No ticket left (and no extra one): the battle button only tells so; nothing goes to the server.
+        var duel = GoBattle(page);
+        Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.gameObject.activeInHierarchy && PopupOk.Instance.TEXT == Localization.Get("ui_653"), 300), "no ticket");
+        PopupOk.Instance.Close();
+        RunningGame.Tap(duel.Find("btn_p_cancel"));
+        RunningGame.MainPage();
     }
 
     [Test]

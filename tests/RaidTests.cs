@@ -1,5 +1,8 @@
 using System.Linq;
 using NUnit.Framework;
+using Newtonsoft.Json.Linq;
+using talnorio.Battle;
+using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
@@ -19,14 +22,14 @@ public class RaidTests
         var page = OpenRaid();
         var lobby = scene_mainlobby.Instance;
         var raid = RunningGame.Game.Data["challenge"]["raid"];
-        // 25,000 of phase 1's 100,000 dealt: phase 1, its one boss named from raid_boss_text, three quarters left.
+        // 25,000 of phase 1's 100,000 dealt (more once a battle delivered more): phase 1, its one boss named from raid_boss_text, the rest left.
         Assert.That(Text(page, "label_p_attackamount"), Is.EqualTo(((long)raid["total_damages"][0]).ToString()));
         Assert.That(page.Find("spr_p_phaseicon").GetComponent<UISprite>().spriteName, Is.EqualTo("icon_phase_01"));
         Assert.That(page.Find("obj_p_phase01top").gameObject.activeSelf && !page.Find("obj_p_phase0203top").gameObject.activeSelf, "phase 1 panels");
         Assert.That(Text(page, "label_p_attack01_name"), Is.EqualTo("Raid boss"));
         Assert.That(Text(page, "label_p_attack01_weak"), Is.EqualTo("Weak point: stern"));
-        Assert.That(page.Find("pgs_p_attack01").GetComponent<UIProgressBar>().value, Is.EqualTo(0.75f).Within(1e-4));
-        Assert.That(page.Find("pgs_p_phase01top").GetComponent<UIProgressBar>().value, Is.EqualTo(0.75f).Within(1e-4));
+        Assert.That(page.Find("pgs_p_attack01").GetComponent<UIProgressBar>().value, Is.EqualTo(1 - (long)raid["phase1_damages"][0] / 100000f).Within(1e-4));
+        Assert.That(page.Find("pgs_p_phase01top").GetComponent<UIProgressBar>().value, Is.EqualTo(1 - (long)raid["total_damages"][0] / 100000f).Within(1e-4));
         // The raid fleet is formation navy[fleet_idx] (ships 101-103), its power the sum of theirs.
         Assert.That(Text(page, "label_p_defleetpower"), Is.EqualTo(new long[] { 101, 102, 103 }.Sum(lobby.lobbyAblityManager.GetShipPower).ToString("#,##0")));
 
@@ -39,7 +42,7 @@ public class RaidTests
         Assert.That(rows.Length, Is.EqualTo(RunningGame.Game.Data["raid_league"]["players"].Count() + 1));
         var top = rows.Single(r => Text(r, "labelName") == "Leviathan");
         Assert.That(Text(top, "labelScore") + " " + top.Find("sprTopRanking").GetComponent<UISprite>().spriteName, Is.EqualTo("98,000 Icon_Ranking00"), "first, with the medal");
-        var me = rows.Single(r => Text(r, "labelScore") == "25,000");
+        var me = rows.Single(r => Text(r, "labelScore") == ((long)raid["delivered_damage"]).ToString("#,##0"));
         Assert.That(Text(me, "labelNormalRanking"), Is.EqualTo("5" + Localization.Get("ui_1095")));
         RunningGame.Tap(ranking.Find("btnClose"));
 
@@ -47,6 +50,47 @@ public class RaidTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "back to the challenge page");
         MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void BattleOnTheBossRecordsTheDamageDeliveredAndTheSpentFleetCannotStartAgain()
+    {
+        var page = OpenRaid();
+        System.Func<JToken> raid = () => RunningGame.Game.Data["challenge"]["raid"];
+        long dealt = (long)raid()["delivered_damage"], phase = (long)raid()["total_damages"][0], boss1 = (long)raid()["phase1_damages"][0];
+        RunningGame.Tap(page.Find("btn_p_attack01"));
+        RunningGame.Tap(page.Find("btn_p_start"));
+        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
+        PopupYesNo.Instance.OnClickYes();
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
+        var battle = scene_battle.Instance;
+        Assert.That(battle.CurrGameMode, Is.EqualTo(EChapterSpecies.BattleRaid));
+        // The enemy is phase 1's first boss (raid_boss_info 138001), with what it has not taken yet of its durability.
+        var boss = ControllerShip.table.Values.Single(s => s.myTeam == scene_battle.Team.RED);
+        Assert.That(boss, Is.InstanceOf<ControllerShipRaidBoss>());
+        Assert.That(boss.idx + " " + boss.MAXHP + " " + boss.HP, Is.EqualTo("138001 100000 " + (100000 - boss1)));
+
+        // The fleet hits the boss, then goes down (phase 1 ends only so): its damage is the raid's.
+        int hp = boss.HP;
+        Assert.That(RunningGame.RunUntil(() => boss.HP < hp, 2000), "the fleet hits the boss");
+        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.BLUE });
+        Assert.That(RunningGame.RunUntil(() => (long)raid()["delivered_damage"] > dealt, 2000), "the damage reached the server");
+        long damage = ControllerShip.table.Values.Where(s => s.myTeam == scene_battle.Team.BLUE).Sum(s => s.attacked_damage);
+        Assert.That((long)raid()["delivered_damage"], Is.EqualTo(dealt + damage));
+        Assert.That((long)raid()["total_damages"][0] + " " + (long)raid()["phase1_damages"][0], Is.EqualTo((phase + damage) + " " + (boss1 + damage)), "phase 1's and its first boss's");
+        Assert.That(raid()["exhausted_ship_uids"].Values<long>(), Is.EquivalentTo(new[] { 101L, 102L, 103L }), "the fleet is spent");
+        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
+        battle.OnClick_resultOk();
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+
+        // Back on the raid page: the damage shown; a start with the spent ships is refused.
+        page = scene_mainlobby.Instance.GetPageManager(PageName.BattleRaid).transform.Find("view/Layer_Depth_1");
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.BattleRaid && Text(page, "label_p_attackamount") == (phase + damage).ToString(), 600), "the raid page shows the damage");
+        RunningGame.Tap(page.Find("btn_p_attack01"));
+        RunningGame.Tap(page.Find("btn_p_start"));
+        Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.gameObject.activeInHierarchy && PopupOk.Instance.TEXT == Localization.Get("ui_751"), 300), "spent ships refused");
+        PopupOk.Instance.Close();
+        RunningGame.MainPage();
     }
 
     [Test]

@@ -329,6 +329,10 @@ namespace StandIn.Servers
             var keep = (cmd & CmdUpdate) != 0 ? query.SelectToken("event.connection") as JValue : null;
             JArray keepReward = null;
             if (keep != null) { var slot = query["event"]["connection.idx"]; keep.Parent.Remove(); ((JObject)query["event"]).Remove("connection.idx"); keepReward = ClaimKeep((long?)slot ?? -1); changed = true; }
+            // The mailbox runs on its clock; a mail read (mailbox.read or read_all, sent as a Get) is carried out, not merged.
+            if (asked["mailbox"] is JObject && data["mailbox"] is JObject) Tick("mailbox");
+            var mailRead = query["mailbox"] as JObject;
+            if (mailRead != null && (mailRead["read"] != null || mailRead["read_all"] != null)) { query.Remove("mailbox"); ReadMail(mailRead); changed = true; }
             string refused = (cmd & (CmdAdd | CmdUpdate)) != 0 ? ChallengeOrders(query) : null;
             JObject openedSlot = null;
             if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0, out openedSlot); changed = true; }
@@ -338,6 +342,7 @@ namespace StandIn.Servers
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject && (long?)query.SelectToken("battle.type") == 3) ClearSimulation(query["battle"]);
+            if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) EndChallengeBattle((JObject)query["battle"]);
             JArray stageReward = null;
             if ((cmd & CmdReward) != 0 && query.SelectToken("battle.strategy.result") != null) { stageReward = EndStrategy((int)query.SelectToken("battle.strategy.result")); changed = true; }
             if (query.SelectToken("mission.reward.mission_idx") != null && ClaimEventMission((long)query.SelectToken("mission.reward.mission_idx"))) changed = true;
@@ -868,6 +873,30 @@ namespace StandIn.Servers
             return given;
         }
 
+        // A mail read (mailbox.read: a mail's uid; read_all 1: every mail): an unread mail (state 0) still inside its read_due_time
+        // (ms from sent_time, 0: no deadline, on the mailbox's clock) pays its items (a mail item's type is its reward_info idx, 0
+        // an item like 2) and becomes read (state 1, read_time now); an expired or already read mail pays nothing. The note's
+        // mailbox mark says whether an unread mail is left.
+        private void ReadMail(JObject order)
+        {
+            var box = (JObject)data["mailbox"];
+            long now = (long)box["current_server_time"], uid = (long?)order["read"] ?? -1;
+            Func<JToken, bool> open = m => (long)m["state"] == 0 && ((long)m["read_due_time"] == 0 || (long)m["sent_time"] + (long)m["read_due_time"] >= now);
+            var list = box["list"] as JArray ?? new JArray();
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                foreach (var mail in list.Where(m => open(m) && ((long?)order["read_all"] == 1 || (long)m["uid"] == uid)).ToList())
+                {
+                    mail["state"] = 1;
+                    mail["read_time"] = now;
+                    foreach (var item in mail["items"] ?? new JArray())
+                        Grant(c, (long)item["type"] == 0 ? 2 : (long)item["type"], (long)item["idx"], (long)item["count"], new JArray());
+                }
+            }
+            if (data.SelectToken("note.news") is JObject) data["note"]["news"]["mailbox"] = list.Any(open) ? 1 : 0;
+        }
+
         // The keep (stay-online) rewards of login_maintain_reward_info (the row the client reads, idx 1). The player's time online
         // (event.connection.elapsed_time, ms) runs on with real time while the server runs; a slot (0-3) whose maintain_time
         // (minutes) it has reached and whose reward_states entry is still 0 is due, and the note says so
@@ -1062,7 +1091,9 @@ namespace StandIn.Servers
                 cmd.CommandText = "SELECT f.idx, s.idx, s.durability, s.operation, s.power FROM fleet_info AS f JOIN ship_info AS s ON s.idx = f.ship1_idx "
                     + "ORDER BY f.idx = $stage DESC, f.idx LIMIT 1";
                 cmd.Parameters.AddWithValue("$stage", (long?)battle["stage_idx"] ?? 0);
-                using (var r = cmd.ExecuteReader())
+                var challengeFleet = ChallengeEnemy(c, battle);
+                if (challengeFleet != null) fleets.Add(challengeFleet);
+                else using (var r = cmd.ExecuteReader())
                     while (r.Read())
                         fleets.Add(new JObject { { "fleet_idx", r.GetInt64(0) }, { "atk_type", 2 }, { "ship_info", new JArray(new JObject {
                             { "uid", 0 }, { "idx", r.GetInt64(1) }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", r.GetInt64(4) },
@@ -1072,6 +1103,76 @@ namespace StandIn.Servers
                 battle["str_to_tac"]["tacticsmap_idx"] = mapIdx is long ? (long)mapIdx : 0;
             }
             battle["buff_idx"] = 0;
+        }
+
+        // A PvP battle's (type 4) enemy is the opponent kept in pvp.battle: its defence fleet's ships (ship_info's
+        // durability and operation); a raid battle's (type 5) is the raid_boss_info boss of the stage_idx (ship idx 0, which
+        // the client replaces with the stage), its durability less what its phase took already (phase 1: the boss's
+        // phase1_damages, by its place in the phase; later phases: total_damages past the bosses before it). Else null.
+        private JObject ChallengeEnemy(SqliteConnection c, JObject battle)
+        {
+            long type = (long?)battle["type"] ?? 0;
+            var ships = new JArray();
+            if (type == 4)
+                foreach (var s in data.SelectToken("challenge.pvp.battle.opponent.defense_fleet") as JArray ?? new JArray())
+                {
+                    var row = Row(c, "SELECT durability, operation FROM ship_info WHERE idx = $a", s["ship_idx"]);
+                    if (row != null) ships.Add(new JObject { { "uid", -ships.Count }, { "idx", s["ship_idx"] }, { "fleet_pos", ships.Count }, { "is_live", 1 },
+                        { "level", s["level"] }, { "power", s["power"] }, { "hp", Convert.ToInt64(row[0]) }, { "maxHp", Convert.ToInt64(row[0]) }, { "mp", Convert.ToInt64(row[1]) }, { "maxMp", Convert.ToInt64(row[1]) } });
+                }
+            var raid = data.SelectToken("challenge.raid");
+            if (type == 5 && raid != null)
+            {
+                var boss = Row(c, "SELECT durability, raid_phase, (SELECT count(*) FROM raid_boss_info AS o WHERE o.raid_phase = b.raid_phase AND o.idx < b.idx), "
+                    + "(SELECT coalesce(sum(durability), 0) FROM raid_boss_info AS o WHERE o.raid_phase = b.raid_phase AND o.idx < b.idx) FROM raid_boss_info AS b WHERE idx = $a", battle["stage_idx"]);
+                if (boss == null) return null;
+                long durability = Convert.ToInt64(boss[0]), phase = Convert.ToInt64(boss[1]);
+                long taken = phase == 1 ? (long)raid["phase1_damages"][(int)Convert.ToInt64(boss[2])] : Math.Max(0, (long)raid["total_damages"][(int)phase - 1] - Convert.ToInt64(boss[3]));
+                ships.Add(new JObject { { "uid", 0 }, { "idx", 0 }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", 0 },
+                    { "hp", durability - taken }, { "maxHp", durability }, { "mp", 0 }, { "maxMp", 0 } });
+            }
+            return ships.Count == 0 ? null : new JObject { { "fleet_idx", 0 }, { "atk_type", 2 }, { "ship_info", ships } };
+        }
+
+        // The end of a PvP or raid battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
+        // while a ship of the player's fleet is afloat: common_info pvp_win_point (else pvp_lose_point) is added to the
+        // pvp point, a win or lose counted (and the achievement's pvp_win), the opponent let go; the answer's
+        // battle.tactics.result.pvp has the grade, point and added_point. Raid (type 5): the damage the fleet delivered (its
+        // ships' attacked_damage) is added to the raid's delivered_damage and its phase's total_damages (phase 1: the boss's
+        // phase1_damages too), and the fleet's ships are exhausted (exhausted_ship_uids) for the raid.
+        private void EndChallengeBattle(JObject sent)
+        {
+            long type = (long?)sent["type"] ?? 0;
+            var result = (JObject)data["battle"]["tactics"]["result"];
+            var blue = sent.SelectToken("tactics.result.ships.blue") as JArray ?? new JArray();
+            var pvp = data.SelectToken("challenge.pvp") as JObject;
+            var raid = data.SelectToken("challenge.raid") as JObject;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                if (type == 4 && pvp != null)
+                {
+                    bool win = blue.Any(s => (long)s["hp"] > 0);
+                    long added = Convert.ToInt64(Row(c, "SELECT value FROM common_info WHERE title = $a", win ? "pvp_win_point" : "pvp_lose_point")[0]);
+                    pvp["point"] = ((long?)pvp["point"] ?? 0) + added;
+                    pvp[win ? "win" : "lose"] = ((long?)pvp[win ? "win" : "lose"] ?? 0) + 1;
+                    var achievement = Account()["achievement"] as JObject;
+                    if (win && achievement != null) achievement["pvp_win"] = ((long?)achievement["pvp_win"] ?? 0) + 1;
+                    pvp.Remove("battle");
+                    result["win"] = win ? 1 : 0;
+                    result["pvp"] = new JObject { { "grade", pvp["grade"] }, { "point", pvp["point"] }, { "added_point", added } };
+                }
+                var boss = type == 5 && raid != null ? Row(c, "SELECT raid_phase, (SELECT count(*) FROM raid_boss_info AS o WHERE o.raid_phase = b.raid_phase AND o.idx < b.idx) "
+                    + "FROM raid_boss_info AS b WHERE idx = $a", sent["stage_idx"]) : null;
+                if (boss == null) return;
+                long damage = blue.Sum(s => (long?)s["attacked_damage"] ?? 0), phase = Convert.ToInt64(boss[0]);
+                raid["delivered_damage"] = ((long?)raid["delivered_damage"] ?? 0) + damage;
+                raid["total_damages"][(int)phase - 1] = (long)raid["total_damages"][(int)phase - 1] + damage;
+                if (phase == 1) raid["phase1_damages"][(int)Convert.ToInt64(boss[1])] = (long)raid["phase1_damages"][(int)Convert.ToInt64(boss[1])] + damage;
+                var exhausted = raid["exhausted_ship_uids"] as JArray;
+                if (exhausted == null) raid["exhausted_ship_uids"] = exhausted = new JArray();
+                foreach (var s in blue.Where(s => s["uid"] != null && !exhausted.Any(u => (long)u == (long)s["uid"]))) exhausted.Add(s["uid"]);
+            }
         }
 
         // The battle result (cmd Complete): a win (every red ship sunk, a blue one afloat) pays the enemy fleet's
@@ -1208,6 +1309,21 @@ namespace StandIn.Servers
                 }
                 result["rewards"] = new JArray();
                 if (mode == "raid") result["got_reward"] = 0;
+            }
+            // The PvP go-battle (pvp.battle.opponent {username}, an opponent of the list) spends a ticket (none left:
+            // NOT_ENOUGH_TICKET), counts a sortie (achievement pvp_sortie) and keeps the opponent as pvp.battle.opponent.
+            var duel = query.SelectToken("challenge.pvp.battle.opponent.username");
+            if (duel != null)
+            {
+                query.SelectToken("challenge.pvp.battle").Parent.Remove();
+                var pvp = (JObject)data["challenge"]["pvp"];
+                var opponent = (data.SelectToken("challenge.pvp_opponent_list.list") as JArray ?? new JArray()).FirstOrDefault(o => (string)o["username"] == (string)duel);
+                if (opponent == null) return "no such opponent: " + duel;
+                if (((long?)pvp["available_ticket"] ?? 0) <= 0) return "NOT_ENOUGH_TICKET";
+                pvp["available_ticket"] = (long)pvp["available_ticket"] - 1;
+                pvp["battle"] = new JObject { { "opponent", opponent.DeepClone() } };
+                var achievement = Account()["achievement"] as JObject;
+                if (achievement != null) achievement["pvp_sortie"] = ((long?)achievement["pvp_sortie"] ?? 0) + 1;
             }
             return null;
         }

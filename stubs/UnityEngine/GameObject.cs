@@ -127,7 +127,8 @@ namespace UnityEngine
                 var path = name.TrimStart('/');
                 int cut = path.IndexOf('/');
                 string rootName = cut < 0 ? path : path.Substring(0, cut);
-                foreach (var root in All.Where(g => g.transform.parent == null && g.name == rootName && g.activeInHierarchy).ToList())
+                // A path's first name is a root object only when the path starts with '/'; otherwise it may stand anywhere.
+                foreach (var root in All.Where(g => (g.transform.parent == null || name[0] != '/') && g.name == rootName && g.activeInHierarchy).ToList())
                 {
                     var t = cut < 0 ? root.transform : root.transform.Find(path.Substring(cut + 1));
                     if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
