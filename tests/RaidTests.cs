@@ -29,7 +29,8 @@ public class RaidTests
         Assert.That(Text(page, "label_p_attack01_name"), Is.EqualTo("Raid boss"));
         Assert.That(Text(page, "label_p_attack01_weak"), Is.EqualTo("Weak point: stern"));
         Assert.That(page.Find("pgs_p_attack01").GetComponent<UIProgressBar>().value, Is.EqualTo(1 - (long)raid["phase1_damages"][0] / 100000f).Within(1e-4));
-        Assert.That(page.Find("pgs_p_phase01top").GetComponent<UIProgressBar>().value, Is.EqualTo(1 - (long)raid["total_damages"][0] / 100000f).Within(1e-4));
+        float phase = float.Parse(SQLMainLobbyQuery.GetSQLData_One_ToString("select sum(durability) from raid_boss_info where raid_phase = 1")); // its bosses together
+        Assert.That(page.Find("pgs_p_phase01top").GetComponent<UIProgressBar>().value, Is.EqualTo(1 - (long)raid["total_damages"][0] / phase).Within(1e-4));
         // The raid fleet is formation navy[fleet_idx] (ships 101-103), its power the sum of theirs.
         Assert.That(Text(page, "label_p_defleetpower"), Is.EqualTo(new long[] { 101, 102, 103 }.Sum(lobby.lobbyAblityManager.GetShipPower).ToString("#,##0")));
 
