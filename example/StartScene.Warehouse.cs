@@ -156,6 +156,8 @@ static class WarehouseParts
         Set(storageMiddle, "viewList", new[] { typeof(ItemStorageMaterialList), typeof(ItemStorageReinforceList), typeof(ItemStorageConsumptionList) }.Select(t => ListView(storageMiddle.gameObject, t)).ToList());
         Prefab("Prefabs/scene_mainlobby/Page_ItemStorage/Spr_Item", typeof(ItemStorageItem), typeof(UIDragScrollView));
         Fill(storage.gameObject);
+        // The item info's count label holds a number, as in the prefab (a tab's use type reads it before an item is chosen).
+        ((UILabel)FieldOf(typeof(ItemStorageItemInfo), "itemCnt").GetValue(Held1<ItemStorageItemInfo>(storage, "itemInfo"))).text = "0";
         storage.transform.parent.gameObject.SetActive(true);
     }
 
