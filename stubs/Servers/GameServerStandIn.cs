@@ -19,7 +19,7 @@ namespace StandIn.Servers
     {
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
-        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
+        private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdModify = 16, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
         private readonly object sync = new object();
         private readonly HashSet<string> sids = new HashSet<string>();
@@ -330,7 +330,7 @@ namespace StandIn.Servers
             JArray keepReward = null;
             if (keep != null) { var slot = query["event"]["connection.idx"]; keep.Parent.Remove(); ((JObject)query["event"]).Remove("connection.idx"); keepReward = ClaimKeep((long?)slot ?? -1); changed = true; }
             // The mailbox runs on its clock; a mail read (mailbox.read or read_all, sent as a Get) is carried out, not merged.
-            if (asked["mailbox"] is JObject && data["mailbox"] is JObject) Tick("mailbox");
+            if (asked["mailbox"] is JObject && data["mailbox"] is JObject) Tick(data["mailbox"]);
             var mailRead = query["mailbox"] as JObject;
             if (mailRead != null && (mailRead["read"] != null || mailRead["read_all"] != null)) { query.Remove("mailbox"); ReadMail(mailRead); changed = true; }
             string refused = (cmd & (CmdAdd | CmdUpdate)) != 0 ? ChallengeOrders(query) : null;
@@ -340,9 +340,13 @@ namespace StandIn.Servers
             if (refused != null) return new JObject { { "ret_code", 1 }, { "message", refused } };
             if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); Research(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
-            if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) { CompleteBattle((JObject)query.SelectToken("battle.tactics.result")); changed = true; }
-            if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject && (long?)query.SelectToken("battle.type") == 3) ClearSimulation(query["battle"]);
-            if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject) EndChallengeBattle((JObject)query["battle"]);
+            if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject)
+            {
+                CompleteBattle((JObject)query.SelectToken("battle.tactics.result"));
+                if ((long?)query.SelectToken("battle.type") == 3) ClearSimulation(query["battle"]);
+                EndChallengeBattle((JObject)query["battle"]);
+                changed = true;
+            }
             JArray stageReward = null;
             if ((cmd & CmdReward) != 0 && query.SelectToken("battle.strategy.result") != null) { stageReward = EndStrategy((int)query.SelectToken("battle.strategy.result")); changed = true; }
             if (query.SelectToken("mission.reward.mission_idx") != null && ClaimEventMission((long)query.SelectToken("mission.reward.mission_idx"))) changed = true;
@@ -356,7 +360,7 @@ namespace StandIn.Servers
             }
             if (query.SelectToken("challenge.infinite_ranking_list") != null) { RankInfinite(); changed = true; }
             if (query.SelectToken("challenge.pvp_ranking_list") != null) { RankPvp((int)query.SelectToken("challenge.pvp_ranking_list")); changed = true; }
-            if (asked["challenge"] != null && data["challenge"] is JObject) Tick("challenge");
+            if (asked["challenge"] != null && data["challenge"] is JObject) Tick(data["challenge"]);
             if (changed) Save();
             foreach (var p in asked.Properties())
                 res[p.Name] = data[p.Name] != null ? data[p.Name].DeepClone() : new JObject();
@@ -777,16 +781,13 @@ namespace StandIn.Servers
             var account = Account();
             long power = 0;
             using (var c = new SqliteConnection(MasterDb))
-            using (var cmd = c.CreateCommand())
             {
                 c.Open();
-                cmd.CommandText = "SELECT power FROM ship_info WHERE idx = $idx";
                 foreach (var uid in pvp["defense_fleet"] ?? new JArray())
                 {
                     var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (long)x["uid"] == (long)uid);
-                    cmd.Parameters.Clear();
-                    cmd.Parameters.AddWithValue("$idx", ship == null ? 0 : (long)ship["ship_idx"]);
-                    power += Convert.ToInt64(cmd.ExecuteScalar() ?? 0L);
+                    var row = Row(c, "SELECT power FROM ship_info WHERE idx = $a", ship == null ? 0 : (long)ship["ship_idx"]);
+                    if (row != null) power += Convert.ToInt64(row[0]);
                 }
             }
             var me = new JObject { { "username", account["username"] }, { "nickname", account["nickname"] }, { "level", account["level"] },
@@ -801,8 +802,8 @@ namespace StandIn.Servers
         }
 
         // An event mission's reward claim (mission.reward.mission_idx, an event mission being idx 37000 and up): a mission
-        // the player's list holds as claimable (state 1) becomes received (state 2) and pays its eventmission_info rewards,
-        // currencies into finance. Anything else changes nothing.
+        // the player's list holds as claimable (state 1) becomes received (state 2) and pays its eventmission_info rewards
+        // (Grant). Anything else changes nothing.
         private bool ClaimEventMission(long idx)
         {
             var mission = (data.SelectToken("mission.list") as JArray ?? new JArray()).FirstOrDefault(m => (long)m["mission_idx"] == idx);
@@ -810,18 +811,12 @@ namespace StandIn.Servers
             if (idx < 37000 || mission == null || (long)mission["state"] != 1 || finance == null) return false;
             mission["state"] = 2;
             using (var c = new SqliteConnection(MasterDb))
-            using (var cmd = c.CreateCommand())
             {
                 c.Open();
-                for (int i = 1; i <= 3; i++)
-                {
-                    cmd.CommandText = "SELECT c.title, e.reward" + i + "_count FROM eventmission_info AS e JOIN reward_info AS t ON t.idx = e.reward" + i + "_type "
-                        + "JOIN currency_info AS c ON t.table_name = 'currency_info' AND c.idx = e.reward" + i + "_idx WHERE e.idx = $idx";
-                    cmd.Parameters.Clear();
-                    cmd.Parameters.AddWithValue("$idx", idx);
-                    using (var r = cmd.ExecuteReader())
-                        while (r.Read()) finance[r.GetString(0)] = ((long?)finance[r.GetString(0)] ?? 0) + r.GetInt64(1);
-                }
+                var row = Row(c, "SELECT reward1_type, reward1_idx, reward1_count, reward2_type, reward2_idx, reward2_count, reward3_type, reward3_idx, reward3_count "
+                    + "FROM eventmission_info WHERE idx = $a", idx);
+                for (int i = 0; row != null && i < 9; i += 3)
+                    if (Convert.ToInt64(row[i]) != 0) Grant(c, Convert.ToInt64(row[i]), Convert.ToInt64(row[i + 1]), Convert.ToInt64(row[i + 2]), new JArray());
             }
             return true;
         }
@@ -902,15 +897,11 @@ namespace StandIn.Servers
         // (minutes) it has reached and whose reward_states entry is still 0 is due, and the note says so
         // (note.news.events.connection 1). The claim pays a due slot's reward and marks it received (its state 1); the answer's
         // event.connection lists what was paid: nothing for a slot not reached or already received.
-        private long keepClockAt;
-
         private void KeepTime()
         {
             var keep = data.SelectToken("event.connection") as JObject;
             if (keep == null) return;
-            long real = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            if (keepClockAt != 0) keep["elapsed_time"] = (long)keep["elapsed_time"] + real - keepClockAt;
-            keepClockAt = real;
+            Tick(keep, "elapsed_time");
             var events = data.SelectToken("note.news.events") as JObject;
             if (events == null) return;
             using (var c = new SqliteConnection(MasterDb))
@@ -946,8 +937,6 @@ namespace StandIn.Servers
             KeepTime();
             return given;
         }
-
-        private const int CmdModify = 16;
 
         // The user page's edits (cmd MODIFY, account {...}): the nickname, the greeting and the main ship (main_mentalmodel,
         // a ship uid of the player's, whose ship_idx becomes main_mentalmodel_idx) take the values sent; nothing else in the
@@ -1175,9 +1164,6 @@ namespace StandIn.Servers
             }
         }
 
-        // The battle result (cmd Complete): a win (every red ship sunk, a blue one afloat) pays the enemy fleet's
-        // fleet_info rewards, currencies into finance. The answer's battle.tactics.result holds the user's and the
-        // ships' level/exp (unchanged here) and the rewards.
         // Whether the stored values at a path (a JSON path, wildcards allowed) hold a stage idx.
         private bool Cleared(string path, long stage) { return data.SelectTokens(path).SelectMany(t => t is JArray ? t.Children() : (IEnumerable<JToken>)new[] { t }).Any(t => (long)t == stage); }
 
@@ -1199,6 +1185,9 @@ namespace StandIn.Servers
             }
         }
 
+        // The battle result (cmd Complete): a win (every red ship sunk, a blue one afloat) pays the enemy fleet's
+        // fleet_info rewards (Grant). The answer's battle.tactics.result holds the user's and the ships' level/exp
+        // (unchanged here) and the rewards.
         private void CompleteBattle(JObject sent)
         {
             var red = sent.SelectToken("ships.red") as JArray ?? new JArray();
@@ -1207,25 +1196,13 @@ namespace StandIn.Servers
             var reward = new JArray();
             if (win)
                 using (var c = new SqliteConnection(MasterDb))
-                using (var cmd = c.CreateCommand())
                 {
                     c.Open();
                     var fleet = data.SelectToken("battle.str_to_tac.enemy_fleet_idx");
                     for (int i = 1; i <= 12; i++)
                     {
-                        cmd.Parameters.Clear();
-                        cmd.CommandText = "SELECT reward" + i + "_type, reward" + i + "_idx, reward" + i + "_count, "
-                            + "(SELECT c.title FROM currency_info AS c, reward_info AS t WHERE t.idx = reward" + i + "_type AND t.table_name = 'currency_info' AND c.idx = reward" + i + "_idx) "
-                            + "FROM fleet_info WHERE idx = $fleet";
-                        cmd.Parameters.AddWithValue("$fleet", fleet != null ? (long)fleet : 0);
-                        using (var r = cmd.ExecuteReader())
-                            while (r.Read())
-                            {
-                                if (r.IsDBNull(0) || r.GetInt64(0) == 0) continue;
-                                reward.Add(new JObject { { "type", r.GetInt64(0) }, { "idx", r.GetInt64(1) }, { "count", r.GetInt64(2) } });
-                                var finance = data["finance"] as JObject;
-                                if (!r.IsDBNull(3) && finance != null) finance[r.GetString(3)] = ((long?)finance[r.GetString(3)] ?? 0) + r.GetInt64(2);
-                            }
+                        var row = Row(c, "SELECT reward" + i + "_type, reward" + i + "_idx, reward" + i + "_count FROM fleet_info WHERE idx = $a", fleet != null ? (long)fleet : 0);
+                        if (row != null && !(row[0] is DBNull) && Convert.ToInt64(row[0]) != 0) Grant(c, Convert.ToInt64(row[0]), Convert.ToInt64(row[1]), Convert.ToInt64(row[2]), reward);
                     }
                 }
             var account = Account();
@@ -1289,23 +1266,10 @@ namespace StandIn.Servers
                 var result = data.SelectToken("challenge." + mode + ".league_result") as JObject;
                 if (result == null) continue;
                 using (var c = new SqliteConnection(MasterDb))
-                using (var cmd = c.CreateCommand())
                 {
                     c.Open();
-                    cmd.CommandText = "SELECT t.table_name, (SELECT title FROM currency_info WHERE idx = $idx) FROM reward_info AS t WHERE t.idx = $type";
                     foreach (var reward in result["rewards"] as JArray ?? new JArray())
-                    {
-                        cmd.Parameters.Clear();
-                        cmd.Parameters.AddWithValue("$type", (long)reward["type"]);
-                        cmd.Parameters.AddWithValue("$idx", (long)reward["idx"]);
-                        using (var r = cmd.ExecuteReader())
-                        {
-                            if (!r.Read()) continue;
-                            if (r.GetString(0) == "currency_info" && !r.IsDBNull(1))
-                                data["finance"][r.GetString(1)] = ((long?)data["finance"][r.GetString(1)] ?? 0) + (long)reward["count"];
-                            else if (r.GetString(0) == "item_info") AddItem((long)reward["idx"], (long)reward["count"]);
-                        }
-                    }
+                        Grant(c, (long)reward["type"], (long)reward["idx"], (long)reward["count"], new JArray());
                 }
                 result["rewards"] = new JArray();
                 if (mode == "raid") result["got_reward"] = 0;
@@ -1354,16 +1318,17 @@ namespace StandIn.Servers
             return new JArray(ranked.Skip((page - 1) * 10).Take(10));
         }
 
-        // A section's clock (its current_server_time) starts at the seeded time and runs on with real time while the
-        // server runs, so each answer carries the time it was given at.
+        // A clock (a section's current_server_time, or another stored time) starts at the seeded value and runs on with real
+        // time while the server runs, so each answer carries the time it was given at.
         private readonly Dictionary<string, long> clockSetAt = new Dictionary<string, long>();
 
-        private long Tick(string section)
+        private long Tick(JToken owner, string field = "current_server_time")
         {
+            string key = owner.Path + "." + field;
             long real = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), last;
-            long now = (long)data[section]["current_server_time"] + (clockSetAt.TryGetValue(section, out last) ? real - last : 0);
-            data[section]["current_server_time"] = now;
-            clockSetAt[section] = real;
+            long now = (long)owner[field] + (clockSetAt.TryGetValue(key, out last) ? real - last : 0);
+            owner[field] = now;
+            clockSetAt[key] = real;
             return now;
         }
 
@@ -1388,7 +1353,7 @@ namespace StandIn.Servers
             const long Hour = 3600000;
             var b = data["base"] as JObject;
             if (b == null) return null;
-            long now = Tick("base"), baseLevel = (long)b["station"]["level"];
+            long now = Tick(data["base"]), baseLevel = (long)b["station"]["level"];
             var kitchen = b.SelectToken("dormitory.kitchen") as JObject;
             foreach (var building in ((JObject)b["excavator"]).Properties().Select(p => p.Value).Concat(new[] { kitchen }).OfType<JObject>())
                 if ((long)building["extension_end_time"] > 0 && (long)building["extension_end_time"] <= now)
