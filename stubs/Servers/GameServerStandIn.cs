@@ -1321,6 +1321,7 @@ namespace StandIn.Servers
         // A clock (a section's current_server_time, or another stored time) starts at the seeded value and runs on with real
         // time while the server runs, so each answer carries the time it was given at.
         private readonly Dictionary<string, long> clockSetAt = new Dictionary<string, long>();
+        private const long Hour = 3600000;
 
         private long Tick(JToken owner, string field = "current_server_time")
         {
@@ -1350,7 +1351,6 @@ namespace StandIn.Servers
         private string Base(JObject order, bool update, out JObject slotAnswer)
         {
             slotAnswer = null;
-            const long Hour = 3600000;
             var b = data["base"] as JObject;
             if (b == null) return null;
             long now = Tick(data["base"]), baseLevel = (long)b["station"]["level"];
@@ -1487,7 +1487,6 @@ namespace StandIn.Servers
 
         private void Feed(JObject dormitory, long now)
         {
-            const long Hour = 3600000;
             var meal = (JObject)dormitory["kitchen"]["meal"];
             var resting = ((JArray)dormitory["slots"]).Where(s => (long)s["state"] == 2 && (long)s["uid"] != 0).ToList();
             long last = (long)meal["exp_refreshed_time"], amount = (long)meal["current_amount"];
@@ -1518,7 +1517,7 @@ namespace StandIn.Servers
         {
             var meal = (JObject)dormitory["kitchen"]["meal"];
             long resting = ((JArray)dormitory["slots"]).Count(s => (long)s["state"] == 2 && (long)s["uid"] != 0), left = (long)meal["current_amount"];
-            meal["consuming_end_time"] = resting == 0 || left == 0 ? 0 : (long)meal["exp_refreshed_time"] + left / resting * 3600000;
+            meal["consuming_end_time"] = resting == 0 || left == 0 ? 0 : (long)meal["exp_refreshed_time"] + left / resting * Hour;
         }
 
         // The exp a ship's level takes: shiplevel_info's experience_max runs on from level to level; 0 past the table.
