@@ -2,7 +2,6 @@
 // tab list, channel and system views, send input and buttons), the channel popup, the notice bar on the
 // main page, the keyboard back screen and the three list-row prefabs; and the toast popup of scene_global
 // that shows a chat-server broadcast.
-using System.Reflection;
 using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using talnorio.Mainlobby.Chatting;
@@ -67,7 +66,7 @@ public static partial class StartScene
         notice.SetActive(true);
 
         var mainPage = lobbyRoot.GetComponentInChildren<Page_Main_Manager>(true);
-        if (mainPage != null) ChatFieldInfo(mainPage, "chatObj").SetValue(mainPage, window);   // page moves close the chat
+        if (mainPage != null) Field(mainPage.GetType(), "chatObj").SetValue(mainPage, window);   // page moves close the chat
 
         chat.AddComponent<ChatMain>();
         ChatSet(chat.GetComponent<ChatMain>(), "listMain", listMain.gameObject);
@@ -91,24 +90,14 @@ public static partial class StartScene
 
     static void ChatButton(GameObject go) { if (go.GetComponent<UIButton>() == null) go.AddComponent<UIButton>(); }
 
-    static T ChatField<T>(object o, string name) { return (T)ChatFieldInfo(o, name).GetValue(o); }
+    static T ChatField<T>(object o, string name) { return (T)Field(o.GetType(), name).GetValue(o); }
 
     // Sets a serialized field, dropping the blank placeholder object it held.
     static void ChatSet(object o, string name, object value)
     {
-        var f = ChatFieldInfo(o, name);
+        var f = Field(o.GetType(), name);
         var old = f.GetValue(o) as GameObject;
         if (old != null && old != value) Object.DestroyImmediate(old);
         f.SetValue(o, value);
-    }
-
-    static FieldInfo ChatFieldInfo(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new System.MissingFieldException(o.GetType().Name + "." + name);
     }
 }

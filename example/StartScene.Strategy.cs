@@ -2,7 +2,6 @@
 // object with its camera, ship manager, fog and UI panels, and the prefabs the flow copies (map,
 // map nodes and roads, node icons, ship models, wave and explosion effects, fleet cards).
 using System;
-using System.Reflection;
 using talnorio.Strategy;
 using talnorio.Strategy.Fow;
 using UnityEngine;
@@ -57,7 +56,7 @@ public static partial class StartScene
         // The fog over the map, reporting each sight pass to the main object.
         var fow = Child(main, "Fow");
         StrategyPart(fow, typeof(Fow));
-        StrategyField(typeof(Fow), "sightCalculateEnd").SetValue(fow.GetComponent<Fow>(), main);
+        Field(typeof(Fow), "sightCalculateEnd").SetValue(fow.GetComponent<Fow>(), main);
         main.SetActive(true);
     }
 
@@ -116,7 +115,7 @@ public static partial class StartScene
     /// <summary>The object a serialized field holds, given the components the code asks of it.</summary>
     static GameObject StrategyPart(Component owner, string field, params Type[] types)
     {
-        var f = StrategyField(owner.GetType(), field);
+        var f = Field(owner.GetType(), field);
         var v = f.GetValue(owner);
         var go = v as GameObject ?? (v is Component ? ((Component)v).gameObject : null);
         if (go == null)
@@ -132,7 +131,7 @@ public static partial class StartScene
     /// <summary>Fills a serialized list field with count objects (or their components of the list's type).</summary>
     static void StrategyItems(Component owner, string field, int count, params Type[] types)
     {
-        var f = StrategyField(owner.GetType(), field);
+        var f = Field(owner.GetType(), field);
         var list = (System.Collections.IList)f.GetValue(owner);
         if (list == null) f.SetValue(owner, list = (System.Collections.IList)Activator.CreateInstance(f.FieldType));
         var item = f.FieldType.GetGenericArguments()[0];
@@ -143,15 +142,5 @@ public static partial class StartScene
             if (item != typeof(GameObject)) StrategyPart(go, item);
             list.Add(item == typeof(GameObject) ? (object)go : go.GetComponent(item));
         }
-    }
-
-    static FieldInfo StrategyField(Type type, string name)
-    {
-        for (var t = type; t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(type.Name, name);
     }
 }

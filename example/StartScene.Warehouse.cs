@@ -117,7 +117,7 @@ static class WarehouseParts
 
         foreach (var result in new[] { "reinforceResObj", "breakthroughResObj" })
         {
-            var view = Node((GameObject)FieldOf(typeof(WarehouseMain), result).GetValue(main) ?? Held1<Transform>(main, result).gameObject, "View", typeof(Animation));
+            var view = Node((GameObject)StartScene.Field(typeof(WarehouseMain), result).GetValue(main) ?? Held1<Transform>(main, result).gameObject, "View", typeof(Animation));
             foreach (var n in new[] { "Label_Title_Greatsuccess", "Spr_GreatFrame", "Label_Title_success", "Spr_NormalFrame" }) Node(view, n);
             foreach (var n in new[] { "btn_Close", "btn_Learnmore", "btn_Learnmore_Cancel", "btn_MoreOK" }) Node(view, n, typeof(UIButton));
         }
@@ -157,7 +157,7 @@ static class WarehouseParts
         Prefab("Prefabs/scene_mainlobby/Page_ItemStorage/Spr_Item", typeof(ItemStorageItem), typeof(UIDragScrollView));
         Fill(storage.gameObject);
         // The item info's count label holds a number, as in the prefab (a tab's use type reads it before an item is chosen).
-        ((UILabel)FieldOf(typeof(ItemStorageItemInfo), "itemCnt").GetValue(Held1<ItemStorageItemInfo>(storage, "itemInfo"))).text = "0";
+        ((UILabel)StartScene.Field(typeof(ItemStorageItemInfo), "itemCnt").GetValue(Held1<ItemStorageItemInfo>(storage, "itemInfo"))).text = "0";
         storage.transform.parent.gameObject.SetActive(true);
     }
 
@@ -286,23 +286,13 @@ static class WarehouseParts
 
     static T Held1<T>(Component owner, string field) where T : Component
     {
-        var f = FieldOf(owner.GetType(), field);
+        var f = StartScene.Field(owner.GetType(), field);
         var go = f.GetValue(owner) as GameObject;
         if (go == null) { go = MakeHeld(owner.gameObject, f); f.SetValue(owner, go); }
         return go.GetComponent<T>() ?? (T)go.AddComponent(typeof(T));
     }
 
-    internal static void Set(object owner, string field, object value) { FieldOf(owner.GetType(), field).SetValue(owner, value); }
-
-    static FieldInfo FieldOf(Type t, string name)
-    {
-        for (; t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, AnyField);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(name);
-    }
+    internal static void Set(object owner, string field, object value) { StartScene.Field(owner.GetType(), field).SetValue(owner, value); }
 
     /// <summary>
     /// Fills, level by level, the serialized fields still empty in the whole tree: a GameObject or list
