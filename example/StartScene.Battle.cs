@@ -81,13 +81,13 @@ public static partial class StartScene
         Child(ui, "Layer_Depth_1/Middle/DamageText");
         var auto = Child(ui, "Layer_Depth_1/Bottom/AutoMode");
         auto.AddComponent<UIToggle>();
-        Add<ControllerToggleAutoMode>(auto);
+        Put<ControllerToggleAutoMode>(auto);
         Child(ui, "Layer_Depth_1/Top/TacticsTimer/View/Label_Time00").AddComponent<UILabel>();
-        Add<ControllerTacticsTimer>(Child(ui, "Layer_Depth_1/Top/TacticsTimer"));
+        Put<ControllerTacticsTimer>(Child(ui, "Layer_Depth_1/Top/TacticsTimer"));
         var stageInfo = Child(ui, "Layer_Depth_1/Top/StageInfo");
         Child(stageInfo, "View/Label_info").AddComponent<UILabel>();
         foreach (var label in new[] { "Label_Level", "Label_Name" }) Child(stageInfo, "View/PvP_Match/MatchInfo/" + label).AddComponent<UILabel>();
-        Add<ControllerStageInfo>(stageInfo);
+        Put<ControllerStageInfo>(stageInfo);
         var win = Child(ui, "Layer_Depth_2/ResultWin");
         var view = Child(win, "View");
         view.AddComponent<Animation>();
@@ -120,22 +120,22 @@ public static partial class StartScene
             foreach (var label in new[] { "Panel/Label_name", "info/Label_Level", "info/Label_reinforce" }) Child(card, label).AddComponent<UILabel>();
             for (int star = 0; star < 6; star++) Child(card, "info/Spr_star/Spr_star0" + star).SetActive(false);
             Child(card, "Tex_Char").AddComponent<UITexture>();
-            Add<talnorio.Mainlobby.Warehouse.WarehouseCharItem>(card);
+            Put<talnorio.Mainlobby.Warehouse.WarehouseCharItem>(card);
             Child(slot, "EXP").AddComponent<UISlider>();
             foreach (var label in new[] { "EXP/Label_EXP/Label_EXP001", "EXP/Label_EXP/Label_mvpEXP001" }) Child(slot, label).AddComponent<UILabel>();
             Child(slot, "Spr_MVP0" + i);
         }
-        Add<ControllerResultWin>(win);
+        Put<ControllerResultWin>(win);
         var lose = Child(ui, "Layer_Depth_2/ResultLose");
         Child(lose, "View/Label_reward01").AddComponent<UILocalize>();
-        Add<ControllerResultLose>(lose);
+        Put<ControllerResultLose>(lose);
 
         foreach (var hp in new[] { battle.prefab_MyTeam_HPUI, battle.prefab_EnemyTeam_HPUI })
         {
             foreach (var name in new[] { "Img_Left", "Img_Right", "Img_Middle", "TargetMark" }) Child(hp, name);
             var portrait = Child(hp, "TexPotrait");
             portrait.AddComponent<UITexture>();
-            Add<ControllerPotrait>(portrait);
+            Put<ControllerPotrait>(portrait);
         }
 
         foreach (var idx in new[] { "1001", "1002", "1003", "1901" })

@@ -29,23 +29,23 @@ public static partial class StartScene
         chat.SetActive(false);
         var window = Child(chat, "ChatList");
         window.SetActive(false);
-        var listMain = Add<ChatListMain>(window);
+        var listMain = Put<ChatListMain>(window);
         ChatButton(Child(window, "cancelBtn"));
 
-        var tabs = Add<ChatTabView>(Child(window, "tabCtrl"));
+        var tabs = Put<ChatTabView>(Child(window, "tabCtrl"));
         foreach (var name in new[] { "tab_channel", "tab_system" })
         {
             var tab = Child(tabs.gameObject, name);
             Child(tab, "Btn_on");
             ChatButton(Child(tab, "Btn_off"));
-            Add<ChatTabBtn>(tab);
+            Put<ChatTabBtn>(tab);
             ChatField<System.Collections.Generic.List<GameObject>>(tabs, "tabBtnList").Add(tab);
         }
 
-        var views = Add<ChatListView>(Child(window, "viewCtrl"));
-        var channel = Add<ChatListChannel>(Child(views.gameObject, "channel"));
+        var views = Put<ChatListView>(Child(window, "viewCtrl"));
+        var channel = Put<ChatListChannel>(Child(views.gameObject, "channel"));
         ChatField<System.Collections.Generic.List<GameObject>>(views, "viewList").Add(channel.gameObject);
-        ChatField<System.Collections.Generic.List<GameObject>>(views, "viewList").Add(Add<ChatListSystem>(Child(views.gameObject, "system")).gameObject);
+        ChatField<System.Collections.Generic.List<GameObject>>(views, "viewList").Add(Put<ChatListSystem>(Child(views.gameObject, "system")).gameObject);
         ChatButton(Child(channel.gameObject, "channelBtn"));
         ChatButton(Child(channel.gameObject, "sendBtn"));
         Child(channel.gameObject, "scrollObj").AddComponent<UIPanel>();
@@ -55,13 +55,13 @@ public static partial class StartScene
 
         var popup = Child(chat, "ChatChannelSelect");
         Child(popup, "obj_p_view").SetActive(false);
-        Add<ChatChannelSelect>(popup);
+        Put<ChatChannelSelect>(popup);
         foreach (var name in new[] { "closeBtn", "okBtn", "randomBtn" }) ChatButton(Child(popup, name));
         ChatSet(channel, "channelPopup", popup);
 
         var notice = Child(lobbyRoot, "ChatNotice");
         notice.SetActive(false);
-        ChatSet(Add<ChatNotice>(notice), "chatObj", window);
+        ChatSet(Put<ChatNotice>(notice), "chatObj", window);
         ChatButton(Child(notice, "btn"));
         notice.SetActive(true);
 
@@ -77,7 +77,7 @@ public static partial class StartScene
     internal static void AddToastPopup(GameObject uiRoot)
     {
         var go = Child(uiRoot, "PopupToastMsg");
-        Add<PopupToastMsg>(go);
+        Put<PopupToastMsg>(go);
         Child(go, "objView").SetActive(false);
     }
 

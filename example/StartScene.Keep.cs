@@ -18,7 +18,7 @@ public static partial class StartScene
             var keep = Child(root, "UI Root/UIPage_Main/view/Layer_Depth_10/Popup_Main_Event/view/View_Keep");
             var view = Child(keep, "obj_p_view");
             Named(view, "label_p_bubble");
-            var slots = Enumerable.Range(0, 4).Select(i => Add<View_KeepSlot>(Child(view, "slot_" + i))).ToList();
+            var slots = Enumerable.Range(0, 4).Select(i => Put<View_KeepSlot>(Child(view, "slot_" + i))).ToList();
             view.SetActive(false);
             Put<View_Keep>(keep, "listSlot", slots);
         };

@@ -20,7 +20,7 @@ public static partial class StartScene
             var reward = Child(templates, "PopupReward");
             reward.AddComponent<BoxCollider>();
             reward.AddComponent<UIButton>();
-            Add<RewardManager>(reward);
+            Put<RewardManager>(reward);
             var slot = Child(templates, "Pos");
             var view = Child(popup, "view");
             Named(view, "btn_p_ok", "btn_p_cancel", "label_p_ok");

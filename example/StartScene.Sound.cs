@@ -17,7 +17,7 @@ public static partial class StartScene
     static void SoundBeforeWake(GameObject root)
     {
         var sound = Child(root, "Sound");
-        var bgm = Add<BgmManager>(Child(sound, "BgmManager"));
+        var bgm = Put<BgmManager>(Child(sound, "BgmManager"));
         foreach (var source in bgm.GetComponentsInChildren<AudioSource>(true)) source.loop = true;
         Child(sound, "EffectSoundManager").AddComponent<EffectSoundManager>();
         Child(sound, "VoiceSoundManager").AddComponent<VoiceSoundManager>();

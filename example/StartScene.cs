@@ -51,8 +51,8 @@ public static partial class StartScene
                 Popup<PopupDisconnected>(uiRoot, "PopupDisconnected");
                 Popup<PopupSessionFail>(uiRoot, "PopupSessionFail");
                 AddToastPopup(uiRoot);
-                Add<LoadingMask>(Child(uiRoot, "LoadingMask/view").transform.parent.gameObject);
-                Add<LoadingSlider>(Child(uiRoot, "LoadingSlider/view").transform.parent.gameObject);
+                Put<LoadingMask>(Child(uiRoot, "LoadingMask/view").transform.parent.gameObject);
+                Put<LoadingSlider>(Child(uiRoot, "LoadingSlider/view").transform.parent.gameObject);
                 Child(root, "LoaderTitleScene").AddComponent<LoaderTitleScene>();
                 break;
             case "scene_mainlobby":
@@ -117,16 +117,6 @@ public static partial class StartScene
             t = next;
         }
         return t.gameObject;
-    }
-
-    /// <summary>Adds a component as a scene load would: its serialized fields filled before it wakes.</summary>
-    static T Add<T>(GameObject go) where T : Component
-    {
-        bool active = go.activeSelf;
-        go.SetActive(false);
-        var c = (T)Placeholders.Fill(go.AddComponent<T>());
-        go.SetActive(active);
-        return c;
     }
 
     static void Popup<T>(GameObject parent, string name) where T : Component
