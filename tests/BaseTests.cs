@@ -60,7 +60,6 @@ public class BaseTests
         Assert.That(layer.Find("label_p_baselevel").GetComponent<UILabel>().text, Is.EqualTo("Lv.2"), "the page shows the new level");
 
         // Level 3 asks for player level 3: the popup shows the requirement unmet and offers no level-up.
-        RunningGame.RunUntil(() => false, 20);
         RunningGame.Tap(layer.Find("btn_p_baselevelup"));
         Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "level-up popup open again");
         Assert.That(view.Find("label_p_conditionlevel").GetComponent<UILabel>().text, Is.EqualTo("3"));

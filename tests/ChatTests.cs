@@ -33,11 +33,7 @@ public class ChatTests
 
     static UILabel Label(Component c, string name) { return c.transform.Find(name).GetComponent<UILabel>(); }
 
-    static void Tap(Transform button)
-    {
-        RunningGame.RunUntil(() => false, 20);          // buttons take one tap per half second
-        button.SendMessage("OnClick");
-    }
+    static void Tap(Transform button) { RunningGame.Tap(button); }
 
     void Send(string text)
     {

@@ -12,7 +12,6 @@ public class DockTests
     static Transform OpenDocks()
     {
         var lobby = RunningGame.MainPage();
-        RunningGame.RunUntil(() => false, 30); // the build button takes one tap a second
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_build").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.ShipBuilding, 300), "ship building open");
         var page = lobby.GetPageManager(PageName.ShipBuilding).transform;
@@ -103,14 +102,12 @@ public class DockTests
         long ship = (long)Docks()[at]["ship_idx"];
         var seeded = (JArray)RunningGame.Game.Data["ships"];
         int ships = seeded.Count;
-        RunningGame.RunUntil(() => false, 30);
         RunningGame.Tap(Dock(page, at));
         var skip = page.Find("btn_timelineskip");
         Assert.That(RunningGame.RunUntil(() => skip.gameObject.activeSelf, 100), "the reveal plays");
         RunningGame.Tap(skip);
         string name = SQLMainLobbyQuery.GetSQLData_One_ToString("select t." + Localization.language + " from ship_info as s join ship_text as t on t.code = s.ship_name where s.idx = " + ship);
         Assert.That(RunningGame.RunUntil(() => page.Find("GachaPos").GetComponentsInChildren<UILabel>().Any(l => l.name == "Label_Ship" && l.text == name), 100), "the ship named");
-        RunningGame.RunUntil(() => false, 20);
         RunningGame.Tap(skip);
         Assert.That(RunningGame.RunUntil(() => RunningGame.Game.Data["ships"].Count() == ships + 1 && (long)Docks()[at]["state"] == 1, 300), "received");
         Assert.That((long)RunningGame.Game.Data["ships"].Last()["ship_idx"], Is.EqualTo(ship));

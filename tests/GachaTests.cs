@@ -7,11 +7,7 @@ using UnityEngine;
 /// <summary>The crew gacha: a crew contract used from the item storage plays the gacha and shows the crew the stand-in server hired.</summary>
 public class GachaTests
 {
-    static void Tap(Transform owner, string path)
-    {
-        RunningGame.RunUntil(() => false, 20); // buttons take one tap in half a second
-        RunningGame.Tap(owner.Find(path));
-    }
+    static void Tap(Transform owner, string path) { RunningGame.Tap(owner.Find(path)); }
 
     [Test]
     public void CrewContractUsedPlaysTheGachaAndShowsTheCrew()

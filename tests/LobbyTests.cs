@@ -24,11 +24,7 @@ public class LobbyTests
         return scene_mainlobby.Instance.GetPageManager(page).transform.Find(path).gameObject;
     }
 
-    static void Tap(PageName page, string path)
-    {
-        RunningGame.RunUntil(() => false, 32); // the lobby lets one tap a second through (30 frames a second)
-        Find(page, path).SendMessage("OnClick");
-    }
+    static void Tap(PageName page, string path) { RunningGame.Tap(Find(page, path)); }
 
     [Test]
     public void MainPageShowsThePlayersDataFromTheServer()

@@ -97,7 +97,6 @@ public class MailTests
         Assert.That(RunningGame.RunUntil(() => sent, 300), "mail sent");
         lobby.packetManager.Mail_Request_Serverdata();
         Assert.That(RunningGame.RunUntil(() => lobby.server_mailbox.list.Count == list.Count, 300), "the mailbox read again");
-        RunningGame.RunUntil(() => false, 32); // the main page lets one tap a second through (30 frames a second)
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/top/btn_p_post"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Mail, 300), "mail page open");
         return lobby.GetPageManager(PageName.Mail).transform;

@@ -69,13 +69,18 @@ public class RunningGame
         return lobby;
     }
 
-    /// <summary>The player's tap on a button (the lobby's buttons let one tap a second through).</summary>
+    /// <summary>The player's tap on a button. The lobby's buttons let one tap a second through, so a tap comes a
+    /// second after the one before.</summary>
     public static void Tap(Component button) { Tap(button.gameObject); }
+
+    static float lastTap = -10f;
 
     public static void Tap(GameObject button)
     {
         RunUntil(() => false, 10);
+        RunUntil(() => Time.time > lastTap + 1f, 60);
         button.SendMessage("OnClick");
+        lastTap = Time.time;
         RunUntil(() => false, 2);
     }
 

@@ -10,7 +10,6 @@ public class ShopTests
     static Transform Shop(string tab)
     {
         var lobby = RunningGame.MainPage();
-        RunningGame.RunUntil(() => false, 32); // the lobby lets one tap a second through
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_shop"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Shop, 300), "shop page open");
         var layer = lobby.GetPageManager(PageName.Shop).transform.Find("view/Layer_Depth_1");
@@ -75,7 +74,6 @@ public class ShopTests
     {
         var lobby = RunningGame.MainPage();
         var option = Object.FindObjectOfType<Popup_Option>().transform.Find("obj_p_view");
-        RunningGame.RunUntil(() => false, 32);
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/top/btn_p_option"));
         Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100), "the options popup opens");
         RunningGame.Tap(option.Find("btn_p_device"));

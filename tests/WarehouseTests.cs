@@ -19,12 +19,7 @@ public class WarehouseTests
         return scene_mainlobby.Instance.GetPageManager(PageName.Warehouse).transform;
     }
 
-    static void Tap(Component owner, string path)
-    {
-        RunningGame.RunUntil(() => false, 10); // buttons let one tap a second through
-        owner.transform.Find(path).gameObject.SendMessage("OnClick");
-        RunningGame.RunUntil(() => false, 2);
-    }
+    static void Tap(Component owner, string path) { RunningGame.Tap(owner.transform.Find(path)); }
 
     [Test]
     public void WarehouseListsShipsSortedByRarityAndFilteredByClassAndGrade()
