@@ -126,8 +126,15 @@ public static partial class StartScene
         Child(go, "darkbg");
         Child(go, "view/Label_title").AddComponent<UILabel>();
         Child(go, "view/Label_msg").AddComponent<UILabel>();
-        foreach (var button in new[] { "btnYes", "btnNo", "btnX" }) Child(go, "view/" + button + "/Label").AddComponent<UILabel>().transform.parent.gameObject.AddComponent<UIButton>();
-        go.AddComponent<T>();
+        var popup = go.AddComponent<T>() as MonoBehaviour;
+        // Each button calls the handler its popup class has, as the prefab's inspector wired it.
+        foreach (var button in new[] { "btnYes:OnClickYes:OnClickOk", "btnNo:OnClickNo", "btnX:OnClickCancel:OnClickClose" })
+        {
+            var names = button.Split(':');
+            var ui = Child(go, "view/" + names[0] + "/Label").AddComponent<UILabel>().transform.parent.gameObject.AddComponent<UIButton>();
+            var handler = Array.Find(names, n => n != names[0] && typeof(T).GetMethod(n, Type.EmptyTypes) != null);
+            if (handler != null) EventDelegate.Add(ui.onClick, new EventDelegate(popup, handler));
+        }
         go.SetActive(true);
     }
 }

@@ -28,7 +28,7 @@ public class ChallengeTests
     {
         RunningGame.Tap(start.gameObject);
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
-        PopupYesNo.Instance.OnClickYes();
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         Assert.That(scene_battle.Instance.CurrGameMode, Is.EqualTo(mode));
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);

@@ -46,7 +46,7 @@ public class DockTests
         Assert.That(Label(page, "label_p_item01insert"), Is.EqualTo("10"));
         RunningGame.Tap(page.Find("view/Layer_Depth_1/btn_p_make"));
         Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.IsShow, 100), "the make is confirmed");
-        PopupOk.Instance.OnClickOk();
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => (long)Docks()[free]["state"] == 2, 300), "the dock builds");
 
         var after = RunningGame.Game.Data;
@@ -95,7 +95,7 @@ public class DockTests
         int at = Docks().ToList().FindIndex(d => (long)d["state"] == 2 && (long)d["complete_time"] > now + 3600000);
         RunningGame.Tap(Dock(page, at));
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.IsShow, 100), "a ticket is offered");
-        PopupYesNo.Instance.OnClickYes();
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => (long)Docks()[at]["state"] == 3, 300), "the build completes");
         Assert.That((long)RunningGame.Game.Data["finance"]["building_ticket"], Is.EqualTo(tickets - 1), "one ticket used");
 

@@ -95,7 +95,7 @@ public class DormitoryTests
         long diamonds = (long)RunningGame.Game.Data["finance"]["diamond"];
         RunningGame.Tap(Card(view, slot).Find("btn_u_close"));
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.IsShow, 100), "asked to pay");
-        PopupYesNo.Instance.OnClickYes();
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => Card(view, slot).Find("btn_u_blank").gameObject.activeSelf, 300), "the card shows the slot open");
         var data = RunningGame.Game.Data;
         Assert.That((long)data["base"]["dormitory"]["slots"][slot]["state"], Is.EqualTo(1), "opened on the server");

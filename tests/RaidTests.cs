@@ -62,7 +62,7 @@ public class RaidTests
         RunningGame.Tap(page.Find("btn_p_attack01"));
         RunningGame.Tap(page.Find("btn_p_start"));
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
-        PopupYesNo.Instance.OnClickYes();
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         var battle = scene_battle.Instance;
         Assert.That(battle.CurrGameMode, Is.EqualTo(EChapterSpecies.BattleRaid));

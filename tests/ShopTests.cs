@@ -43,7 +43,7 @@ public class ShopTests
         Assert.That(RunningGame.RunUntil(() => buying.gameObject.activeSelf && buying.Find("label_p_price").GetComponent<UILabel>().text == "10", 100), "the buy popup shows the price");
         RunningGame.Tap(buying.Find("btn_p_ok"));
         Assert.That(RunningGame.RunUntil(() => PopupBase<PopupYesNo>.Instance.IsShow, 300), "asked whether to open what was bought");
-        PopupBase<PopupYesNo>.Instance.OnClickNo();
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnNo"));
 
         var after = RunningGame.Game.Data;
         Assert.That((long)after["finance"]["diamond"], Is.EqualTo((long)before["finance"]["diamond"] - 10), "the price paid");

@@ -43,7 +43,7 @@ public class StrategyTests
         if (Main == null) return;
         Main.transform.Find("retreatBtn").SendMessage("OnClick");
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "retreat asks");
-        PopupYesNo.Instance.OnClickYes();
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => Main == null, 3000) && RunningGame.ReachLobby(), "back in the lobby");
     }
 
@@ -107,7 +107,7 @@ public class StrategyTests
         Main.OnSelectMyShip(Ships.MyShipList.Single());
         Main.OnSelectPosNode(Node(2).gameObject);
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the attack asks");
-        PopupYesNo.Instance.OnClickYes();
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.uiRoot.transform.Find("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 2000), "the battle result reached the server and shows");
