@@ -79,9 +79,27 @@ public static partial class StartScene
         pause.AddComponent<UIButton>();
         pause.AddComponent<TweenScale>();
         Child(ui, "Layer_Depth_1/Middle/DamageText");
+        EventDelegate.Add(pause.GetComponent<UIButton>().onClick, new EventDelegate(battle, "OnClickPause"));
         var auto = Child(ui, "Layer_Depth_1/Bottom/AutoMode");
-        auto.AddComponent<UIToggle>();
-        Put<ControllerToggleAutoMode>(auto);
+        var toggle = auto.AddComponent<UIToggle>();
+        EventDelegate.Add(toggle.onChange, new EventDelegate(Put<ControllerToggleAutoMode>(auto, "toggleBtnType", System.Enum.Parse(Field(typeof(ControllerToggleAutoMode), "toggleBtnType").FieldType, "Battle_Auto")), "OnToggleChangeAutoMode"));
+        // A skill button a ship position and skill column: its cool-down label and gauge, the
+        // ready mark, the out-of-angle mark, the stop mark and the bullet gauge.
+        foreach (BattleData.Position position in new[] { BattleData.Position.BASE, BattleData.Position.LEFT, BattleData.Position.RIGHT })
+            foreach (var sct in new[] { ControllerShip.SkillColType.skill01_idx, ControllerShip.SkillColType.skill02_idx, ControllerShip.SkillColType.special_skill_idx })
+            {
+                var skill = Child(ui, "Layer_Depth_1/Bottom/SkillBtn/" + position + "/" + sct);
+                skill.AddComponent<BoxCollider>();
+                skill.AddComponent<UISprite>();
+                skill.AddComponent<UIButton>();
+                Child(skill, "SpriteStop").AddComponent<UISprite>();
+                Child(skill, "bullet_gage/Progress_bullet").AddComponent<UIProgressBar>();
+                Child(skill, "btn_CharSkill00_on");
+                var cooltime = Child(skill, "label_cooltime");
+                Put<ControllerSkillBtn>(skill, "position", position, "sct", sct);
+                Put<ViewCooltimer>(skill, "UILabelElapsedTime", cooltime.AddComponent<UILabel>(), "Gauge", Child(skill, "Spr_gauge").AddComponent<UISprite>(),
+                    "coolIconTimeObj", Child(skill, "obj_cooltime"), "angleIconObj", Child(skill, "obj_angle"));
+            }
         Child(ui, "Layer_Depth_1/Top/TacticsTimer/View/Label_Time00").AddComponent<UILabel>();
         Put<ControllerTacticsTimer>(Child(ui, "Layer_Depth_1/Top/TacticsTimer"));
         var stageInfo = Child(ui, "Layer_Depth_1/Top/StageInfo");
@@ -129,6 +147,38 @@ public static partial class StartScene
         var lose = Child(ui, "Layer_Depth_2/ResultLose");
         Child(lose, "View/Label_reward01").AddComponent<UILocalize>();
         Put<ControllerResultLose>(lose);
+        // Each result's OK button leads out of the battle.
+        foreach (var result in new[] { win, lose })
+        {
+            var ok = Child(result, "View/btn_ok");
+            ok.AddComponent<BoxCollider>();
+            EventDelegate.Add(ok.AddComponent<UIButton>().onClick, new EventDelegate(battle, "OnClick_resultOk"));
+        }
+        Child(lose, "View").SetActive(false); // shown by the lose message only
+        // The pause popup: give up, or play on (the pause button's own toggle).
+        var pausePopup = Child(ui, "Layer_Depth_2/PausePopup");
+        foreach (var button in new[] { "btn_giveup:OnClickGiveup", "btn_continue:OnClickPause" })
+        {
+            var go = Child(pausePopup, "View/" + button.Split(':')[0]);
+            go.AddComponent<BoxCollider>();
+            EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(battle, button.Split(':')[1]));
+        }
+        Put<ControllerPausePopup>(pausePopup);
+        // The infinite battle's wave name shown at each wave, the wave's reward counted up (its
+        // nano icon flying along the path to the run's total) and the run's total.
+        Child(ui, "Layer_Depth_2/WaveInfo/View/Label_wave").AddComponent<UILabel>();
+        Put<ControllerWaveInfoPopup>(Child(ui, "Layer_Depth_2/WaveInfo"));
+        var waveReward = Child(ui, "Layer_Depth_2/WaveReward");
+        Child(waveReward, "View/WaveReward_Item/Label_nanocount").AddComponent<UILabel>();
+        var flyPath = Child(waveReward, "path_flyicon").AddComponent<iTweenPath>();
+        flyPath.pathName = "path_flyicon";
+        flyPath.nodes.AddRange(new[] { Vector3.zero, Vector3.up });
+        var flyNano = Resources.Load<GameObject>("prefab_flynano");
+        if (flyNano.GetComponent<UIWidget>() == null) flyNano.AddComponent<UISprite>();
+        Put<ControllerWaveRewardPopup>(waveReward, "prefab_flynano", flyNano);
+        var waveTotal = Child(ui, "Layer_Depth_1/Top/WaveTotalReward");
+        Child(waveTotal, "view/Spr_Reward00/Label_Reward01").AddComponent<UILabel>();
+        Put<ControllerWaveTotalRewardInfo>(waveTotal);
 
         foreach (var hp in new[] { battle.prefab_MyTeam_HPUI, battle.prefab_EnemyTeam_HPUI })
         {
@@ -138,7 +188,7 @@ public static partial class StartScene
             Put<ControllerPotrait>(portrait);
         }
 
-        foreach (var idx in new[] { "1001", "1002", "1003", "1901" })
+        foreach (var idx in new[] { "1001", "1002", "1003", "1901", "1904" })
             ShipPrefab(SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx));
         // The raid boss's model carries the boss's own ship controller.
         foreach (var model in SelectQR.QR<string>("boss_model", "raid_boss_info", "1=1").Distinct())

@@ -1,5 +1,5 @@
-// What scene_mainlobby held for the challenge page's infinite, simulation and ranking parts: the
-// infinite and simulation parts of the battle page (UIPage_Battle/view/Layer_Depth_1, widgets by
+// What scene_mainlobby held for the challenge page's daily, infinite, simulation and ranking parts:
+// the daily stage buttons' pictures, the infinite and simulation parts of the battle page (UIPage_Battle/view/Layer_Depth_1, widgets by
 // the names of their managers' enums, listed on the battle page's own page list), the infinite
 // ranking list the ranking panel fills (a row a captain), and the PvP page's ranking side panel
 // its ranking button opens (a row a ranked player). The battle page itself is put in by
@@ -20,6 +20,8 @@ public static partial class StartScene
     // The battle page's infinite and simulation parts, each its own manager for its page.
     static Page_Battle_Manager.BattlePageManager[] ChallengeBattlePages(GameObject parts)
     {
+        // The daily part's stage buttons show their stage's picture.
+        for (int slot = 1; slot <= 3; slot++) Child(parts, "BattleDaily/btn_p_dailyon" + slot).AddComponent<UITexture>();
         var infinite = Child(parts, "BattleInfinite");
         Widgets(infinite, typeof(BattleInfinite_Manager), "eUIBtn", "eUILabel", "eUITexture", "eUIObj");
         var simulation = Child(parts, "BattleSimulation");

@@ -2,43 +2,80 @@ using System.Linq;
 using NUnit.Framework;
 using talnorio.Battle;
 using talnorio.Battle.Skill;
+using talnorio.Battle.UI;
+using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 
-/// <summary>The battle scene, started from the lobby as its daily go-battle does, through the game's own code.</summary>
+/// <summary>The battle scene, started from the challenge page's daily stages as the player taps, and its buttons.</summary>
 public class BattleTests
 {
-    const long DailyStage = 13001;
+    static Transform DailyPage() { return ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1/BattleDaily"); }
 
-    /// <summary>The lobby's go-battle for a daily stage with the lobby's first fleet, up to the fight.</summary>
-    static scene_battle StartDailyBattle()
+    static JArray Tickets() { return (JArray)RunningGame.Game.Data["challenge"]["daily"]["available_tickets"]; }
+
+    /// <summary>The daily page's go-battle for the stage of a slot (1 to 3), up to the fight.</summary>
+    static scene_battle StartDailyBattle(int slot)
     {
-        Assert.That(RunningGame.ReachLobby(), "the lobby is reached");
-        var lobby = scene_mainlobby.Instance;
-        var fleet = new FleetManager();
-        var navy = (JArray)JObject.Parse(talnorio.databox.Core.data["main_lobby"].Value).SelectToken("setFormation.navy[0]");
-        var ships = JArray.Parse(talnorio.databox.Core.data["ships"].Value);
-        for (int i = 0; i < 3; i++)
-        {
-            fleet.Fleet[i].UID = (long)navy[i];
-            var ship = ships.FirstOrDefault(s => (long)s["uid"] == fleet.Fleet[i].UID);
-            fleet.Fleet[i].IDX = ship != null ? (long)ship["ship_idx"] : 0;
-        }
-        lobby.StartCoroutine(lobby.goBattleManager.MainLobby_GoDaily1(DailyStage, true, fleet));
+        var page = DailyPage();
+        RunningGame.Tap(page.Find("btn_p_dailyon" + slot));
+        return Sortie(page.Find("btn_p_start"));
+    }
+
+    /// <summary>A page's go-battle: yes to its question, then the battle scene up to the fight.</summary>
+    internal static scene_battle Sortie(Transform start)
+    {
+        RunningGame.Tap(start);
+        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
+        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
         return scene_battle.Instance;
+    }
+
+    internal static Transform Ui(string path) { return scene_battle.Instance.uiRoot.transform.Find(path); }
+
+    /// <summary>The result view ("ResultWin" or "ResultLose") once it shows; its OK leads back to the lobby.</summary>
+    internal static void ResultOk(string view, int maxFrames = 3000)
+    {
+        Assert.That(RunningGame.RunUntil(() => Ui("Layer_Depth_2/" + view + "/View").gameObject.activeInHierarchy, maxFrames), view + " shows");
+        RunningGame.Tap(Ui("Layer_Depth_2/" + view + "/View/btn_ok"));
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+    }
+
+    /// <summary>The pause button, then the pause popup's give up and yes to its question.</summary>
+    internal static void GiveUp()
+    {
+        RunningGame.Tap(Ui("Layer_Depth_1/Top/right/btn_pause"));
+        Assert.That(Ui("Layer_Depth_2/PausePopup/View").gameObject.activeSelf && Time.timeScale == 0, "paused, the pause popup open");
+        RunningGame.Tap(Ui("Layer_Depth_2/PausePopup/View/btn_giveup"));
+        Assert.That(PopupYesNo.Instance.gameObject.activeInHierarchy, "giving up is asked for");
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
+    }
+
+    /// <summary>Leaves a battle still being fought by giving it up.</summary>
+    static void Leave()
+    {
+        if (scene_battle.Instance == null || scene_battle.Instance.STATUS != scene_battle.Status.PLAYBATTLE) return;
+        GiveUp();
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
     }
 
     static ControllerShip[] Team(scene_battle.Team team) { return ControllerShip.table.Values.Where(s => s.myTeam == team).ToArray(); }
 
     [Test]
-    public void DailyBattleFromTheLobbyLoadsTheFleetAndTheEnemyAndTheShipsMoveOnTheirRoutes()
+    public void DailyPageShowsItsTriesAndAGoBattleSpendsOneAndLoadsTheFleetAndTheEnemyOnTheirRoutes()
     {
-        StartDailyBattle();
+        var page = DailyPage();
+        long tickets = (long)Tickets()[0];
+        Assert.That(RunningGame.RunUntil(() => page.Find("label_p_trycount").GetComponent<UILabel>().text == tickets + "/3", 300), "the first slot's tries over challenge_info's count");
+        Assert.That(scene_mainlobby.Instance.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle/obj_p_closedaily").gameObject.activeSelf, Is.False, "the daily mode is open");
+        Sortie(page.Find("btn_p_start"));
         try
         {
+            Assert.That((long)Tickets()[0], Is.EqualTo(tickets - 1), "the server took a try");
             var blue = Team(scene_battle.Team.BLUE).Select(s => s.UID).OrderBy(u => u).ToArray();
             var red = Team(scene_battle.Team.RED);
             var navy = JObject.Parse(talnorio.databox.Core.data["main_lobby"].Value).SelectToken("setFormation.navy[0]").Select(u => (string)u).Where(u => u != "0").OrderBy(u => u);
@@ -56,33 +93,44 @@ public class BattleTests
                 Assert.That(Vector3.Distance(ship.transform.position, before), Is.GreaterThan(0.01f), ship.UID + " moves");
             }
         }
-        finally { BackToLobby(); }
+        finally { Leave(); }
     }
 
     [Test]
-    public void AFoughtBattleIsWonWhenTheFleetsShotsSinkTheEnemyAndTheServerPaysTheFleetReward()
+    public void AFoughtBattleIsWonWhenTheFleetsShotsSinkTheEnemyAndItsOkReturnsToTheLobbyWithTheReward()
     {
-        var battle = StartDailyBattle();
-        try
-        {
-            long goldBefore = (long)RunningGame.Game.Data["finance"]["gold"];
-            var enemy = Team(scene_battle.Team.RED)[0];
-            Assert.That(RunningGame.RunUntil(() => battle.STATUS == scene_battle.Status.RESULT, 3000), "the battle ends");
-            Assert.That(enemy.HP, Is.EqualTo(0), "the enemy was sunk by the fleet's fire");
-            Assert.That(Team(scene_battle.Team.BLUE).Any(s => s.HP > 0), "my fleet is afloat");
-            Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data["finance"]["gold"] != goldBefore, 1000), "the result reached the server");
-            Assert.That(StrToTacData.Instance.resultData.Value<int>("result"), Is.EqualTo(1), "a win");
-            Assert.That((long)RunningGame.Game.Data.SelectToken("battle.tactics.result.win"), Is.EqualTo(1));
-            long reward = SelectQR.QRFirst_int("reward1_count", "fleet_info", "idx=1");
-            Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(goldBefore + reward), "the fleet's gold reward is paid");
-        }
-        finally { BackToLobby(); }
+        var battle = StartDailyBattle(1);
+        long goldBefore = (long)RunningGame.Game.Data["finance"]["gold"];
+        var enemy = Team(scene_battle.Team.RED)[0];
+        Assert.That(RunningGame.RunUntil(() => battle.STATUS == scene_battle.Status.RESULT, 3000), "the battle ends");
+        Assert.That(enemy.HP, Is.EqualTo(0), "the enemy was sunk by the fleet's fire");
+        Assert.That(Team(scene_battle.Team.BLUE).Any(s => s.HP > 0), "my fleet is afloat");
+        ResultOk("ResultWin");
+        Assert.That(scene_mainlobby.Instance.NowPage, Is.EqualTo(PageName.BattleDaily), "on the daily page");
+        Assert.That(StrToTacData.Instance.resultData.Value<int>("result"), Is.EqualTo(1), "a win");
+        Assert.That((long)RunningGame.Game.Data.SelectToken("battle.tactics.result.win"), Is.EqualTo(1));
+        long reward = SelectQR.QRFirst_int("reward1_count", "fleet_info", "idx=1");
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(goldBefore + reward), "the fleet's gold reward is paid");
+    }
+
+    [Test]
+    public void TheStrongerStageIsLostByPlayingItOutWithoutReward()
+    {
+        // Stage 13003's fleet (fleet_info 13003) is one ship (1904) of twenty times the durability and ten times the attack.
+        StartDailyBattle(3);
+        long goldBefore = (long)RunningGame.Game.Data["finance"]["gold"];
+        Assert.That(Team(scene_battle.Team.RED).Select(s => s.idx), Is.EqualTo(new[] { "1904" }));
+        Assert.That(RunningGame.RunUntil(() => Ui("Layer_Depth_2/ResultLose/View").gameObject.activeInHierarchy, 6000), "the loss shows");
+        Assert.That(Team(scene_battle.Team.BLUE).All(s => s.HP == 0), "my fleet was sunk");
+        Assert.That((long)RunningGame.Game.Data.SelectToken("battle.tactics.result.win"), Is.EqualTo(0), "the loss reached the server");
+        ResultOk("ResultLose");
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(goldBefore), "no reward");
     }
 
     [Test]
     public void AHitLowersTheTargetsHpByTheDamageItsTurretComputedAndCreditsTheShooter()
     {
-        StartDailyBattle();
+        StartDailyBattle(2);
         try
         {
             var enemy = Team(scene_battle.Team.RED)[0];
@@ -98,58 +146,56 @@ public class BattleTests
             Assert.That(ControllerShip.table[hit.FromShipUID].myTeam, Is.EqualTo(scene_battle.Team.BLUE), "shot by my fleet");
             Assert.That(credited, Is.EqualTo(hit.dmgDelta), "which credits the shooter with it");
         }
-        finally { BackToLobby(); }
+        finally { Leave(); }
     }
 
     [Test]
-    public void ACannonSkillFiresAShellThatHitsItsTarget()
+    public void ATappedCannonSkillFiresAShellThatHitsItsTargetAndAutoModeSwitches()
     {
-        StartDailyBattle();
+        StartDailyBattle(2);
         try
         {
             var ship = ControllerShip.table["101"];
-            var skill = ship.GetSkillType(ControllerShip.SkillColType.skill01_idx);
-            Assert.That(skill, Is.EqualTo(SkillBase.SkillType.CANNON), "ship 101's first skill is its cannon (mentalmodel_skill)");
+            Assert.That(ship.GetSkillType(ControllerShip.SkillColType.skill01_idx), Is.EqualTo(SkillBase.SkillType.CANNON), "ship 101's first skill is its cannon (mentalmodel_skill)");
+            var button = Ui("Layer_Depth_1/Bottom/SkillBtn/" + ship.Position + "/skill01_idx");
+            Assert.That(RunningGame.RunUntil(() => button.GetComponent<UIButton>().isEnabled, 600), "the skill is ready");
             // Hold fire (every ship's cool-down timers stop) and clear the shots in flight, so only the skill fires.
             MessageBroker.Default.Publish(new ControllerCooltimer.MsgStop());
             MessageBroker.Default.Publish(new ControllerProjectileBase.MsgDestroy());
             var target = ship.TargetShip;
-            int hpBefore = target.HP;
+            int hpBefore = target.HP, bullets = ship.GetCurrBulletCount(ControllerShip.SkillColType.skill01_idx);
             // A shell may scatter past the ship's hull; a few shots make one land.
             for (int shot = 0; shot < 5 && target.HP == hpBefore; shot++)
             {
-                ship.OnClickSkill(skill);   // what the skill button does
-                Assert.That(RunningGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ControllerProjectileCannon>().Any(), 300), "a cannon shell flies");
-                Assert.That(RunningGame.RunUntil(() => !UnityEngine.Object.FindObjectsOfType<ControllerProjectileCannon>().Any(), 1000), "and lands");
+                RunningGame.Tap(button);
+                Assert.That(RunningGame.RunUntil(() => Object.FindObjectsOfType<ControllerProjectileCannon>().Any(), 300), "a cannon shell flies");
+                Assert.That(RunningGame.RunUntil(() => !Object.FindObjectsOfType<ControllerProjectileCannon>().Any(), 1000), "and lands");
             }
             Assert.That(target.HP, Is.LessThan(hpBefore), "a shell hit the target");
+            Assert.That(ship.GetCurrBulletCount(ControllerShip.SkillColType.skill01_idx), Is.LessThan(bullets), "each tap spends a round");
+
+            // The auto toggle: each ship's skills are launched for it; a second tap is back to manual.
+            var auto = Ui("Layer_Depth_1/Bottom/AutoMode");
+            RunningGame.Tap(auto);
+            Assert.That(ControllerToggleAutoMode.Instance.CurrLauncherMode, Is.EqualTo(ControllerToggleAutoMode.LauncherMode.AUTO));
+            Assert.That(PlayerPrefs.GetInt("CurrLauncherMode"), Is.EqualTo(1), "kept for the next battle");
+            RunningGame.Tap(auto);
+            Assert.That(ControllerToggleAutoMode.Instance.CurrLauncherMode, Is.EqualTo(ControllerToggleAutoMode.LauncherMode.MANUAL));
+            Assert.That(PlayerPrefs.GetInt("CurrLauncherMode"), Is.EqualTo(0));
         }
-        finally { BackToLobby(); }
+        finally { Leave(); }
     }
 
     [Test]
-    public void AGivenUpFleetLosesWithoutRewardAndTheResultLeadsBackToTheLobby()
+    public void PauseAndGiveUpLeaveTheDailyBattleWithoutRewardBackOnTheDailyPage()
     {
-        var battle = StartDailyBattle();
-        try
-        {
-            long goldBefore = (long)RunningGame.Game.Data["finance"]["gold"];
-            // The player's fleet goes down (the game's own team-destroy message, as a give-up sends it).
-            MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.BLUE });
-            Assert.That(RunningGame.RunUntil(() => battle.STATUS == scene_battle.Status.RESULT, 2000), "the battle ends");
-            Assert.That(RunningGame.RunUntil(() => (long?)RunningGame.Game.Data.SelectToken("battle.tactics.result.win") == 0, 1000), "the loss reached the server");
-            Assert.That(StrToTacData.Instance.resultData.Value<int>("result"), Is.Not.EqualTo(1), "not a win");
-            Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(goldBefore), "no reward");
-        }
-        finally { BackToLobby(); }
-    }
-
-    /// <summary>The result's OK leads back to the lobby.</summary>
-    static void BackToLobby()
-    {
-        if (scene_battle.Instance == null) return;
-        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
-        scene_battle.Instance.OnClick_resultOk();
+        StartDailyBattle(1);
+        long goldBefore = (long)RunningGame.Game.Data["finance"]["gold"];
+        GiveUp();
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+        Assert.That(Time.timeScale, Is.EqualTo(1f), "playing on");
+        Assert.That(scene_mainlobby.Instance.NowPage, Is.EqualTo(PageName.BattleDaily), "on the daily page");
+        Assert.That((long)RunningGame.Game.Data.SelectToken("battle.tactics.give_up"), Is.EqualTo(1), "the server was told");
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(goldBefore), "no reward");
     }
 }

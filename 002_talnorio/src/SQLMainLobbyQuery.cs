@@ -733,7 +733,7 @@ public static class SQLMainLobbyQuery
     public static void GetBattleDailyUIInfo(ref BattleDailyUIInfo battleDailyUIInfo, Challenge.Daily daily)
     {
         battleDailyUIInfo.Init();
-        DataTable dbTable = Query("select idx, name, goal from dailystage_info order by idx");
+        DataTable dbTable = Query("select idx, name, goal, img from dailystage_info order by idx");
         for (int i = 0; i < 6; i++)
         {
             BattleDailyUIInfo.DailyInfo info = i < 3 ? battleDailyUIInfo.arrayNormalDailyInfo[i] : battleDailyUIInfo.arrayHardDailyInfo[i - 3];
@@ -745,6 +745,7 @@ public static class SQLMainLobbyQuery
             DataRow row = dbTable.Rows[i];
             info.stageIdx = StringToLong(Convert.ToString(row["idx"]));
             info.title = LocalizeGet(Convert.ToString(row["name"]), "stage_text");
+            info.imgPath = Convert.ToString(row["img"]);
             info.context = LocalizeGet(QueryOneString("select description from goal_info where idx = ?1", Convert.ToString(row["goal"])), "stage_text");
             if (daily == null)
                 continue;

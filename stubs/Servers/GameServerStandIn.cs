@@ -358,6 +358,11 @@ namespace StandIn.Servers
                 if (!StartInfinite(query.SelectToken("challenge.infinite"))) return new JObject { { "ret_code", 305 }, { "message", "NOT_ENOUGH_TICKET" } };
                 changed = true;
             }
+            if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.daily.latest_stage_idx") != null)
+            {
+                if (!StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx"))) return new JObject { { "ret_code", 305 }, { "message", "NOT_ENOUGH_TICKET" } };
+                changed = true;
+            }
             if (query.SelectToken("challenge.infinite_ranking_list") != null) { RankInfinite(); changed = true; }
             if (query.SelectToken("challenge.pvp_ranking_list") != null) { RankPvp((int)query.SelectToken("challenge.pvp_ranking_list")); changed = true; }
             if (asked["challenge"] != null && data["challenge"] is JObject) Tick(data["challenge"]);
@@ -751,6 +756,24 @@ namespace StandIn.Servers
                 cmd.CommandText = "SELECT min(idx) FROM infinitestage_info";
                 infinite["latest_stage_idx"] = start is JObject ? (long)start["max_stage_idx"] : (long)cmd.ExecuteScalar();
             }
+            return true;
+        }
+
+        // A daily go-battle (cmd Challenge, challenge.daily.latest_stage_idx) takes a ticket of the stage's slot (its place
+        // among dailystage_info's stages, three slots), an extra one when none is left; with neither it is refused.
+        private bool StartDaily(long stage)
+        {
+            var daily = (JObject)data["challenge"]["daily"];
+            int slot;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                slot = (int)(Convert.ToInt64(Row(c, "SELECT count(*) FROM dailystage_info WHERE idx < $a", stage)[0]) % 3);
+            }
+            string ticket = (long)daily["available_tickets"][slot] > 0 ? "available_tickets" : (long)daily["available_extra_tickets"][slot] > 0 ? "available_extra_tickets" : null;
+            if (ticket == null) return false;
+            daily[ticket][slot] = (long)daily[ticket][slot] - 1;
+            daily["latest_stage_idx"] = stage;
             return true;
         }
 
