@@ -166,10 +166,13 @@ public static partial class StartScene
         Put<ControllerPausePopup>(pausePopup);
         // The infinite battle's wave name shown at each wave, the wave's reward counted up (its
         // nano icon flying along the path to the run's total) and the run's total.
-        Child(ui, "Layer_Depth_2/WaveInfo/View/Label_wave").AddComponent<UILabel>();
+        // (Their views start hidden: a view shown at the start would run the close callback kept
+        // from the last infinite battle.)
+        Child(ui, "Layer_Depth_2/WaveInfo/View/Label_wave").AddComponent<UILabel>().transform.parent.gameObject.SetActive(false);
         Put<ControllerWaveInfoPopup>(Child(ui, "Layer_Depth_2/WaveInfo"));
         var waveReward = Child(ui, "Layer_Depth_2/WaveReward");
         Child(waveReward, "View/WaveReward_Item/Label_nanocount").AddComponent<UILabel>();
+        Child(waveReward, "View").SetActive(false);
         var flyPath = Child(waveReward, "path_flyicon").AddComponent<iTweenPath>();
         flyPath.pathName = "path_flyicon";
         flyPath.nodes.AddRange(new[] { Vector3.zero, Vector3.up });

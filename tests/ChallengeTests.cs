@@ -22,19 +22,11 @@ public class ChallengeTests
     static Transform Part(scene_mainlobby lobby, string name) { return lobby.GetPageManager(PageName.BattleInfinite).transform.Find("view/Layer_Depth_1/" + name); }
     static string Text(Transform t, string name) { return t.Find(name).GetComponent<UILabel>().text; }
 
-    /// <summary>The page's go-battle: yes to its question, the battle scene in the page's mode (fought until the server
-    /// holds what a won end gives, when asked), then back in the lobby.</summary>
-    static void GoBattle(Transform start, EChapterSpecies mode, System.Func<bool> won = null)
+    /// <summary>The page's go-battle in the page's mode, fought to its result, whose OK leads back to the lobby.</summary>
+    static void GoBattle(Transform start, EChapterSpecies mode)
     {
-        RunningGame.Tap(start.gameObject);
-        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
-        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
-        Assert.That(scene_battle.Instance.CurrGameMode, Is.EqualTo(mode));
-        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
-        if (won != null) Assert.That(RunningGame.RunUntil(won, 3000) && StrToTacData.Instance.resultData.Value<int>("result") == 1, "the fleet won and the server took it");
-        scene_battle.Instance.OnClick_resultOk();
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+        Assert.That(BattleTests.Sortie(start).CurrGameMode, Is.EqualTo(mode));
+        BattleTests.ResultOk("ResultWin", 20000);
         RunningGame.MainPage();
     }
 
@@ -51,10 +43,47 @@ public class ChallengeTests
         Assert.That(Text(page, "label_p_trycount"), Is.EqualTo("2/3"), "tickets left over the maximum");
         Assert.That(page.Find("btn_p_breakon").gameObject.activeSelf && !page.Find("btn_p_breakoff").gameObject.activeSelf, "a run past the first stage can be taken up");
 
-        GoBattle(page.Find("btn_p_start"), EChapterSpecies.BattleInfinite);
+        Assert.That(BattleTests.Sortie(page.Find("btn_p_start")).CurrGameMode, Is.EqualTo(EChapterSpecies.BattleInfinite));
         infinite = RunningGame.Game.Data["challenge"]["infinite"];
         Assert.That((long)infinite["available_ticket"], Is.EqualTo(1), "the server took a ticket");
         Assert.That((long)infinite["latest_stage_idx"], Is.EqualTo(15001), "a new run from the first stage");
+        // Each wave's name shows as it comes: the fleet sinks waves 1 and 2 (fleets 1 and 2) and is sunk by the third
+        // (the stronger fleet 13003), which ends the run.
+        var wave = BattleTests.Ui("Layer_Depth_2/WaveInfo/View/Label_wave").GetComponent<UILabel>();
+        var waves = new System.Collections.Generic.List<string>();
+        Assert.That(RunningGame.RunUntil(() => { if (wave.text != "" && !waves.Contains(wave.text)) waves.Add(wave.text); return scene_battle.Instance.STATUS == scene_battle.Status.RESULT && StrToTacData.Instance.resultData.Value<int>("result") == 2; }, 20000), "the run ends");
+        Assert.That(waves, Is.EqualTo(new[] { "Wave 1", "Wave 2", "Wave 3" }));
+        Assert.That((long)RunningGame.Game.Data["challenge"]["infinite"]["latest_stage_idx"], Is.EqualTo(15003), "the stage reached");
+        BattleTests.ResultOk("ResultWin");
+        Assert.That(lobby.NowPage, Is.EqualTo(PageName.BattleInfinite), "back on the infinite page");
+        RunningGame.MainPage();
+    }
+
+    [Test]
+    public void InfiniteResumeTakesTheRunUpAtItsBestStageWhoseRewardsThePageShows()
+    {
+        var lobby = Open("btn_p_infinite", PageName.BattleInfinite);
+        var page = Part(lobby, "BattleInfinite");
+        Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_trycount") != "", 300), "the infinite answer reached the page");
+        long best = (long)RunningGame.Game.Data["challenge"]["infinite"]["max_stage_idx"], tickets = (long)RunningGame.Game.Data["challenge"]["infinite"]["available_ticket"];
+        // The best stage's rewards: its fleet's (fleet_info) reward rows.
+        var rewards = PvpTests.Rows<StageDetailReward>(Part(lobby, "BattleCommon/RewardList"));
+        long fleet = SelectQR.QRFirst_int("fleet_idx", "infinitestage_info", "idx=" + best);
+        var rows = Enumerable.Range(1, 12).Where(i => SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet) != 0).ToArray();
+        Assert.That(rows.Length, Is.GreaterThan(0));
+        Assert.That(rewards.Select(r => r.spriteRewardImg.spriteName), Is.EqualTo(rows.Select(i =>
+        {
+            string img, frame, type;
+            SQLMainLobbyQuery.GetRewardImg(SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet), SelectQR.QRFirst_int("reward" + i + "_idx", "fleet_info", "idx=" + fleet), out img, out frame, out type);
+            return img;
+        })), "a row a reward, with its picture");
+        var battle = BattleTests.Sortie(page.Find("btn_p_breakon"));
+        Assert.That(StrToTacData.Instance.rootData.Value<long>("stage_idx"), Is.EqualTo(best), "the run goes on at its best stage");
+        Assert.That((long)RunningGame.Game.Data["challenge"]["infinite"]["available_ticket"], Is.EqualTo(tickets - 1), "for a ticket");
+        // Given up, the fleet goes down and the run ends.
+        BattleTests.GiveUp();
+        BattleTests.ResultOk("ResultWin");
+        RunningGame.MainPage();
     }
 
     [Test]
@@ -80,7 +109,8 @@ public class ChallengeTests
         Assert.That(Text(page, "label_p_comment"), Is.EqualTo("Ready to sortie"));
 
         // Won, the server enters the stage as cleared; the page then shows the last stage done, with no start.
-        GoBattle(page.Find("btn_p_start"), EChapterSpecies.BattleSimulation, () => RunningGame.Game.Data["challenge"]["simulation"]["cleared_stages"].Values<long>().Contains(14003L));
+        GoBattle(page.Find("btn_p_start"), EChapterSpecies.BattleSimulation);
+        Assert.That(StrToTacData.Instance.resultData.Value<int>("result") == 1 && RunningGame.Game.Data["challenge"]["simulation"]["cleared_stages"].Values<long>().Contains(14003L), "the fleet won and the server took it");
         page = Part(Open("btn_p_simulation", PageName.BattleSimulation), "BattleSimulation");
         Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_comment") == "simul comment done", 300), "the cleared stage is shown done");
         Assert.That(!page.Find("btn_p_start").gameObject.activeSelf && page.Find("obj_p_cantstart").gameObject.activeSelf, "and cannot be started");

@@ -768,7 +768,7 @@ public static class SQLMainLobbyQuery
     /// <summary>
     /// The infinite mode page from the server's infinite data: the stage reached and the best
     /// stage (infinitestage_info names), the best stage's enemy (its fleet's lead ship's picture),
-    /// ships destroyed, today's ranking and tickets.
+    /// ships destroyed, today's ranking and tickets, and the best stage's rewards.
     /// </summary>
     public static void GetBattleInfiniteUIInfo(ref BattleInfiniteUIInfo battleInfiniteUIInfo)
     {
@@ -789,6 +789,25 @@ public static class SQLMainLobbyQuery
         // A run can be taken up again once it has gone past the first stage.
         long firstStage = QueryOneLong("select min(idx) from infinitestage_info");
         battleInfiniteUIInfo.canBreak = infinite.latest_stage_idx != 0 && infinite.latest_stage_idx != firstStage;
+
+        // The stage a broken-off run is taken up at (max_stage_idx): its fleet's rewards, and the
+        // gold among them.
+        battleInfiniteUIInfo.breakGold = 0;
+        DataTable dbTable = Query("select f.* from infinitestage_info as i join fleet_info as f on f.idx = i.fleet_idx where i.idx = ?1", infinite.max_stage_idx);
+        for (int i = 1; dbTable.Rows.Count > 0 && i <= 12; i++)
+        {
+            DataRow row = dbTable.Rows[0];
+            Reward reward = new Reward();
+            reward.rewardType = StringToLong(Convert.ToString(row["reward" + i + "_type"]));
+            reward.rewardIdx = StringToLong(Convert.ToString(row["reward" + i + "_idx"]));
+            reward.rewardCount = StringToLong(Convert.ToString(row["reward" + i + "_count"]));
+            if (reward.rewardType == 0)
+                continue;
+            GetRewardImg(reward.rewardType, reward.rewardIdx, out reward.rewardImageName, out reward.rewardImageBGName, out reward.rewardImgType);
+            battleInfiniteUIInfo.listReward.Add(reward);
+            if (GetCurrencyTitle(reward.rewardType, reward.rewardIdx) == "gold")
+                battleInfiniteUIInfo.breakGold += (int)reward.rewardCount;
+        }
     }
 
     /// <summary>

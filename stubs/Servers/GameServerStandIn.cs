@@ -755,6 +755,7 @@ namespace StandIn.Servers
                 c.Open();
                 cmd.CommandText = "SELECT min(idx) FROM infinitestage_info";
                 infinite["latest_stage_idx"] = start is JObject ? (long)start["max_stage_idx"] : (long)cmd.ExecuteScalar();
+                if (!(start is JObject)) infinite["total_nanomaterial"] = 0;
             }
             return true;
         }
@@ -1117,13 +1118,14 @@ namespace StandIn.Servers
             battle["buff_idx"] = 0;
         }
 
-        // A PvP battle's (type 4) enemy is the opponent kept in pvp.battle: its defence fleet's ships (ship_info's
+        // An infinite battle's (type 2) enemy is its stage's wave (InfiniteWave); a PvP battle's (type 4) is the opponent kept in pvp.battle: its defence fleet's ships (ship_info's
         // durability and operation); a raid battle's (type 5) is the raid_boss_info boss of the stage_idx (ship idx 0, which
         // the client replaces with the stage), its durability less what its phase took already (phase 1: the boss's
         // phase1_damages, by its place in the phase; later phases: total_damages past the bosses before it). Else null.
         private JObject ChallengeEnemy(SqliteConnection c, JObject battle)
         {
             long type = (long?)battle["type"] ?? 0;
+            if (type == 2) return InfiniteWave(c, (long?)battle["stage_idx"] ?? 0);
             var ships = new JArray();
             if (type == 4)
                 foreach (var s in data.SelectToken("challenge.pvp.battle.opponent.defense_fleet") as JArray ?? new JArray())
@@ -1146,7 +1148,18 @@ namespace StandIn.Servers
             return ships.Count == 0 ? null : new JObject { { "fleet_idx", 0 }, { "atk_type", 2 }, { "ship_info", ships } };
         }
 
-        // The end of a PvP or raid battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
+        // An infinite battle's wave (type 2): its infinitestage_info stage's fleet with the fleet's lead ship. Null for no
+        // such stage.
+        private static JObject InfiniteWave(SqliteConnection c, long stage)
+        {
+            var row = Row(c, "SELECT f.idx, s.idx, s.durability, s.operation, s.power FROM infinitestage_info AS i JOIN fleet_info AS f ON f.idx = i.fleet_idx "
+                + "JOIN ship_info AS s ON s.idx = f.ship1_idx WHERE i.idx = $a", stage);
+            return row == null ? null : new JObject { { "fleet_idx", Convert.ToInt64(row[0]) }, { "atk_type", 2 }, { "ship_info", new JArray(new JObject {
+                { "uid", 0 }, { "idx", Convert.ToInt64(row[1]) }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", Convert.ToInt64(row[4]) },
+                { "hp", Convert.ToInt64(row[2]) }, { "maxHp", Convert.ToInt64(row[2]) }, { "mp", Convert.ToInt64(row[3]) }, { "maxMp", Convert.ToInt64(row[3]) } }) } };
+        }
+
+        // The end of a PvP, raid or infinite battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
         // while a ship of the player's fleet is afloat: common_info pvp_win_point (else pvp_lose_point) is added to the
         // pvp point, a win or lose counted (and the achievement's pvp_win), the opponent let go; the answer's
         // battle.tactics.result.pvp has the grade, point and added_point. Raid (type 5): the damage the fleet delivered (its
@@ -1173,6 +1186,25 @@ namespace StandIn.Servers
                     pvp.Remove("battle");
                     result["win"] = win ? 1 : 0;
                     result["pvp"] = new JObject { { "grade", pvp["grade"] }, { "point", pvp["point"] }, { "added_point", added } };
+                }
+                // An infinite wave (type 2) won: the run goes on at the stage's next_idx (the last stage again after the
+                // last), its fleet placed as the battle's enemy for the next wave; the wave's nanomaterial adds to the run's
+                // total. The answer's battle.tactics.result.infinite has the stage and the total.
+                var infinite = data.SelectToken("challenge.infinite") as JObject;
+                if (type == 2 && infinite != null)
+                {
+                    long stage = (long)sent["stage_idx"], next = stage;
+                    if ((long)result["win"] == 1)
+                    {
+                        var row = Row(c, "SELECT next_idx FROM infinitestage_info WHERE idx = $a", stage);
+                        if (row != null && Convert.ToInt64(row[0]) != 0) next = Convert.ToInt64(row[0]);
+                        infinite["latest_stage_idx"] = next;
+                        infinite["max_stage_idx"] = Math.Max((long)infinite["max_stage_idx"], next);
+                        data["battle"]["strategy"]["enemy_fleet"] = new JArray(InfiniteWave(c, next));
+                    }
+                    infinite["total_nanomaterial"] = (long)infinite["total_nanomaterial"]
+                        + ((JArray)result["reward"]).Where(r => Currency(c, (long)r["type"], (long)r["idx"]) == "nanomaterial").Sum(r => (long)r["count"]);
+                    result["infinite"] = new JObject { { "latest_stage_idx", next }, { "total_nanomaterial", infinite["total_nanomaterial"] } };
                 }
                 var boss = type == 5 && raid != null ? Row(c, "SELECT raid_phase, (SELECT count(*) FROM raid_boss_info AS o WHERE o.raid_phase = b.raid_phase AND o.idx < b.idx) "
                     + "FROM raid_boss_info AS b WHERE idx = $a", sent["stage_idx"]) : null;
