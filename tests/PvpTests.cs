@@ -108,11 +108,11 @@ public class PvpTests
     }
 
     [Test]
-    public void BattleAgainstTheChosenOpponentSpendsTheLastTicketMovesThePointsAndThenIsRefused()
+    public void BattleAgainstTheChosenOpponentSpendsTheLastTicketAndGivenUpLosesPointsAndThenIsRefused()
     {
         var page = OpenPvp();
         System.Func<JToken> pvp = () => RunningGame.Game.Data["challenge"]["pvp"];
-        long points = (long)pvp()["point"], wins = (long)pvp()["win"];
+        long points = (long)pvp()["point"], loses = (long)pvp()["lose"];
         Assert.That((long)pvp()["available_ticket"], Is.EqualTo(1), "one ticket left (seed)");
         GoBattle(page);
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
@@ -124,18 +124,18 @@ public class PvpTests
         var match = Object.FindObjectOfType<talnorio.Battle.UI.ControllerStageInfo>().transform.Find("View/PvP_Match/MatchInfo");
         Assert.That(RunningGame.RunUntil(() => Text(match, "Label_Level") + " " + Text(match, "Label_Name") == "Lv.5 Rival", 300), "shown as the match");
 
-        // The opponent's fleet goes down: a win, worth pvp_win_point on the server and on the result.
-        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
-        Assert.That(RunningGame.RunUntil(() => (long)pvp()["win"] == wins + 1, 2000), "the win reached the server");
-        Assert.That((long)pvp()["point"], Is.EqualTo(points + 30));
-        var shown = Object.FindObjectOfType<talnorio.Battle.UI.ControllerResultWin>().transform.Find("View/PvPInfo/Spr_PvPClass");
-        Assert.That(RunningGame.RunUntil(() => Text(shown, "Spr_PvPClass_Up/Label_PvPClass_Up") == "+30", 300), "the result shows the points won");
-        Assert.That(Text(shown, "Label_PvPClassName/Label_PvPClass_score"), Is.EqualTo((points + 30).ToString()));
+        // Paused and given up, the fleet goes down: a loss, pvp_lose_point on the server and on the result.
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
-        battle.OnClick_resultOk();
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+        BattleTests.GiveUp();
+        Assert.That(RunningGame.RunUntil(() => (long)pvp()["lose"] == loses + 1, 2000), "the loss reached the server");
+        Assert.That((long)pvp()["point"], Is.EqualTo(points - 20));
+        var shown = Object.FindObjectOfType<talnorio.Battle.UI.ControllerResultWin>().transform.Find("View/PvPInfo");
+        Assert.That(RunningGame.RunUntil(() => Text(shown, "Spr_PvPClass/Spr_PvPClass_Down/Label_PvPClass_Down") == "-20", 300), "the result shows the points lost");
+        Assert.That(shown.Find("Spr_PvPLose").gameObject.activeSelf && !shown.Find("Spr_PvPWin").gameObject.activeSelf, "as a loss");
+        Assert.That(Text(shown, "Spr_PvPClass/Label_PvPClassName/Label_PvPClass_score"), Is.EqualTo((points - 20).ToString()));
+        BattleTests.ResultOk("ResultWin");
         page = scene_mainlobby.Instance.GetPageManager(PageName.BattlePVP).transform.Find("view/Layer_Depth_1");
-        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.BattlePVP && Text(page, "label_p_score").StartsWith((points + 30).ToString("#,##0")), 600), "the PvP page shows the new points");
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.BattlePVP && Text(page, "label_p_score").StartsWith((points - 20).ToString("#,##0")), 600), "the PvP page shows the new points");
 
         // No ticket left (and no extra one): the battle button only tells so; nothing goes to the server.
         var duel = GoBattle(page);

@@ -22,7 +22,7 @@ public class RaidTests
         var page = OpenRaid();
         var lobby = scene_mainlobby.Instance;
         var raid = RunningGame.Game.Data["challenge"]["raid"];
-        // 25,000 of phase 1's 100,000 dealt (more once a battle delivered more): phase 1, its one boss named from raid_boss_text, the rest left.
+        // 97,000 of phase 1's first boss's 100,000 dealt (all of it once a battle sank it): phase 1, its one boss named from raid_boss_text, the rest left.
         Assert.That(Text(page, "label_p_attackamount"), Is.EqualTo(((long)raid["total_damages"][0]).ToString()));
         Assert.That(page.Find("spr_p_phaseicon").GetComponent<UISprite>().spriteName, Is.EqualTo("icon_phase_01"));
         Assert.That(page.Find("obj_p_phase01top").gameObject.activeSelf && !page.Find("obj_p_phase0203top").gameObject.activeSelf, "phase 1 panels");
@@ -71,18 +71,17 @@ public class RaidTests
         Assert.That(boss, Is.InstanceOf<ControllerShipRaidBoss>());
         Assert.That(boss.idx + " " + boss.MAXHP + " " + boss.HP, Is.EqualTo("138001 100000 " + (100000 - boss1)));
 
-        // The fleet hits the boss, then goes down (phase 1 ends only so): its damage is the raid's.
+        // The fleet sinks the boss (phase 1 ends only when one side is sunk): its damage, no more than the boss had left,
+        // is the raid's.
         int hp = boss.HP;
-        Assert.That(RunningGame.RunUntil(() => boss.HP < hp, 2000), "the fleet hits the boss");
-        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.BLUE });
-        Assert.That(RunningGame.RunUntil(() => (long)raid()["delivered_damage"] > dealt, 2000), "the damage reached the server");
-        long damage = ControllerShip.table.Values.Where(s => s.myTeam == scene_battle.Team.BLUE).Sum(s => s.attacked_damage);
+        Assert.That(RunningGame.RunUntil(() => (long)raid()["delivered_damage"] > dealt, 3000), "the boss sank and the damage reached the server");
+        Assert.That(boss.HP, Is.EqualTo(0));
+        long damage = hp;
+        Assert.That(ControllerShip.table.Values.Where(s => s.myTeam == scene_battle.Team.BLUE).Sum(s => s.attacked_damage), Is.GreaterThanOrEqualTo(damage), "the fleet's shots");
         Assert.That((long)raid()["delivered_damage"], Is.EqualTo(dealt + damage));
         Assert.That((long)raid()["total_damages"][0] + " " + (long)raid()["phase1_damages"][0], Is.EqualTo((phase + damage) + " " + (boss1 + damage)), "phase 1's and its first boss's");
         Assert.That(raid()["exhausted_ship_uids"].Values<long>(), Is.EquivalentTo(new[] { 101L, 102L, 103L }), "the fleet is spent");
-        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
-        battle.OnClick_resultOk();
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+        BattleTests.ResultOk("ResultWin");
 
         // Back on the raid page: the damage shown; a start with the spent ships is refused.
         page = scene_mainlobby.Instance.GetPageManager(PageName.BattleRaid).transform.Find("view/Layer_Depth_1");

@@ -1009,6 +1009,7 @@ INSERT INTO "pvptime_info" ("time", "multiple_power") VALUES (1, 1.0);
 
 CREATE TABLE "raid_boss_info" (
   "torpedo_playtime" INTEGER,
+  "cannon_playtime" INTEGER,
   "durability" INTEGER,
   "name" TEXT,
   "idx" INTEGER,
@@ -1035,6 +1036,7 @@ INSERT INTO "raid_boss_info" ("idx", "name", "durability", "torpedo_playtime", "
 INSERT INTO "raid_boss_info" ("idx", "name", "durability", "torpedo_playtime", "cannon_speed", "luck", "accuracy", "avoid", "tacticsmap_idx", "raid_phase", "time_limit", "boss_model", "boss_start", "boss_sugra", "weak_point_text", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo") VALUES (138004, 'raid_boss_1901', 100000, 1000, 1000, 10, 100, 10, 1, 1, 300, 'raid_boss_model_1', 'raid_boss_start_1', 'raid_boss_sugra_1', 'raid_weak_1901', 50, 50, 50, 50, 50);
 INSERT INTO "raid_boss_info" ("idx", "name", "durability", "torpedo_playtime", "cannon_speed", "luck", "accuracy", "avoid", "tacticsmap_idx", "raid_phase", "time_limit", "boss_model", "boss_start", "boss_sugra", "weak_point_text", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo") VALUES (1902, 'raid_boss_1902', 200000, 1000, 1000, 10, 100, 10, 1, 2, 300, 'raid_boss_model_1', 'raid_boss_start_1', 'raid_boss_sugra_1', 'raid_weak_1902', 50, 50, 50, 50, 50);
 INSERT INTO "raid_boss_info" ("idx", "name", "durability", "torpedo_playtime", "cannon_speed", "luck", "accuracy", "avoid", "tacticsmap_idx", "raid_phase", "time_limit", "boss_model", "boss_start", "boss_sugra", "weak_point_text", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo") VALUES (1903, 'raid_boss_1903', 300000, 1000, 1000, 10, 100, 10, 1, 3, 300, 'raid_boss_model_1', 'raid_boss_start_1', 'raid_boss_sugra_1', 'raid_weak_1903', 50, 50, 50, 50, 50);
+UPDATE "raid_boss_info" SET "cannon_playtime" = 1000;
 
 CREATE TABLE "raid_boss_pattern" (
   "idx" INTEGER,
@@ -1049,7 +1051,7 @@ CREATE TABLE "raid_boss_pattern" (
   "attack_interval" INTEGER,
   "attack_damage" INTEGER
 );
-INSERT INTO "raid_boss_pattern" ("idx", "priority", "phase", "run_condition", "run_condition_value", "run_interval", "target", "attack_type", "attack_count", "attack_interval", "attack_damage") VALUES (1, 1, 1, 0, 0, 5000, 0, 'cannon', 1, 1000, 100);
+INSERT INTO "raid_boss_pattern" ("idx", "priority", "phase", "run_condition", "run_condition_value", "run_interval", "target", "attack_type", "attack_count", "attack_interval", "attack_damage") VALUES (1, 1, 1, 2, 0, 1000, 0, 'attack_cannon', 1, 1000, 500);
 
 CREATE TABLE "raid_boss_text" (
   "code" TEXT,

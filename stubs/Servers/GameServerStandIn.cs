@@ -1163,7 +1163,7 @@ namespace StandIn.Servers
         // while a ship of the player's fleet is afloat: common_info pvp_win_point (else pvp_lose_point) is added to the
         // pvp point, a win or lose counted (and the achievement's pvp_win), the opponent let go; the answer's
         // battle.tactics.result.pvp has the grade, point and added_point. Raid (type 5): the damage the fleet delivered (its
-        // ships' attacked_damage) is added to the raid's delivered_damage and its phase's total_damages (phase 1: the boss's
+        // ships' attacked_damage, at most the boss's HP) is added to the raid's delivered_damage and its phase's total_damages (phase 1: the boss's
         // phase1_damages too), and the fleet's ships are exhausted (exhausted_ship_uids) for the raid.
         private void EndChallengeBattle(JObject sent)
         {
@@ -1209,7 +1209,8 @@ namespace StandIn.Servers
                 var boss = type == 5 && raid != null ? Row(c, "SELECT raid_phase, (SELECT count(*) FROM raid_boss_info AS o WHERE o.raid_phase = b.raid_phase AND o.idx < b.idx) "
                     + "FROM raid_boss_info AS b WHERE idx = $a", sent["stage_idx"]) : null;
                 if (boss == null) return;
-                long damage = blue.Sum(s => (long?)s["attacked_damage"] ?? 0), phase = Convert.ToInt64(boss[0]);
+                // No more than the boss had left when the battle placed it.
+                long damage = Math.Min(blue.Sum(s => (long?)s["attacked_damage"] ?? 0), (long?)data.SelectToken("battle.strategy.enemy_fleet[0].ship_info[0].hp") ?? long.MaxValue), phase = Convert.ToInt64(boss[0]);
                 raid["delivered_damage"] = ((long?)raid["delivered_damage"] ?? 0) + damage;
                 raid["total_damages"][(int)phase - 1] = (long)raid["total_damages"][(int)phase - 1] + damage;
                 if (phase == 1) raid["phase1_damages"][(int)Convert.ToInt64(boss[1])] = (long)raid["phase1_damages"][(int)Convert.ToInt64(boss[1])] + damage;
