@@ -1,6 +1,7 @@
 // What scene_battle held that the battle needs, put in as the scene file would: the 3D nodes (team
 // formations with their path movers and paths, the map node with its path list, the effects node),
-// the following camera, the UI root with its layers and the battle UI pieces, and the ship prefab
+// the following camera, the UI root with its layers and the battle UI pieces (the buttons a player
+// uses wired to their handlers as the prefab wired them), and the ship prefab
 // shape (ship controller, cameras, controller/effect nodes, turrets) on the blank ship models and
 // the raid bosses' models.
 using System.Linq;

@@ -31,7 +31,7 @@ public class ChallengeTests
     }
 
     [Test]
-    public void InfinitePageShowsTheRunAndItsStartSpendsATicketOnAnInfiniteBattle()
+    public void InfinitePageShowsTheRunAndItsStartSpendsATicketOnAnInfiniteBattleFoughtWaveByWaveToItsEnd()
     {
         var lobby = Open("btn_p_infinite", PageName.BattleInfinite);
         var page = Part(lobby, "BattleInfinite");
