@@ -77,10 +77,8 @@ public static partial class StartScene
         Child(ui, "Layer_Depth_1").AddComponent<UIPanel>();
         Child(ui, "Layer_Depth_2").AddComponent<UIPanel>();
         var pause = Child(ui, "Layer_Depth_1/Top/right/btn_pause");
-        pause.AddComponent<UIButton>();
         pause.AddComponent<TweenScale>();
         Child(ui, "Layer_Depth_1/Middle/DamageText");
-        EventDelegate.Add(pause.GetComponent<UIButton>().onClick, new EventDelegate(battle, "OnClickPause"));
         var auto = Child(ui, "Layer_Depth_1/Bottom/AutoMode");
         var toggle = auto.AddComponent<UIToggle>();
         EventDelegate.Add(toggle.onChange, new EventDelegate(Put<ControllerToggleAutoMode>(auto, "toggleBtnType", System.Enum.Parse(Field(typeof(ControllerToggleAutoMode), "toggleBtnType").FieldType, "Battle_Auto")), "OnToggleChangeAutoMode"));
@@ -148,23 +146,17 @@ public static partial class StartScene
         var lose = Child(ui, "Layer_Depth_2/ResultLose");
         Child(lose, "View/Label_reward01").AddComponent<UILocalize>();
         Put<ControllerResultLose>(lose);
-        // Each result's OK button leads out of the battle.
-        foreach (var result in new[] { win, lose })
-        {
-            var ok = Child(result, "View/btn_ok");
-            ok.AddComponent<BoxCollider>();
-            EventDelegate.Add(ok.AddComponent<UIButton>().onClick, new EventDelegate(battle, "OnClick_resultOk"));
-        }
         Child(lose, "View").SetActive(false); // shown by the lose message only
-        // The pause popup: give up, or play on (the pause button's own toggle).
-        var pausePopup = Child(ui, "Layer_Depth_2/PausePopup");
-        foreach (var button in new[] { "btn_giveup:OnClickGiveup", "btn_continue:OnClickPause" })
+        // The buttons a player uses, each calling the battle's handler as the prefab wired it: the
+        // pause, the pause popup's give up and play on (the pause's own toggle), each result's OK.
+        foreach (var button in new[] { "Layer_Depth_1/Top/right/btn_pause:OnClickPause", "Layer_Depth_2/PausePopup/View/btn_giveup:OnClickGiveup",
+            "Layer_Depth_2/PausePopup/View/btn_continue:OnClickPause", "Layer_Depth_2/ResultWin/View/btn_ok:OnClick_resultOk", "Layer_Depth_2/ResultLose/View/btn_ok:OnClick_resultOk" })
         {
-            var go = Child(pausePopup, "View/" + button.Split(':')[0]);
+            var go = Child(ui, button.Split(':')[0]);
             go.AddComponent<BoxCollider>();
             EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(battle, button.Split(':')[1]));
         }
-        Put<ControllerPausePopup>(pausePopup);
+        Put<ControllerPausePopup>(Child(ui, "Layer_Depth_2/PausePopup"));
         // The infinite battle's wave name shown at each wave, the wave's reward counted up (its
         // nano icon flying along the path to the run's total) and the run's total.
         // (Their views start hidden: a view shown at the start would run the close callback kept
