@@ -49,7 +49,7 @@ public class LobbyTests
     }
 
     [Test]
-    public void OptionsOkSavesTheChangedVolumeAndCancelPutsItBack()
+    public void OptionsOkSavesTheChangedVolumeAndToggleAndCancelPutsTheVolumeBack()
     {
         Lobby();
         var option = Object.FindObjectOfType<Popup_Option>().transform.Find("obj_p_view");
@@ -58,12 +58,17 @@ public class LobbyTests
         Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100), "the options popup opens");
         float before = talnorio.Global.OptionManager.Instance.Volume_Bgm, changed = before > 0.5f ? 0.25f : 0.75f;
         bgm.value = changed;
+        var lowQuality = option.Find("tgl_p_mode_00").GetComponent<UIToggle>();
+        bool quality = !lowQuality.value;
+        RunningGame.Tap(lowQuality);
         option.Find("btn_p_ok").SendMessage("OnClick");
         Assert.That(RunningGame.RunUntil(() => !option.gameObject.activeSelf, 100), "OK closes it");
-        Assert.That((float)JObject.Parse(PlayerPrefs.GetString("option_info"))["system"]["volume_bgm"], Is.EqualTo(changed), "saved in the player prefs");
+        var saved = JObject.Parse(PlayerPrefs.GetString("option_info"))["system"];
+        Assert.That((float)saved["volume_bgm"], Is.EqualTo(changed), "saved in the player prefs");
+        Assert.That((bool)saved["toggle_low_quality_mode"], Is.EqualTo(quality), "the toggle saved too");
 
         Tap(PageName.Main, "view/Layer_Depth_1/top/btn_p_option");
-        Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100) && bgm.value == changed, "opens again on the saved value");
+        Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100) && bgm.value == changed && lowQuality.value == quality, "opens again on the saved values");
         bgm.value = before;
         Assert.That(talnorio.Global.OptionManager.Instance.Volume_Bgm, Is.EqualTo(before), "the slider takes effect at once");
         option.Find("btn_p_cancel").SendMessage("OnClick");
@@ -101,6 +106,30 @@ public class LobbyTests
             Assert.That(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u), Is.EqualTo(expected), "saved on the server");
             Assert.That(lead.text, Is.EqualTo(lobby.lobbyAblityManager.GetShipPower(expected[0]).ToString()), "the page shows the new lead ship");
         }
+        Tap(PageName.SetFormation, "view/Layer_Depth_1/top/btn_p_back");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void FleetTwoIsChosenByItsTabAndTheShipPutInItIsSavedOnTheServer()
+    {
+        var lobby = Lobby();
+        Tap(PageName.Main, "view/Layer_Depth_1/bottom/btn_p_setformation");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "formation page open");
+        const string tabs = "view/Layer_Depth_1/top/Spr_Tab/FleetTab/";
+        var secondBlank = Find(PageName.SetFormation, "view/Layer_Depth_1/middle/info01/obj_p_shipblank");
+        Tap(PageName.SetFormation, tabs + "Pos1/btn_tab");
+        Assert.That(secondBlank.activeSelf, "fleet 2 shown, its second place empty");
+        Tap(PageName.SetFormation, "view/Layer_Depth_1/middle/info00/btn_p_ship");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Hanger, 300), "ship list open");
+        var list = lobby.GetPageManager(PageName.Hanger).GetComponentInChildren<talnorio.Mainlobby.Warehouse.WarehouseInfoListMain>().transform;
+        RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().First(i => i.Uid == 102));
+        RunningGame.Tap(list.Find("okBtn"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "back on the formation page");
+        var navy = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy");
+        Assert.That(navy.Select(f => f.Select(u => (long)u)), Is.EqualTo(new[] { new[] { 101L, 102, 103 }, new[] { 102L, 0, 0 } }), "the ship saved in fleet 2 on the server");
+        Tap(PageName.SetFormation, tabs + "Pos0/btn_tab");
+        Assert.That(secondBlank.activeSelf, Is.False, "fleet 1 shown again");
         Tap(PageName.SetFormation, "view/Layer_Depth_1/top/btn_p_back");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
