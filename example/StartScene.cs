@@ -78,6 +78,15 @@ public static partial class StartScene
                 typeof(PopupAcceptTerms).GetField("popupType", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(popup, Enum.ToObject(typeof(PopupAcceptTerms).GetNestedType("PopupType", BindingFlags.NonPublic), 1));
                 terms.SetActive(true);
+                // The touch screen's tap, the account link popup its link button opens and the device popup that one
+                // opens, each closed until opened; the device popup's password input goes to its length check.
+                var title = root.GetComponent<scene_title>();
+                EventDelegate.Add(title.TouchScreenCollider.gameObject.AddComponent<UIButton>().onClick, title.OnClickTouchScreen);
+                Action<GameObject> dark = v => Child(v.transform.parent.gameObject, "obj_p_dark_background").SetActive(false);
+                ShopPopup(root, typeof(Popup_TitleAccountLink), dark, "eUIBtn", "eUIObj");
+                ShopPopup(root, typeof(Popup_TitleDevice), dark, "eUIBtn");
+                var device = root.GetComponentInChildren<Popup_TitleDevice>(true);
+                EventDelegate.Add(((UIInput)Field(typeof(Popup_TitleDevice), "inputPassword").GetValue(device)).onChange, device.OnCheckInputLength);
                 break;
         }
     }

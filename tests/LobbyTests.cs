@@ -118,6 +118,7 @@ public class LobbyTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "formation page open");
         const string tabs = "view/Layer_Depth_1/top/Spr_Tab/FleetTab/";
         var secondBlank = Find(PageName.SetFormation, "view/Layer_Depth_1/middle/info01/obj_p_shipblank");
+        var fleet1 = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).ToArray();
         Tap(PageName.SetFormation, tabs + "Pos1/btn_tab");
         Assert.That(secondBlank.activeSelf, "fleet 2 shown, its second place empty");
         Tap(PageName.SetFormation, "view/Layer_Depth_1/middle/info00/btn_p_ship");
@@ -126,8 +127,8 @@ public class LobbyTests
         RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().First(i => i.Uid == 102));
         RunningGame.Tap(list.Find("okBtn"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "back on the formation page");
-        var navy = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy");
-        Assert.That(navy.Select(f => f.Select(u => (long)u)), Is.EqualTo(new[] { new[] { 101L, 102, 103 }, new[] { 102L, 0, 0 } }), "the ship saved in fleet 2 on the server");
+        Assert.That(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy").Select(f => f.Select(u => (long)u)),
+            Is.EqualTo(new[] { fleet1, new[] { 102L, 0, 0 } }), "the ship saved in fleet 2 on the server");
         Tap(PageName.SetFormation, tabs + "Pos0/btn_tab");
         Assert.That(secondBlank.activeSelf, Is.False, "fleet 1 shown again");
         Tap(PageName.SetFormation, "view/Layer_Depth_1/top/btn_p_back");

@@ -39,6 +39,16 @@ public class RunningGame
         SceneManager.LoadScene("scene_preload");
     }
 
+    /// <summary>The game server restarts on its address with the player's data kept: the sessions it gave end.</summary>
+    public static void RestartGameServer()
+    {
+        var old = Game;
+        old.Dispose();
+        Game = new GameServerStandIn(Path.Combine(Dir, "player.json"), old.Port, old.SqlScriptPath) { SeedDir = old.SeedDir, FilesDir = old.FilesDir };
+        Game.Start();
+        Chat.AccountBySid = Game.AccountBySid;
+    }
+
     /// <summary>Runs frames, with the player's part, until the condition holds.</summary>
     public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
     {
