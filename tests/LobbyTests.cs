@@ -59,16 +59,16 @@ public class LobbyTests
         float before = talnorio.Global.OptionManager.Instance.Volume_Bgm, changed = before > 0.5f ? 0.25f : 0.75f;
         bgm.value = changed;
         var lowQuality = option.Find("tgl_p_mode_00").GetComponent<UIToggle>();
-        bool quality = !lowQuality.value;
+        bool switched = !lowQuality.value;
         RunningGame.Tap(lowQuality);
         option.Find("btn_p_ok").SendMessage("OnClick");
         Assert.That(RunningGame.RunUntil(() => !option.gameObject.activeSelf, 100), "OK closes it");
         var saved = JObject.Parse(PlayerPrefs.GetString("option_info"))["system"];
         Assert.That((float)saved["volume_bgm"], Is.EqualTo(changed), "saved in the player prefs");
-        Assert.That((bool)saved["toggle_low_quality_mode"], Is.EqualTo(quality), "the toggle saved too");
+        Assert.That((bool)saved["toggle_low_quality_mode"], Is.EqualTo(switched), "the toggle saved too");
 
         Tap(PageName.Main, "view/Layer_Depth_1/top/btn_p_option");
-        Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100) && bgm.value == changed && lowQuality.value == quality, "opens again on the saved values");
+        Assert.That(RunningGame.RunUntil(() => option.gameObject.activeSelf, 100) && bgm.value == changed && lowQuality.value == switched, "opens again on the saved values");
         bgm.value = before;
         Assert.That(talnorio.Global.OptionManager.Instance.Volume_Bgm, Is.EqualTo(before), "the slider takes effect at once");
         option.Find("btn_p_cancel").SendMessage("OnClick");
