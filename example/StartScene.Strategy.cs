@@ -28,7 +28,9 @@ public static partial class StartScene
         StrategyPart(turnInfo, "turncount", typeof(UILabel));
         StrategyPart(turnInfo, "title", typeof(UILabel));
         StrategyPart(StrategyPart(sm, "myShipInfo", typeof(StrategyShipInfo)).GetComponent<StrategyShipInfo>(), "titleText", typeof(UILabel));
-        StrategyPart(StrategyPart(sm, "enemyShipInfo", typeof(Animation), typeof(StrategyEnemyShipInfo)).GetComponent<StrategyEnemyShipInfo>(), "startBattle", typeof(UIButton));
+        var enemyInfo = StrategyPart(sm, "enemyShipInfo", typeof(Animation), typeof(StrategyEnemyShipInfo)).GetComponent<StrategyEnemyShipInfo>();
+        StrategyPart(enemyInfo, "startBattle", typeof(UISprite), typeof(UIButton));
+        StrategyRewardList(enemyInfo);
         var form = StrategyPart(sm, "shipInfoForm", typeof(StrategyShipInfoForm)).GetComponent<StrategyShipInfoForm>();
         StrategyItems(form, "shipList", 3);
         StrategyItems(form, "buffList", 3);
@@ -44,10 +46,12 @@ public static partial class StartScene
         StrategyPart(placement, "selectBtn", typeof(UIButton));
         StrategyPart(StrategyPart(placement, "nameView", typeof(UIPanel), typeof(StrategyFleetNameView)).GetComponent<StrategyFleetNameView>(), "nameList", typeof(UIGrid), typeof(StrategyFleetNameList));
         StrategyPart(placement, "shipList", typeof(StrategyFleetShipList));
-        var result = StrategyPart(sm, "result", typeof(StrategyResult)).GetComponent<StrategyResult>();
+        var result = StrategyPart(sm, "result", typeof(Animation), typeof(StrategyResult)).GetComponent<StrategyResult>();
         foreach (var list in new[] { "questObjlList", "questImgList", "questSucLabelList" }) StrategyItems(result, list, 3);
         StrategyPart(result, "retryBtn", typeof(UIButton));
         StrategyPart(result, "okBtn", typeof(UIButton));
+        StrategyRewardList(result);
+        StrategyPart(result, "modelViewObj", typeof(StrategyModelView));
         result.gameObject.SetActive(false);
         StrategyPart(sm, "itemInfo", typeof(StrategyItemInfo));
         StrategyPart(sm, "sceneFadeInOut", typeof(UISprite), typeof(StrategySceneFadeInOut));
@@ -73,6 +77,7 @@ public static partial class StartScene
         foreach (var row in SqliteDBMgr.Instance.Execute("SELECT DISTINCT model_miniature FROM ship_info WHERE model_miniature <> ''").Rows)
         {
             var ship = StrategyPrefab(row["model_miniature"].ToString(), typeof(Rigidbody), typeof(BoxCollider));
+            ship.GetComponent<BoxCollider>().isTrigger = true;
             ship.tag = "StrategyShip";
             ship.layer = 13;
             Child(ship, "clipper");
@@ -94,7 +99,29 @@ public static partial class StartScene
         var blast = StrategyPart(StrategyPrefab("Prefabs/scene_strategy/FX/Prefab_ShipExplosion2", typeof(AudioSource), typeof(StrategyShipExplosion)).GetComponent<StrategyShipExplosion>(), "effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>().main;
         blast.loop = false;
         StrategyPrefab("Prefabs/scene_strategy/ui/shipInfo", typeof(UIButton), typeof(StrategyShipInfoFormBtn));
+        var rewardItem = StrategyPrefab("Prefabs/scene_strategy/ui/rewardItem", typeof(StrategyResultItem)).GetComponent<StrategyResultItem>();
+        StrategyPart(rewardItem, "backimg", typeof(UIButton));
+        StrategyPart(rewardItem, "btn", typeof(UIButton), typeof(UIDragScrollView));
+        // Each ship's victory scene on the stage result: its result timeline, then its idle one.
+        foreach (var row in SqliteDBMgr.Instance.Execute("SELECT DISTINCT MM_victory_animation01 FROM ship_info").Rows)
+            foreach (var timeline in new[] { "TimeLineObj_Result", "TimeLineObj_Idle" })
+                StrategyPart(Child(Resources.Load<GameObject>(row["MM_victory_animation01"].ToString()), timeline), typeof(UnityEngine.Playables.PlayableDirector));
+        // The stages' stories: a dialog whose timeline (not in this build, so of no length) plays when its message comes and hands back.
+        foreach (var row in SqliteDBMgr.Instance.Execute("SELECT story_begin AS story FROM stage_info UNION SELECT story_end FROM stage_info UNION SELECT story_begin FROM hiddenstage_info UNION SELECT story_end FROM hiddenstage_info").Rows)
+        {
+            if (row["story"].ToString() == "0") continue;
+            var story = StrategyPrefab(row["story"].ToString(), typeof(UnityEngine.Playables.PlayableDirector));
+            Child(story, "View");
+            StrategyPart(story, typeof(talnorio.Global.ControllerDialog));
+        }
         StrategyPart(StrategyPrefab("Prefabs/scene_strategy/ui/buffFrame", typeof(StrategyShipBuffInfo)).GetComponent<StrategyShipBuffInfo>(), "iconObj", typeof(UISprite));
+    }
+
+    /// <summary>A panel's scrolled grid of reward items.</summary>
+    static void StrategyRewardList(Component panel)
+    {
+        StrategyPart(panel, "scrollObj", typeof(UIPanel), typeof(UIScrollView));
+        StrategyPart(panel, "gridObj", typeof(UIGrid));
     }
 
     /// <summary>A prefab the code copies, holding the components its callers ask of it.</summary>

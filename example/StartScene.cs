@@ -45,6 +45,8 @@ public static partial class StartScene
                 break;
             case "scene_global":
                 var uiRoot = Child(root, "UI Root");
+                uiRoot.AddComponent<UIRoot>();
+                Child(uiRoot, "Layer_depth6");
                 Child(uiRoot, "BlockScreen/view").transform.parent.gameObject.AddComponent<BlockScreen>();
                 Popup<PopupOk>(uiRoot, "PopupOk");
                 Popup<PopupYesNo>(uiRoot, "PopupYesNo");

@@ -6,45 +6,110 @@ using talnorio.Mainlobby;
 using talnorio.Strategy;
 using UniRx;
 using UnityEngine;
+using static talnorio.Battle.scene_battle;
 
-/// <summary>The strategy scene, started as the lobby starts a scenario stage.</summary>
+/// <summary>The strategy scene, started from the stage detail and played by taps on the map.</summary>
 public class StrategyTests
 {
     static StrategyMain Main { get { var go = GameObject.FindGameObjectWithTag("StrategyMain"); return go == null ? null : go.GetComponent<StrategyMain>(); } }
     static StrategyShipMgr Ships { get { return Main.GetComponentInChildren<StrategyShipMgr>(); } }
     static StrategyShipPos Node(int number) { return Object.FindObjectsOfType<StrategyShipPos>().Single(p => p.Idx == number); }
+    /// <summary>The stage's story while it plays.</summary>
+    static talnorio.Global.ControllerDialog Story { get { return Object.FindObjectOfType<talnorio.Global.ControllerDialog>(); } }
 
-    /// <summary>Starts stage 11001 from the lobby (its go-battle of the player's first formation) unless a fresh one is on.</summary>
-    static void StartStage()
+    /// <summary>Opens stage 11001's detail from the lobby and taps its start, the story setting left as it is.</summary>
+    static void OpenStage()
     {
-        if (Main != null && Main.IsFirstInitEnd && Ships.MyShipList.Count > 0 && Ships.MyShipList[0].GetComponent<StrategyShip>().CurPosIdx() == 1) return;
-        Retreat();
-        Assert.That(RunningGame.ReachLobby(), "lobby reached");
-        var player = RunningGame.Game.Data;
-        var navy = player["main_lobby"]["setFormation"]["navy"][0];
-        var ships = player["ships"];
-        var fleet = new FleetManager();
-        for (int i = 0; i < 3; i++)
-        {
-            fleet.Fleet[i].UID = (long)navy[i];
-            fleet.Fleet[i].IDX = ships.Where(s => (long)s["uid"] == (long)navy[i]).Select(s => (long)s["ship_idx"]).FirstOrDefault();
-        }
-        // The stage select page fetches its chapter, then the stage's go-battle starts the scenario.
-        scene_mainlobby.Instance.packetManager.Scenario_Request_ChapterServerData(11000, () =>
-            scene_mainlobby.Instance.goBattleManager.MainLobby_GoScenario(11001, PageName.BattleFormationCheck, false, fleet, false));
-        Assert.That(RunningGame.RunUntil(() => Main != null && Main.IsFirstInitEnd && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, 6000), "strategy scene up");
-        RunningGame.RunUntil(() => false, 60);
+        var lobby = RunningGame.MainPage();
+        // As the chapter list opens a chapter: the ships and the chapter are fetched, then its stage select.
+        lobby.packetManager.Ship_Request_Serverdata(false, () => lobby.packetManager.Scenario_Request_ChapterServerData(11000,
+            () => MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.StageSelect })));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageSelect, 300), "stage select open");
+        RunningGame.Tap(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage0"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
+        RunningGame.Tap(lobby.GetPageManager(PageName.StageDetail).transform.Find("view/Layer_Depth_2/bottom/btn_Start"));
     }
 
-    /// <summary>Leaves a stage on for the lobby as the player retreats (the stage is not kept).</summary>
+    /// <summary>Starts stage 11001 unless a fresh one is on, and waits until the map is the player's.</summary>
+    static void StartStage()
+    {
+        if (Main != null && Main.IsFirstInitEnd && FleetSavedAt(1) && (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 0) return;
+        Retreat();
+        OpenStage();
+        Assert.That(RunningGame.RunUntil(() => Main != null && Main.IsFirstInitEnd && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, 6000), "strategy scene up");
+        RunningGame.RunUntil(() => false, 60);
+        Assert.That(RunningGame.RunUntil(() => Story == null, 300), "no story left over the map");
+    }
+
+    /// <summary>The player's tap on the map: the mouse over the object, pressed for a frame and let go.</summary>
+    static void TapMap(Component target)
+    {
+        Input.mousePosition = Main.GetComponentInChildren<StrategyCamera>().GetComponent<Camera>().WorldToScreenPoint(target.transform.position);
+        Input.SetMouseButton(0, true);
+        RunningGame.RunUntil(() => false, 1);
+        Input.SetMouseButton(0, false);
+        RunningGame.RunUntil(() => false, 2);
+    }
+
+    static bool FleetSavedAt(int node) { return (int)RunningGame.Game.Data["battle"]["strategy"]["my_fleet"][0]["pos_idx"] == node; }
+
+    static void SailTo(int node)
+    {
+        TapMap(Node(node));
+        Assert.That(RunningGame.RunUntil(() => FleetSavedAt(node), 1500), "the fleet sailed to the tapped node and it was saved");
+    }
+
+    /// <summary>A battle started from the map, won as the battle scene takes a win, and its result's OK: back on the map.
+    /// Gives the player's funds as the battle left them.</summary>
+    static Newtonsoft.Json.Linq.JToken WinTheBattle(BattleMode mode)
+    {
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
+        Assert.That((int)RunningGame.Game.Data["battle"]["str_to_tac"]["standby_info"][0]["battle_mode"], Is.EqualTo((int)mode));
+        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.uiRoot.transform.Find("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 2000), "the battle result reached the server and shows");
+        var funds = RunningGame.Game.Data["finance"].DeepClone();
+        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
+        scene_battle.Instance.OnClick_resultOk();
+        Assert.That(RunningGame.RunUntil(() => Main != null && Main.transform.Find("result").gameObject.activeSelf, 3000), "back on the map, the enemy sunk, the stage's result shows");
+        Assert.That(Ships.EnemyShipList, Is.Empty);
+        return funds;
+    }
+
+    /// <summary>Leaves a stage on for the lobby: by the result's OK when the stage is over, else as the player retreats (the stage is not kept).</summary>
     [OneTimeTearDown]
     public static void Retreat()
     {
         if (Main == null) return;
-        Main.transform.Find("retreatBtn").SendMessage("OnClick");
-        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "retreat asks");
-        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
+        if (Main.transform.Find("result").gameObject.activeSelf) RunningGame.Tap(Main.transform.Find("result/okBtn"));
+        else
+        {
+            Main.transform.Find("retreatBtn").SendMessage("OnClick");
+            Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "retreat asks");
+            RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
+        }
         Assert.That(RunningGame.RunUntil(() => Main == null, 3000) && RunningGame.ReachLobby(), "back in the lobby");
+        Assert.That((int)RunningGame.Game.Data["battle"]["is_save"], Is.EqualTo(0), "the stage is not kept");
+    }
+
+    /// <summary>The story is on by default for a stage not yet cleared: it plays over the map, which waits for it,
+    /// and its end hands the map to the player, whose tap on a node sails the fleet there.</summary>
+    [Test, Order(1)]
+    public void TheStagesStoryPlaysFirstThenATapOnANodeSailsTheFleetThereAndTheFogRevealsTheEnemy()
+    {
+        Retreat();
+        OpenStage();
+        Assert.That(RunningGame.RunUntil(() => Story != null, 6000), "the stage's story plays");
+        Assert.That(Story.transform.parent.name, Is.EqualTo("Layer_depth6"), "over everything, on the global UI's top layer");
+        Assert.That(RunningGame.RunUntil(() => Story == null, 300), "the story ran to its end");
+        var fow = Main.GetComponentInChildren<talnorio.Strategy.Fow.Fow>().gameObject;
+        var enemy = Ships.EnemyShipList.Single().GetComponent<StrategyShip>();
+        Ships.CoverFogOfWar(fow);
+        Assert.That(enemy.OrgShipObj.activeSelf, Is.False, "the enemy is in the fog at the start");
+
+        SailTo(2);
+        Assert.That(Ships.MyShipList.Single().transform.position, Is.EqualTo(Node(2).transform.position));
+        Ships.CoverFogOfWar(fow);
+        Assert.That(enemy.OrgShipObj.activeSelf, Is.True, "the fleet now sees the enemy");
     }
 
     [Test]
@@ -72,54 +137,44 @@ public class StrategyTests
     }
 
     [Test]
-    public void FleetSailsToTheTappedNodeTheFogRevealsTheEnemyAndTheEnemyActs()
+    public void EndTurnSailsTheEnemyAlongItsRouteAndGivesTheTurnBack()
     {
         StartStage();
-        var fow = Main.GetComponentInChildren<talnorio.Strategy.Fow.Fow>().gameObject;
-        var my = Ships.MyShipList.Single().GetComponent<StrategyShip>();
         var enemy = Ships.EnemyShipList.Single().GetComponent<StrategyShip>();
-        RunningGame.RunUntil(() => false, 2);
-        Ships.CoverFogOfWar(fow);
-        Assert.That(enemy.OrgShipObj.activeSelf, Is.False, "the enemy is in the fog at the start");
-
-        Main.OnSelectPosNode(Node(2).gameObject);
-        Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["my_fleet"][0]["pos_idx"] == 2, 1500), "the fleet sailed to node 2 and it was saved");
-        Assert.That(my.transform.position, Is.EqualTo(Node(2).transform.position));
-        Ships.CoverFogOfWar(fow);
-        Assert.That(enemy.OrgShipObj.activeSelf, Is.True, "the fleet now sees the enemy");
-
-        Main.transform.Find("btn_turn").SendMessage("OnClick");
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
         Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 1, 3000), "the enemy turn ran and the player's turn is back");
-        Assert.That(enemy.CurPosIdx(), Is.EqualTo(2), "the enemy sailed its route onto the fleet's node");
+        Assert.That(enemy.CurPosIdx(), Is.EqualTo(2), "the enemy sailed one node of its route");
     }
 
-    /// <summary>The attack on an enemy that closed in on the fleet, won in the battle scene, ends the stage: its result is asked of the server, which pays it, and the result's OK goes back to the lobby.</summary>
+    /// <summary>The enemy sailing onto the fleet's node starts the defence; its win ends the stage: the result, asked of
+    /// the server, which pays it, lists the rewards, and its OK goes back to the lobby.</summary>
     [Test]
-    public void AnAttackWonInBattleEndsTheStageWithItsResultAndRewardAndLeadsBackToTheLobby()
+    public void TheEnemyMeetingTheFleetStartsTheDefenceWhoseWinEndsTheStageWithItsRewardsAndLeadsBackToTheLobby()
     {
         StartStage();
-        Main.OnSelectPosNode(Node(2).gameObject);
-        Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["my_fleet"][0]["pos_idx"] == 2, 1500), "the fleet sailed to node 2");
-        Main.transform.Find("btn_turn").SendMessage("OnClick");
-        Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 1, 3000), "the enemy closed in");
-        RunningGame.RunUntil(() => false, 30);
-        // The player picks the fleet, taps the enemy on its node and confirms the attack.
-        Main.OnSelectMyShip(Ships.MyShipList.Single());
-        Main.OnSelectPosNode(Node(2).gameObject);
-        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the attack asks");
-        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
-        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.uiRoot.transform.Find("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 2000), "the battle result reached the server and shows");
-        long gold = (long)RunningGame.Game.Data["finance"]["gold"];
-        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
-        scene_battle.Instance.OnClick_resultOk();
-        Assert.That(RunningGame.RunUntil(() => Main != null && Main.transform.Find("result").gameObject.activeSelf, 3000), "back on the map, the enemy sunk, the result shows");
-        Assert.That(Ships.EnemyShipList, Is.Empty);
+        SailTo(2);
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
+        var funds = WinTheBattle(BattleMode.DEF);
         Assert.That((int)RunningGame.Game.Data["chapter"]["cleared_stages"].Single(s => (long)s["stage_idx"] == 11001)["stage_earn_trophy"][0], Is.EqualTo(1), "the server entered the stage as cleared");
-        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(gold + 500), "and paid the stage's gold");
-        Main.transform.Find("result/okBtn").SendMessage("OnClick");
+        Assert.That(new[] { "gold", "diamond" }.Select(k => (long)RunningGame.Game.Data["finance"][k] - (long)funds[k]), Is.EqualTo(new[] { 500, 1 }), "and paid the stage's rewards");
+        Assert.That(Main.transform.Find("result").GetComponentsInChildren<StrategyResultItem>().Select(r => r.transform.Find("label").GetComponent<UILabel>().text),
+            Is.EqualTo(new[] { "500", "1" }), "which the result lists");
+        RunningGame.Tap(Main.transform.Find("result/okBtn"));
         Assert.That(RunningGame.RunUntil(() => Main == null, 3000) && RunningGame.ReachLobby(), "back in the lobby");
         Assert.That((int)RunningGame.Game.Data["battle"]["is_save"], Is.EqualTo(0), "the finished stage is not kept");
+    }
+
+    /// <summary>A tap on an enemy's node away from the fleet opens its info panel; its sortie sails the fleet onto the enemy and starts the attack.</summary>
+    [Test]
+    public void ATapOnTheEnemyOpensItsInfoWhoseSortieStartsTheAttack()
+    {
+        StartStage();
+        SailTo(2);
+        TapMap(Node(3));
+        var info = Main.GetComponentInChildren<StrategyEnemyShipInfo>(true);
+        Assert.That(info.gameObject.activeSelf, "the enemy's info panel opens");
+        Assert.That(info.GetComponentsInChildren<StrategyResultItem>(true), Is.Not.Empty, "with the rewards of its fleet");
+        RunningGame.Tap(info.transform.Find("startBattle"));
+        WinTheBattle(BattleMode.ATTK);
     }
 }

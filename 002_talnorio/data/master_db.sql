@@ -566,9 +566,9 @@ CREATE TABLE "hiddenstage_info" (
   "goal2" INTEGER,
   "goal3" INTEGER
 );
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12001, 11000, 'hidden_name_1', '', '', '', 101, 1, 2, 3);
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12002, 11000, 'hidden_name_2', '', '', '', 102, 1, 2, 3);
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12003, 11000, 'hidden_name_3', '', '', '', 103, 1, 2, 3);
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12001, 11000, 'hidden_name_1', '', '0', '0', 101, 1, 2, 3);
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12002, 11000, 'hidden_name_2', '', '0', '0', 102, 1, 2, 3);
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12003, 11000, 'hidden_name_3', '', '0', '0', 103, 1, 2, 3);
 
 CREATE TABLE "infinitestage_info" (
   "name" TEXT,
@@ -1679,12 +1679,12 @@ CREATE TABLE "stage_info" (
   "goal2" INTEGER,
   "goal3" INTEGER
 );
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11001, 11000, 'stage_name_11001', 'stage_text_11001', 'chapter_num_11000', 'story_img_11001', '', '', 101, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11002, 11000, 'stage_name_11002', 'stage_text_11002', 'chapter_num_11000', 'story_img_11002', '', '', 102, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11003, 11000, 'stage_name_11003', 'stage_text_11003', 'chapter_num_11000', 'story_img_11003', '', '', 103, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11101, 11100, 'stage_name_11101', 'stage_text_11001', 'chapter_num_11100', 'story_img_11001', '', '', 101, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11102, 11100, 'stage_name_11102', 'stage_text_11002', 'chapter_num_11100', 'story_img_11002', '', '', 102, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11103, 11100, 'stage_name_11103', 'stage_text_11003', 'chapter_num_11100', 'story_img_11003', '', '', 103, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11001, 11000, 'stage_name_11001', 'stage_text_11001', 'chapter_num_11000', 'story_img_11001', 'Prefabs/scene_global/dialogs/prefab_story_11001', '0', 101, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11002, 11000, 'stage_name_11002', 'stage_text_11002', 'chapter_num_11000', 'story_img_11002', '0', '0', 102, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11003, 11000, 'stage_name_11003', 'stage_text_11003', 'chapter_num_11000', 'story_img_11003', '0', '0', 103, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11101, 11100, 'stage_name_11101', 'stage_text_11001', 'chapter_num_11100', 'story_img_11001', 'Prefabs/scene_global/dialogs/prefab_story_11001', '0', 101, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11102, 11100, 'stage_name_11102', 'stage_text_11002', 'chapter_num_11100', 'story_img_11002', '0', '0', 102, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11103, 11100, 'stage_name_11103', 'stage_text_11003', 'chapter_num_11100', 'story_img_11003', '0', '0', 103, 1, 2, 3);
 
 CREATE TABLE "stage_text" (
   "code" TEXT,

@@ -427,9 +427,36 @@ namespace UnityEngine
     public struct RaycastHit { public Vector3 point; public Vector3 normal; public float distance; public Collider collider; public Transform transform { get { return collider != null ? collider.transform : null; } } }
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float max) { hit = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float max, int mask) { hit = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, Mathf.Infinity, -1); }
+        public static bool Raycast(Ray ray, out RaycastHit hit, float max) { return Raycast(ray, out hit, max, -1); }
+        /// <summary>The nearest enabled collider of an active object on a layer in the mask whose world bounds the ray enters within max.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hit, float max, int mask)
+        {
+            hit = new RaycastHit();
+            foreach (var c in GameObject.All.ToList().Where(g => g.activeInHierarchy && (mask & (1 << g.layer)) != 0).SelectMany(g => g.components.OfType<Collider>()))
+            {
+                float d;
+                if (!c.enabled || !Enters(ray, c.bounds, out d) || d > max || (hit.collider != null && d >= hit.distance)) continue;
+                hit = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+            }
+            return hit.collider != null;
+        }
+        /// <summary>Where the ray enters the box (0 when it starts inside), by the box's three slabs.</summary>
+        static bool Enters(Ray ray, Bounds b, out float d)
+        {
+            float near = 0f, far = float.MaxValue;
+            Vector3 lo = b.min, hi = b.max;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i], dir = ray.direction[i];
+                if (Mathf.Abs(dir) < 1e-8f) { if (o < lo[i] || o > hi[i]) { d = 0f; return false; } continue; }
+                float t1 = (lo[i] - o) / dir, t2 = (hi[i] - o) / dir;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            d = near;
+            return near <= far;
+        }
         public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
         public static RaycastHit[] RaycastAll(Ray ray, float max, int mask) { return new RaycastHit[0]; }
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
@@ -469,9 +496,13 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode k) { return false; }
         public static bool GetKey(string k) { return false; }
         public static bool GetKeyDown(string k) { return false; }
-        public static bool GetMouseButton(int b) { return false; }
-        public static bool GetMouseButtonDown(int b) { return false; }
-        public static bool GetMouseButtonUp(int b) { return false; }
+        static readonly bool[] mouseHeld = new bool[3];
+        static readonly int[] mouseChangedFrame = new int[3];
+        /// <summary>The player's part presses (true) or lets go of a mouse button between frames; the next frame reads it as down or up.</summary>
+        public static void SetMouseButton(int b, bool held) { if (mouseHeld[b] == held) return; mouseHeld[b] = held; mouseChangedFrame[b] = Time.frameCount + 1; }
+        public static bool GetMouseButton(int b) { return mouseHeld[b]; }
+        public static bool GetMouseButtonDown(int b) { return mouseHeld[b] && mouseChangedFrame[b] == Time.frameCount; }
+        public static bool GetMouseButtonUp(int b) { return !mouseHeld[b] && mouseChangedFrame[b] == Time.frameCount; }
         public static float GetAxis(string n) { return 0f; }
         public static float GetAxisRaw(string n) { return 0f; }
         public static bool GetButton(string n) { return false; }
