@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's built-in components and assets: rendering, physics, audio and input keep the values set on them and draw nothing.
+// Stand-in for the Unity engine's built-in components and assets: rendering, physics, audio and input keep the values set on them and draw nothing; a raycast meets colliders' bounds.
 using System;
 using System.Collections;
 using System.Collections.Generic;
