@@ -83,7 +83,7 @@ public class StrategyTests
         if (Main.transform.Find("result").gameObject.activeSelf) RunningGame.Tap(Main.transform.Find("result/okBtn"));
         else
         {
-            Main.transform.Find("retreatBtn").SendMessage("OnClick");
+            RunningGame.Tap(Main.transform.Find("retreatBtn"));
             Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "retreat asks");
             RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         }
@@ -91,8 +91,8 @@ public class StrategyTests
         Assert.That((int)RunningGame.Game.Data["battle"]["is_save"], Is.EqualTo(0), "the stage is not kept");
     }
 
-    /// <summary>The story is on by default for a stage not yet cleared: it plays over the map, which waits for it,
-    /// and its end hands the map to the player, whose tap on a node sails the fleet there.</summary>
+    /// <summary>The story is on by default for a stage not yet cleared (so this runs before a test clears it): it plays
+    /// over the map, and its end hands the map to the player, whose tap on a node sails the fleet there.</summary>
     [Test, Order(1)]
     public void TheStagesStoryPlaysFirstThenATapOnANodeSailsTheFleetThereAndTheFogRevealsTheEnemy()
     {
@@ -159,9 +159,7 @@ public class StrategyTests
         Assert.That(new[] { "gold", "diamond" }.Select(k => (long)RunningGame.Game.Data["finance"][k] - (long)funds[k]), Is.EqualTo(new[] { 500, 1 }), "and paid the stage's rewards");
         Assert.That(Main.transform.Find("result").GetComponentsInChildren<StrategyResultItem>().Select(r => r.transform.Find("label").GetComponent<UILabel>().text),
             Is.EqualTo(new[] { "500", "1" }), "which the result lists");
-        RunningGame.Tap(Main.transform.Find("result/okBtn"));
-        Assert.That(RunningGame.RunUntil(() => Main == null, 3000) && RunningGame.ReachLobby(), "back in the lobby");
-        Assert.That((int)RunningGame.Game.Data["battle"]["is_save"], Is.EqualTo(0), "the finished stage is not kept");
+        Retreat(); // by the result's OK
     }
 
     /// <summary>A tap on an enemy's node away from the fleet opens its info panel; its sortie sails the fleet onto the enemy and starts the attack.</summary>
