@@ -1,8 +1,7 @@
 // What the tools' missing scenes held, put in for the tools tests: the folder the stand-in game
 // server serves files from, the DB download tool's scene (named like its component) with its
-// download address; the game up with its sound objects (scene_global's, in example/StartScene.Sound.cs).
+// version address on the stand-in server; the game up with its sound objects (scene_global's, in example/StartScene.Sound.cs).
 using System.IO;
-using System.Reflection;
 using talnorio.Global;
 using UnityEngine;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
@@ -24,15 +23,20 @@ public static class ToolsScene
         return RunningGame.Game.FilesDir;
     }
 
-    /// <summary>Loads the DB download tool's scene beside the game's; its version address points at the stand-in server.</summary>
-    public static main DbTool(string versionUrl)
+    /// <summary>Loads the DB download tool's scene beside the game's; the scene holds its version address, on the stand-in server.</summary>
+    public static main DbTool()
     {
         Up();
+        SceneManager.sceneBuilt += HoldDbTool;
         SceneManager.LoadScene("main", LoadSceneMode.Additive);
-        var tool = Object.FindObjectOfType<main>();
-        typeof(main).GetField("url_version", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tool, versionUrl);
+        SceneManager.sceneBuilt -= HoldDbTool;
         EngineLoop.RunFrame();
-        return tool;
+        return Object.FindObjectOfType<main>();
+    }
+
+    static void HoldDbTool(UnityEngine.SceneManagement.Scene scene, GameObject root)
+    {
+        if (scene.name == "main") root.GetComponent<main>().url_version = RunningGame.Game.Address + "/files/version.json";
     }
 
     /// <summary>The options manager once the game is up (scene_global holds the sound managers) and the options are loaded; nothing left playing.</summary>

@@ -70,7 +70,7 @@ public class ToolsTests
         PlayerPrefs.DeleteKey("version");
         File.Delete(LocalDb);
         Serve(version, titles);
-        return ToolsScene.DbTool(RunningGame.Game.Address + "/files/version.json");
+        return ToolsScene.DbTool();
     }
 
     /// <summary>The version file and a DB with an albums table, as the tool's server holds them.</summary>

@@ -100,7 +100,7 @@ public class DownLoadImageManager : Singleton<DownLoadImageManager>
                 texture = new Texture2D(1, 1);
                 texture.LoadImage(bytes);
                 // Keyed by file name only. Two content types using the same file name share one
-                // texture entry, and a second Add with that key throws.
+                // texture entry.
                 dictLoadCompImage.Add(fileName, texture);
             }
         }
@@ -114,7 +114,7 @@ public class DownLoadImageManager : Singleton<DownLoadImageManager>
             if (string.IsNullOrEmpty(www.error))
             {
                 texture = www.texture;
-                dictLoadCompImage.Add(fileName, texture);
+                dictLoadCompImage[fileName] = texture;
 
                 System.IO.File.WriteAllBytes(Application.persistentDataPath + GetDownLoadFolder(_info.contentsType) + "/" + fileName, texture.EncodeToPNG());
             }

@@ -1121,6 +1121,9 @@ public class PacketManager {
             },
             {
                 "crews", 1
+            },
+            {
+                "finance", 1
             }
         };
 
@@ -1130,6 +1133,7 @@ public class PacketManager {
                 data => {
                     databox.Core.data["item_storage"].Value = data.resJson["item_storage"].ToString();
                     databox.Core.data["crews"].Value = data.resJson["crews"].ToString();
+                    databox.Core.data["finance"].Value = data.resJson["finance"].ToString();
                     if (_OnReply != null)
                         _OnReply();
                     BlockScreen.UnBlock("PacketManager.PvpRaid_Request_RewardReply");

@@ -24,7 +24,7 @@ public class main : UnityEngine.MonoBehaviour {
 		mText.text = log; 
 	}
 
-	private string url_version = "https://www.dropbox.com/s/SHARE_ID/test.db?dl=0";
+	public string url_version = "https://www.dropbox.com/s/SHARE_ID/test.db?dl=0";
 	private string dbPath;
 	private SQLiteDB dbHandler;
 

@@ -990,7 +990,7 @@ namespace StandIn.Servers
             if (result != 1 || battle == null) return reward;
             long sunk = (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray()).Count;
             var finance = data["finance"] as JObject;
-            foreach (var pay in new[] { new { idx = 101, key = "gold", count = 500 * sunk }, new { idx = 102, key = "diamond", count = sunk } })
+            foreach (var pay in new[] { new { idx = 101, key = "gold", count = 500 * sunk }, new { idx = 100, key = "diamond", count = sunk } })
             {
                 if (finance != null) finance[pay.key] = ((long?)finance[pay.key] ?? 0) + pay.count;
                 reward.Add(new JObject { { "type", 1 }, { "idx", pay.idx }, { "count", pay.count } });

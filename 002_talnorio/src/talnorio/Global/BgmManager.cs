@@ -12,8 +12,8 @@ namespace talnorio.Global
 	public class BgmManager : Singleton<BgmManager>
 	{
 		/// <summary>
-		/// Only the fade-in source is ever given a clip here. The fade-out source's clip is only
-		/// read or cleared.
+		/// The fade-in source plays the current track; StopBGM hands it to the fade-out source,
+		/// which fades it out and is cleared.
 		/// </summary>
 		[SerializeField]
 		private AudioSource bgmFadeInSource;
@@ -187,6 +187,12 @@ namespace talnorio.Global
 			{
 				return;
 			}
+			this.bgmFadeOutSource.clip = this.bgmFadeInSource.clip;
+			this.bgmFadeOutSource.volume = this.bgmFadeInSource.volume;
+			this.bgmFadeOutSource.Play();
+			this.bgmFadeOutSource.time = this.bgmFadeInSource.time;
+			this.bgmFadeInSource.Stop();
+			curPlayBGM = string.Empty;
 			FadeOut(0f, fadeDuration);
 			// Timed to match the fade duration so the source is stopped and cleared once the fade
 			// ends.

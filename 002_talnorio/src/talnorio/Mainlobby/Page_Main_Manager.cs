@@ -343,7 +343,7 @@ namespace talnorio.Mainlobby
                 var mainType = _x.type;
                 switch (mainType)
                 {
-                    case MainNotice_MainType.Note:
+                    case MainNotice_MainType.Base:
                         listObj[(int)eUIObj.obj_p_base_notice].gameObject.SetActive(_x.active);
                     break;
                 }

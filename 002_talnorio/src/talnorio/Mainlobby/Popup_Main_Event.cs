@@ -148,7 +148,7 @@ namespace talnorio.Mainlobby
                     serverEvent == null)
                 { return; }
 
-                if ( _x.viewSpecies == Main_View_Species.Decide )
+                if ( _x.viewSpecies == Main_View_Species.OpenPopupCheckOpenView )
                 {
                     DecideOpenView();
                 }
