@@ -3,7 +3,7 @@ using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The base page opened from the main page: its lounge showing the server's mini-game tickets, its station's and excavators' level-ups, and an excavator's collection.</summary>
+/// <summary>The base page opened from the main page: its lounge showing the server's mini-game tickets, its station's and excavators' level-ups, and an excavator's collection with the main page's base badge.</summary>
 public class BaseTests
 {
     /// <summary>Taps the main page's base button (a second after the last tap: the main page takes one a second) and returns the open base page's layer.</summary>
@@ -91,23 +91,26 @@ public class BaseTests
     }
 
     [Test]
-    public void NanoExcavatorsMinedAmountIsCollectedIntoFinance()
+    public void AFullNanoExcavatorsAmountIsCollectedIntoFinanceAndTheMainPagesBaseBadgeFollows()
     {
         var layer = OpenBase();
+        var badge = scene_mainlobby.Instance.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/obj_p_base_notice").gameObject;
+        Assert.That(badge.activeSelf, "a full excavator: the badge shows");
         var bubble = layer.Find("btn_p_nano_bubble");
         long nano = (long)RunningGame.Game.Data["finance"]["nanomaterial"];
-        Assert.That(bubble.gameObject.activeSelf, "the seed's level 1 excavator mined for 2 hours");
-        Assert.That(long.Parse(layer.Find("label_p_nano_bubble").GetComponent<UILabel>().text), Is.InRange(200, 210), "100 an hour (excavatornano_info)");
+        Assert.That(bubble.gameObject.activeSelf, "the seed's level 1 excavator mined for 12 hours");
+        Assert.That(layer.Find("label_p_nano_bubble").GetComponent<UILabel>().text, Is.EqualTo("1000"), "100 an hour up to its max (excavatornano_info)");
         RunningGame.Tap(bubble);
         var got = layer.Find("label_p_nano_getani").GetComponent<UILabel>();
         Assert.That(RunningGame.RunUntil(() => got.text.StartsWith("+"), 300), "the collected amount floats up");
         long amount = long.Parse(got.text.Substring(1));
-        Assert.That(amount, Is.InRange(200, 210));
+        Assert.That(amount, Is.EqualTo(1000));
         Assert.That((long)RunningGame.Game.Data["finance"]["nanomaterial"], Is.EqualTo(nano + amount), "paid into finance");
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_finance.nanomaterial == nano + amount, 300), "the lobby took it after the float");
         var excavator = RunningGame.Game.Data["base"]["excavator"]["nanomaterial"];
         Assert.That((long)excavator["mining_start_time"], Is.GreaterThan(1767225600000L).And.LessThanOrEqualTo((long)RunningGame.Game.Data["base"]["current_server_time"]), "mining starts again");
         Assert.That((double)excavator["mined_mineral"], Is.LessThan(1), "nothing mined since");
         Assert.That(bubble.gameObject.activeSelf, Is.False, "nothing to collect");
+        Assert.That(badge.activeSelf, Is.False, "nor a badge");
     }
 }

@@ -35,6 +35,7 @@ public class EventTests
         var popup = MainOf(lobby).Find("view/Layer_Depth_10/Popup_Main_Event/view");
         RunningGame.Tap(MainOf(lobby).Find("view/Layer_Depth_1/middle/btn_p_event"));
         Assert.That(RunningGame.RunUntil(() => popup.gameObject.activeSelf, 300), "event popup open");
+        Assert.That(new[] { "attendance", "keep", "recommend", "quest" }.Count(tab => popup.Find("EventFrame/obj_p_" + tab + "_on").gameObject.activeSelf), Is.EqualTo(1), "on the tab it decided");
         RunningGame.Tap(popup.Find("EventFrame/btn_p_quest"));
         var view = popup.Find("View_Quest/obj_p_view");
         Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "quest view open");

@@ -1,9 +1,10 @@
+using System.Linq;
 using NUnit.Framework;
 using talnorio.Mainlobby;
 using UniRx;
 using UnityEngine;
 
-/// <summary>The kitchen popup, reached from the base's dormitory, showing the server's kitchen; its food purchase, food put into the meal, and its level-up.</summary>
+/// <summary>The kitchen popup, reached from the base's dormitory, showing the server's kitchen; its food purchase (in gold or nanomaterial), food put into the meal, and its level-up.</summary>
 public class KitchenTests
 {
     /// <summary>Opens the base's dormitory and its kitchen; returns the kitchen's view.</summary>
@@ -72,6 +73,23 @@ public class KitchenTests
         Assert.That(view.Find("btn_p_levelup_processing").gameObject.activeSelf && !view.Find("btn_p_levelup").gameObject.activeSelf, "the kitchen shows it running");
         var page = (Page_Base_Manager)scene_mainlobby.Instance.GetPageManager(PageName.Base);
         Assert.That(page.ServerDormitory.kitchen.extension_end_time, Is.EqualTo(end), "the base page keeps the answered kitchen");
+
+        CloseKitchen(view, dormitory, layer);
+    }
+
+    [Test]
+    public void FoodPricedInNanomaterialIsPaidInNanomaterial()
+    {
+        Transform layer, dormitory;
+        var view = OpenKitchen(out layer, out dormitory);
+        var before = RunningGame.Game.Data;
+        var buy = BaseTests.Popup("Popup_KitchenFoodBuy");
+        RunningGame.Tap(view.GetComponentsInChildren<FoodCard>()[1].transform.Find("btn_u_food_buy"));
+        Assert.That(RunningGame.RunUntil(() => buy.gameObject.activeSelf, 300), "food purchase open");
+        RunningGame.Tap(buy.Find("btn_p_ok"));
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data["base"]["dormitory"]["kitchen"]["storage"][1]["count"] == (long)before["base"]["dormitory"]["kitchen"]["storage"][1]["count"] + 1, 300), "bought");
+        var after = RunningGame.Game.Data;
+        Assert.That(new[] { "nanomaterial", "gold", "diamond" }.Select(c => (long)before["finance"][c] - (long)after["finance"][c]).ToArray(), Is.EqualTo(new[] { 100L, 0, 0 }), "food 2's 100 nanomaterial (food_info), nothing else");
 
         CloseKitchen(view, dormitory, layer);
     }

@@ -190,6 +190,10 @@ public class PvpTests
         Assert.That((long)RunningGame.Game.Data["finance"]["pvp_coin"], Is.EqualTo(coins + 50), "50 coins paid");
         Assert.That(Held(3002), Is.EqualTo(items + 1), "the item paid");
         Assert.That(RunningGame.Game.Data["challenge"]["pvp"]["league_result"]["rewards"], Is.Empty, "taken once");
+        RunningGame.Tap(page.Find("btn_p_shop"));
+        var shop = GameObject.Find("Popup_PVPShop").transform;
+        Assert.That(RunningGame.RunUntil(() => shop.Find("obj_p_view").gameObject.activeSelf, 300) && Text(shop, "label_p_pvpcoin") == (coins + 50).ToString(), "the shop holds the paid coins");
+        RunningGame.Tap(shop.Find("btn_p_cancel"));
 
         // The tiers: a row a pvpleague_info league, its rank range running on from the tier before.
         RunningGame.Tap(page.Find("btn_p_rewardlist"));

@@ -116,7 +116,7 @@ public class ToolsTests
     // ---- the image download manager ----
 
     [Test]
-    public void ImageDownloadServesFromItsCacheAndGivesNullForAMissingImage()
+    public void ImageDownloadServesFromItsCacheLoadsAnImageAgainAfterAnotherAndGivesNullForAMissingImage()
     {
         ToolsScene.Up();
         var png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
@@ -138,8 +138,17 @@ public class ToolsTests
         Assert.That(RunningGame.RunUntil(() => second != null, 300), "served again");
         Assert.That(second, Is.SameAs(first), "from the cache, not the server");
 
+        // Another image takes the folder (the first one's file goes); the first, asked again, comes down again.
+        Texture2D other = null, again = null;
+        File.WriteAllBytes(served, png);
+        File.WriteAllBytes(Path.Combine(ToolsScene.Files(), "tools_other.png"), png);
+        images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, RunningGame.Game.Address + "/files/tools_other.png", t => other = t);
+        Assert.That(RunningGame.RunUntil(() => other != null, 300), "the other image");
+        images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, url, t => again = t);
+        Assert.That(RunningGame.RunUntil(() => again != null, 300), "the first again");
+
         images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, RunningGame.Game.Address + "/files/tools_none.png", t => { answered = true; missing = t; });
-        Assert.That(RunningGame.RunUntil(() => answered, 300), "a missing image is answered");
+        Assert.That(RunningGame.RunUntil(() => answered, 300), "a missing image is answered, after those");
         Assert.That(missing, Is.Null);
     }
 
@@ -236,6 +245,24 @@ public class ToolsTests
             UnityEngine.Object.Destroy(fx);
         }
         finally { Restore(options); }
+    }
+
+    [Test]
+    public void TheBasesMusicTakesOverAsTheLobbysFadesOutAndStops()
+    {
+        var bgm = Singleton<BgmManager>.Instance;
+        var music = bgm.transform.Find("bgmFadeInSource").GetComponent<AudioSource>();
+        var fading = bgm.transform.Find("bgmFadeOutSource").GetComponent<AudioSource>();
+        var main = RunningGame.MainPage().GetPageManager(talnorio.Mainlobby.PageName.Main).transform;
+        var lobbyMusic = music.clip;
+        Assert.That(lobbyMusic.name, Does.StartWith("lobby"));
+        Assert.That(RunningGame.RunUntil(() => fading.clip == null, 100), "no track left fading");
+        RunningGame.Tap(main.Find("view/Layer_Depth_1/bottom/btn_p_base"));
+        Assert.That(RunningGame.RunUntil(() => music.clip.name.StartsWith("BaseBGM"), 300), "the base's music");
+        Assert.That(music.isPlaying);
+        Assert.That(fading.clip == lobbyMusic && fading.isPlaying, "the lobby's fades out");
+        Assert.That(RunningGame.RunUntil(() => !fading.isPlaying && fading.clip == null, 100), "and stops");
+        RunningGame.MainPage();
     }
 
     static SoundTracer Tracer<T>(string name) where T : MonoBehaviour
