@@ -54,6 +54,7 @@ public static partial class StartScene
                 Put<LoadingMask>(Child(uiRoot, "LoadingMask/view").transform.parent.gameObject);
                 Put<LoadingSlider>(Child(uiRoot, "LoadingSlider/view").transform.parent.gameObject);
                 Child(root, "LoaderTitleScene").AddComponent<LoaderTitleScene>();
+                TutorialDialogs();
                 break;
             case "scene_mainlobby":
                 OnLobbyLoaded(root);
@@ -66,6 +67,7 @@ public static partial class StartScene
                 OnStrategyLoaded(root);
                 break;
             case "scene_title":
+                tapped = false;
                 var node = root.GetComponent<scene_title>().Node_Title.gameObject;
                 node.AddComponent<UISprite>();
                 node.AddComponent<Animation>();

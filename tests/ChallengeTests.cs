@@ -9,7 +9,7 @@ using UnityEngine;
 /// <summary>The challenge page's infinite and simulation battles and the rankings, reached main page → challenge as the player taps, against the stand-in server.</summary>
 public class ChallengeTests
 {
-    static scene_mainlobby Open(string button, PageName page)
+    internal static scene_mainlobby Open(string button, PageName page)
     {
         var lobby = RunningGame.MainPage();
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_challenge").gameObject);

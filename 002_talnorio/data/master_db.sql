@@ -1813,14 +1813,15 @@ CREATE TABLE "tutorial_info" (
   "func" TEXT,
   "tutorial_block_func" INTEGER
 );
-INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (0, 'none', 'msg_timerstop', 'none');
-INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (1, 'pvp_start', 'none', 'none');
-INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (2, 'simulationstage_start', 'none', 'none');
-INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (3, 'mainlobby_setformation', 'none', 'none');
+INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (0, 'mainlobby_start_from_title', 'none', 'none');
+INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (1, 'Prefabs/scene_global/dialogs/prefab_smalldlg_main_1', 'dialog', 'none');
+INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (2, 'none', 'msg_timerstop', 'none');
+INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (3, 'mainlobby_setformation', 'none', 'block_freeplay_1');
 INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (4, 'none', 'unlock_shipbuilding', 'none');
 INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (5, 'none', 'unlock_skilllap', 'none');
 INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (6, 'none', 'unlock_battle_button', 'none');
-INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (7, 'none', 'none', 'block_freeplay_1');
+INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (7, 'pvp_start', 'none', 'block_freeplay_2');
+INSERT INTO "tutorial_info" ("idx", "arg0", "func", "tutorial_block_func") VALUES (8, 'simulationstage_start', 'none', 'block_freeplay_3');
 
 CREATE TABLE "ui_text" (
   "code" TEXT,

@@ -23,7 +23,7 @@ namespace talnorio.Mainlobby
         bool isOpen = false;
         public bool IsOpen { get { return isOpen; } }
 
-        protected string findObjpath;
+        protected string findObjpath = string.Empty;
 
         protected List<UIButton> listBtn = new List<UIButton>();
         protected Dictionary<string, UIButton> dictBtnHieracy = new Dictionary<string, UIButton>();
