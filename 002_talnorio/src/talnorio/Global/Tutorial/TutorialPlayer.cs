@@ -113,7 +113,7 @@ namespace talnorio.Global.Tutorial
 				.FirstOrDefault(_x => Convert.ToInt32(_x["idx"]) >= nowTutorialStep);
 			if (step == null)
 			{
-				Save("{ \"account\": { \"tutorial_step\": " + nowTutorialStep + ", \"tutorial_complete\": 1 } }");
+				Save("{ \"account\": { \"tutorial_complete\": 1 } }");
 				EndTutorial();
 				MessageBroker.Default.Publish(new MsgNowIsFreePlay());
 				return;
