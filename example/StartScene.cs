@@ -69,7 +69,6 @@ public static partial class StartScene
                 OnStrategyLoaded(root);
                 break;
             case "scene_title":
-                tapped = false;
                 var node = root.GetComponent<scene_title>().Node_Title.gameObject;
                 node.AddComponent<UISprite>();
                 node.AddComponent<Animation>();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using arpeggio.net;
+using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using StandIn.Servers;
 using UnityEngine;
@@ -39,12 +40,15 @@ public class RunningGame
         SceneManager.LoadScene("scene_preload");
     }
 
-    /// <summary>The game server restarts on its address with the player's data kept: the sessions it gave end.</summary>
-    public static void RestartGameServer()
+    /// <summary>The game server restarts on its address with the player's data kept (or changed while it is down, when
+    /// a change is given): the sessions it gave end.</summary>
+    public static void RestartGameServer(Action<JObject> change = null)
     {
         var old = Game;
         old.Dispose();
-        Game = new GameServerStandIn(Path.Combine(Dir, "player.json"), old.Port, old.SqlScriptPath) { SeedDir = old.SeedDir, FilesDir = old.FilesDir };
+        string file = Path.Combine(Dir, "player.json");
+        if (change != null) { var data = JObject.Parse(File.ReadAllText(file)); change(data); File.WriteAllText(file, data.ToString()); }
+        Game = new GameServerStandIn(file, old.Port, old.SqlScriptPath) { SeedDir = old.SeedDir, FilesDir = old.FilesDir };
         Game.Start();
         Chat.AccountBySid = Game.AccountBySid;
     }

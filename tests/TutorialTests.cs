@@ -17,18 +17,20 @@ public class TutorialTests
     }
 
     /// <summary>
-    /// The server's player is set to a new player's tutorial state (step 0, not complete), which ends the session: the
-    /// game's next request brings the session popup, whose OK goes back to the title and a new login.
+    /// The server's player is set to a new player's tutorial state (step 0, not complete) while the server restarts: the
+    /// game's next request brings the session popup, whose OK goes back to the title, whose tap logs in again.
     /// </summary>
     [Test]
     public void NewPlayerPlaysTheTutorialFromTheTitleToFreePlay()
     {
         var lobby = RunningGame.MainPage();
-        RunningGame.Game.ChangeData(d => { d["account"]["tutorial_step"] = 0; d["account"]["tutorial_complete"] = 0; });
+        RunningGame.RestartGameServer(d => { d["account"]["tutorial_step"] = 0; d["account"]["tutorial_complete"] = 0; });
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_setformation"));
-        Assert.That(RunningGame.RunUntil(() => PopupSessionFail.Instance.gameObject.activeInHierarchy, 300), "the session popup");
+        Assert.That(RunningGame.RunUntil(() => PopupSessionFail.Instance.View.gameObject.activeSelf, 300), "the session popup");
         RunningGame.Tap(PopupSessionFail.Instance.View.Find("btnYes"));
-        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance == null, 600), "back to the title");
+        scene_title title = null;
+        Assert.That(RunningGame.RunUntil(() => (title = Object.FindObjectOfType<scene_title>()) != null && title.TouchScreenCollider.enabled, 600), "the title waits for its tap");
+        RunningGame.Tap(title.TouchScreenCollider);
 
         // The title's login reads the new player's state and plays the first step: the player is held there.
         var tutorial = TutorialPlayer.Instance;

@@ -94,13 +94,6 @@ namespace StandIn.Servers
 
         public void Dispose() { Stop(); }
 
-        /// <summary>A change to the stored player data made on the server's side (a test's own), which ends every
-        /// session as a server restart does: the client's next request is refused with FailedToGetSessionBySid.</summary>
-        public void ChangeData(Action<JObject> change)
-        {
-            lock (sync) { change(data); Save(); sids.Clear(); }
-        }
-
         /// <summary>The stored account section when sid is a live session, else null (the chat stand-in uses it).</summary>
         public JObject AccountBySid(string sid)
         {
