@@ -56,6 +56,7 @@ public static partial class StartScene
                 Put<LoadingMask>(Child(uiRoot, "LoadingMask/view").transform.parent.gameObject);
                 Put<LoadingSlider>(Child(uiRoot, "LoadingSlider/view").transform.parent.gameObject);
                 Child(root, "LoaderTitleScene").AddComponent<LoaderTitleScene>();
+                TutorialDialogs();
                 break;
             case "scene_mainlobby":
                 OnLobbyLoaded(root);
