@@ -43,6 +43,7 @@ public static partial class StartScene
             "btn_newchapter", intro.transform.Find("btn_newchapter").GetComponent<UIButton>(),
             "label_chapternum", intro.transform.Find("label_chapternum").GetComponent<UILabel>(), "label_chaptertitle", intro.transform.Find("label_chaptertitle").GetComponent<UILabel>());
         EventDelegate.Add(parts.transform.Find("top/btn_ModeChange").GetComponent<UIButton>().onClick, hard.onClick_ModeChangeButton);
+        StageSelectButtons(select, hard);
         List(lobby, PageName.StageSelectHard, hard);
         List(lobby, PageName.ScenarioSelect_Hard, hard);
 

@@ -11,13 +11,15 @@ public class HardStageTests
 {
     static Transform Page(PageName page) { return scene_mainlobby.Instance.GetPageManager(page).transform; }
 
-    /// <summary>The lobby's normal stage select on chapter 11000, opened as the chapter list opens it.</summary>
-    static scene_mainlobby NormalStageSelect()
+    /// <summary>The lobby's normal stage select on chapter 11000, opened by the main page's game start (the last played
+    /// chapter; from a hard one the player goes on by the mode button).</summary>
+    internal static scene_mainlobby NormalStageSelect()
     {
         var lobby = RunningGame.MainPage();
-        lobby.packetManager.Ship_Request_Serverdata(false, () => lobby.packetManager.Scenario_Request_ChapterServerData(11000,
-            () => MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.StageSelect })));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageSelect && lobby.server_chapter.chapter_idx == 11000, 300), "normal stage select open");
+        RunningGame.Tap(Page(PageName.Main).Find("view/Layer_Depth_1/bottom/btn_p_gamestart"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.ScenarioSelect || lobby.NowPage == PageName.ScenarioSelect_Hard, 300), "the game start opens a stage select");
+        if (lobby.NowPage == PageName.ScenarioSelect_Hard) ToggleMode(PageName.StageSelectHard);
+        Assert.That(RunningGame.RunUntil(() => lobby.GetPageManager(PageName.StageSelect).IsOpen && lobby.server_chapter.chapter_idx == 11000, 300), "normal stage select open");
         return lobby;
     }
 
@@ -66,7 +68,7 @@ public class HardStageTests
             RunningGame.RunUntil(() => false, 30);
             Assert.That(lobby.NowPage, Is.EqualTo(PageName.StageSelect));
             Assert.That(lobby.server_chapter.chapter_idx, Is.EqualTo(11000), "no hard chapter asked for");
-            PopupOk.Instance.Close();
+            RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         }
         finally { cleared.Add(11000); }
     }

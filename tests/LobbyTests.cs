@@ -44,7 +44,7 @@ public class LobbyTests
         long diamonds = (long)RunningGame.Game.Data["finance"]["diamond"];
         Assert.That(Singleton<IAPManager>.Instance.ProcessBuyingCashRequest(new Msg_PopupOpen_ShopBuying { productID = "dia_10" }), "the store took the request");
         Assert.That(RunningGame.RunUntil(() => PopupBase<PopupOk>.Instance.TEXT == Localization.Get("ui_948"), 300), "purchase failed popup");
-        PopupBase<PopupOk>.Instance.Close();
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         Assert.That((long)RunningGame.Game.Data["finance"]["diamond"], Is.EqualTo(diamonds));
     }
 
@@ -184,11 +184,11 @@ public class LobbyTests
     [Test]
     public void StageSelectStageDetailAndItsGoBattleStartTheStageWithTheFirstFleet()
     {
-        var lobby = Lobby();
-        // As the chapter list opens a chapter: the ships and the chapter are fetched, then its stage select.
-        lobby.packetManager.Ship_Request_Serverdata(false, () => lobby.packetManager.Scenario_Request_ChapterServerData(11000,
-            () => MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.StageSelect })));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageSelect, 300), "stage select open");
+        var lobby = HardStageTests.NormalStageSelect();
+        Tap(PageName.StageSelect, "view/Layer_Depth_1/road_1/Stage0");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
+        Tap(PageName.StageDetail, "view/Layer_Depth_2/top/btn_Back");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageSelect, 300), "the detail's back goes to the stage select");
         Tap(PageName.StageSelect, "view/Layer_Depth_1/road_1/Stage0");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
         var detail = (Page_StageDetail_Manager)lobby.GetPageManager(PageName.StageDetail);

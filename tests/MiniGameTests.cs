@@ -116,7 +116,7 @@ public class MiniGameTests
         }
         RunningGame.Tap(OpenLounge().Find("btn_p_minigame2"));
         Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.gameObject.activeInHierarchy && PopupOk.Instance.TEXT == Localization.Get("ui_653"), 300), "no ticket popup");
-        PopupOk.Instance.Close();
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         RunningGame.RunUntil(() => false, 30);
         Assert.That(scene_mainlobby.Instance.NowPage, Is.EqualTo(PageName.Base), "the game does not start");
     }

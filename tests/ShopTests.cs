@@ -63,7 +63,7 @@ public class ShopTests
         Assert.That(RunningGame.RunUntil(() => limit.gameObject.activeSelf, 100), "the age bracket popup opens");
         RunningGame.Tap(limit.Find("btn_p_limit15"));
         Assert.That(RunningGame.RunUntil(() => PopupBase<PopupOk>.Instance.IsShow && PopupBase<PopupOk>.Instance.TEXT == Localization.Get("ui_904"), 300), "refused: over the bracket's limit");
-        PopupBase<PopupOk>.Instance.Close();
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         Assert.That((long)RunningGame.Game.Data["account"]["age_around"], Is.EqualTo(15), "the bracket kept");
         Assert.That(Popup("Popup_Buying").gameObject.activeSelf, Is.False, "no buy popup");
         Back();

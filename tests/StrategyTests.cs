@@ -20,11 +20,7 @@ public class StrategyTests
     /// <summary>Opens stage 11001's detail from the lobby and taps its start, the story setting left as it is.</summary>
     static void OpenStage()
     {
-        var lobby = RunningGame.MainPage();
-        // As the chapter list opens a chapter: the ships and the chapter are fetched, then its stage select.
-        lobby.packetManager.Ship_Request_Serverdata(false, () => lobby.packetManager.Scenario_Request_ChapterServerData(11000,
-            () => MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.StageSelect })));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageSelect, 300), "stage select open");
+        var lobby = HardStageTests.NormalStageSelect();
         RunningGame.Tap(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage0"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
         RunningGame.Tap(lobby.GetPageManager(PageName.StageDetail).transform.Find("view/Layer_Depth_2/bottom/btn_Start"));
