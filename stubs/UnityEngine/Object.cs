@@ -142,6 +142,8 @@ namespace UnityEngine
                     // A game script keeps only its serialized fields; the rest start fresh, as in Unity.
                     if (t.Assembly != typeof(Component).Assembly && (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))) continue;
                     var v = f.GetValue(source);
+                    // Unity serializes no object of a class that is not [Serializable]: the copy keeps its own field initializer's.
+                    if (t.Assembly != typeof(Component).Assembly && v != null && !(v is Object) && v.GetType().IsClass && !v.GetType().IsSerializable) continue;
                     var o = v as Object;
                     Object mapped;
                     if (o != null && map.TryGetValue(o, out mapped)) v = mapped;
