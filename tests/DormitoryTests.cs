@@ -54,12 +54,14 @@ public class DormitoryTests
         var summary = result.Find("label_p_levelup_content").GetComponent<UILabel>();
         Assert.That(RunningGame.RunUntil(() => result.gameObject.activeSelf && summary.text != "", 600), "the rest result shown once its exp bars ran");
 
-        // One ship rested hours ago on 2 food: it ate them in 2 hours, earning 60 exp an hour (level 3 + 120 exp: level 4, 20 exp).
+        // One ship rested hours ago on 2 food: it ate them in 2 hours, earning 60 exp an hour (level 1 + 120 exp: level 2, 20 exp).
         var dormitory = RunningGame.Game.Data["base"]["dormitory"];
         Assert.That((long)dormitory["kitchen"]["meal"]["current_amount"], Is.EqualTo(0), "eaten on the server");
-        Assert.That((long)dormitory["slots"][0]["level"], Is.EqualTo(4));
+        Assert.That((long)dormitory["slots"][0]["level"], Is.EqualTo(2));
+        var ship = RunningGame.Game.Data["ships"].Single(s => (long)s["uid"] == (long)dormitory["slots"][0]["uid"]);
+        Assert.That(new[] { (long)ship["level"], (long)ship["exp"] }, Is.EqualTo(new[] { 2L, 20L }), "the ship itself gained the exp");
         Assert.That(summary.text, Does.StartWith("2 food eaten in ").And.EndWith(", 120 exp earned"));
-        Assert.That(result.GetComponentsInChildren<Result_MentalCard>()[0].transform.Find("label_u_level").GetComponent<UILabel>().text, Is.EqualTo("4"), "the card ends on the new level");
+        Assert.That(result.GetComponentsInChildren<Result_MentalCard>()[0].transform.Find("label_u_level").GetComponent<UILabel>().text, Is.EqualTo("2"), "the card ends on the new level");
 
         var shortage = BaseTests.Popup("Popup_KitchenShortage");
         RunningGame.Tap(result.Find("btn_p_yes"));
@@ -114,12 +116,36 @@ public class DormitoryTests
         RunningGame.Tap(Card(view, slot).Find("btn_u_blank"));
         var ships = GameObject.Find("Popup_ShipList").transform;
         Assert.That(RunningGame.RunUntil(() => ships.Find("obj_p_view").gameObject.activeSelf, 300), "ship list open");
-        var pick = ships.GetComponentsInChildren<CharItemManager>().First(c => !slots().Any(s => (long)s["uid"] == c.charItemInfo.charUID));
+        var cards = ships.GetComponentsInChildren<CharItemManager>();
+        Assert.That(cards.Select(c => c.charItemInfo.charUID), Is.Unique, "each card holds its own ship");
+        var pick = cards.First(c => !slots().Any(s => (long)s["uid"] == c.charItemInfo.charUID));
         RunningGame.Tap(pick);
         RunningGame.Tap(ships.Find("btn_p_ok"));
         Assert.That(RunningGame.RunUntil(() => (long)slots()[slot]["state"] == 2, 300), "resting on the server");
         Assert.That((long)slots()[slot]["uid"], Is.EqualTo(pick.charItemInfo.charUID));
         Assert.That(Card(view, slot).Find("btn_u_exist").gameObject.activeSelf, "the card shows it resting");
+        RunningGame.Tap(view.Find("btn_p_back"));
+        RunningGame.Tap(layer.Find("btn_p_back"));
+    }
+
+    [Test]
+    public void SlotBoughtWithTooFewDiamondsIsRefusedByItsPopup()
+    {
+        Transform layer;
+        var view = OpenDormitory(out layer);
+        for (int slot; (slot = RunningGame.Game.Data["base"]["dormitory"]["slots"].Select(s => (long)s["state"]).ToList().IndexOf(0)) >= 0;)
+        {
+            long diamonds = (long)RunningGame.Game.Data["finance"]["diamond"];
+            RunningGame.Tap(Card(view, slot).Find("btn_u_close"));
+            RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
+            if (diamonds >= (slot + 1) * 10) { Assert.That(RunningGame.RunUntil(() => Card(view, slot).Find("btn_u_blank").gameObject.activeSelf, 300), "opened"); continue; }
+            Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.IsShow, 300), "the refusal popup (NOT_ENOUGH_DIAMOND)");
+            RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
+            Assert.That(RunningGame.RunUntil(() => !PopupOk.Instance.IsShow, 100), "its OK closes it");
+            Assert.That((long)RunningGame.Game.Data["base"]["dormitory"]["slots"][slot]["state"], Is.EqualTo(0), "the slot stays closed");
+            Assert.That((long)RunningGame.Game.Data["finance"]["diamond"], Is.EqualTo(diamonds), "nothing paid");
+            break;
+        }
         RunningGame.Tap(view.Find("btn_p_back"));
         RunningGame.Tap(layer.Find("btn_p_back"));
     }

@@ -45,7 +45,7 @@ public class SkillLabTests
         RunningGame.Tap(frame.Find("cOkBtn").gameObject);
         Assert.That(RunningGame.RunUntil(() => Stored(103).SequenceEqual(new[] { 1, 4 }), 300), "the chosen research reached the server");
         Assert.That(RunningGame.RunUntil(() => active().SequenceEqual(new[] { 1, 4 }), 100), "the tree shows the server's answer");
-        Assert.That(label("materialCtnLabel"), Is.EqualTo(material.ToString()), "the material count the server answered");
+        Assert.That(label("materialCtnLabel"), Is.EqualTo((material - 1).ToString()), "the node's material taken on the server");
         Assert.That(middle.GetComponentsInChildren<SkillCurIconInfo>().Single(i => i.Idx == 0).GetComponentsInChildren<UILabel>(true).Single(l => l.name == "baeakCntLabel").text, Is.EqualTo("2"), "two researches on the skill");
 
         RunningGame.Tap(middle.transform.Find("top/backBtn").gameObject);

@@ -46,26 +46,78 @@ public class WarehouseTests
         Tap(sort, "orderbyBtn");
     }
 
-    [Test]
-    public void ReinforceSendsTheChosenItemsAndTheResultShowsTheServersAnswer()
+    /// <summary>Puts the player's ships back as seeded, for the tests that count on them.</summary>
+    static void RestoreShips(JArray seeded)
     {
+        arpeggio.net.Connector.instance.queryGameData(new JObject { { "ships", seeded } }.ToString(), arpeggio.net.Connector.QueryCmd.Update).Subscribe(r => scene_mainlobby.Instance.InitShip_AfterData(r.resJson["ships"].ToString()));
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_ships.Count == seeded.Count, 300), "ships as seeded");
+    }
+
+    [Test]
+    public void ReinforceWithAShipAndAnItemRaisesTheLevelForGoldAndAtItsGateTheShipBreaksThrough()
+    {
+        var seeded = (JArray)RunningGame.Game.Data["ships"];
+        long gold = (long)RunningGame.Game.Data["finance"]["gold"];
         var page = OpenWarehouse();
         Tap(page.GetComponentInChildren<WarehouseDetailInfoMain>(), "reinforceBtn");
         var growth = page.GetComponentInChildren<WarehouseGrowthShipInfoMain>();
         Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "growth page open");
-        Tap(growth, "reinforceAutoBtn");
+        var list = page.GetComponentInChildren<WarehouseGrowthShipListMain>();
+        RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().First(i => i.Idx == 3004));
+        RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().Single(i => i.Idx == 3010));
         var view = growth.GetComponentInChildren<WarehouseGrowthInfoView>();
-        Assert.That(view.GetSelectedItemUids(), Is.EqualTo("101,i:3004,i:3004"), "both enhancement items chosen");
-        // The real server works the new level out from the used items; the stand-in answers the stored ship, raised here.
-        var ships = (JArray)RunningGame.Game.Data["ships"];
-        ships.First(s => (long)s["uid"] == 101)["level"] = 2;
-        arpeggio.net.Connector.instance.queryGameData(new JObject { { "ships", ships } }.ToString(), arpeggio.net.Connector.QueryCmd.Update).Subscribe();
+        Assert.That(view.GetSelectedItemUids(), Is.EqualTo("101,i:3004,i:3010"), "two kinds of item chosen");
         Tap(growth, "reinforceOkBtn");
         var result = page.GetComponentInChildren<ControllerGrowthResult>(true);
         Assert.That(RunningGame.RunUntil(() => result.gameObject.activeInHierarchy, 300), "result screen open");
-        Assert.That(result.GetComponentsInChildren<UILabel>(true).Select(l => l.text), Does.Contain("LV.1").And.Contain("LV.2"), "old level and the level the server answered");
-        Assert.That(RunningGame.Game.Data["item_storage"]["enhancement"]["list"].First(i => (long)i["idx"] == 3004)["count"].Value<long>(), Is.EqualTo(0), "items used up");
+        // 3004 (grade 1, the ship's class): 100 + 2; 3010 (grade 2, another class): 100. 202 exp from level 1 reach level 3,
+        // ship 1001's first breakthrough gate (needed_level): there it stops.
+        Assert.That(result.GetComponentsInChildren<UILabel>(true).Select(l => l.text), Does.Contain("LV.1").And.Contain("LV.3"), "old level and the level the server worked out");
+        var data = RunningGame.Game.Data;
+        var ship = data["ships"].Single(s => (long)s["uid"] == 101);
+        Assert.That(new[] { (long)ship["level"], (long)ship["exp"] }, Is.EqualTo(new[] { 3L, 0L }), "at the gate, its exp stopped");
+        Assert.That((long)data["finance"]["gold"], Is.EqualTo(gold - 2 * 500), "enhance_cost_grade_R a material");
+        Assert.That(new[] { PvpTests.Held(3004), PvpTests.Held(3010) }, Is.EqualTo(new[] { 1L, 0L }), "the items used up");
         Tap(result, "View/btn_Close");
+
+        Tap(growth, "tabCtrl/tab1/Btn_off"); // breakthrough
+        RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().First(i => i.Idx == 3009)); // the hyuga item
+        Tap(growth, "breakthroughOkBtn");
+        var broken = page.GetComponentInChildren<ControllerBreakThroughResult>(true);
+        Assert.That(RunningGame.RunUntil(() => broken.gameObject.activeInHierarchy, 300), "breakthrough result open");
+        data = RunningGame.Game.Data;
+        Assert.That((long)data["ships"].Single(s => (long)s["uid"] == 101)["breakthrough"], Is.EqualTo(1), "one breakthrough_exp reached: +1");
+        Assert.That((long)data["finance"]["gold"], Is.EqualTo(gold - 3 * 500), "breakthrough_cost_grade_R");
+        Tap(broken, "View/btn_Close");
+        Tap(page.GetComponentInChildren<WarehouseGrowth>(), "backBtn");
+        RestoreShips(seeded);
+    }
+
+    [Test]
+    public void CrewTabShowsACrewsStatsAndReinforcesItWithAnItem()
+    {
+        long gold = (long)RunningGame.Game.Data["finance"]["gold"], items = PvpTests.Held(3001);
+        var page = OpenWarehouse();
+        Tap(page.GetComponentInChildren<WarehouseInfoListMain>(), "tabCtrl/tab1/Btn_off"); // crews
+        var crews = page.GetComponentInChildren<WarehouseInfoListCrew>();
+        Assert.That(crews.GetComponentsInChildren<WarehouseCharItem>().Select(i => i.Uid), Is.EquivalentTo(RunningGame.Game.Data["crews"].Select(c => (long)c["uid"])), "the player's crews listed");
+        RunningGame.Tap(crews.GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == 201));
+        var info = page.GetComponentInChildren<WarehouseCrewSimpleInfo>();
+        Assert.That(info.GetComponentsInChildren<UILabel>().Select(l => l.text), Does.Contain("+2"), "crew 2001's first stat (main_status1_value)");
+        Tap(info, "reinforceBtn");
+        var growth = page.GetComponentInChildren<WarehouseGrowthCrewInfoMain>();
+        Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "crew growth open");
+        RunningGame.Tap(page.GetComponentInChildren<WarehouseGrowthCrewListMain>().GetComponentsInChildren<WarehouseGrowthItem>().First(i => i.Idx == 3001));
+        Assert.That(growth.GetComponentInChildren<WarehouseGrowthInfoView>().GetSelectedItemUids(), Is.EqualTo("201,i:3001"), "an item of the crew's specialty picked");
+        Tap(growth, "reinforceOkBtn");
+        Assert.That(RunningGame.RunUntil(() => talnorio.Global.UI.PopupOk.Instance.IsShow, 300), "the result popup");
+        // Item 3001 (grade 1: 5 stars) gives reinforcement_exp_item_unique, 800 exp: past crewlevel_info's top, reinforcement 5.
+        Assert.That(talnorio.Global.UI.PopupOk.Instance.TEXT, Does.EndWith("0->5"));
+        var data = RunningGame.Game.Data;
+        Assert.That((long)data["crews"].Single(c => (long)c["uid"] == 201)["reinforcement_count"], Is.EqualTo(5));
+        Assert.That(PvpTests.Held(3001), Is.EqualTo(items - 1), "the item used up");
+        Assert.That((long)data["finance"]["gold"], Is.EqualTo(gold - 500), "reinforcement_cost_grade_N");
+        RunningGame.Tap(talnorio.Global.UI.PopupOk.Instance.View.Find("btnYes"));
         Tap(page.GetComponentInChildren<WarehouseGrowth>(), "backBtn");
     }
 

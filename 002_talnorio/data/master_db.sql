@@ -282,6 +282,7 @@ CREATE TABLE "crewlevel_info" (
   "level" INTEGER,
   "experience_max" INTEGER
 );
+INSERT INTO "crewlevel_info" ("level", "experience_max") VALUES (0, 50);
 INSERT INTO "crewlevel_info" ("level", "experience_max") VALUES (1, 100);
 INSERT INTO "crewlevel_info" ("level", "experience_max") VALUES (2, 200);
 INSERT INTO "crewlevel_info" ("level", "experience_max") VALUES (3, 300);
@@ -633,7 +634,7 @@ CREATE TABLE "item_info" (
   "price" INTEGER,
   "etc_status" TEXT
 );
-INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3001, 'item_3001', 'item_desc_3001', 1, 3, 'expendable', 'icon_item_3001', 'mail_item_3001', 100, 'CA', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3001, 'item_3001', 'item_desc_3001', 1, 3, 'expendable', 'icon_item_3001', 'mail_item_3001', 100, '1', 0, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3002, 'item_3002', 'item_desc_3002', 2, 4, 'enhancement', 'icon_item_3002', 'mail_item_3002', 200, 'CA', 0, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3003, 'item_3003', 'item_desc_3003', 3, 5, 'expendable', 'icon_item_3003', 'mail_item_3003', 300, 'CA', 4001, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3004, 'item_3004', 'item_desc_3004', 1, 3, 'enhancement', 'icon_item_3004', 'mail_item_3004', 100, 'CA', 0, 0);
@@ -648,6 +649,8 @@ INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "categor
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3101, 'item_3101', 'item_desc_3101', 3, 5, 'ui_item_category_3', 'icon_item_3101', 'mail_item_3101', 0, '', 4101, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3102, 'item_3102', 'item_desc_3102', 4, 5, 'ui_item_category_3', 'icon_item_3102', 'mail_item_3102', 0, '', 4102, 0);
 INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3103, 'item_3103', 'item_desc_3103', 5, 5, 'ui_item_category_3', 'icon_item_3103', 'mail_item_3103', 0, '', 4103, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3009, 'item_3009', 'item_desc_3009', 3, 4, 'hyuga', 'icon_item_3009', 'mail_item_3009', 200, 'CA', 0, 0);
+INSERT INTO "item_info" ("idx", "name", "content", "grade", "category", "category_name", "img", "img_mailbox", "price", "etc_status", "package_idx", "include_crews") VALUES (3010, 'item_3010', 'item_desc_3010', 2, 3, 'enhancement', 'icon_item_3010', 'mail_item_3010', 100, 'BC', 0, 0);
 
 CREATE TABLE "item_text" (
   "code" TEXT,
@@ -674,6 +677,10 @@ INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('it
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_110020', 'Core of a named ship', 'Core of a named ship', 'Core of a named ship', 'Core of a named ship');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3008', 'Crew contract', 'Crew contract', 'Crew contract', 'Crew contract');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3008', 'Hires one crew member', 'Hires one crew member', 'Hires one crew member', 'Hires one crew member');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3009', 'Hyuga core', 'Hyuga core', 'Hyuga core', 'Hyuga core');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3009', 'Breaks a ship through its level gate', 'Breaks a ship through its level gate', 'Breaks a ship through its level gate', 'Breaks a ship through its level gate');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3010', 'Battlecruiser plating', 'Battlecruiser plating', 'Battlecruiser plating', 'Battlecruiser plating');
+INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3010', 'Enhances a ship', 'Enhances a ship', 'Enhances a ship', 'Enhances a ship');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3005', 'Supply pack', 'Supply pack', 'Supply pack', 'Supply pack');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_desc_3005', 'Supply pack description', 'Supply pack description', 'Supply pack description', 'Supply pack description');
 INSERT INTO "item_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('item_3006', 'Crew box', 'Crew box', 'Crew box', 'Crew box');
@@ -1274,7 +1281,7 @@ CREATE TABLE "ship_breakthrough_augment" (
   "durability" INTEGER,
   "power" INTEGER
 );
-INSERT INTO "ship_breakthrough_augment" ("ship_idx", "breakthrough_count", "needed_level", "expanded_level", "expanded_crew_slot", "breakthrough_exp", "attack_autocannon", "attack_cannon", "attack_laser", "attack_missile", "attack_torpedo", "attack_heal", "attack_kleinfield", "attack_negate", "attack_raiden", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo", "accuracy", "avoid", "BaseCritical", "BaseCriticalDmg", "operation", "luck", "aggro", "repair", "durability", "power") VALUES (1001, 1, 10, 10, 1, 100, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5);
+INSERT INTO "ship_breakthrough_augment" ("ship_idx", "breakthrough_count", "needed_level", "expanded_level", "expanded_crew_slot", "breakthrough_exp", "attack_autocannon", "attack_cannon", "attack_laser", "attack_missile", "attack_torpedo", "attack_heal", "attack_kleinfield", "attack_negate", "attack_raiden", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo", "accuracy", "avoid", "BaseCritical", "BaseCriticalDmg", "operation", "luck", "aggro", "repair", "durability", "power") VALUES (1001, 1, 3, 10, 1, 1, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5);
 INSERT INTO "ship_breakthrough_augment" ("ship_idx", "breakthrough_count", "needed_level", "expanded_level", "expanded_crew_slot", "breakthrough_exp", "attack_autocannon", "attack_cannon", "attack_laser", "attack_missile", "attack_torpedo", "attack_heal", "attack_kleinfield", "attack_negate", "attack_raiden", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo", "accuracy", "avoid", "BaseCritical", "BaseCriticalDmg", "operation", "luck", "aggro", "repair", "durability", "power") VALUES (1001, 2, 20, 10, 1, 200, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5);
 INSERT INTO "ship_breakthrough_augment" ("ship_idx", "breakthrough_count", "needed_level", "expanded_level", "expanded_crew_slot", "breakthrough_exp", "attack_autocannon", "attack_cannon", "attack_laser", "attack_missile", "attack_torpedo", "attack_heal", "attack_kleinfield", "attack_negate", "attack_raiden", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo", "accuracy", "avoid", "BaseCritical", "BaseCriticalDmg", "operation", "luck", "aggro", "repair", "durability", "power") VALUES (1002, 1, 10, 10, 1, 100, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5);
 INSERT INTO "ship_breakthrough_augment" ("ship_idx", "breakthrough_count", "needed_level", "expanded_level", "expanded_crew_slot", "breakthrough_exp", "attack_autocannon", "attack_cannon", "attack_laser", "attack_missile", "attack_torpedo", "attack_heal", "attack_kleinfield", "attack_negate", "attack_raiden", "defense_autocannon", "defense_cannon", "defense_laser", "defense_missile", "defense_torpedo", "accuracy", "avoid", "BaseCritical", "BaseCriticalDmg", "operation", "luck", "aggro", "repair", "durability", "power") VALUES (1002, 2, 20, 10, 1, 200, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5);

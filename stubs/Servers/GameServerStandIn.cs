@@ -19,6 +19,8 @@ namespace StandIn.Servers
     {
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
+        // The refusals the client tells by their code name (arpeggio.net.protocol.Code).
+        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 } };
         private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdModify = 16, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
         private readonly object sync = new object();
@@ -337,8 +339,9 @@ namespace StandIn.Servers
             JObject openedSlot = null;
             if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0, out openedSlot); changed = true; }
             if (refused == null && (cmd & CmdModify) != 0 && query["account"] is JObject) { refused = ModifyAccount((JObject)query["account"]); changed = true; }
-            if (refused != null) return new JObject { { "ret_code", 1 }, { "message", refused } };
-            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); Develop(query); Research(query); changed = true; }
+            if (refused == null && (cmd & CmdUpdate) != 0) refused = Develop(query) ?? ReinforceCrew(query) ?? Research(query);
+            if (refused != null) return new JObject { { "ret_code", Codes.ContainsKey(refused) ? Codes[refused] : 1 }, { "message", refused } };
+            if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject)
             {
@@ -704,36 +707,155 @@ namespace StandIn.Servers
             }
         }
 
-        // Ship growth (character_development enhance/breakthrough): the source ships and items the request
-        // names are used up, and the answer is the target ship as stored (the exp the real server works
-        // out from them is not reckoned here).
-        private void Develop(JObject query)
+        // Ship growth (character_development enhance/breakthrough), reckoned as the client previews it
+        // (WarehouseGrowthInfoShipInfo): a source ship gives its grade's enhance_exp_default_grade exp, with the common_info
+        // rates (in 1/10000 of it) for the same character (ship idx), the same ship (same_character / 100), the same class and
+        // for each of its levels and breakthroughs; a fragment item its grade's enhance_exp_item exp (grade 1 unique .. 4
+        // common), and the same class rate of it when its etc_status is the target's class. The exp raises the level by
+        // shiplevel_info's steps up to the next breakthrough's needed_level (the table's top once all are taken). A
+        // breakthrough's material is one point of breakthrough_exp; the next breakthrough's breakthrough_exp reached, it is
+        // +1. Each material costs the target grade's enhance_cost (breakthrough_cost) in gold. The source ships and items go.
+        private string Develop(JObject query)
         {
             var dev = query["character_development"] as JObject;
             var order = dev == null ? null : (dev["enhance"] ?? dev["breakthrough"]) as JObject;
             var ships = data["ships"] as JArray;
-            if (order == null || ships == null) return;
+            if (order == null || ships == null) return null;
+            query.Remove("character_development");
+            bool enhance = dev["enhance"] != null;
+            var target = ships.FirstOrDefault(x => (long)x["uid"] == (long)order["target_ship_uid"]);
             var used = order["source_ship_uids"].Select(u => (long)u).ToList();
-            foreach (var ship in ships.Where(x => used.Contains((long)x["uid"])).ToList()) ship.Remove();
-            foreach (var item in (order["ship_fragment_items"] ?? order["hyuga_items"]).Children())
-                foreach (var kept in data["item_storage"].SelectTokens("*.list[?(@.idx == " + (long)item["idx"] + ")]").ToList())
-                    kept["count"] = (long)kept["count"] - (long)item["count"];
-            var target = ships.First(x => (long)x["uid"] == (long)order["target_ship_uid"]);
+            var sources = ships.Where(x => used.Contains((long)x["uid"]) && x != target).ToList();
+            var items = (order["ship_fragment_items"] ?? order["hyuga_items"]).Select(i => new { idx = (long)i["idx"], count = (long)i["count"] }).ToList();
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                if (target == null || sources.Count < used.Count || items.Any(i => i.count <= 0 || Held(c, 2, i.idx) < i.count)) return "no such ship or item";
+                Func<long, object[]> ship = idx => Row(c, "SELECT grade, class, same_character FROM ship_info WHERE idx = $a", idx);
+                Func<string, double> common = title => Convert.ToDouble(Row(c, "SELECT value FROM common_info WHERE title = $a", title)[0]);
+                var own = ship((long)target["ship_idx"]);
+                long materials = sources.Count + items.Sum(i => i.count), cost = materials * (long)common((enhance ? "enhance_cost_grade_" : "breakthrough_cost_grade_") + own[0]);
+                if ((long)data["finance"]["gold"] < cost) return "NOT_ENOUGH_GOLD";
+                data["finance"]["gold"] = (long)data["finance"]["gold"] - cost;
+                long breakthrough = (long?)target["breakthrough"] ?? 0, shipIdx = (long)target["ship_idx"];
+                Func<long, object[]> rank = count => Row(c, "SELECT needed_level, breakthrough_exp FROM ship_breakthrough_augment WHERE ship_idx = $a AND breakthrough_count = "
+                    + count, shipIdx);
+                var next = rank(breakthrough + 1);
+                if (enhance)
+                {
+                    double exp = 0;
+                    foreach (var s in sources)
+                    {
+                        var other = ship((long)s["ship_idx"]);
+                        double harvest = common("enhance_exp_default_grade_" + other[0]);
+                        exp += harvest * (1 + ((long)s["ship_idx"] == shipIdx ? common("enhance_exp_same_character") / 10000 : 0)
+                            + (Convert.ToInt64(other[2]) / 100 == Convert.ToInt64(own[2]) / 100 ? common("enhance_exp_same_ship") / 10000 : 0)
+                            + ((string)other[1] == (string)own[1] ? common("enhance_exp_same_class") / 10000 : 0)
+                            + common("enhance_exp_level") / 10000 * (long)s["level"] + common("enhance_exp_breakthrough") / 10000 * ((long?)s["breakthrough"] ?? 0));
+                    }
+                    foreach (var i in items)
+                    {
+                        var item = Row(c, "SELECT grade, etc_status FROM item_info WHERE idx = $a", i.idx);
+                        double harvest = common("enhance_exp_item_" + new[] { "unique", "epic", "rare", "common" }[Convert.ToInt32(item[0]) - 1]);
+                        exp += i.count * harvest * (1 + ((string)item[1] == (string)own[1] ? common("enhance_exp_same_class") / 10000 : 0));
+                    }
+                    GainExp(target, (long)exp, next != null ? Convert.ToInt64(next[0]) : long.MaxValue);
+                    target["accrued_max_exp"] = Convert.ToInt64(Row(c, "SELECT experience_max FROM shiplevel_info WHERE level = $a", target["level"])[0]);
+                }
+                else
+                {
+                    target["breakthrough_exp"] = ((long?)target["breakthrough_exp"] ?? 0) + materials;
+                    if (next != null && (long)target["breakthrough_exp"] >= Convert.ToInt64(next[1])) target["breakthrough"] = breakthrough + 1;
+                }
+                foreach (var s in sources) s.Remove();
+                foreach (var i in items) Take(c, 2, i.idx, i.count);
+            }
             data["character_development"] = new JObject { { "ship_uid", target["uid"] }, { "exp", target["exp"] }, { "level", target["level"] },
                 { "breakthrough", target["breakthrough"] }, { "great_success", 0 } };
+            return null;
+        }
+
+        // Crew reinforcement (crew_reinforcement), reckoned as the client previews it (WarehouseGrowthInfoCrewInfo): a source
+        // crew gives its grade's reinforcement_exp_default_grade exp, the same specialty rate of it (in 1/10000) more, and the
+        // reinforcement_exp_reinforcement_count rate / 10000 for each of its reinforcements; an item its star count's
+        // reinforcement_exp_item exp (6 - grade stars: 2 common .. 5 unique). The crew's running total sets its
+        // reinforcement_count, the first crewlevel_info level whose experience_max it has not reached (the table's top at
+        // most). Each material costs the crew grade's reinforcement_cost in gold. The source crews and items go.
+        private string ReinforceCrew(JObject query)
+        {
+            var order = query["crew_reinforcement"] as JObject;
+            var crews = data["crews"] as JArray;
+            if (order == null || crews == null) return null;
+            query.Remove("crew_reinforcement");
+            var target = crews.FirstOrDefault(x => (long)x["uid"] == (long)order["target_crew_uid"]);
+            var used = order["source_crew_uids"].Select(u => (long)u).ToList();
+            var sources = crews.Where(x => used.Contains((long)x["uid"]) && x != target).ToList();
+            var items = order["source_items"].Select(i => new { idx = (long)i["idx"], count = (long)i["count"] }).ToList();
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                if (target == null || sources.Count < used.Count || items.Any(i => i.count <= 0 || Held(c, 2, i.idx) < i.count)) return "no such crew or item";
+                Func<long, object[]> crew = idx => Row(c, "SELECT grade, specialty FROM crew_info WHERE idx = $a", idx);
+                Func<string, double> common = title => Convert.ToDouble(Row(c, "SELECT value FROM common_info WHERE title = $a", title)[0]);
+                Func<long, long> top = upTo => Convert.ToInt64(Row(c, "SELECT ifnull(max(experience_max), 0) FROM crewlevel_info WHERE level <= $a", upTo)[0]);
+                var own = crew((long)target["crew_idx"]);
+                long cost = (sources.Count + items.Sum(i => i.count)) * (long)common("reinforcement_cost_grade_" + own[0]);
+                if ((long)data["finance"]["gold"] < cost) return "NOT_ENOUGH_GOLD";
+                data["finance"]["gold"] = (long)data["finance"]["gold"] - cost;
+                double exp = 0;
+                foreach (var s in sources)
+                {
+                    var other = crew((long)s["crew_idx"]);
+                    double harvest = common("reinforcement_exp_default_grade_" + other[0]);
+                    exp += harvest * (1 + ((string)other[1] == (string)own[1] ? common("reinforcement_exp_same_specialty") / 10000 : 0))
+                        + common("reinforcement_exp_reinforcement_count") / 10000 * (long)s["reinforcement_count"];
+                }
+                foreach (var i in items)
+                {
+                    long stars = 6 - Convert.ToInt64(Row(c, "SELECT grade FROM item_info WHERE idx = $a", i.idx)[0]);
+                    if (stars >= 2 && stars <= 5) exp += i.count * common("reinforcement_exp_item_" + new[] { "common", "rare", "epic", "unique" }[stars - 2]);
+                }
+                long count = (long)target["reinforcement_count"], total = top(count - 1) + ((long?)target["reinforcement_exp"] ?? 0) + (long)exp;
+                var level = Row(c, "SELECT min(level) FROM crewlevel_info WHERE experience_max > $a", total)[0];
+                count = level is DBNull ? Convert.ToInt64(Row(c, "SELECT max(level) FROM crewlevel_info", 0)[0]) : Convert.ToInt64(level);
+                target["reinforcement_count"] = count;
+                target["reinforcement_exp"] = Math.Min(total, top(count)) - top(count - 1);
+                target["reinforcement_max_exp"] = top(count) - top(count - 1);
+                target["accrued_reinforcement_max_exp"] = top(count);
+                foreach (var s in sources) s.Remove();
+                foreach (var i in items) Take(c, 2, i.idx, i.count);
+            }
+            data["crew_reinforcement"] = new JObject { { "crew_uid", target["uid"] }, { "reinforcement_count", target["reinforcement_count"] },
+                { "reinforcement_exp", target["reinforcement_exp"] }, { "great_success", 0 } };
+            return null;
         }
 
         // Skill research (ship_skill_research): the ship's skill named by research_target keeps the research tree nodes
-        // sent, and the answer lists them under that skill (the material the real server takes for them is not reckoned here).
-        private void Research(JObject query)
+        // sent, and the answer lists them under that skill. Each node newly researched takes its skill_research_item's
+        // research_material_count of material 110017 (node n is the skill's skill_research row's research_item n); too
+        // little refuses.
+        private string Research(JObject query)
         {
             var order = query["ship_skill_research"] as JObject;
             var ships = data["ships"] as JArray;
-            if (order == null || order["research_target"] == null || ships == null) return;
+            if (order == null || order["research_target"] == null || ships == null) return null;
+            query.Remove("ship_skill_research");
             string skill = (string)order["research_target"];
             var nodes = order["research_tree_indices"];
-            ships.First(x => (long)x["uid"] == (long)order["ship_uid"])[skill]["research_tree_indices"] = nodes.DeepClone();
+            var ship = ships.First(x => (long)x["uid"] == (long)order["ship_uid"]);
+            var added = nodes.Select(n => (long)n).Except(ship[skill]["research_tree_indices"].Select(n => (long)n)).ToList();
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var research = Row(c, "SELECT * FROM skill_research WHERE idx = (SELECT m.research_idx FROM ship_info AS s JOIN mentalmodel_skill AS m ON m.idx = s."
+                    + skill + "_idx WHERE s.idx = $a)", ship["ship_idx"]);
+                long cost = added.Sum(n => Convert.ToInt64(Row(c, "SELECT research_material_count FROM skill_research_item WHERE idx = $a", research[n])[0]));
+                if (Held(c, 2, 110017) < cost) return "not enough research material";
+                Take(c, 2, 110017, cost);
+            }
+            ship[skill]["research_tree_indices"] = nodes.DeepClone();
             data["ship_skill_research"] = new JObject { { skill, new JObject { { "research_tree_indices", nodes.DeepClone() } } } };
+            return null;
         }
 
         // An infinite run's start (cmd Challenge, challenge.infinite: 1 from the first stage, {max_stage_idx} to take
@@ -1342,12 +1464,12 @@ namespace StandIn.Servers
         // amount (at least the row's min_mineral) into finance and starts its mining again. dormitory.kitchen.buy_food
         // {idx, count} pays food_info's price count times into the kitchen's storage (under 999 of a kind).
         // dormitory.kitchen.calc_exp feeds the resting ships from the meal, one food a ship an hour since the last
-        // reckoning, each earning the dormitory's exp_per_hour an hour (a level's exp is shiplevel_info's step).
+        // reckoning, each (its slot and the ship in ships) earning the dormitory's exp_per_hour an hour (a level's exp is shiplevel_info's step).
         // dormitory.kitchen.consume_food [{idx, count}] takes that food from the storage into the meal (food_info's food_amount
         // each, the meal held to the storage level's food_max), after reckoning the meal so far. dormitory.slots.<index> {uid}
         // puts that ship (or none, uid 0) into an open slot, after reckoning the meal so far; a ship rests in one slot at most.
         // dormitory given as a plain value (cmd Add) opens the first closed slot for its dormitoryslot_info price (the rows in idx
-        // order, one a slot) in diamonds; slotAnswer is then that slot alone, under its index.
+        // order, one a slot) in diamonds (too few refuse: NOT_ENOUGH_DIAMOND); slotAnswer is then that slot alone, under its index.
         private string Base(JObject order, bool update, out JObject slotAnswer)
         {
             slotAnswer = null;
@@ -1424,8 +1546,7 @@ namespace StandIn.Servers
                 var closed = slots.FirstOrDefault(s => (long)s["state"] == 0);
                 var row = closed == null ? null : Row("SELECT dia FROM dormitoryslot_info ORDER BY idx LIMIT 1 OFFSET $a", slots.IndexOf(closed));
                 if (row == null) return "no closed slot";
-                string refused = pay("diamond", row[0]);
-                if (refused != null) return refused;
+                if (pay("diamond", row[0]) != null) return "NOT_ENOUGH_DIAMOND";
                 closed["state"] = 1;
                 slotAnswer = new JObject { { slots.IndexOf(closed).ToString(), closed.DeepClone() } };
             }
@@ -1499,17 +1620,27 @@ namespace StandIn.Servers
             MealEnd(dormitory);
             foreach (var slot in resting)
             {
-                long earned = fed * (long)dormitory["exp_per_hour"], level = (long)slot["level"], exp = (long)slot["exp"] + earned, step;
-                slot["old_level"] = level;
+                long earned = fed * (long)dormitory["exp_per_hour"];
+                slot["old_level"] = slot["level"];
                 slot["old_exp"] = slot["exp"];
                 slot["old_accrued_exp"] = slot["accrued_exp"];
                 slot["earned_exp"] = earned;
                 slot["accrued_exp"] = (long)slot["accrued_exp"] + earned;
-                while ((step = LevelStep(level)) > 0 && exp >= step && LevelStep(level + 1) > 0) { exp -= step; level++; }
-                slot["level"] = level;
-                slot["exp"] = exp;
-                slot["max_exp"] = LevelStep(level);
+                GainExp(slot, earned, long.MaxValue);
+                var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(s => (long)s["uid"] == (long)slot["uid"]);
+                if (ship != null) GainExp(ship, earned, long.MaxValue); // the rest's exp is the ship's
             }
+        }
+
+        // Adds exp to a level (a ship's or a resting slot's level, exp, max_exp): each level takes shiplevel_info's step, up to
+        // top (where the exp left over is lost) or the table's last level (where the exp runs on).
+        private void GainExp(JToken holder, long earned, long top)
+        {
+            long level = (long)holder["level"], exp = (long)holder["exp"] + earned, step;
+            while ((step = LevelStep(level)) > 0 && exp >= step && LevelStep(level + 1) > 0 && level < top) { exp -= step; level++; }
+            holder["level"] = level;
+            holder["exp"] = level == top ? 0 : exp;
+            holder["max_exp"] = LevelStep(level);
         }
 
         // When the meal runs out: one food a resting ship an hour from the last reckoning (0 with no ship resting or no food).
