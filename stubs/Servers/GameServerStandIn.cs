@@ -532,12 +532,13 @@ namespace StandIn.Servers
         }
 
         // The first row of a query with one parameter ($a), or null.
-        private static object[] Row(SqliteConnection c, string sql, object a)
+        private static object[] Row(SqliteConnection c, string sql, object a, object b = null)
         {
             using (var cmd = c.CreateCommand())
             {
                 cmd.CommandText = sql;
                 cmd.Parameters.AddWithValue("$a", a is JValue ? ((JValue)a).Value : a);
+                if (b != null) cmd.Parameters.AddWithValue("$b", b is JValue ? ((JValue)b).Value : b);
                 using (var r = cmd.ExecuteReader())
                 {
                     if (!r.Read()) return null;
@@ -738,9 +739,7 @@ namespace StandIn.Servers
                 if ((long)data["finance"]["gold"] < cost) return "NOT_ENOUGH_GOLD";
                 data["finance"]["gold"] = (long)data["finance"]["gold"] - cost;
                 long breakthrough = (long?)target["breakthrough"] ?? 0, shipIdx = (long)target["ship_idx"];
-                Func<long, object[]> rank = count => Row(c, "SELECT needed_level, breakthrough_exp FROM ship_breakthrough_augment WHERE ship_idx = $a AND breakthrough_count = "
-                    + count, shipIdx);
-                var next = rank(breakthrough + 1);
+                var next = Row(c, "SELECT needed_level, breakthrough_exp FROM ship_breakthrough_augment WHERE ship_idx = $a AND breakthrough_count = $b", shipIdx, breakthrough + 1);
                 if (enhance)
                 {
                     double exp = 0;
@@ -847,8 +846,9 @@ namespace StandIn.Servers
             using (var c = new SqliteConnection(MasterDb))
             {
                 c.Open();
-                var research = Row(c, "SELECT * FROM skill_research WHERE idx = (SELECT m.research_idx FROM ship_info AS s JOIN mentalmodel_skill AS m ON m.idx = s."
-                    + skill + "_idx WHERE s.idx = $a)", ship["ship_idx"]);
+                var research = Row(c, "SELECT * FROM skill_research WHERE idx = (SELECT m.research_idx FROM ship_info AS s JOIN mentalmodel_skill AS m ON m.idx = CASE $b "
+                    + "WHEN 'skill01' THEN s.skill01_idx WHEN 'skill02' THEN s.skill02_idx WHEN 'special_skill' THEN s.special_skill_idx ELSE s.passive_skill_idx END WHERE s.idx = $a)",
+                    ship["ship_idx"], skill);
                 long cost = added.Sum(n => Convert.ToInt64(Row(c, "SELECT research_material_count FROM skill_research_item WHERE idx = $a", research[n])[0]));
                 if (Held(c, 2, 110017) < cost) return "not enough research material";
                 Take(c, 2, 110017, cost);
