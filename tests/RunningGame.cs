@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using arpeggio.net;
+using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using StandIn.Servers;
 using UnityEngine;
@@ -37,6 +38,19 @@ public class RunningGame
         SceneManager.sceneLoaded += (scene, mode) => ScenesLoaded.Add(scene.name);
         StartScene.Hold(Game.Address, Chat.Address);
         SceneManager.LoadScene("scene_preload");
+    }
+
+    /// <summary>The game server restarts on its address with the player's data kept (or changed while it is down, when
+    /// a change is given): the sessions it gave end.</summary>
+    public static void RestartGameServer(Action<JObject> change = null)
+    {
+        var old = Game;
+        old.Dispose();
+        string file = Path.Combine(Dir, "player.json");
+        if (change != null) { var data = JObject.Parse(File.ReadAllText(file)); change(data); File.WriteAllText(file, data.ToString()); }
+        Game = new GameServerStandIn(file, old.Port, old.SqlScriptPath) { SeedDir = old.SeedDir, FilesDir = old.FilesDir };
+        Game.Start();
+        Chat.AccountBySid = Game.AccountBySid;
     }
 
     /// <summary>Runs frames, with the player's part, until the condition holds.</summary>
