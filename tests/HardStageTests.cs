@@ -2,7 +2,6 @@ using System.Linq;
 using NUnit.Framework;
 using talnorio.Global.UI;
 using talnorio.Mainlobby;
-using UniRx;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 

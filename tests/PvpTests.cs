@@ -140,7 +140,7 @@ public class PvpTests
         // No ticket left (and no extra one): the battle button only tells so; nothing goes to the server.
         var duel = GoBattle(page);
         Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.gameObject.activeInHierarchy && PopupOk.Instance.TEXT == Localization.Get("ui_653"), 300), "no ticket");
-        PopupOk.Instance.Close();
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         RunningGame.Tap(duel.Find("btn_p_cancel"));
         RunningGame.MainPage();
     }
@@ -161,7 +161,7 @@ public class PvpTests
         Assert.That(RunningGame.RunUntil(() => buy.Find("ViewObj").gameObject.activeSelf, 100) && Text(buy, "label_Price") == "500", "buy popup");
         RunningGame.Tap(buy.Find("btnOK"));
         Assert.That(RunningGame.RunUntil(() => PopupBase<PopupOk>.Instance.TEXT == Localization.Get("ui_1121") && PopupBase<PopupOk>.Instance.gameObject.activeInHierarchy, 100), "coins short");
-        PopupBase<PopupOk>.Instance.Close();
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         Assert.That((long)RunningGame.Game.Data["finance"]["pvp_coin"], Is.EqualTo(coins), "nothing spent");
 
         // Two of item 3001 at 20 each: 40 coins spent, two items stored, the row sold out, the shop's coins shown again.

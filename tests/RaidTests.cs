@@ -89,7 +89,7 @@ public class RaidTests
         RunningGame.Tap(page.Find("btn_p_attack01"));
         RunningGame.Tap(page.Find("btn_p_start"));
         Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.gameObject.activeInHierarchy && PopupOk.Instance.TEXT == Localization.Get("ui_751"), 300), "spent ships refused");
-        PopupOk.Instance.Close();
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         RunningGame.MainPage();
     }
 

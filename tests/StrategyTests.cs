@@ -4,7 +4,6 @@ using talnorio.Battle;
 using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using talnorio.Strategy;
-using UniRx;
 using UnityEngine;
 using static talnorio.Battle.scene_battle;
 
@@ -55,17 +54,16 @@ public class StrategyTests
         Assert.That(RunningGame.RunUntil(() => FleetSavedAt(node), 1500), "the fleet sailed to the tapped node and it was saved");
     }
 
-    /// <summary>A battle started from the map, won as the battle scene takes a win, and its result's OK: back on the map.
+    /// <summary>A battle started from the map, played out to the fleet's win, and its result's OK: back on the map.
     /// Gives the player's funds as the battle left them.</summary>
     static Newtonsoft.Json.Linq.JToken WinTheBattle(BattleMode mode)
     {
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         Assert.That((int)RunningGame.Game.Data["battle"]["str_to_tac"]["standby_info"][0]["battle_mode"], Is.EqualTo((int)mode));
-        MessageBroker.Default.Publish(new ControllerShip.MsgDestroyTeam { eTeam = scene_battle.Team.RED });
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.uiRoot.transform.Find("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 2000), "the battle result reached the server and shows");
+        Assert.That(RunningGame.RunUntil(() => BattleTests.Ui("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 6000), "the battle won, its result reached the server and shows");
         var funds = RunningGame.Game.Data["finance"].DeepClone();
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
-        scene_battle.Instance.OnClick_resultOk();
+        RunningGame.Tap(BattleTests.Ui("Layer_Depth_2/ResultWin/View/btn_ok"));
         Assert.That(RunningGame.RunUntil(() => Main != null && Main.transform.Find("result").gameObject.activeSelf, 3000), "back on the map, the enemy sunk, the stage's result shows");
         Assert.That(Ships.EnemyShipList, Is.Empty);
         return funds;
