@@ -20,7 +20,7 @@ namespace StandIn.Servers
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
         // The refusals the client tells by their code name (arpeggio.net.protocol.Code).
-        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 } };
+        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_TICKET", 305 } };
         private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdModify = 16, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
         private readonly object sync = new object();
@@ -318,7 +318,7 @@ namespace StandIn.Servers
             if (asked["ship_building"] != null)
             {
                 string dockRefusal = Docks(query, cmd, out dockAnswer);
-                if (dockRefusal != null) return new JObject { { "ret_code", 1 }, { "message", dockRefusal } };
+                if (dockRefusal != null) return Refusal(dockRefusal);
                 changed = true;
             }
             if ((cmd & CmdDelete) != 0) { DeleteFrom(data, query); changed = true; }
@@ -340,7 +340,7 @@ namespace StandIn.Servers
             if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0, out openedSlot); changed = true; }
             if (refused == null && (cmd & CmdModify) != 0 && query["account"] is JObject) { refused = ModifyAccount((JObject)query["account"]); changed = true; }
             if (refused == null && (cmd & CmdUpdate) != 0) refused = Develop(query) ?? ReinforceCrew(query) ?? Research(query);
-            if (refused != null) return new JObject { { "ret_code", Codes.ContainsKey(refused) ? Codes[refused] : 1 }, { "message", refused } };
+            if (refused != null) return Refusal(refused);
             if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject)
@@ -358,12 +358,12 @@ namespace StandIn.Servers
             if (missionReward != null && missionReward.Count > 0) changed = true;
             if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.infinite") != null)
             {
-                if (!StartInfinite(query.SelectToken("challenge.infinite"))) return new JObject { { "ret_code", 305 }, { "message", "NOT_ENOUGH_TICKET" } };
+                if (!StartInfinite(query.SelectToken("challenge.infinite"))) return Refusal("NOT_ENOUGH_TICKET");
                 changed = true;
             }
             if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.daily.latest_stage_idx") != null)
             {
-                if (!StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx"))) return new JObject { { "ret_code", 305 }, { "message", "NOT_ENOUGH_TICKET" } };
+                if (!StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx"))) return Refusal("NOT_ENOUGH_TICKET");
                 changed = true;
             }
             if (query.SelectToken("challenge.infinite_ranking_list") != null) { RankInfinite(); changed = true; }
@@ -536,7 +536,13 @@ namespace StandIn.Servers
             else items.Add(new JObject { { "type", 2 }, { "idx", idx }, { "count", count } });
         }
 
-        // The first row of a query with one parameter ($a), or null.
+        // A refused request: the code the client tells by the refusal's code name, else 1.
+        private static JObject Refusal(string message)
+        {
+            return new JObject { { "ret_code", Codes.ContainsKey(message) ? Codes[message] : 1 }, { "message", message } };
+        }
+
+        // The first row of a query with one or two parameters ($a, $b), or null.
         private static object[] Row(SqliteConnection c, string sql, object a, object b = null)
         {
             using (var cmd = c.CreateCommand())
