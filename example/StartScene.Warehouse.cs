@@ -175,6 +175,8 @@ static class WarehouseParts
         var go = Node(parent, name, typeof(TMain));
         var infoMain = Comp<TInfoMain>(go, "infoMain");
         Set(go.GetComponent<TMain>(), "infoMain", infoMain.gameObject);
+        // The reinforce cancel button, wired as the prefab wired it to the growth screen's OnReinforceCancel.
+        EventDelegate.Add(Node(infoMain.gameObject, "reinforceCancelBtn", typeof(UISprite), typeof(UIButton)).GetComponent<UIButton>().onClick, go.GetComponent<WarehouseGrowthMain>().OnReinforceCancel);
         Set(infoMain, "tabCtrl", Tabs<WarehouseGrowthInfoTabView, WarehouseGrowthInfoTabBtn>(infoMain.gameObject, 2).gameObject);
         var infoView = Comp<WarehouseGrowthInfoView>(infoMain.gameObject, "viewCtrl");
         Set(infoMain, "viewCtrl", infoView.gameObject);

@@ -1,5 +1,7 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using NUnit.Framework;
+using talnorio.Global.UI;
 using talnorio.Mainlobby;
 using talnorio.Mainlobby.SkillLab;
 using talnorio.Mainlobby.Warehouse;
@@ -42,6 +44,16 @@ public class SkillLabTests
         RunningGame.Tap(tree[3].gameObject); // under node 1
         Assert.That(tree[3].Type, Is.EqualTo(IconType.Choise));
         Assert.That(label("costLabel"), Is.EqualTo("1"), "its research_material_count");
+
+        // With none of the material the client refuses by its popup and sends nothing.
+        var materials = RunningGame.Game.Data["item_storage"]["material"]["list"];
+        System.Action<JToken> keep = list => talnorio.databox.Core.data["item_storage"].Value = WarehouseTests.Store("item_storage", new JObject { { "material", new JObject { { "list", list } } } });
+        keep(new JArray(materials.Where(i => (long)i["idx"] != 110017)));
+        RunningGame.Tap(frame.Find("cOkBtn").gameObject);
+        Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.IsShow, 100) ? PopupOk.Instance.TEXT : "", Does.StartWith(Localization.Get("ui_665")).And.EndWith("x1[-]"), "the shortfall popup");
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
+        Assert.That(Stored(103), Is.EqualTo(new[] { 1 }), "nothing researched on the server");
+        keep(materials);
         RunningGame.Tap(frame.Find("cOkBtn").gameObject);
         Assert.That(RunningGame.RunUntil(() => Stored(103).SequenceEqual(new[] { 1, 4 }), 300), "the chosen research reached the server");
         Assert.That(RunningGame.RunUntil(() => active().SequenceEqual(new[] { 1, 4 }), 100), "the tree shows the server's answer");

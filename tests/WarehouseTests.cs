@@ -46,10 +46,19 @@ public class WarehouseTests
         Tap(sort, "orderbyBtn");
     }
 
+    /// <summary>Stores a section (merged as an update merges it) on the server and gives back the section as stored.</summary>
+    internal static string Store(string section, JToken value)
+    {
+        string stored = null;
+        arpeggio.net.Connector.instance.queryGameData(new JObject { { section, value } }.ToString(), arpeggio.net.Connector.QueryCmd.Update).Subscribe(r => stored = r.resJson[section].ToString());
+        Assert.That(RunningGame.RunUntil(() => stored != null, 300), section + " stored");
+        return stored;
+    }
+
     /// <summary>Puts the player's ships back as seeded, for the tests that count on them.</summary>
     static void RestoreShips(JArray seeded)
     {
-        arpeggio.net.Connector.instance.queryGameData(new JObject { { "ships", seeded } }.ToString(), arpeggio.net.Connector.QueryCmd.Update).Subscribe(r => scene_mainlobby.Instance.InitShip_AfterData(r.resJson["ships"].ToString()));
+        scene_mainlobby.Instance.InitShip_AfterData(Store("ships", seeded));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_ships.Count == seeded.Count, 300), "ships as seeded");
     }
 
@@ -65,6 +74,7 @@ public class WarehouseTests
         var list = page.GetComponentInChildren<WarehouseGrowthShipListMain>();
         RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().First(i => i.Idx == 3004));
         RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().Single(i => i.Idx == 3010));
+        Tap(growth, "reinforceCancelBtn"); // its handler (OnReinforceCancel) does nothing: the choice stays
         var view = growth.GetComponentInChildren<WarehouseGrowthInfoView>();
         Assert.That(view.GetSelectedItemUids(), Is.EqualTo("101,i:3004,i:3010"), "two kinds of item chosen");
         Tap(growth, "reinforceOkBtn");
@@ -91,6 +101,25 @@ public class WarehouseTests
         Tap(broken, "View/btn_Close");
         Tap(page.GetComponentInChildren<WarehouseGrowth>(), "backBtn");
         RestoreShips(seeded);
+    }
+
+    [Test]
+    public void ReinforceWithTooLittleGoldOnTheServerIsRefusedAndSendsThePlayerToTheMainPage()
+    {
+        var before = RunningGame.Game.Data;
+        var page = OpenWarehouse();
+        Tap(page.GetComponentInChildren<WarehouseDetailInfoMain>(), "reinforceBtn");
+        var growth = page.GetComponentInChildren<WarehouseGrowthShipInfoMain>();
+        Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "growth page open");
+        RunningGame.Tap(page.GetComponentInChildren<WarehouseGrowthShipListMain>().GetComponentsInChildren<WarehouseGrowthItem>().First());
+        Store("finance", new JObject { { "gold", 100 } }); // spent elsewhere: the client still counts its gold and lets the tap through
+        Tap(growth, "reinforceOkBtn");
+        // The client's answer to the refusal (NOT_ENOUGH_GOLD): no popup, the lobby's main page.
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.Main, 300), "refused: back to the main page");
+        var data = RunningGame.Game.Data;
+        Assert.That((long)data["finance"]["gold"], Is.EqualTo(100), "no gold taken");
+        Assert.That(JToken.DeepEquals(data["ships"], before["ships"]) && JToken.DeepEquals(data["item_storage"], before["item_storage"]), "ships and items unchanged");
+        Store("finance", new JObject { { "gold", before["finance"]["gold"] } });
     }
 
     [Test]
