@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using talnorio.Global.UI;
 using talnorio.Mainlobby;
-using UniRx;
 using UnityEngine;
 
 /// <summary>The ship building page, opened from the main page, against the docks and recipes the stand-in server and master DB hold.</summary>
@@ -113,7 +112,6 @@ public class DockTests
         Assert.That((long)RunningGame.Game.Data["ships"].Last()["ship_idx"], Is.EqualTo(ship));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_ships.Count == ships + 1 && !skip.gameObject.activeSelf, 100), "the lobby holds the new ship");
         // The other tests count on the seeded ships: the player's ships go back to them.
-        arpeggio.net.Connector.instance.queryGameData(new JObject { { "ships", seeded } }.ToString(), arpeggio.net.Connector.QueryCmd.Update).Subscribe(r => scene_mainlobby.Instance.InitShip_AfterData(r.resJson["ships"].ToString()));
-        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_ships.Count == ships, 300), "ships as seeded");
+        WarehouseTests.RestoreShips(seeded);
     }
 }

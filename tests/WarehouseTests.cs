@@ -56,7 +56,7 @@ public class WarehouseTests
     }
 
     /// <summary>Puts the player's ships back as seeded, for the tests that count on them.</summary>
-    static void RestoreShips(JArray seeded)
+    internal static void RestoreShips(JArray seeded)
     {
         scene_mainlobby.Instance.InitShip_AfterData(Store("ships", seeded));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_ships.Count == seeded.Count, 300), "ships as seeded");
