@@ -133,7 +133,8 @@ public class DormitoryTests
     {
         Transform layer;
         var view = OpenDormitory(out layer);
-        for (int slot; (slot = RunningGame.Game.Data["base"]["dormitory"]["slots"].Select(s => (long)s["state"]).ToList().IndexOf(0)) >= 0;)
+        bool refused = false;
+        for (int slot; !refused && (slot = RunningGame.Game.Data["base"]["dormitory"]["slots"].Select(s => (long)s["state"]).ToList().IndexOf(0)) >= 0;)
         {
             long diamonds = (long)RunningGame.Game.Data["finance"]["diamond"];
             RunningGame.Tap(Card(view, slot).Find("btn_u_close"));
@@ -144,8 +145,9 @@ public class DormitoryTests
             Assert.That(RunningGame.RunUntil(() => !PopupOk.Instance.IsShow, 100), "its OK closes it");
             Assert.That((long)RunningGame.Game.Data["base"]["dormitory"]["slots"][slot]["state"], Is.EqualTo(0), "the slot stays closed");
             Assert.That((long)RunningGame.Game.Data["finance"]["diamond"], Is.EqualTo(diamonds), "nothing paid");
-            break;
+            refused = true;
         }
+        Assert.That(refused, "the diamonds ran short before the slots did");
         RunningGame.Tap(view.Find("btn_p_back"));
         RunningGame.Tap(layer.Find("btn_p_back"));
     }
