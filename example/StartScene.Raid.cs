@@ -1,6 +1,6 @@
 // What scene_mainlobby held for the raid: the raid page with its widgets under view/Layer_Depth_1,
 // found by the names of the page's own enums and listed on the lobby's page list (the challenge
-// page's raid button, made with the PvP page's pieces, opens it), and the timeline on the phase
+// page's raid button, made with the PvP page's pieces, opens it; its start hidden until a target is picked), and the timeline on the phase
 // cinematic's art that the page plays; and the popups the page's buttons open: the ranking (rank
 // button), the league tiers (reward list button), the shop (shop button) with its buy popup (a
 // shop row), and the league's last result with its reward (opened when the server's raid data
@@ -26,6 +26,8 @@ public static partial class StartScene
 
         var raid = Page(ui, "UIPage_Raid");
         Widgets(Child(raid, "view/Layer_Depth_1"), typeof(Page_Raid_Manager), "eUIBtn", "eUILabel", "eUIObj", "eUIProgress", "eUISprite", "eUITexture");
+        // Start shows once a target is picked; until then "can't start" (as the prefab held them).
+        Child(raid, "view/Layer_Depth_1/btn_p_start").SetActive(false);
         List(root.GetComponent<scene_mainlobby>(), PageName.BattleRaid, Manager<Page_Raid_Manager>(raid));
 
         // The phase cinematic's art is a timeline; the same loaded art comes back on every lobby load.

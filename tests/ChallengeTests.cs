@@ -147,4 +147,20 @@ public class ChallengeTests
         Assert.That((long)stored["pvp"]["ranking"], Is.EqualTo(board.Select(e => e.name).ToList().IndexOf(lobby.server_account.nickname) + 1));
         RunningGame.MainPage();
     }
+    [Test]
+    public void PlundersLockShowsOverItsButtonAndTellsOfPlunderWhileRaidsOpenButtonOpensTheRaidPage()
+    {
+        // The seed: plunder closed, raid open (opened_challenge_stages [1,1,1,1,0,1]).
+        var page = RaidTests.OpenRaid();
+        var middle = scene_mainlobby.Instance.GetPageManager(PageName.MainChallenge).transform.Find("view/Layer_Depth_1/Middle");
+        Assert.That(!middle.Find("obj_p_closeraid").gameObject.activeSelf, "the raid's lock hidden");
+        RunningGame.Tap(page.Find("btn_p_back"));
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.MainChallenge, 300), "back on the challenge page");
+        Assert.That(middle.Find("obj_p_closeplunder").gameObject.activeSelf, "plunder's lock shows");
+        RunningGame.Tap(middle.Find("btn_p_closeplunder"));
+        Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.IsShow, 300), "the lock tells why");
+        Assert.That(PopupOk.Instance.TEXT, Is.EqualTo(Localization.Get("challenge_5")), "plunder's open text (challenge_info)");
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
+        RunningGame.MainPage();
+    }
 }

@@ -10,7 +10,7 @@ using UnityEngine;
 /// <summary>The raid page, reached main page → challenge → raid as the player taps, and its popups, against the stand-in server.</summary>
 public class RaidTests
 {
-    static Transform OpenRaid() { return PvpTests.OpenMode("btn_p_raid", PageName.BattleRaid, "label_p_attackamount"); }
+    internal static Transform OpenRaid() { return PvpTests.OpenMode("btn_p_raid", PageName.BattleRaid, "label_p_attackamount"); }
 
     static string Text(Transform t, string path) { return PvpTests.Text(t, path); }
 
@@ -59,7 +59,10 @@ public class RaidTests
         var page = OpenRaid();
         System.Func<JToken> raid = () => RunningGame.Game.Data["challenge"]["raid"];
         long dealt = (long)raid()["delivered_damage"], phase = (long)raid()["total_damages"][0], boss1 = (long)raid()["phase1_damages"][0];
+        System.Func<bool> canStart = () => page.Find("btn_p_start").gameObject.activeSelf && !page.Find("obj_p_cantstart").gameObject.activeSelf;
+        Assert.That(canStart(), Is.False, "no start before a target is picked");
         RunningGame.Tap(page.Find("btn_p_attack01"));
+        Assert.That(canStart(), "the pick shows the start");
         RunningGame.Tap(page.Find("btn_p_start"));
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
         RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));

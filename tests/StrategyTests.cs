@@ -169,4 +169,18 @@ public class StrategyTests
         RunningGame.Tap(info.transform.Find("startBattle"));
         WinTheBattle(BattleMode.ATTK);
     }
+    /// <summary>After the enemy's turn the player's turn starts with the fleet picked, as the map's start does: a tap on
+    /// the enemy's node, which it sailed to, offers the attack.</summary>
+    [Test]
+    public void AfterTheEnemysTurnATapOnTheEnemyOffersTheAttack()
+    {
+        StartStage();
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
+        Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 1, 3000), "the enemy's turn ran");
+        TapMap(Node(2));
+        var info = Main.GetComponentInChildren<StrategyEnemyShipInfo>(true);
+        Assert.That(info.gameObject.activeSelf, "the enemy's info panel opens");
+        RunningGame.Tap(info.transform.Find("startBattle"));
+        WinTheBattle(BattleMode.ATTK);
+    }
 }

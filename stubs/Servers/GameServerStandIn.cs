@@ -20,7 +20,7 @@ namespace StandIn.Servers
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
         // The refusals the client tells by their code name (arpeggio.net.protocol.Code).
-        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_TICKET", 305 } };
+        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_TICKET", 305 }, { "INVALID_CONDITION_MENTAL_MODEL", 203 } };
         private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdModify = 16, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
         private readonly object sync = new object();
@@ -1473,6 +1473,15 @@ namespace StandIn.Servers
                 var achievement = Account()["achievement"] as JObject;
                 if (achievement != null) achievement["pvp_sortie"] = ((long?)achievement["pvp_sortie"] ?? 0) + 1;
             }
+            // The raid go-battle (raid.latest_phase_idx) goes only for a raid_boss_info boss; else the challenge entry is
+            // refused (INVALID_CONDITION_MENTAL_MODEL).
+            var raidGo = query.SelectToken("challenge.raid.latest_phase_idx");
+            if (raidGo != null)
+                using (var c = new SqliteConnection(MasterDb))
+                {
+                    c.Open();
+                    if (Row(c, "SELECT idx FROM raid_boss_info WHERE idx = $a", (long)raidGo) == null) return "INVALID_CONDITION_MENTAL_MODEL";
+                }
             return null;
         }
 

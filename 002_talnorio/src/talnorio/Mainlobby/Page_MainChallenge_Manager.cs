@@ -482,16 +482,16 @@ namespace talnorio.Mainlobby {
                         break;
                     case (int)eChallengeMode.challenge_plunder:
                         if ( _ArrayModeOnOff[i] == 1 && !IsLockChallengeStage(i)) {
-                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeraid].SetActive( false );
+                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeplunder].SetActive( false );
                         } else {
-                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeraid].SetActive(true);
+                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeplunder].SetActive(true);
                         }
                         break;
                     case (int)eChallengeMode.challenge_raid:
                         if ( _ArrayModeOnOff[i] == 1 && !IsLockChallengeStage(i)) {
-                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeplunder].SetActive( false );
+                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeraid].SetActive( false );
                         } else {
-                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeplunder].SetActive(true);
+                            listObj_Middle[(int)eUIObj_Middle.obj_p_closeraid].SetActive(true);
                         }
                         break;
                 }

@@ -536,7 +536,7 @@ namespace talnorio.Strategy
 			this.SetEnable(true);
 			this.ReloadTurnCount(ShipType.My, Singleton<StrategyData>.Instance.rootBattleData["strategy"].Value<int>("turn_cnt"));
 			this.mainCam.GetComponent<StrategyCamera>().ChangeState(CameraMoveType.Control, Vector3.zero, null);
-			this.ChangeState(MainStateType.SelectMyShip);
+			this.OnSelectMyShip(this.shipMgr.GetComponent<StrategyShipMgr>().MyShipList[0]);
 			this.SendSaveData();
 		}
 		private void OnMyShipMoveEnd(GameObject _obj)
