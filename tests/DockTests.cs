@@ -111,6 +111,25 @@ public class DockTests
         Assert.That(RunningGame.RunUntil(() => RunningGame.Game.Data["ships"].Count() == ships + 1 && (long)Docks()[at]["state"] == 1, 300), "received");
         Assert.That((long)RunningGame.Game.Data["ships"].Last()["ship_idx"], Is.EqualTo(ship));
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.server_ships.Count == ships + 1 && !skip.gameObject.activeSelf, 100), "the lobby holds the new ship");
+        // A second ship 1002 is the same character as ship 102 in fleet 1: it can't take a place beside it.
+        var lobby = scene_mainlobby.Instance;
+        var fleets = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy").ToString();
+        RunningGame.Tap(page.Find("view/Layer_Depth_1/btn_p_back"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_setformation"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "formation page open");
+        RunningGame.Tap(lobby.GetPageManager(PageName.SetFormation).transform.Find("view/Layer_Depth_1/middle/info00/btn_p_ship"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Hanger, 300), "ship list open");
+        var list = lobby.GetPageManager(PageName.Hanger).GetComponentInChildren<talnorio.Mainlobby.Warehouse.WarehouseInfoListMain>().transform;
+        RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().Single(i => i.Uid == (long)RunningGame.Game.Data["ships"].Last()["uid"]));
+        RunningGame.Tap(list.Find("okBtn"));
+        Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.IsShow && PopupOk.Instance.TEXT == Localization.Get("ui_111"), 100), "refused: one character a fleet");
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
+        Assert.That(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy").ToString(), Is.EqualTo(fleets), "the fleets unchanged");
+        RunningGame.Tap(list.Find("cancelBtn"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "back on the formation page");
+        RunningGame.Tap(lobby.GetPageManager(PageName.SetFormation).transform.Find("view/Layer_Depth_1/top/btn_p_back"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
         // The other tests count on the seeded ships: the player's ships go back to them.
         WarehouseTests.RestoreShips(seeded);
     }

@@ -111,7 +111,7 @@ public class LobbyTests
     }
 
     [Test]
-    public void FleetTwoIsChosenByItsTabAndTheShipPutInItIsSavedOnTheServer()
+    public void FleetTwoIsChosenByItsTabAndTwoDifferentShipsPutInItAreSavedOnTheServer()
     {
         var lobby = Lobby();
         Tap(PageName.Main, "view/Layer_Depth_1/bottom/btn_p_setformation");
@@ -121,14 +121,18 @@ public class LobbyTests
         var fleet1 = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).ToArray();
         Tap(PageName.SetFormation, tabs + "Pos1/btn_tab");
         Assert.That(secondBlank.activeSelf, "fleet 2 shown, its second place empty");
-        Tap(PageName.SetFormation, "view/Layer_Depth_1/middle/info00/btn_p_ship");
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Hanger, 300), "ship list open");
-        var list = lobby.GetPageManager(PageName.Hanger).GetComponentInChildren<talnorio.Mainlobby.Warehouse.WarehouseInfoListMain>().transform;
-        RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().First(i => i.Uid == 102));
-        RunningGame.Tap(list.Find("okBtn"));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "back on the formation page");
+        // Two different ships (two characters: same_character / 100) join it, each in its place.
+        foreach (var put in new[] { new { place = 0, uid = 102L }, new { place = 1, uid = 103L } })
+        {
+            Tap(PageName.SetFormation, "view/Layer_Depth_1/middle/info0" + put.place + "/btn_p_ship");
+            Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Hanger, 300), "ship list open");
+            var list = lobby.GetPageManager(PageName.Hanger).GetComponentInChildren<talnorio.Mainlobby.Warehouse.WarehouseInfoListMain>().transform;
+            RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().First(i => i.Uid == put.uid));
+            RunningGame.Tap(list.Find("okBtn"));
+            Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "back on the formation page");
+        }
         Assert.That(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy").Select(f => f.Select(u => (long)u)),
-            Is.EqualTo(new[] { fleet1, new[] { 102L, 0, 0 } }), "the ship saved in fleet 2 on the server");
+            Is.EqualTo(new[] { fleet1, new[] { 102L, 103, 0 } }), "the ships saved in fleet 2 on the server");
         Tap(PageName.SetFormation, tabs + "Pos0/btn_tab");
         Assert.That(secondBlank.activeSelf, Is.False, "fleet 1 shown again");
         Tap(PageName.SetFormation, "view/Layer_Depth_1/top/btn_p_back");

@@ -74,6 +74,11 @@ public class WarehouseTests
         var list = page.GetComponentInChildren<WarehouseGrowthShipListMain>();
         RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().First(i => i.Idx == 3004));
         RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().Single(i => i.Idx == 3010));
+        // The preview reckons as the server will (below): level 3, ship 1001's gate, where a third material is refused.
+        Assert.That(growth.GetComponentInChildren<WarehouseGrowthInfoShipInfo>().transform.Find("lvExpectationLabel").GetComponent<UILabel>().text, Is.EqualTo("3"));
+        RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().Last(i => i.Idx == 3004));
+        Assert.That(RunningGame.RunUntil(() => talnorio.Global.UI.PopupOk.Instance.IsShow && talnorio.Global.UI.PopupOk.Instance.TEXT == Localization.Get("ui_889"), 100), "refused past the gate");
+        RunningGame.Tap(talnorio.Global.UI.PopupOk.Instance.View.Find("btnYes"));
         Tap(growth, "reinforceCancelBtn"); // its handler (OnReinforceCancel) does nothing: the choice stays
         var view = growth.GetComponentInChildren<WarehouseGrowthInfoView>();
         Assert.That(view.GetSelectedItemUids(), Is.EqualTo("101,i:3004,i:3010"), "two kinds of item chosen");
@@ -133,9 +138,13 @@ public class WarehouseTests
         RunningGame.Tap(crews.GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == 201));
         var info = page.GetComponentInChildren<WarehouseCrewSimpleInfo>();
         Assert.That(info.GetComponentsInChildren<UILabel>().Select(l => l.text), Does.Contain("+2"), "crew 2001's first stat (main_status1_value)");
+        RunningGame.Tap(crews.GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == 202));
+        Assert.That(info.GetComponentsInChildren<UILabel>().Select(l => l.text), Does.Contain("accuracy").And.Contain("avoid"), "crew 2002's two main stats");
+        RunningGame.Tap(crews.GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == 201));
         Tap(info, "reinforceBtn");
         var growth = page.GetComponentInChildren<WarehouseGrowthCrewInfoMain>();
         Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "crew growth open");
+        Assert.That(growth.GetComponentInChildren<WarehouseGrowthInfoCrewInfo>().transform.Find("expLabel").GetComponent<UILabel>().text, Is.EqualTo("0/50"), "the crew's exp and max");
         RunningGame.Tap(page.GetComponentInChildren<WarehouseGrowthCrewListMain>().GetComponentsInChildren<WarehouseGrowthItem>().First(i => i.Idx == 3001));
         Assert.That(growth.GetComponentInChildren<WarehouseGrowthInfoView>().GetSelectedItemUids(), Is.EqualTo("201,i:3001"), "an item of the crew's specialty picked");
         Tap(growth, "reinforceOkBtn");

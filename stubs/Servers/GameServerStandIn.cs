@@ -517,9 +517,11 @@ namespace StandIn.Servers
             {
                 var crews = data["crews"] as JArray;
                 if (crews == null) data["crews"] = crews = new JArray();
+                long first = Convert.ToInt64(Row(c, "SELECT min(experience_max) FROM crewlevel_info", 0)[0]); // the exp of its first reinforcement
                 for (long n = 0; n < count; n++)
                     crews.Add(new JObject { { "uid", crews.Select(x => (long)x["uid"]).DefaultIfEmpty(0).Max() + 1 }, { "user_uid", Account()["uid"] }, { "crew_idx", idx },
-                        { "date", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }, { "level", 1 }, { "reinforcement_count", 0 }, { "is_locked", 0 } });
+                        { "date", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }, { "level", 1 }, { "reinforcement_count", 0 }, { "reinforcement_exp", 0 },
+                        { "reinforcement_max_exp", first }, { "accrued_reinforcement_max_exp", first }, { "is_locked", 0 } });
             }
             given.Add(new JObject { { "type", type }, { "idx", idx }, { "count", count } });
         }
@@ -654,6 +656,7 @@ namespace StandIn.Servers
                         { "condition", 100 }, { "favorability", 0 }, { "breakthrough", 0 }, { "is_locked", 0 }, { "crew_list", new JArray(0, 0, 0, 0, 0) },
                         { "skill01", new JObject { { "research_tree_indices", new JArray() } } }, { "skill02", new JObject { { "research_tree_indices", new JArray() } } },
                         { "passive_skill", new JObject { { "research_tree_indices", new JArray() } } }, { "special_skill", new JObject { { "research_tree_indices", new JArray() } } } });
+                    Accrue(ships.Last());
                     dock["state"] = 1;
                     dock["ship_idx"] = 0;
                     dock["complete_time"] = 0;
@@ -770,7 +773,7 @@ namespace StandIn.Servers
                         exp += i.count * harvest * (1 + ((string)item[1] == (string)own[1] ? common("enhance_exp_same_class") / 10000 : 0));
                     }
                     GainExp(target, (long)exp, next != null ? Convert.ToInt64(next[0]) : long.MaxValue);
-                    target["accrued_max_exp"] = Convert.ToInt64(Row(c, "SELECT experience_max FROM shiplevel_info WHERE level = $a", target["level"])[0]);
+                    Accrue(target);
                 }
                 else
                 {
@@ -1699,7 +1702,7 @@ namespace StandIn.Servers
                 slot["accrued_exp"] = (long)slot["accrued_exp"] + earned;
                 GainExp(slot, earned, long.MaxValue);
                 var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(s => (long)s["uid"] == (long)slot["uid"]);
-                if (ship != null) GainExp(ship, earned, long.MaxValue); // the rest's exp is the ship's
+                if (ship != null) { GainExp(ship, earned, long.MaxValue); Accrue(ship); } // the rest's exp is the ship's
             }
         }
 
@@ -1712,6 +1715,15 @@ namespace StandIn.Servers
             holder["level"] = level;
             holder["exp"] = level == top ? 0 : exp;
             holder["max_exp"] = LevelStep(level);
+        }
+
+        // A ship's exp counted from level 1, as the growth preview reads it: accrued_max_exp is shiplevel_info's experience_max
+        // of its level, accrued_exp what it has of it.
+        private void Accrue(JToken ship)
+        {
+            var row = Row("SELECT experience_max FROM shiplevel_info WHERE level = $a", (long)ship["level"]);
+            ship["accrued_max_exp"] = row == null ? 0 : row[0];
+            ship["accrued_exp"] = (long)ship["accrued_max_exp"] - (long)ship["max_exp"] + (long)ship["exp"];
         }
 
         // When the meal runs out: one food a resting ship an hour from the last reckoning (0 with no ship resting or no food).
