@@ -92,7 +92,7 @@ public class ChallengeTests
         var lobby = Open("btn_p_simulation", PageName.BattleSimulation);
         var page = Part(lobby, "BattleSimulation");
         System.Func<bool> canStart = () => page.Find("btn_p_start").gameObject.activeSelf && !page.Find("obj_p_cantstart").gameObject.activeSelf;
-        // Stage 14003 (the server's max_stage_idx, the last, not cleared yet) asks for ship character 1002 in the fleet:
+        // Stage 14003 (the server's max_stage_idx, the last, not cleared yet) asks for ship species 1101 (ship 1002's same_character) in the fleet:
         // fleet 1 has ship 102 (idx 1002).
         Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_comment") != "", 300), "the condition was checked");
         Assert.That(Text(page, "label_p_level"), Is.EqualTo("Simulation 3"));
