@@ -4,8 +4,10 @@
 // buttons open: the opponent list (start button), the opponent's matching popup (a row's battle
 // button) with the ship list its fleet slots open and the ship filter that list's filter button
 // opens, the shop (shop button) with its buy popup (a shop row), the league tiers (reward list
-// button) and the league result with its reward (opened when the server's pvp data carries one).
-// The history, ranking and help side panels are not put in.
+// button) and the league result with its reward (opened when the server's pvp data carries one);
+// the history and rules side panels (a row a battle, a row a rule) and, beside the PvP camera, the
+// defence fleet's 3D view (its view, the pool of models put by and a place a ship). The ranking side
+// panel is not put in.
 using System.Linq;
 using talnorio.Mainlobby;
 using UnityEngine;
@@ -70,6 +72,31 @@ public static partial class StartScene
         Tiers<Popup_PVPRewardInfoManager, RewardItemManager>(ui, "Popup_PVPRewardInfo", "RewardItem", 2);
 
         Closed(Put<Popup_PVPRewardManager>(Child(ui, "Popup_PVPReward")), "ViewObj");
+        PvpSidePanels(pvp);
+        var fleet = Child(root, "3DCamera_Env/BattlePVP/DefenseFleet3D");
+        var view = Child(fleet, "obj_p_view");
+        Child(view, "obj_p_pool").SetActive(false);
+        Put<DefenseFleet3DManager>(fleet, "arrayDefenseFleetPos", new[] { Child(view, "obj_p_posl"), Child(view, "obj_p_posc"), Child(view, "obj_p_posr") });
+        view.SetActive(false);
+    }
+
+    // The PvP page's history panel (its list a row a battle, the offence/defence drop-down) and rules panel (a row a
+    // rule, laid out by its table), on the page's obj_p_history and obj_p_helplist.
+    static void PvpSidePanels(GameObject pvp)
+    {
+        var layer = pvp.transform.Find("view/Layer_Depth_1");
+        var templates = Child(pvp, "templates");
+        templates.SetActive(false);
+        var history = layer.Find("obj_p_history").gameObject;
+        var list = Child(history, "HistoryList");
+        Scroll(list, Put<HistoryItemManager>(Child(templates, "HistoryItem")).gameObject);
+        Put<LeftPage_HistoryManager>(history, "scrollManager", list.GetComponent<ScrollItemListManager>());
+        var rules = layer.Find("obj_p_helplist").gameObject;
+        Child(rules, "Table").AddComponent<UITable>();
+        var rule = Child(templates, "InfoItem");
+        rule.AddComponent<BoxCollider>();
+        Scroll(rules, Put<InfoItemManager>(rule).gameObject);
+        Put<LeftPage_InfoManager>(rules);
     }
 
     // A league's tiers popup (named name): a row (a copy of the template row) a tier with its rewards.

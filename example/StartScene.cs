@@ -61,6 +61,7 @@ public static partial class StartScene
             case "scene_mainlobby":
                 OnLobbyLoaded(root);
                 AddChatScene(root);
+                AddMainCharacter(root);
                 break;
             case "scene_battle":
                 OnBattleLoaded(root);

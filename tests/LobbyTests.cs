@@ -210,4 +210,21 @@ public class LobbyTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.ScenarioSelect, 300), "the game start opens the last played chapter, a normal one");
         Assert.That(lobby.server_chapter.chapter_idx, Is.EqualTo(11000));
     }
+
+    /// <summary>The main page's character (the main mental model's lobby prefab) plays a touch timeline when the player touches it.</summary>
+    [Test]
+    public void MainPageCharacterReactsToATouch()
+    {
+        Lobby();
+        var env = GameObject.Find("3DCamera_Env");
+        var character = env.transform.Find("ParentPos").GetComponentInChildren<CharTouchManager>();
+        Assert.That(character.name, Is.EqualTo("mm_mainlobby_" + RunningGame.Game.Data["account"]["main_mentalmodel_idx"]), "the main mental model");
+        bool touched = false;
+        character.listTimeLine_Touch[0].played += d => touched = true;
+        Input.mousePosition = env.GetComponent<Camera>().WorldToScreenPoint(character.transform.position);
+        Input.SetMouseButton(0, true);
+        RunningGame.RunUntil(() => false, 1);
+        Input.SetMouseButton(0, false);
+        Assert.That(RunningGame.RunUntil(() => touched, 3), "its touch timeline plays");
+    }
 }

@@ -207,4 +207,29 @@ public class PvpTests
         RunningGame.Tap(tiers.Find("btn_p_cancel"));
         Assert.That(tiers.Find("obj_p_view").gameObject.activeSelf, Is.False);
     }
+
+    /// <summary>After the battle given up and the league reward claimed (the class's tests run in name order): the defence
+    /// fleet stands on the page, the history lists that battle, the rules panel its rows.</summary>
+    [Test]
+    public void SidePanelsShowTheLastBattleInTheHistoryAndTheRules()
+    {
+        var page = OpenPvp();
+        var fleet = Object.FindObjectOfType<DefenseFleet3DManager>().transform.Find("obj_p_view");
+        Assert.That(RunningGame.RunUntil(() => fleet.gameObject.activeSelf && fleet.Find("obj_p_posr").childCount == 1, 300), "the defence fleet's models stand in their places");
+        RunningGame.Tap(page.Find("btn_p_history"));
+        var history = page.Find("obj_p_history");
+        Assert.That(RunningGame.RunUntil(() => history.gameObject.activeSelf, 300) && !fleet.gameObject.activeSelf, "history open instead of the fleet");
+        var row = Rows<HistoryItemManager>(history)[0].transform;
+        Assert.That(new[] { "labelName", "labelLevel", "labelPower", "labelLoseScore" }.Select(l => Text(row, l)), Is.EqualTo(new[] { "Rival", "Lv.5", "2,550", "-20P" }), "the battle given up, newest first");
+        Assert.That(row.Find("objLose").gameObject.activeSelf && !row.Find("objWin").gameObject.activeSelf, "as a loss");
+
+        RunningGame.Tap(page.Find("btn_p_help"));
+        var rules = page.Find("obj_p_helplist");
+        Assert.That(rules.gameObject.activeSelf && !history.gameObject.activeSelf, "rules instead of the history");
+        Assert.That(Rows<InfoItemManager>(rules).Select(r => Text(r.transform, "labelKey")), Is.EqualTo(new[] { "Defence fleet", "Battle", "League rewards", "Shop", "Other" }));
+        RunningGame.Tap(page.Find("btn_p_cancel"));
+        Assert.That(!rules.gameObject.activeSelf && fleet.gameObject.activeSelf, "closed, the fleet shown again");
+        RunningGame.Tap(page.Find("btn_p_back"));
+        RunningGame.MainPage();
+    }
 }

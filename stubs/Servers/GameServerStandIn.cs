@@ -1289,7 +1289,7 @@ namespace StandIn.Servers
 
         // The end of a PvP, raid or infinite battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
         // while a ship of the player's fleet is afloat: common_info pvp_win_point (else pvp_lose_point) is added to the
-        // pvp point, a win or lose counted (and the achievement's pvp_win), the opponent let go; the answer's
+        // pvp point, a win or lose counted (and the achievement's pvp_win), the battle entered in the history, the opponent let go; the answer's
         // battle.tactics.result.pvp has the grade, point and added_point. Raid (type 5): the damage the fleet delivered (its
         // ships' attacked_damage, at most the boss's HP) is added to the raid's delivered_damage and its phase's total_damages (phase 1: the boss's
         // phase1_damages too), and the fleet's ships are exhausted (exhausted_ship_uids) for the raid.
@@ -1311,6 +1311,7 @@ namespace StandIn.Servers
                     pvp[win ? "win" : "lose"] = ((long?)pvp[win ? "win" : "lose"] ?? 0) + 1;
                     var achievement = Account()["achievement"] as JObject;
                     if (win && achievement != null) achievement["pvp_win"] = ((long?)achievement["pvp_win"] ?? 0) + 1;
+                    RecordPvp(pvp.SelectToken("battle.opponent"), win, added);
                     pvp.Remove("battle");
                     result["win"] = win ? 1 : 0;
                     result["pvp"] = new JObject { { "grade", pvp["grade"] }, { "point", pvp["point"] }, { "added_point", added } };
@@ -1346,6 +1347,18 @@ namespace StandIn.Servers
                 if (exhausted == null) raid["exhausted_ship_uids"] = exhausted = new JArray();
                 foreach (var s in blue.Where(s => s["uid"] != null && !exhausted.Any(u => (long)u == (long)s["uid"]))) exhausted.Add(s["uid"]);
             }
+        }
+
+        // A PvP battle fought enters challenge.pvp_history's offense_list, newest first, as the history panel reads it: the
+        // opponent's name, level, mental model, points and grade, its defence fleet's power, the win and the points added.
+        private void RecordPvp(JToken opponent, bool win, long added)
+        {
+            if (opponent == null) return;
+            var history = data["challenge"]["pvp_history"] as JObject;
+            if (history == null) data["challenge"]["pvp_history"] = history = new JObject { { "offense_list", new JArray() }, { "defense_list", new JArray() } };
+            ((JArray)history["offense_list"]).Insert(0, new JObject { { "name", opponent["nickname"] }, { "level", opponent["level"] }, { "win", win ? 1 : 0 },
+                { "added_point", added }, { "mental_model_idx", opponent["mental_model_idx"] }, { "power", (opponent["defense_fleet"] ?? new JArray()).Sum(s => (long?)s["power"] ?? 0) },
+                { "point", opponent["point"] }, { "grade", opponent["grade"] } });
         }
 
         // Whether the stored values at a path (a JSON path, wildcards allowed) hold a stage idx.
