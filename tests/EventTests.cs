@@ -96,4 +96,30 @@ public class EventTests
     static string Name(EventMissionManager row) { return Text(row.transform, "labelMissionName"); }
 
     static string Text(Transform parent, string path) { return parent.Find(path).GetComponent<UILabel>().text; }
+
+    /// <summary>The recommend tab lists the event's choices; one chosen in its popup is kept on the server, which sends its reward by mail.</summary>
+    [Test]
+    public void RecommendTabShowsItsChoicesAndAChoiceIsPaid()
+    {
+        var lobby = RunningGame.MainPage();
+        var popup = MainOf(lobby).Find("view/Layer_Depth_10/Popup_Main_Event/view");
+        RunningGame.Tap(MainOf(lobby).Find("view/Layer_Depth_1/middle/btn_p_event"));
+        Assert.That(RunningGame.RunUntil(() => popup.gameObject.activeSelf, 300), "event popup open");
+        RunningGame.Tap(popup.Find("EventFrame/obj_p_pos3/obj_p_recommend/btn_p_recommend"));
+        var view = popup.Find("View_Recommend/view");
+        Assert.That(RunningGame.RunUntil(() => view.gameObject.activeSelf, 300), "recommend view open");
+        Assert.That(Enumerable.Range(0, 5).Select(i => Text(view, "label_p_title_0" + i)), Is.EqualTo(new[] { "Recommend reward", "Recommend reward 2", "Recommend reward 3", "Recommend reward 4", "Recommend reward 5" }));
+
+        RunningGame.Tap(view.Find("btn_p_02"));
+        var choice = MainOf(lobby).Find("view/Layer_Depth_10/Popup_Recommend");
+        Assert.That(choice.Find("view").gameObject.activeSelf && Text(choice, "labItemCount") == "300", "the third choice's popup with its reward");
+        int mails = RunningGame.Game.Data["mailbox"]["list"].Count();
+        RunningGame.Tap(choice.Find("btnOk"));
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data["event"]["recommendation"]["selected_idx"] == 2, 300), "the choice kept on the server");
+        var mail = RunningGame.Game.Data["mailbox"]["list"].Last();
+        Assert.That(RunningGame.Game.Data["mailbox"]["list"].Count() == mails + 1 && (long)mail["contents"]["type"] == 3 && (long)mail["items"][0]["count"] == 300, "its reward sent by mail");
+        Assert.That(RunningGame.RunUntil(() => view.Find("btn_p_02/select_line").gameObject.activeSelf, 300), "shown as chosen");
+        RunningGame.Tap(popup.Find("EventFrame/btn_p_cancel"));
+        Assert.That(popup.gameObject.activeSelf, Is.False, "popup closed");
+    }
 }

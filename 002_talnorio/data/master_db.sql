@@ -373,6 +373,10 @@ INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('m
 INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('maintain_event_text_01', 'Stay logged in for rewards', 'Stay logged in for rewards', 'Stay logged in for rewards', 'Stay logged in for rewards');
 INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_text_1', 'Invite a friend', 'Invite a friend', 'Invite a friend', 'Invite a friend');
 INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_popup_1', 'Recommend reward', 'Recommend reward', 'Recommend reward', 'Recommend reward');
+INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_popup_2', 'Recommend reward 2', 'Recommend reward 2', 'Recommend reward 2', 'Recommend reward 2');
+INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_popup_3', 'Recommend reward 3', 'Recommend reward 3', 'Recommend reward 3', 'Recommend reward 3');
+INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_popup_4', 'Recommend reward 4', 'Recommend reward 4', 'Recommend reward 4', 'Recommend reward 4');
+INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_popup_5', 'Recommend reward 5', 'Recommend reward 5', 'Recommend reward 5', 'Recommend reward 5');
 INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_mail_title_1', 'Recommend reward', 'Recommend reward', 'Recommend reward', 'Recommend reward');
 INSERT INTO "event_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('recommend_mail_text_1', 'Thank you for recommending.', 'Thank you for recommending.', 'Thank you for recommending.', 'Thank you for recommending.');
 
@@ -1144,6 +1148,10 @@ CREATE TABLE "recommend_reward_info" (
   "recommend_mail_text" TEXT
 );
 INSERT INTO "recommend_reward_info" ("idx", "event_start", "event_end", "recommend_reward_type", "recommend_reward_idx", "recommend_reward_count", "recommend_text", "recommend_popup_text", "recommend_mail_title", "recommend_mail_text") VALUES (1, '2020-01-01 00:00:00', '2099-12-31 23:59:59', 1, 101, 100, 'recommend_text_1', 'recommend_popup_1', 'recommend_mail_title_1', 'recommend_mail_text_1');
+INSERT INTO "recommend_reward_info" ("idx", "event_start", "event_end", "recommend_reward_type", "recommend_reward_idx", "recommend_reward_count", "recommend_text", "recommend_popup_text", "recommend_mail_title", "recommend_mail_text") VALUES (2, '2020-01-01 00:00:00', '2099-12-31 23:59:59', 1, 101, 200, 'recommend_text_1', 'recommend_popup_2', 'recommend_mail_title_1', 'recommend_mail_text_1');
+INSERT INTO "recommend_reward_info" ("idx", "event_start", "event_end", "recommend_reward_type", "recommend_reward_idx", "recommend_reward_count", "recommend_text", "recommend_popup_text", "recommend_mail_title", "recommend_mail_text") VALUES (3, '2020-01-01 00:00:00', '2099-12-31 23:59:59', 1, 101, 300, 'recommend_text_1', 'recommend_popup_3', 'recommend_mail_title_1', 'recommend_mail_text_1');
+INSERT INTO "recommend_reward_info" ("idx", "event_start", "event_end", "recommend_reward_type", "recommend_reward_idx", "recommend_reward_count", "recommend_text", "recommend_popup_text", "recommend_mail_title", "recommend_mail_text") VALUES (4, '2020-01-01 00:00:00', '2099-12-31 23:59:59', 1, 101, 400, 'recommend_text_1', 'recommend_popup_4', 'recommend_mail_title_1', 'recommend_mail_text_1');
+INSERT INTO "recommend_reward_info" ("idx", "event_start", "event_end", "recommend_reward_type", "recommend_reward_idx", "recommend_reward_count", "recommend_text", "recommend_popup_text", "recommend_mail_title", "recommend_mail_text") VALUES (5, '2020-01-01 00:00:00', '2099-12-31 23:59:59', 1, 101, 500, 'recommend_text_1', 'recommend_popup_5', 'recommend_mail_title_1', 'recommend_mail_text_1');
 
 CREATE TABLE "reward_info" (
   "table_name" TEXT,

@@ -331,6 +331,9 @@ namespace StandIn.Servers
             var keep = (cmd & CmdUpdate) != 0 ? query.SelectToken("event.connection") as JValue : null;
             JArray keepReward = null;
             if (keep != null) { var slot = query["event"]["connection.idx"]; keep.Parent.Remove(); ((JObject)query["event"]).Remove("connection.idx"); keepReward = ClaimKeep((long?)slot ?? -1); changed = true; }
+            // The recommendation event's choice (event.recommendation.idx) likewise.
+            var choice = (cmd & CmdUpdate) != 0 && query["event"] is JObject ? ((JObject)query["event"]).Property("recommendation.idx") : null;
+            if (choice != null) { choice.Remove(); Recommend((long)choice.Value); changed = true; }
             // The mailbox runs on its clock; a mail read (mailbox.read or read_all, sent as a Get) is carried out, not merged.
             if (asked["mailbox"] is JObject && data["mailbox"] is JObject) Tick(data["mailbox"]);
             var mailRead = query["mailbox"] as JObject;
@@ -1018,6 +1021,33 @@ namespace StandIn.Servers
                 if (row != null) Grant(c, Convert.ToInt64(row[0]), Convert.ToInt64(row[1]), Convert.ToInt64(row[2]), given);
             }
             return given;
+        }
+
+        // The recommendation event's choice: a recommend_reward_info row, 0-based (10 + n: row n picked at random), kept as
+        // event.recommendation.selected_idx. The first choice sends that row's reward by mail (contents type 3 with the
+        // row's selected_idx, which names the mail's title and text), the note's mail mark raised; a later change of mind
+        // only moves the choice.
+        private void Recommend(long choice)
+        {
+            var recommendation = data.SelectToken("event.recommendation") as JObject;
+            var box = data["mailbox"] as JObject;
+            if (recommendation == null || box == null) return;
+            bool first = (long)recommendation["selected_idx"] < 0;
+            recommendation["selected_idx"] = choice;
+            if (!first) return;
+            long row = choice >= 10 ? choice - 10 : choice;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var reward = Row(c, "SELECT recommend_reward_type, recommend_reward_idx, recommend_reward_count FROM recommend_reward_info WHERE idx = $a", row + 1);
+                if (reward == null) return;
+                var list = (JArray)box["list"];
+                list.Add(new JObject { { "uid", list.Select(m => (long)m["uid"]).DefaultIfEmpty(0).Max() + 1 }, { "state", 0 }, { "title", "" },
+                    { "sent_time", box["current_server_time"] }, { "read_time", 0 }, { "read_due_time", 0 }, { "delete_due_time", 0 },
+                    { "contents", new JObject { { "type", 3 }, { "selected_idx", row }, { "idx", 0 }, { "text", "" } } },
+                    { "items", new JArray(new JObject { { "type", Convert.ToInt64(reward[0]) }, { "idx", Convert.ToInt64(reward[1]) }, { "count", Convert.ToInt64(reward[2]) } }) } });
+                data["note"]["news"]["mailbox"] = 1;
+            }
         }
 
         // A mail read (mailbox.read: a mail's uid; read_all 1: every mail): an unread mail (state 0) still inside its read_due_time
