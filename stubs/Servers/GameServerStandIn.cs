@@ -331,6 +331,9 @@ namespace StandIn.Servers
             var keep = (cmd & CmdUpdate) != 0 ? query.SelectToken("event.connection") as JValue : null;
             JArray keepReward = null;
             if (keep != null) { var slot = query["event"]["connection.idx"]; keep.Parent.Remove(); ((JObject)query["event"]).Remove("connection.idx"); keepReward = ClaimKeep((long?)slot ?? -1); changed = true; }
+            // The recommendation event's choice (event.recommendation.idx) likewise.
+            var choice = (cmd & CmdUpdate) != 0 && query["event"] is JObject ? ((JObject)query["event"]).Property("recommendation.idx") : null;
+            if (choice != null) { choice.Remove(); Recommend((long)choice.Value); changed = true; }
             // The mailbox runs on its clock; a mail read (mailbox.read or read_all, sent as a Get) is carried out, not merged.
             if (asked["mailbox"] is JObject && data["mailbox"] is JObject) Tick(data["mailbox"]);
             var mailRead = query["mailbox"] as JObject;
@@ -1023,6 +1026,33 @@ namespace StandIn.Servers
             return given;
         }
 
+        // The recommendation event's choice: a recommend_reward_info row, 0-based (10 + n: row n picked at random), kept as
+        // event.recommendation.selected_idx. The first choice sends that row's reward by mail (contents type 3 with the
+        // row's selected_idx, which names the mail's title and text), the note's mail mark raised; a later change of mind
+        // only moves the choice.
+        private void Recommend(long choice)
+        {
+            var recommendation = data.SelectToken("event.recommendation") as JObject;
+            var box = data["mailbox"] as JObject;
+            if (recommendation == null || box == null) return;
+            bool first = (long)recommendation["selected_idx"] < 0;
+            recommendation["selected_idx"] = choice;
+            if (!first) return;
+            long row = choice >= 10 ? choice - 10 : choice;
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var reward = Row(c, "SELECT recommend_reward_type, recommend_reward_idx, recommend_reward_count FROM recommend_reward_info WHERE idx = $a", row + 1);
+                if (reward == null) return;
+                var list = (JArray)box["list"];
+                list.Add(new JObject { { "uid", list.Select(m => (long)m["uid"]).DefaultIfEmpty(0).Max() + 1 }, { "state", 0 }, { "title", "" },
+                    { "sent_time", box["current_server_time"] }, { "read_time", 0 }, { "read_due_time", 0 }, { "delete_due_time", 0 },
+                    { "contents", new JObject { { "type", 3 }, { "selected_idx", row }, { "idx", 0 }, { "text", "" } } },
+                    { "items", new JArray(new JObject { { "type", Convert.ToInt64(reward[0]) }, { "idx", Convert.ToInt64(reward[1]) }, { "count", Convert.ToInt64(reward[2]) } }) } });
+                data["note"]["news"]["mailbox"] = 1;
+            }
+        }
+
         // A mail read (mailbox.read: a mail's uid; read_all 1: every mail): an unread mail (state 0) still inside its read_due_time
         // (ms from sent_time, 0: no deadline, on the mailbox's clock) pays its items (a mail item's type is its reward_info idx, 0
         // an item like 2) and becomes read (state 1, read_time now); an expired or already read mail pays nothing. The note's
@@ -1292,7 +1322,7 @@ namespace StandIn.Servers
 
         // The end of a PvP, raid or infinite battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
         // while a ship of the player's fleet is afloat: common_info pvp_win_point (else pvp_lose_point) is added to the
-        // pvp point, a win or lose counted (and the achievement's pvp_win), the opponent let go; the answer's
+        // pvp point, a win or lose counted (and the achievement's pvp_win), the battle entered in the history, the opponent let go; the answer's
         // battle.tactics.result.pvp has the grade, point and added_point. Raid (type 5): the damage the fleet delivered (its
         // ships' attacked_damage, at most the boss's HP) is added to the raid's delivered_damage and its phase's total_damages (phase 1: the boss's
         // phase1_damages too), and the fleet's ships are exhausted (exhausted_ship_uids) for the raid.
@@ -1314,6 +1344,7 @@ namespace StandIn.Servers
                     pvp[win ? "win" : "lose"] = ((long?)pvp[win ? "win" : "lose"] ?? 0) + 1;
                     var achievement = Account()["achievement"] as JObject;
                     if (win && achievement != null) achievement["pvp_win"] = ((long?)achievement["pvp_win"] ?? 0) + 1;
+                    RecordPvp(pvp.SelectToken("battle.opponent"), win, added);
                     pvp.Remove("battle");
                     result["win"] = win ? 1 : 0;
                     result["pvp"] = new JObject { { "grade", pvp["grade"] }, { "point", pvp["point"] }, { "added_point", added } };
@@ -1349,6 +1380,18 @@ namespace StandIn.Servers
                 if (exhausted == null) raid["exhausted_ship_uids"] = exhausted = new JArray();
                 foreach (var s in blue.Where(s => s["uid"] != null && !exhausted.Any(u => (long)u == (long)s["uid"]))) exhausted.Add(s["uid"]);
             }
+        }
+
+        // A PvP battle fought enters challenge.pvp_history's offense_list, newest first, as the history panel reads it: the
+        // opponent's name, level, mental model, points and grade, its defence fleet's power, the win and the points added.
+        private void RecordPvp(JToken opponent, bool win, long added)
+        {
+            if (opponent == null) return;
+            var history = data["challenge"]["pvp_history"] as JObject;
+            if (history == null) data["challenge"]["pvp_history"] = history = new JObject { { "offense_list", new JArray() }, { "defense_list", new JArray() } };
+            ((JArray)history["offense_list"]).Insert(0, new JObject { { "name", opponent["nickname"] }, { "level", opponent["level"] }, { "win", win ? 1 : 0 },
+                { "added_point", added }, { "mental_model_idx", opponent["mental_model_idx"] }, { "power", (opponent["defense_fleet"] ?? new JArray()).Sum(s => (long?)s["power"] ?? 0) },
+                { "point", opponent["point"] }, { "grade", opponent["grade"] } });
         }
 
         // Whether the stored values at a path (a JSON path, wildcards allowed) hold a stage idx.
