@@ -18,6 +18,7 @@ static class Program
         Application.persistentDataPath = Path.Combine(run, "persistent");
         Application.streamingAssetsPath = Path.Combine(repo, "002_talnorio", "StreamingAssets");
         int maxFrames = args.Length > 0 ? int.Parse(args[0]) : 3000;
+        bool dbTool = args.Length > 1 && args[1] == "main"; // the DB download tool's scene instead of the game's
 
         using (var game = new GameServerStandIn(Path.Combine(run, "player.json"), 0, Path.Combine(repo, "002_talnorio", "data", "master_db.sql")))
         using (var chat = new ChatServerStandIn())
@@ -31,16 +32,28 @@ static class Program
             UILabel.TextChanged += (label, text) => Console.WriteLine("[label " + label.name + "] " + text);
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene] " + scene.name + " loaded");
             StartScene.Hold(game.Address, chat.Address);
-            SceneManager.LoadScene("scene_preload");
+            if (dbTool) ServeDbTool(game, Path.Combine(run, "files"));
+            SceneManager.LoadScene(dbTool ? "main" : "scene_preload");
 
             for (int frame = 0; frame < maxFrames && !EngineLoop.QuitRequested; frame++)
             {
                 EngineLoop.RunFrame();
-                StartScene.Play();
+                if (dbTool) StartScene.PlayDbTool(); else StartScene.Play();
             }
             Console.WriteLine(EngineLoop.QuitRequested ? "the game quit" : "stopped after " + maxFrames + " frames");
         }
         return 0;
+    }
+
+    /// <summary>The tool's server: the stand-in serves run/files, where the tool's version file names the test.db put
+    /// there, its version the DB file's time.</summary>
+    static void ServeDbTool(GameServerStandIn game, string files)
+    {
+        Directory.CreateDirectory(files);
+        game.FilesDir = files;
+        string db = Path.Combine(files, "test.db");
+        string version = File.Exists(db) ? File.GetLastWriteTimeUtc(db).Ticks.ToString() : "none";
+        File.WriteAllText(Path.Combine(files, "version.json"), "{\"localdb\": \"" + version + "\", \"url_localdb\": \"" + game.Address + "/files/test.db\"}");
     }
 
     static string FindRepo()

@@ -32,6 +32,7 @@ public static partial class StartScene
 
         SceneManager.sceneLoaded -= OnSceneLoaded;
         SceneManager.sceneLoaded += OnSceneLoaded;
+        HoldDbTool(gameServer);
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -53,6 +54,8 @@ public static partial class StartScene
                 Popup<PopupDisconnected>(uiRoot, "PopupDisconnected");
                 Popup<PopupSessionFail>(uiRoot, "PopupSessionFail");
                 AddToastPopup(uiRoot);
+                Child(Put<PopupMsgNotice>(Child(uiRoot, "PopupMsgNotice")).gameObject, "objView").SetActive(false);
+                Popup<PopupItemInfo>(uiRoot, "PopupItemInfo");
                 Put<LoadingMask>(Child(uiRoot, "LoadingMask/view").transform.parent.gameObject);
                 Put<LoadingSlider>(Child(uiRoot, "LoadingSlider/view").transform.parent.gameObject);
                 Child(root, "LoaderTitleScene").AddComponent<LoaderTitleScene>();
@@ -147,6 +150,7 @@ public static partial class StartScene
             var handler = Array.Find(names, n => n != names[0] && typeof(T).GetMethod(n, Type.EmptyTypes) != null);
             if (handler != null) EventDelegate.Add(ui.onClick, new EventDelegate(popup, handler));
         }
+        Placeholders.Fill(popup);
         go.SetActive(true);
     }
 }

@@ -95,6 +95,23 @@ public class KitchenTests
     }
 
     [Test]
+    public void FoodBoughtForMoreThanThePlayerHasShowsTheToast()
+    {
+        Transform layer, dormitory;
+        var view = OpenKitchen(out layer, out dormitory);
+        var buy = BaseTests.Popup("Popup_KitchenFoodBuy");
+        RunningGame.Tap(view.GetComponentsInChildren<FoodCard>()[1].transform.Find("btn_u_food_buy"));
+        Assert.That(RunningGame.RunUntil(() => buy.gameObject.activeSelf, 300), "food purchase open");
+        RunningGame.Tap(buy.Find("btn_p_plus10"));
+        var toast = Object.FindObjectOfType<talnorio.Global.UI.PopupMsgNotice>().transform;
+        Assert.That(toast.Find("objView").gameObject.activeSelf, "the toast shows");
+        Assert.That(toast.GetComponentInChildren<UILabel>(true).text, Is.EqualTo("ui_1212"), "too little of food 2's currency (ui_text ui_1212)");
+        Assert.That(buy.Find("label_p_buynum").GetComponent<UILabel>().text, Is.EqualTo("1"), "nothing added");
+        RunningGame.Tap(buy.Find("btn_p_cancel"));
+        CloseKitchen(view, dormitory, layer);
+    }
+
+    [Test]
     public void FoodTappedGoesFromTheStorageIntoTheMeal()
     {
         Transform layer, dormitory;

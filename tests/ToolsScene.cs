@@ -1,6 +1,5 @@
 // What the tools' missing scenes held, put in for the tools tests: the folder the stand-in game
-// server serves files from, the DB download tool's scene (named like its component) with its
-// version address on the stand-in server; the game up with its sound objects (scene_global's, in example/StartScene.Sound.cs).
+// server serves files from, the DB download tool's scene (its piece in example/StartScene.DbTool.cs); the game up with its sound objects (scene_global's, in example/StartScene.Sound.cs).
 using System.IO;
 using talnorio.Global;
 using UnityEngine;
@@ -23,20 +22,14 @@ public static class ToolsScene
         return RunningGame.Game.FilesDir;
     }
 
-    /// <summary>Loads the DB download tool's scene beside the game's; the scene holds its version address, on the stand-in server.</summary>
+    /// <summary>Loads the DB download tool's scene beside the game's; the scene holds its version address, on the stand-in
+    /// server (example/StartScene.DbTool.cs).</summary>
     public static main DbTool()
     {
         Up();
-        SceneManager.sceneBuilt += HoldDbTool;
         SceneManager.LoadScene("main", LoadSceneMode.Additive);
-        SceneManager.sceneBuilt -= HoldDbTool;
         EngineLoop.RunFrame();
         return Object.FindObjectOfType<main>();
-    }
-
-    static void HoldDbTool(UnityEngine.SceneManagement.Scene scene, GameObject root)
-    {
-        if (scene.name == "main") root.GetComponent<main>().url_version = RunningGame.Game.Address + "/files/version.json";
     }
 
     /// <summary>The options manager once the game is up (scene_global holds the sound managers) and the options are loaded; nothing left playing.</summary>
