@@ -200,9 +200,9 @@ static class WarehouseParts
     {
         if (prefabsHeld) return;
         prefabsHeld = true;
-        Prefab(WarehouseUi + "charItem", typeof(WarehouseCharItem), typeof(UIDragScrollView));
-        Prefab(WarehouseUi + "GrowthItem", typeof(WarehouseGrowthItem), typeof(UIDragScrollView));
-        Prefab(WarehouseUi + "charEmptyItem", typeof(WarehouseEmptyItem), typeof(UIDragScrollView));
+        Set(Prefab(WarehouseUi + "charItem", typeof(WarehouseCharItem), typeof(UIDragScrollView)).GetComponent<WarehouseCharItem>(), "itemType", ItemType.Char);
+        Set(Prefab(WarehouseUi + "GrowthItem", typeof(WarehouseGrowthItem), typeof(UIDragScrollView)).GetComponent<WarehouseGrowthItem>(), "itemType", ItemType.Growth);
+        Set(Prefab(WarehouseUi + "charEmptyItem", typeof(WarehouseEmptyItem), typeof(UIDragScrollView)).GetComponent<WarehouseEmptyItem>(), "itemType", ItemType.Empty);
         Prefab(WarehouseUi + "crewInfoBtn", typeof(WarehouseDetailInfoCrewIcon), typeof(UIButton));
         var sortItem = Prefab(WarehouseUi + "sortTextItem", typeof(UIDragScrollView));
         Node(sortItem, "Label_Typelist00", typeof(UILabel)); Node(sortItem, "choiceObj");

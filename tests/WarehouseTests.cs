@@ -123,6 +123,28 @@ public class WarehouseTests
     }
 
     [Test]
+    public void CrewReinforcedWithCrewsLeavesTheCrewListWithTheCrewsLeft()
+    {
+        var page = OpenWarehouse();
+        Tap(page.GetComponentInChildren<WarehouseInfoListMain>(), "tabCtrl/tab1/Btn_off"); // crews
+        var crews = page.GetComponentInChildren<WarehouseInfoListCrew>();
+        RunningGame.Tap(crews.GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == 203));
+        Tap(page.GetComponentInChildren<WarehouseCrewSimpleInfo>(), "reinforceBtn");
+        var growth = page.GetComponentInChildren<WarehouseGrowthCrewInfoMain>();
+        Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "crew growth open");
+        // Crews 204 and 205 (crew 2003, crew 203's specialty) as its material.
+        foreach (var uid in new[] { 204L, 205L })
+            RunningGame.Tap(page.GetComponentInChildren<WarehouseGrowthCrewListMain>().GetComponentsInChildren<WarehouseCharItem>().Single(i => i.Uid == uid));
+        Tap(growth, "reinforceOkBtn");
+        Assert.That(RunningGame.RunUntil(() => talnorio.Global.UI.PopupOk.Instance.IsShow, 300), "the result popup");
+        RunningGame.Tap(talnorio.Global.UI.PopupOk.Instance.View.Find("btnYes"));
+        Tap(page.GetComponentInChildren<WarehouseGrowth>(), "backBtn");
+        Assert.That(RunningGame.Game.Data["crews"].Select(c => (long)c["uid"]), Has.No.Member(204L).And.No.Member(205L), "crews 204 and 205 used up");
+        Assert.That(RunningGame.RunUntil(() => crews.GetComponentsInChildren<WarehouseCharItem>().Select(i => i.Uid).OrderBy(u => u)
+            .SequenceEqual(RunningGame.Game.Data["crews"].Select(c => (long)c["uid"]).OrderBy(u => u)), 100), "the list holds only the crews left");
+    }
+
+    [Test]
     public void CrewTabShowsACrewsStatsAndReinforcesItWithAnItem()
     {
         long gold = (long)RunningGame.Game.Data["finance"]["gold"], items = PvpTests.Held(3001);
