@@ -26,6 +26,31 @@ public class LobbyTests
 
     static void Tap(PageName page, string path) { RunningGame.Tap(Find(page, path)); }
 
+    /// <summary>A mission the list shows: not an event mission (the event popup's) nor a progress mission (its tab's progress bar's).</summary>
+    static bool Listed(JToken m)
+    {
+        return (long)m["mission_idx"] < 37000 && !SQLMainLobbyQuery.GetSQLData_One_ToString("select type from mission_info where idx = " + m["mission_idx"]).Contains("progress");
+    }
+
+    /// <summary>Fleet 2 holds ship 102 from the test before.</summary>
+    [Test]
+    public void FleetTwoPickedInTheDailyPagesChooserGoesIntoTheBattle()
+    {
+        var parts = ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1");
+        var chooser = parts.Find("BattleCommon/obj_p_selectfleetmanager");
+        RunningGame.Tap(chooser);
+        var rows = PvpTests.Rows<FleetItemManager>(chooser);
+        Assert.That(rows.Length, Is.EqualTo(2), "a row a fleet");
+        RunningGame.Tap(rows[1]);
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_challenge_play.daily.fleet_idx") == 1, 300), "fleet 2 kept for the daily battles");
+        RunningGame.Tap(parts.Find("BattleDaily/btn_p_dailyon3"));
+        BattleTests.Sortie(parts.Find("BattleDaily/btn_p_start"));
+        Assert.That(talnorio.Battle.ControllerShip.table.Values.Where(s => s.myTeam == talnorio.Battle.scene_battle.Team.BLUE).Select(s => s.UID), Is.EqualTo(new[] { "102" }), "fleet 2's ship fights");
+        BattleTests.GiveUp();
+        Assert.That(RunningGame.RunUntil(() => talnorio.Battle.scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
+        RunningGame.MainPage();
+    }
+
     [Test]
     public void MainPageShowsThePlayersDataFromTheServer()
     {
@@ -85,7 +110,7 @@ public class LobbyTests
         // The server's missions (event missions are the event popup's): the claimable ones first, then the rest, each
         // part by kind in the page's order. The seed holds both parts whichever missions a test claimed before.
         var kinds = new[] { "event", "daily", "weekly", "main", "sub" };
-        var missions = RunningGame.Game.Data.SelectToken("mission.list").Where(m => (long)m["mission_idx"] < 37000).ToList();
+        var missions = RunningGame.Game.Data.SelectToken("mission.list").Where(Listed).ToList();
         Assert.That(missions.Select(m => (long)m["state"] == 1).Distinct().Count(), Is.EqualTo(2), "claimable missions and others");
         var order = missions.OrderBy(m => (long)m["state"] == 1 ? 0 : 1)
             .ThenBy(m => System.Array.IndexOf(kinds, SQLMainLobbyQuery.GetSQLData_One_ToString("select type from mission_info where idx = " + m["mission_idx"])))
@@ -162,10 +187,13 @@ public class LobbyTests
         Assert.That((long)data["finance"]["gold"], Is.EqualTo(gold + reward), "the mission's reward paid");
         Assert.That((long)data.SelectToken("mission.list").First(m => (long)m["mission_idx"] == 1)["state"], Is.EqualTo(2), "the mission received");
         Assert.That(popup.msglistReward.Select(r => new[] { r.type, r.idx, r.count }), Is.EqualTo(new[] { new[] { 1L, 101L, reward } }), "the reward popup shows what was paid");
+        var shown = Object.FindObjectOfType<RewardAllManager>().transform.Find("view");
+        Assert.That(shown.gameObject.activeSelf && PvpTests.Rows<RewardAllManagerUnit>(shown.Find("RewardList")).Single().labelRewardCount.text == reward.ToString(), "the popup open, its row the gold");
+        RunningGame.Tap(shown.Find("btn_p_ok"));
         Assert.That(JToken.DeepEquals(JObject.Parse(talnorio.databox.Core.data["finance"].Value), data["finance"]), "the currencies are the server's");
         Assert.That(lobby.server_missions.list.Select(m => (long)m.state), Is.EqualTo(data.SelectToken("mission.list").Select(m => (long)m["state"])), "the missions are the server's");
         var rows = Find(PageName.MissionSelect, "view/Layer_Depth_1/Middle/obj_p_missionlist").GetComponentsInChildren<MissionManager>();
-        Assert.That(rows.Length, Is.EqualTo(data.SelectToken("mission.list").Count(m => (long)m["mission_idx"] < 37000)), "the list is laid out again from the answer");
+        Assert.That(rows.Length, Is.EqualTo(data.SelectToken("mission.list").Count(Listed)), "the list is laid out again from the answer");
         var claimed = rows.First(r => r.transform.Find("labelMissionName").GetComponent<UILabel>().text == "Mission 1").transform;
         Assert.That(claimed.Find("objReceived").gameObject.activeSelf && !claimed.Find("btnReward").gameObject.activeSelf, "the mission shows as received");
 
@@ -177,6 +205,27 @@ public class LobbyTests
         Assert.That(JToken.DeepEquals(RunningGame.Game.Data["finance"], data["finance"]), "nothing paid");
         Assert.That((long)RunningGame.Game.Data.SelectToken("mission.list").First(m => m["mission_idx"].Equals(unfinished["mission_idx"]))["state"], Is.EqualTo(0), "still unfinished");
         Assert.That(lobby.server_missions.reward, Is.Empty, "no reward to show");
+        Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_back");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    [Test]
+    public void ADailyProgressRewardIsClaimedFromTheDailyTabsProgressBar()
+    {
+        var lobby = Lobby();
+        Tap(PageName.Main, "view/Layer_Depth_1/middle/btn_p_mission");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MissionSelect, 300), "missions page open");
+        long gold = (long)RunningGame.Game.Data["finance"]["gold"];
+        Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_tab_daily");
+        var marker = Find(PageName.MissionSelect, "view/Layer_Depth_1/bottom/obj_p_progress").GetComponentInChildren<ProgressRewardManager>();
+        Assert.That(marker, Is.Not.Null, "mission 4 (dailyprogress) on the daily tab's progress bar");
+        RunningGame.Tap(marker);
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("mission.list").First(m => (long)m["mission_idx"] == 4)["state"] == 2, 300), "claimed");
+        Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(gold + 50), "its 50 gold paid (mission_info)");
+        var popup = Object.FindObjectOfType<RewardAllManager>().transform.Find("view");
+        Assert.That(RunningGame.RunUntil(() => popup.gameObject.activeSelf, 100), "the reward popup");
+        RunningGame.Tap(popup.Find("btn_p_ok"));
+        Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_tab_all");
         Tap(PageName.MissionSelect, "view/Layer_Depth_1/Top/btn_p_back");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }

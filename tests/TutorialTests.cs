@@ -30,6 +30,9 @@ public class TutorialTests
         RunningGame.Tap(PopupSessionFail.Instance.View.Find("btnYes"));
         scene_title title = null;
         Assert.That(RunningGame.RunUntil(() => (title = Object.FindObjectOfType<scene_title>()) != null && title.TouchScreenCollider.enabled, 600), "the title waits for its tap");
+        var errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + "\n" + stack); };
+        Application.logMessageReceived += log;
         RunningGame.Tap(title.TouchScreenCollider);
 
         // The title's login reads the new player's state and plays the first step: the player is held there.
@@ -42,6 +45,8 @@ public class TutorialTests
         Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance != null && (formation = scene_mainlobby.Instance.GetPageManager(PageName.Main)
             .transform.Find("view/Layer_Depth_1/bottom/btn_p_setformation").GetComponent<UIButton>()) != null && !formation.isEnabled, 3000), "the lobby's buttons locked");
         Assert.That(tutorial.nowTutorialStep, Is.EqualTo(0));
+        Application.logMessageReceived -= log;
+        Assert.That(errors, Is.Empty, "the tutorial's lobby loads with no exception");
 
         // Reaching the lobby moves it on, the intro dialog plays to its end, and the first free-play block waits
         // for the formation page: the formation button is open again and the player taps it.

@@ -826,6 +826,7 @@ CREATE TABLE "mission_info" (
 INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (1, 'main', 'mission_img_1', 'mission_name_1', 'mission_goal_1', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '1', 0);
 INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (2, 'daily', 'mission_img_2', 'mission_name_2', 'mission_goal_2', 1, 101, 100, 0, 0, 0, 0, 0, 0, 'mission', 1, '2', 0);
 INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (3, 'sub', 'mission_img_3', 'mission_name_3', 'mission_goal_3', 1, 100, 10, 0, 0, 0, 0, 0, 0, 'mission', 1, '1', 0);
+INSERT INTO "mission_info" ("idx", "type", "mission_image", "name", "mission_goal", "reward1_type", "reward1_idx", "reward1_count", "reward2_type", "reward2_idx", "reward2_count", "reward3_type", "reward3_idx", "reward3_count", "goto", "count", "mission_contents", "last_achievement") VALUES (4, 'dailyprogress', 'mission_img_4', 'mission_name_4', 'mission_goal_4', 1, 101, 50, 0, 0, 0, 0, 0, 0, 'mission', 1, '2', 0);
 
 CREATE TABLE "mission_text" (
   "code" TEXT,
@@ -846,6 +847,7 @@ INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES (
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('event_final_reward', 'Event final reward', 'Event final reward', 'Event final reward', 'Event final reward');
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('mission_contents_2', 'Contents 2', 'Contents 2', 'Contents 2', 'Contents 2');
 INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('mission_name_3', 'Mission 3', 'Mission 3', 'Mission 3', 'Mission 3');
+INSERT INTO "mission_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('mission_name_4', 'Mission 4', 'Mission 4', 'Mission 4', 'Mission 4');
 
 CREATE TABLE "MM_text" (
   "code" TEXT,

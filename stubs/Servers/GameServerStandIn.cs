@@ -341,6 +341,7 @@ namespace StandIn.Servers
             if (refused == null && (cmd & CmdModify) != 0 && query["account"] is JObject) { refused = ModifyAccount((JObject)query["account"]); changed = true; }
             if (refused == null && (cmd & CmdUpdate) != 0) refused = Develop(query) ?? ReinforceCrew(query) ?? Research(query);
             if (refused != null) return Refusal(refused);
+            if ((cmd & CmdUpdate) != 0 && ChooseFleet(query)) changed = true;
             if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject)
@@ -1403,6 +1404,23 @@ namespace StandIn.Servers
             battle["tactics"] = new JObject { { "result", new JObject {
                 { "win", win ? 1 : 0 }, { "user", new JObject { { "level", new JObject { { "old", userLevel }, { "new", userLevel } } }, { "exp", new JObject { { "old", userExp }, { "new", userExp } } } } },
                 { "ships", ships }, { "reward", reward } } } };
+        }
+
+        // A mode's fleet chosen (account.<mode>.fleet_idx; pvp's offense_fleet_idx or defense_fleet_idx; chapter the scenario's)
+        // is kept in the account's last_challenge_play (last_chapter_play for the chapter), not merged.
+        private bool ChooseFleet(JObject query)
+        {
+            var account = query["account"] as JObject;
+            bool chosen = false;
+            foreach (var mode in new[] { "daily", "infinite", "simulation", "raid", "pvp", "chapter" })
+            {
+                var choice = account == null ? null : account[mode] as JObject;
+                if (choice == null) continue;
+                account.Remove(mode);
+                Merge((JObject)(mode == "chapter" ? Account()["last_chapter_play"] : Account()["last_challenge_play"][mode]), choice);
+                chosen = true;
+            }
+            return chosen;
         }
 
         // PvP and raid orders under challenge, answered here and not stored as sent: a store's buy_item {uid, count} pays
