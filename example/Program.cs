@@ -1,7 +1,7 @@
 // The start: does Unity's part and no more. It sets what the scenes would hold (the connector's
 // server addresses on this machine, paths), starts the stand-in servers, loads scene_preload and
 // runs the frame loop, printing the log and what labels show. It plays the player only where a
-// tap is needed (the title screen).
+// tap is needed (the title screen; the DB tool's load and show when its scene, "main", is opened instead).
 using System;
 using System.IO;
 using arpeggio.net;
