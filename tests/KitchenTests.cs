@@ -102,11 +102,16 @@ public class KitchenTests
         var buy = BaseTests.Popup("Popup_KitchenFoodBuy");
         RunningGame.Tap(view.GetComponentsInChildren<FoodCard>()[1].transform.Find("btn_u_food_buy"));
         Assert.That(RunningGame.RunUntil(() => buy.gameObject.activeSelf, 300), "food purchase open");
-        RunningGame.Tap(buy.Find("btn_p_plus10"));
-        var toast = Object.FindObjectOfType<talnorio.Global.UI.PopupMsgNotice>().transform;
-        Assert.That(toast.Find("objView").gameObject.activeSelf, "the toast shows");
-        Assert.That(toast.GetComponentInChildren<UILabel>(true).text, Is.EqualTo("ui_1212"), "too little of food 2's currency (ui_text ui_1212)");
-        Assert.That(buy.Find("label_p_buynum").GetComponent<UILabel>().text, Is.EqualTo("1"), "nothing added");
+        // +10 a tap until the price passes the nanomaterial held (food 2: 100 each).
+        var notice = Object.FindObjectOfType<talnorio.Global.UI.PopupMsgNotice>().transform;
+        var toast = notice.Find("objView").gameObject;
+        var count = buy.Find("label_p_buynum").GetComponent<UILabel>();
+        string before;
+        do { before = count.text; RunningGame.Tap(buy.Find("btn_p_plus10")); } while (!toast.activeSelf && int.Parse(count.text) < 900);
+        Assert.That(toast.activeSelf, "the toast shows");
+        Assert.That(notice.GetComponentInChildren<UILabel>(true).text, Is.EqualTo("ui_1212"), "too little of food 2's currency (ui_text ui_1212)");
+        Assert.That(count.text, Is.EqualTo(before), "nothing added");
+        Assert.That((int.Parse(before) + 10) * 100, Is.GreaterThan((long)RunningGame.Game.Data["finance"]["nanomaterial"]), "the price past what is held");
         RunningGame.Tap(buy.Find("btn_p_cancel"));
         CloseKitchen(view, dormitory, layer);
     }

@@ -45,7 +45,7 @@ public class LobbyTests
         Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_challenge_play.daily.fleet_idx") == 1, 300), "fleet 2 kept for the daily battles");
         RunningGame.Tap(parts.Find("BattleDaily/btn_p_dailyon3"));
         BattleTests.Sortie(parts.Find("BattleDaily/btn_p_start"));
-        Assert.That(talnorio.Battle.ControllerShip.table.Values.Where(s => s.myTeam == talnorio.Battle.scene_battle.Team.BLUE).Select(s => s.UID), Is.EqualTo(new[] { "102" }), "fleet 2's ship fights");
+        Assert.That(talnorio.Battle.ControllerShip.table.Values.Where(s => s.myTeam == talnorio.Battle.scene_battle.Team.BLUE).Select(s => s.UID), Is.EquivalentTo(new[] { "102", "103" }), "fleet 2's ships fight");
         BattleTests.GiveUp();
         Assert.That(RunningGame.RunUntil(() => talnorio.Battle.scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
         RunningGame.MainPage();
