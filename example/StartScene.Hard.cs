@@ -1,9 +1,9 @@
 // What scene_mainlobby held for the hard mission stages: the hard stage select page (its chapter's
-// road with a button a stage, the trophy reward boxes, the new chapter intro) listed on the lobby's
+// road with a button a stage, the trophy reward boxes and their popup, the new chapter intro) listed on the lobby's
 // page list also as the hard scenario select that the main page's game start opens for a hard
-// chapter; on both stage select pages the normal/hard mode button; and the stage detail page
-// listed also as the hard stage detail and the hard formation check (a hard stage's battle comes
-// back to it). Put in once the lobby's own pages are in (after StartScene.Lobby.cs).
+// chapter and as the hard formation check (a hard stage's battle comes back to it); on both stage
+// select pages the normal/hard mode button; and the stage detail page listed also as the hard
+// stage detail. Put in once the lobby's own pages are in (after StartScene.Lobby.cs).
 using talnorio.Mainlobby;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -44,8 +44,10 @@ public static partial class StartScene
             "label_chapternum", intro.transform.Find("label_chapternum").GetComponent<UILabel>(), "label_chaptertitle", intro.transform.Find("label_chaptertitle").GetComponent<UILabel>());
         EventDelegate.Add(parts.transform.Find("top/btn_ModeChange").GetComponent<UIButton>().onClick, hard.onClick_ModeChangeButton);
         StageSelectButtons(select, hard);
+        StageProgressRewardPopup(select, PageName.StageSelectHard);
         List(lobby, PageName.StageSelectHard, hard);
         List(lobby, PageName.ScenarioSelect_Hard, hard);
+        List(lobby, PageName.BattleFormationHardCheck, hard);
 
         // The normal stage select page's mode button.
         var normal = (Page_StageSelect_Manager)lobby.GetPageManager(PageName.StageSelect);
@@ -54,6 +56,5 @@ public static partial class StartScene
 
         var detail = lobby.GetPageManager(PageName.StageDetail);
         List(lobby, PageName.StageDetailHard, detail);
-        List(lobby, PageName.BattleFormationHardCheck, detail);
     }
 }

@@ -1,6 +1,6 @@
 // What the strategy scene held that its flow needs, put in as a scene load would: the StrategyMain
 // object with its camera, ship manager, fog and UI panels, and the prefabs the flow copies (map,
-// map nodes and roads, node icons, ship models, wave and explosion effects, fleet cards).
+// map nodes and roads, node icons, ship models, wave, explosion and node buff effects, fleet cards).
 using System;
 using talnorio.Strategy;
 using talnorio.Strategy.Fow;
@@ -98,6 +98,9 @@ public static partial class StartScene
         // The explosion plays once: its end hands the battle's result on.
         var blast = StrategyPart(StrategyPrefab("Prefabs/scene_strategy/FX/Prefab_ShipExplosion2", typeof(AudioSource), typeof(StrategyShipExplosion)).GetComponent<StrategyShipExplosion>(), "effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>().main;
         blast.loop = false;
+        // The node buffs' effects (played once where a fleet takes a node's buff).
+        foreach (var buff in new[] { "durability", "attack", "defense", "bonustorepedo", "outbreak", "disturb", "bonusGold" })
+            StrategyPrefab("Prefabs/scene_strategy/FX/prefab_buff_" + buff, typeof(ParticleSystem));
         StrategyPrefab("Prefabs/scene_strategy/ui/shipInfo", typeof(UIButton), typeof(StrategyShipInfoFormBtn));
         var rewardItem = StrategyPrefab("Prefabs/scene_strategy/ui/rewardItem", typeof(StrategyResultItem)).GetComponent<StrategyResultItem>();
         StrategyPart(rewardItem, "backimg", typeof(UIButton));

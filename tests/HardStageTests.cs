@@ -90,8 +90,8 @@ public class HardStageTests
             Assert.That((long)RunningGame.Game.Data.SelectToken("battle.strategy.map_idx"), Is.EqualTo(101), "on the hard stage's strategy map");
         }
         finally { RunningGame.RunUntil(() => false, 60); StrategyTests.Retreat(); }
-        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.BattleFormationHardCheck && scene_mainlobby.Instance.GetPageManager(PageName.StageDetail).IsOpen, 300),
-            "the lobby comes back to the hard formation check");
+        Assert.That(RunningGame.RunUntil(() => scene_mainlobby.Instance.NowPage == PageName.BattleFormationHardCheck && scene_mainlobby.Instance.GetPageManager(PageName.StageSelectHard).IsOpen, 300),
+            "the lobby comes back to the hard formation check, the hard stage select");
 
         lobby = RunningGame.MainPage();
         RunningGame.Tap(Page(PageName.Main).Find("view/Layer_Depth_1/bottom/btn_p_gamestart"));

@@ -13,7 +13,7 @@ public class LobbyTests
     {
         Assert.That(RunningGame.ReachLobby(), "reached the main lobby");
         var lobby = scene_mainlobby.Instance;
-        if (lobby.NowPage != PageName.Main) MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
+        if (lobby.NowPage != PageName.Main) RunningGame.MainPage();
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main && lobby.server_finance != null && lobby.server_mailbox != null
             && ((Page_Shop_Manager)lobby.GetPageManager(PageName.Shop)).receiveServerData), "main page open with its data");
         return lobby;

@@ -90,7 +90,7 @@ public class PvpTests
 
         RunningGame.Tap(page.Find("btn_p_back").gameObject);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.MainChallenge, 300), "back to the challenge page");
-        MessageBroker.Default.Publish(new MsgMainLobbyChangePage { ChangeToPage = PageName.Main });
+        RunningGame.Tap(lobby.GetPageManager(PageName.Common).transform.Find("view/Layer_Depth_3/top/btn_p_back"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using arpeggio.net;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
@@ -72,13 +73,20 @@ public class RunningGame
             && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, maxFrames);
     }
 
-    /// <summary>Reaches the lobby and shows its main page.</summary>
+    /// <summary>Reaches the lobby and shows its main page, by the back button of each page on the way (the common bar's on the challenge hub).</summary>
     public static talnorio.Mainlobby.scene_mainlobby MainPage()
     {
         Assert.That(ReachLobby(), "lobby reached");
         var lobby = talnorio.Mainlobby.scene_mainlobby.Instance;
-        if (lobby.NowPage != talnorio.Mainlobby.PageName.Main)
-            UniRx.MessageBroker.Default.Publish(new talnorio.Mainlobby.MsgMainLobbyChangePage { ChangeToPage = talnorio.Mainlobby.PageName.Main });
+        for (int i = 0; i < 3 && lobby.NowPage != talnorio.Mainlobby.PageName.Main; i++)
+        {
+            var page = lobby.GetPageManager(lobby.NowPage == talnorio.Mainlobby.PageName.MainChallenge ? talnorio.Mainlobby.PageName.Common : lobby.NowPage);
+            var back = page.GetComponentsInChildren<UIButton>().OrderBy(b => NGUITools.GetHierarchy(b.gameObject).Split('\\').Length)
+                .FirstOrDefault(b => b.name.ToLower().Contains("back")); // the page's own, above its parts' backs
+            Assert.That(back, Is.Not.Null, lobby.NowPage + "'s back button");
+            Tap(back);
+            RunUntil(() => false, 30);
+        }
         Assert.That(RunUntil(() => lobby.NowPage == talnorio.Mainlobby.PageName.Main, 300), "main page");
         return lobby;
     }

@@ -16,21 +16,22 @@ public class StrategyTests
     /// <summary>The stage's story while it plays.</summary>
     static talnorio.Global.ControllerDialog Story { get { return Object.FindObjectOfType<talnorio.Global.ControllerDialog>(); } }
 
-    /// <summary>Opens stage 11001's detail from the lobby and taps its start, the story setting left as it is.</summary>
-    static void OpenStage()
+    /// <summary>Opens the detail of stage 1-1 (or the one given) from the lobby and taps its start, the story setting left as it is.</summary>
+    static void OpenStage(int stage = 0)
     {
         var lobby = HardStageTests.NormalStageSelect();
-        RunningGame.Tap(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage0"));
+        RunningGame.Tap(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage" + stage));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
         RunningGame.Tap(lobby.GetPageManager(PageName.StageDetail).transform.Find("view/Layer_Depth_2/bottom/btn_Start"));
     }
 
-    /// <summary>Starts stage 11001 unless a fresh one is on, and waits until the map is the player's.</summary>
-    static void StartStage()
+    /// <summary>Starts stage 1-1 (or the one given) unless a fresh one is on, and waits until the map is the player's.</summary>
+    static void StartStage(int stage = 0)
     {
-        if (Main != null && Main.IsFirstInitEnd && FleetSavedAt(1) && (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 0) return;
+        if (Main != null && Main.IsFirstInitEnd && FleetSavedAt(1) && (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 0
+            && (long)RunningGame.Game.Data["battle"]["stage_idx"] == 11001 + stage) return;
         Retreat();
-        OpenStage();
+        OpenStage(stage);
         Assert.That(RunningGame.RunUntil(() => Main != null && Main.IsFirstInitEnd && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, 6000), "strategy scene up");
         RunningGame.RunUntil(() => false, 60);
         Assert.That(RunningGame.RunUntil(() => Story == null, 300), "no story left over the map");
@@ -154,9 +155,65 @@ public class StrategyTests
         Assert.That(Main.transform.Find("result").GetComponentsInChildren<StrategyResultItem>().Select(r => r.transform.Find("label").GetComponent<UILabel>().text),
             Is.EqualTo(new[] { "500", "1" }), "which the result lists");
         Retreat(); // by the result's OK
+        var lobby = scene_mainlobby.Instance;
+        var select = lobby.GetPageManager(PageName.StageSelect);
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && select.IsOpen, 300), "the lobby opens on the stage select the stage was picked on");
+        RunningGame.Tap(select.transform.Find("view/Layer_Depth_1/top/btn_Back"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "whose back leads to the main page");
     }
 
-    /// <summary>A tap on an enemy's node away from the fleet opens its info panel; its sortie sails the fleet onto the enemy and starts the attack.</summary>
+    /// <summary>A slow win: two turns ended, the enemy come to the fleet's start is beaten in the defence. The server reckons the
+    /// goals (its fleet sunk; not before two turns ended; no ship lost) and the result shows each.</summary>
+    [Test, Order(2)]
+    public void TheResultShowsEachGoalEarnedOrNotAsTheServerReckonedIt()
+    {
+        StartStage();
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
+        Assert.That(RunningGame.RunUntil(() => (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 1, 3000), "the player's turn is back");
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
+        WinTheBattle(BattleMode.DEF);
+        Assert.That(RunningGame.Game.Data["chapter"]["cleared_stages"].Single(s => (long)s["stage_idx"] == 11001)["stage_earn_trophy"].Values<int>(), Is.EqualTo(new[] { 1, 0, 1 }));
+        Assert.That(new[] { 0, 1, 2 }.Select(i => Main.transform.Find("result/questImgList" + i).GetComponent<UISprite>().spriteName),
+            Is.EqualTo(new[] { "Icon_Crown_mini01", "Icon_Crown_mini00", "Icon_Crown_mini01" }));
+        Retreat();
+    }
+
+    /// <summary>A won stage opens the next: 1-2, unlocked on the stage select, is picked and played to its win.</summary>
+    [Test, Order(3)]
+    public void AWonStageOpensTheNextWhichIsPickedAndPlayed()
+    {
+        Retreat();
+        var lobby = HardStageTests.NormalStageSelect();
+        Assert.That(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage1/Lock").gameObject.activeSelf, Is.False, "1-2 is open");
+        StartStage(1);
+        SailTo(2);
+        TapMap(Node(3));
+        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        WinTheBattle(BattleMode.ATTK);
+        Assert.That(RunningGame.Game.Data["chapter"]["cleared_stages"].Select(s => (long)s["stage_idx"]), Does.Contain(11002L), "1-2 won");
+        Retreat();
+    }
+
+    /// <summary>With 1-1 and 1-2 won, the chapter's first trophy box (3 trophies) is claimed by a tap: the server pays its
+    /// reward, and its popup shows it.</summary>
+    [Test, Order(4)]
+    public void ATrophyBoxOnceReachableIsClaimedItsRewardPaidAndShown()
+    {
+        Retreat();
+        var page = HardStageTests.NormalStageSelect().GetPageManager(PageName.StageSelect).transform;
+        long diamonds = (long)RunningGame.Game.Data["finance"]["diamond"];
+        RunningGame.Tap(page.Find("view/Layer_Depth_1/bottom/ProgressReward0"));
+        var popup = page.Find("view/Layer_Depth_2/Popup_StageProgressReward/view");
+        Assert.That(RunningGame.RunUntil(() => popup.gameObject.activeSelf, 300), "the box's popup shows");
+        Assert.That(popup.Find("Reward/labelCount").GetComponent<UILabel>().text, Is.EqualTo("10"));
+        Assert.That((long)RunningGame.Game.Data["finance"]["diamond"] - diamonds, Is.EqualTo(10), "paid on the server");
+        Assert.That((int)RunningGame.Game.Data["chapter"]["trophy_reward_states"][0], Is.EqualTo(2), "the box received");
+        RunningGame.Tap(popup.Find("btn_OK"));
+        Assert.That(popup.gameObject.activeSelf, Is.False);
+    }
+
+    /// <summary>A tap on an enemy's node away from the fleet opens its info panel; its sortie sails the fleet onto the enemy and starts the attack,
+    /// which spends the nanomaterial the panel asked on the server.</summary>
     [Test]
     public void ATapOnTheEnemyOpensItsInfoWhoseSortieStartsTheAttack()
     {
@@ -166,7 +223,20 @@ public class StrategyTests
         var info = Main.GetComponentInChildren<StrategyEnemyShipInfo>(true);
         Assert.That(info.gameObject.activeSelf, "the enemy's info panel opens");
         Assert.That(info.GetComponentsInChildren<StrategyResultItem>(true), Is.Not.Empty, "with the rewards of its fleet");
+        long nanomaterial = (long)RunningGame.Game.Data["finance"]["nanomaterial"], cost = long.Parse(info.GetComponentsInChildren<UILabel>(true).Single(l => l.name == "pointLabel").text);
         RunningGame.Tap(info.transform.Find("startBattle"));
         WinTheBattle(BattleMode.ATTK);
+        Assert.That(nanomaterial - (long)RunningGame.Game.Data["finance"]["nanomaterial"], Is.EqualTo(cost).And.Positive, "the server spent the nanomaterial the panel asked");
+    }
+
+    /// <summary>Map 101's node 2 shows its attack buff; the fleet ending its move there gets it, and the node's buff is spent.</summary>
+    [Test]
+    public void AFleetEndingItsMoveOnTheBuffNodeGetsTheBuff()
+    {
+        StartStage();
+        Assert.That(Node(2).IsShowIcon(ShipPosIconType.Skill), "the node shows its buff");
+        SailTo(2);
+        Assert.That(Ships.MyShipList.Single().GetComponent<StrategyShip>().Data["node_buff_info"].Any(b => (int)b["type"] == 4 && (int)b["value"] == 10), "the fleet has the node's attack buff");
+        Assert.That(Node(2).IsShowIcon(ShipPosIconType.Skill), Is.False, "the node's buff is spent");
     }
 }

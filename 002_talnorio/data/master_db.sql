@@ -97,6 +97,21 @@ CREATE TABLE "chapter_info" (
 INSERT INTO "chapter_info" ("idx", "nod_idx", "name", "chapter_text", "difficulty") VALUES (11000, 'road_1', 'chapter_name_11000', 'chapter_num_11000', 'normal');
 INSERT INTO "chapter_info" ("idx", "nod_idx", "name", "chapter_text", "difficulty") VALUES (11100, 'road_1', 'chapter_name_11100', 'chapter_num_11100', 'hard');
 
+CREATE TABLE "chapter_trophy_reward" (
+  "chapter_idx" INTEGER,
+  "number" INTEGER,
+  "trophy_count" INTEGER,
+  "reward_type" INTEGER,
+  "reward_idx" INTEGER,
+  "reward_count" INTEGER
+);
+INSERT INTO "chapter_trophy_reward" ("chapter_idx", "number", "trophy_count", "reward_type", "reward_idx", "reward_count") VALUES (11000, 1, 3, 1, 100, 10);
+INSERT INTO "chapter_trophy_reward" ("chapter_idx", "number", "trophy_count", "reward_type", "reward_idx", "reward_count") VALUES (11000, 2, 6, 1, 100, 20);
+INSERT INTO "chapter_trophy_reward" ("chapter_idx", "number", "trophy_count", "reward_type", "reward_idx", "reward_count") VALUES (11000, 3, 9, 1, 100, 30);
+INSERT INTO "chapter_trophy_reward" ("chapter_idx", "number", "trophy_count", "reward_type", "reward_idx", "reward_count") VALUES (11100, 1, 3, 1, 100, 10);
+INSERT INTO "chapter_trophy_reward" ("chapter_idx", "number", "trophy_count", "reward_type", "reward_idx", "reward_count") VALUES (11100, 2, 6, 1, 100, 20);
+INSERT INTO "chapter_trophy_reward" ("chapter_idx", "number", "trophy_count", "reward_type", "reward_idx", "reward_count") VALUES (11100, 3, 9, 1, 100, 30);
+
 CREATE TABLE "common_info" (
   "value" INTEGER,
   "title" TEXT,
@@ -1792,7 +1807,7 @@ CREATE TABLE "strategymap_position" (
   "move_position4" INTEGER
 );
 INSERT INTO "strategymap_position" ("idx", "strategymap_idx", "number", "position_x", "position_y", "buff_type", "buff_value", "start_point", "enemy_fleet", "tacticsmap_idx", "story_begin", "story_end", "move_position1", "move_position2", "move_position3", "move_position4") VALUES (1, 101, 1, 10.0, 0.0, 0, 0, 1, 0, 1, '', '', 2, 0, 0, 0);
-INSERT INTO "strategymap_position" ("idx", "strategymap_idx", "number", "position_x", "position_y", "buff_type", "buff_value", "start_point", "enemy_fleet", "tacticsmap_idx", "story_begin", "story_end", "move_position1", "move_position2", "move_position3", "move_position4") VALUES (2, 101, 2, 20.0, 0.0, 0, 0, 0, 0, 1, '', '', 1, 3, 0, 0);
+INSERT INTO "strategymap_position" ("idx", "strategymap_idx", "number", "position_x", "position_y", "buff_type", "buff_value", "start_point", "enemy_fleet", "tacticsmap_idx", "story_begin", "story_end", "move_position1", "move_position2", "move_position3", "move_position4") VALUES (2, 101, 2, 20.0, 0.0, 4, 10, 0, 0, 1, '', '', 1, 3, 0, 0);
 INSERT INTO "strategymap_position" ("idx", "strategymap_idx", "number", "position_x", "position_y", "buff_type", "buff_value", "start_point", "enemy_fleet", "tacticsmap_idx", "story_begin", "story_end", "move_position1", "move_position2", "move_position3", "move_position4") VALUES (3, 101, 3, 30.0, 0.0, 0, 0, 2, 1, 1, '', '', 2, 0, 0, 0);
 INSERT INTO "strategymap_position" ("idx", "strategymap_idx", "number", "position_x", "position_y", "buff_type", "buff_value", "start_point", "enemy_fleet", "tacticsmap_idx", "story_begin", "story_end", "move_position1", "move_position2", "move_position3", "move_position4") VALUES (4, 102, 1, 10.0, 0.0, 0, 0, 1, 0, 1, '', '', 2, 0, 0, 0);
 INSERT INTO "strategymap_position" ("idx", "strategymap_idx", "number", "position_x", "position_y", "buff_type", "buff_value", "start_point", "enemy_fleet", "tacticsmap_idx", "story_begin", "story_end", "move_position1", "move_position2", "move_position3", "move_position4") VALUES (5, 102, 2, 20.0, 0.0, 0, 0, 0, 0, 1, '', '', 1, 3, 0, 0);

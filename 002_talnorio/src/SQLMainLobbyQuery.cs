@@ -580,12 +580,15 @@ public static class SQLMainLobbyQuery
         }
         chapterInfo.HiddenOpen = chapter.hidden_stage_idx != 0;
 
-        // The boxes open at a third, two thirds and all of the chapter's trophies.
-        int maxTroppy = chapterInfo.IsHard ? MainLobbyConst.maxTroppyNumStageSelectHard : MainLobbyConst.maxTroppyNumStageSelect;
+        // The boxes (chapter_trophy_reward by number): the trophies each needs and the reward it gives.
         for (int i = 0; i < chapterInfo.arrayProgressiveReward.Length; i++)
         {
             ChapterInfo.ProgressiveReward reward = chapterInfo.arrayProgressiveReward[i];
-            reward.crownCount = maxTroppy * (i + 1) / chapterInfo.arrayProgressiveReward.Length;
+            DataRow box = Query("select trophy_count, reward_type, reward_idx, reward_count from chapter_trophy_reward where chapter_idx = ?1 and number = ?2", chapterIdx, i + 1).Rows[0];
+            reward.crownCount = Convert.ToInt32(box["trophy_count"]);
+            reward.rewardCount = Convert.ToInt32(box["reward_count"]);
+            string imgType;
+            GetRewardImg(Convert.ToInt64(box["reward_type"]), Convert.ToInt64(box["reward_idx"]), out reward.imgName, out reward.imgBGName, out imgType);
             reward.rewardState = i < chapter.trophy_reward_states.Length ? (eRewardState)chapter.trophy_reward_states[i] : eRewardState.eCanProceed;
             if (reward.rewardState == eRewardState.eCanProceed && chapterInfo.totTroppyNum >= reward.crownCount)
                 reward.rewardState = eRewardState.eCanReward;

@@ -341,6 +341,7 @@ namespace StandIn.Servers
             if (refused == null && (cmd & CmdModify) != 0 && query["account"] is JObject) { refused = ModifyAccount((JObject)query["account"]); changed = true; }
             if (refused == null && (cmd & CmdUpdate) != 0) refused = Develop(query) ?? ReinforceCrew(query) ?? Research(query);
             if (refused != null) return Refusal(refused);
+            if ((cmd & CmdUpdate) != 0) SpendAttack(query);
             if ((cmd & (CmdAdd | CmdUpdate)) != 0) { Merge(data, query); PlaceEnemyFleets(query); PlaceBattleEnemies(query); changed = true; }
             if ((cmd & (CmdSell | CmdItemStorage)) != 0) { Sell(query); changed = true; }
             if ((cmd & CmdComplete) != 0 && query.SelectToken("battle.tactics.result") is JObject)
@@ -352,6 +353,7 @@ namespace StandIn.Servers
             }
             JArray stageReward = null;
             if ((cmd & CmdReward) != 0 && query.SelectToken("battle.strategy.result") != null) { stageReward = EndStrategy((int)query.SelectToken("battle.strategy.result")); changed = true; }
+            if (query.SelectToken("chapter.trophy_reward_idx") != null) { ClaimTrophyBox((int)query.SelectToken("chapter.trophy_reward_idx")); changed = true; }
             if (query.SelectToken("mission.reward.mission_idx") != null && ClaimEventMission((long)query.SelectToken("mission.reward.mission_idx"))) changed = true;
             var missionClaim = query.SelectToken("mission.reward") as JObject;
             JArray missionReward = missionClaim == null ? null : ClaimMissions(missionClaim);
@@ -1134,7 +1136,7 @@ namespace StandIn.Servers
 
         // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
         // counter shows, 500 gold and 1 diamond for each enemy fleet sunk (all of the map's), and the stage joins the
-        // chapter's cleared stages with its first goal (the clear) earned. The answer's battle.strategy.result lists the rewards.
+        // chapter's cleared stages with the goals it earned. The answer's battle.strategy.result lists the rewards.
         private JArray EndStrategy(int result)
         {
             var reward = new JArray();
@@ -1153,9 +1155,75 @@ namespace StandIn.Servers
             if (cleared == null) chapter["cleared_stages"] = cleared = new JArray();
             var stage = cleared.FirstOrDefault(x => (long)x["stage_idx"] == (long)battle["stage_idx"]);
             if (stage == null) cleared.Add(stage = new JObject { { "stage_idx", battle["stage_idx"] }, { "stage_earn_trophy", new JArray(0, 0, 0) } });
-            stage["stage_earn_trophy"][0] = 1;
+            EarnGoals(battle, (JArray)stage["stage_earn_trophy"], sunk);
             stage["destroyed_enemy_count"] = sunk;
+            OpenNextStage(chapter, (long)battle["stage_idx"]);
             return reward;
+        }
+
+        // An attack started on the map (an update's battle.str_to_tac.standby_info entry in battle mode 1, ATTK) spends the
+        // nanomaterial the map asks for it: for each ship of the fleet played (the formation's fleet of the last chapter play),
+        // its nanomaterial_info row (the ship's class and grade) gives grade_consume, the column of the lowest
+        // nanomaterial_level (common_info) reaching the ship's level, and breakthrough_consume of its breakthrough.
+        private void SpendAttack(JObject query)
+        {
+            var standby = query.SelectToken("battle.str_to_tac.standby_info") as JArray;
+            if (standby == null || !standby.Any(x => (long?)x["battle_mode"] == 1)) return;
+            var fleet = (JArray)data.SelectToken("main_lobby.setFormation.navy[" + ((long?)Account().SelectToken("last_chapter_play.fleet_idx") ?? 0) + "]");
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                foreach (var ship in data["ships"].Where(x => fleet.Any(uid => (long)uid == (long)x["uid"])))
+                {
+                    var level = Row(c, "SELECT MIN(title) FROM common_info WHERE title LIKE 'nanomaterial_level%' AND value >= $a", ship["level"]);
+                    var cost = Row(c, "SELECT n.grade_consume + n." + level[0] + " + n.breakthrough_consume" + (long)ship["breakthrough"]
+                        + " FROM nanomaterial_info AS n JOIN ship_info AS s ON s.class = n.class AND s.grade = n.grade WHERE s.idx = $a", ship["ship_idx"]);
+                    data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - Convert.ToInt64(cost[0]);
+                }
+            }
+        }
+
+        // A won stage's goals (its stage_info or hiddenstage_info goal1..3, each a goal_info row) reckoned from the finished
+        // map: type 1, value1_count enemy fleets sunk; type 2, won before value1_count turns have ended; type 3, won with
+        // fewer than value1_count of the player's ships lost. A goal once earned stays earned.
+        private void EarnGoals(JObject battle, JArray trophies, long sunk)
+        {
+            var goals = Row("SELECT goal1, goal2, goal3 FROM stage_info WHERE idx = $a UNION ALL SELECT goal1, goal2, goal3 FROM hiddenstage_info WHERE idx = $a", (long)battle["stage_idx"]);
+            long turns = (long?)battle.SelectToken("strategy.turn_cnt") ?? 0;
+            long lost = (long?)battle.SelectToken("strategy.my_ship_destory_cnt") ?? 0;
+            for (int i = 0; goals != null && i < 3; i++)
+            {
+                var goal = Row("SELECT type, value1_count FROM goal_info WHERE idx = $a", goals[i]);
+                if (goal != null && (goal[0] == 1 ? sunk >= goal[1] : goal[0] == 2 ? turns < goal[1] : goal[0] == 3 && lost < goal[1])) trophies[i] = 1;
+            }
+        }
+
+        // A won story stage opens the chapter's next one (stage_info by idx) as its max_stage_idx; the chapter's last one
+        // clears the chapter (the account's cleared_chapters, whereupon the client opens the next chapter of its kind).
+        private void OpenNextStage(JObject chapter, long stageIdx)
+        {
+            var next = Row("SELECT (SELECT min(n.idx) FROM stage_info AS n WHERE n.chapter_idx = s.chapter_idx AND n.idx > s.idx), s.chapter_idx FROM stage_info AS s WHERE s.idx = $a", stageIdx);
+            if (next == null) return;
+            if (next[0] > ((long?)chapter["max_stage_idx"] ?? 0)) chapter["max_stage_idx"] = next[0];
+            var cleared = Account()["cleared_chapters"] as JArray;
+            if (next[0] == 0 && cleared != null && !cleared.Any(x => (long)x == next[1])) cleared.Add(next[1]);
+        }
+
+        // A chapter's trophy box claimed (chapter.trophy_reward_idx, the box's index): once the chapter's stages have earned the
+        // trophies its chapter_trophy_reward row asks, its reward is paid and its state becomes 2 (received).
+        private void ClaimTrophyBox(int box)
+        {
+            var chapter = (JObject)data["chapter"];
+            var states = (JArray)chapter["trophy_reward_states"];
+            long trophies = chapter["cleared_stages"].Sum(x => x["stage_earn_trophy"].Count(t => (long)t != 0));
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var row = Row(c, "SELECT trophy_count, reward_type, reward_idx, reward_count FROM chapter_trophy_reward WHERE chapter_idx = $a AND number = $b", chapter["chapter_idx"], box + 1);
+                if (row == null || (long)states[box] == 2 || trophies < Convert.ToInt64(row[0])) return;
+                states[box] = 2;
+                Grant(c, Convert.ToInt64(row[1]), Convert.ToInt64(row[2]), Convert.ToInt64(row[3]), new JArray());
+            }
         }
 
         // A mini game's round ends (mini_game1: the cards, scored in seconds taken, fewer is better; mini_game2: the
