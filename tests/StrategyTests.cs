@@ -16,10 +16,12 @@ public class StrategyTests
     /// <summary>The stage's story while it plays.</summary>
     static talnorio.Global.ControllerDialog Story { get { return Object.FindObjectOfType<talnorio.Global.ControllerDialog>(); } }
 
-    /// <summary>Opens the detail of stage 1-1 (or the one given) from the lobby and taps its start, the story setting left as it is.</summary>
+    /// <summary>Opens the detail of stage 1-1 (or the one given) from the stage select (the one a stage's result led back to, else
+    /// the main page's) and taps its start, the story setting left as it is.</summary>
     static void OpenStage(int stage = 0)
     {
-        var lobby = HardStageTests.NormalStageSelect();
+        var lobby = scene_mainlobby.Instance;
+        if (!RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && lobby.server_chapter != null, 30)) lobby = HardStageTests.NormalStageSelect();
         RunningGame.Tap(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage" + stage));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
         RunningGame.Tap(lobby.GetPageManager(PageName.StageDetail).transform.Find("view/Layer_Depth_2/bottom/btn_Start"));
@@ -142,7 +144,8 @@ public class StrategyTests
     }
 
     /// <summary>The enemy sailing onto the fleet's node starts the defence; its win ends the stage: the result, asked of
-    /// the server, which pays it, lists the rewards, and its OK goes back to the lobby.</summary>
+    /// the server, which pays it, lists the rewards, and its OK goes back to the lobby's stage select (listed as the formation
+    /// check the stage was started from), whose back leads to the main page.</summary>
     [Test]
     public void TheEnemyMeetingTheFleetStartsTheDefenceWhoseWinEndsTheStageWithItsRewardsAndLeadsBackToTheLobby()
     {
@@ -178,12 +181,13 @@ public class StrategyTests
         Retreat();
     }
 
-    /// <summary>A won stage opens the next: 1-2, unlocked on the stage select, is picked and played to its win.</summary>
+    /// <summary>A won stage opens the next: 1-2, unlocked on the stage select that 1-1's result led back to, is picked there and
+    /// played to its win.</summary>
     [Test, Order(3)]
     public void AWonStageOpensTheNextWhichIsPickedAndPlayed()
     {
-        Retreat();
-        var lobby = HardStageTests.NormalStageSelect();
+        var lobby = scene_mainlobby.Instance;
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && lobby.server_chapter != null, 300), "back from 1-1's win, the chapter in");
         Assert.That(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage1/Lock").gameObject.activeSelf, Is.False, "1-2 is open");
         StartStage(1);
         SailTo(2);

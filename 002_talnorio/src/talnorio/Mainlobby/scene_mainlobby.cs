@@ -371,7 +371,7 @@ namespace talnorio.Mainlobby
 
                 // The chapter request runs only when challenge data has not arrived yet and an
                 // account exists. The check is on server_challenge, not server_chapter.
-                if (_x.FixPage == PageName.StageSelect || _x.FixPage == PageName.StageSelectHard )
+                if (GetPageManager(_x.FixPage) is Page_StageSelect_Manager) // a stage select, under whichever page name it opens
                 {
                     if (server_challenge == null && server_account != null)
                         packetManager.Scenario_Request_ChapterServerData(0); //스테이지선택 관련 정보 새로 받기
@@ -790,7 +790,7 @@ namespace talnorio.Mainlobby
                 // it is requested here.
                 if (server_chapter == null)
                 {
-                    if (nowPage == PageName.StageSelect || nowPage == PageName.StageSelectHard)
+                    if (GetPageManager(nowPage) is Page_StageSelect_Manager)
                         packetManager.Scenario_Request_ChapterServerData(0); //스테이지선택 관련 정보 새로 받기
                 }
 
