@@ -51,8 +51,15 @@ public class ChallengeTests
         // (the stronger fleet 13003), which ends the run.
         var wave = BattleTests.Ui("Layer_Depth_2/WaveInfo/View/Label_wave").GetComponent<UILabel>();
         var waves = new System.Collections.Generic.List<string>();
+        // A wave change destroys the last wave's ships while their shells' effects still play: no exception comes of it.
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+        Application.logMessageReceived += log;
         Assert.That(RunningGame.RunUntil(() => { if (wave.text != "" && !waves.Contains(wave.text)) waves.Add(wave.text); return scene_battle.Instance.STATUS == scene_battle.Status.RESULT && StrToTacData.Instance.resultData.Value<int>("result") == 2; }, 20000), "the run ends");
+        Application.logMessageReceived -= log;
         Assert.That(waves, Is.EqualTo(new[] { "Wave 1", "Wave 2", "Wave 3" }));
+        Assert.That(exceptions, Is.Empty);
+        Assert.That(PopupYesNo.Instance.TEXT, Does.Not.StartWith("Abort"), "no abort popup");
         Assert.That((long)RunningGame.Game.Data["challenge"]["infinite"]["latest_stage_idx"], Is.EqualTo(15003), "the stage reached");
         BattleTests.ResultOk("ResultWin");
         Assert.That(lobby.NowPage, Is.EqualTo(PageName.BattleInfinite), "back on the infinite page");

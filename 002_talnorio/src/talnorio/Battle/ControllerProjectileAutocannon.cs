@@ -129,7 +129,7 @@ namespace talnorio.Battle
             newObj.transform.position = this.transform.position;
             newObj.transform.rotation = Quaternion.identity;
             newObj.Play(_x => {
-                poolBombFX.Return(_x);
+                poolBombFX?.Return(_x);
             });
         }
 
@@ -140,7 +140,7 @@ namespace talnorio.Battle
             newObj.transform.position = this.transform.position;
             newObj.transform.rotation = Quaternion.identity;
             newObj.Play(_x => {
-                poolShootFX.Return(_x);
+                poolShootFX?.Return(_x);
             });
         }
 
@@ -150,7 +150,7 @@ namespace talnorio.Battle
             newObj.transform.position = this.transform.position;
             newObj.transform.rotation = Quaternion.identity;
             newObj.Play(_x => {
-                poolMissFireFX.Return(_x);
+                poolMissFireFX?.Return(_x);
             });
         }
 

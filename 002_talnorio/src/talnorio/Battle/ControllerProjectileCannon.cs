@@ -120,7 +120,7 @@ namespace talnorio.Battle
       fx.transform.rotation = Quaternion.identity;
       fx.Play((_x) =>
       {
-        poolShootFX.Return(_x);
+        poolShootFX?.Return(_x);
       });
     }
 
@@ -131,7 +131,7 @@ namespace talnorio.Battle
       fx.transform.rotation = Quaternion.identity;
       fx.Play((_x) =>
       {
-        poolBombFX.Return(_x);
+        poolBombFX?.Return(_x);
       });
     }
 
@@ -142,7 +142,7 @@ namespace talnorio.Battle
       fx.transform.rotation = Quaternion.identity;
       fx.Play((_x) =>
       {
-        poolMissFireFX.Return(_x);
+        poolMissFireFX?.Return(_x);
       });
     }
 
