@@ -175,6 +175,7 @@ public static partial class StartScene
         var waveTotal = Child(ui, "Layer_Depth_1/Top/WaveTotalReward");
         Child(waveTotal, "view/Spr_Reward00/Label_Reward01").AddComponent<UILabel>();
         Put<ControllerWaveTotalRewardInfo>(waveTotal);
+        BattleHud(battle, ui);
 
         foreach (var hp in new[] { battle.prefab_MyTeam_HPUI, battle.prefab_EnemyTeam_HPUI })
         {

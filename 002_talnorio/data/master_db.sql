@@ -49,6 +49,18 @@ INSERT INTO "base_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('ba
 CREATE TABLE "battledialog_info" (
   "low_durability_text" TEXT,
   "passive_skill_active_text" TEXT,
+  "enter_sound" TEXT,
+  "enter_sound_text" TEXT,
+  "defeat_enemy" TEXT,
+  "defeat_enemy_text" TEXT,
+  "battle_defeated" TEXT,
+  "battle_defeated_text" TEXT,
+  "skill_button" TEXT,
+  "skill_button_text" TEXT,
+  "special_skill_button" TEXT,
+  "special_skill_button_text" TEXT,
+  "low_durability" TEXT,
+  "passive_skill_active" TEXT,
   "idx" INTEGER
 );
 INSERT INTO "battledialog_info" ("idx", "low_durability_text", "passive_skill_active_text") VALUES (1, 'battle_low_hp_1', 'battle_passive_1');
@@ -1044,6 +1056,7 @@ CREATE TABLE "pvptime_info" (
   "multiple_power" REAL
 );
 INSERT INTO "pvptime_info" ("time", "multiple_power") VALUES (1, 1.0);
+INSERT INTO "pvptime_info" ("time", "multiple_power") VALUES (5, 2.0);
 
 CREATE TABLE "raid_boss_info" (
   "torpedo_playtime" INTEGER,

@@ -95,8 +95,7 @@ namespace UnityEngine
                 {
                     int now; float since;
                     if (!this || !layerState.TryGetValue(layer, out now) || now != hash || !layerStart.TryGetValue(layer, out since) || since != start) return;
-                    object arg = ev.objectReferenceParameter != null ? ev.objectReferenceParameter : ev.stringParameter != null ? (object)ev.stringParameter : ev.floatParameter;
-                    gameObject.SendMessage(ev.functionName, arg, SendMessageOptions.DontRequireReceiver);
+                    ev.SendTo(gameObject);
                 });
             }
         }
@@ -145,5 +144,11 @@ namespace UnityEngine
         public int intParameter { get; set; }
         public Object objectReferenceParameter { get; set; }
         public float time { get; set; }
+
+        internal void SendTo(GameObject go)
+        {
+            object arg = objectReferenceParameter != null ? objectReferenceParameter : stringParameter != null ? (object)stringParameter : floatParameter;
+            go.SendMessage(functionName, arg, SendMessageOptions.DontRequireReceiver);
+        }
     }
 }

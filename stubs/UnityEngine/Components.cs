@@ -268,7 +268,7 @@ namespace UnityEngine
         public AnimationClip clip { get; internal set; }
     }
 
-    /// <summary>Plays no animation: each clip keeps its state, and a played clip counts as playing for its length.</summary>
+    /// <summary>Plays no animation: each clip keeps its state, a played clip counts as playing for its length and sends its events at their times.</summary>
     public class Animation : Behaviour, IEnumerable
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -289,7 +289,22 @@ namespace UnityEngine
         public bool isPlaying { get { return playing != null && Time.time < playEnd; } }
         public bool IsPlaying(string name) { return playing == name && isPlaying; }
         public bool Play() { return clip != null && Play(clip.name); }
-        public bool Play(string name) { var s = this[name]; playing = name; s.enabled = true; playEnd = Time.time + s.length / Math.Max(0.0001f, Math.Abs(s.speed)); return true; }
+        public bool Play(string name) { var s = this[name]; playing = name; s.enabled = true; playEnd = Time.time + s.length / Math.Max(0.0001f, Math.Abs(s.speed)); ScheduleEvents(s); return true; }
+
+        // The clip's events are sent to this object at their times while this play of the clip goes on, as Unity sends them.
+        void ScheduleEvents(AnimationState s)
+        {
+            float end = playEnd, speed = Math.Max(0.0001f, Math.Abs(s.speed));
+            foreach (var e in s.clip.events)
+            {
+                var ev = e;
+                EngineLoop.After(ev.time / speed, () =>
+                {
+                    if (!this || playing != s.name || playEnd != end) return;
+                    ev.SendTo(gameObject);
+                });
+            }
+        }
         public bool Play(string name, PlayMode mode) { return Play(name); }
         public bool Play(PlayMode mode) { return Play(); }
         public void PlayQueued(string name) { Play(name); }
