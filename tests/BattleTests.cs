@@ -17,7 +17,7 @@ public class BattleTests
     static JArray Tickets() { return (JArray)RunningGame.Game.Data["challenge"]["daily"]["available_tickets"]; }
 
     /// <summary>The daily page's go-battle for the stage of a slot (1 to 3), up to the fight.</summary>
-    static scene_battle StartDailyBattle(int slot)
+    internal static scene_battle StartDailyBattle(int slot)
     {
         var page = DailyPage();
         RunningGame.Tap(page.Find("btn_p_dailyon" + slot));
@@ -56,7 +56,7 @@ public class BattleTests
     }
 
     /// <summary>Leaves a battle still being fought by giving it up.</summary>
-    static void Leave()
+    internal static void Leave()
     {
         if (scene_battle.Instance == null || scene_battle.Instance.STATUS != scene_battle.Status.PLAYBATTLE) return;
         GiveUp();

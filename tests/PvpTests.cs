@@ -95,7 +95,7 @@ public class PvpTests
     }
 
     /// <summary>The page's start, the list's first opponent, then the matching popup's battle button; returns the popup.</summary>
-    static Transform GoBattle(Transform page)
+    internal static Transform GoBattle(Transform page)
     {
         RunningGame.Tap(page.Find("btn_p_pvpstart").gameObject);
         var matching = Object.FindObjectOfType<Popup_PVPMatchingListManager>().transform;
