@@ -1042,18 +1042,14 @@ namespace StandIn.Servers
             recommendation["selected_idx"] = choice;
             if (!first) return;
             long row = choice >= 10 ? choice - 10 : choice;
-            using (var c = new SqliteConnection(MasterDb))
-            {
-                c.Open();
-                var reward = Row(c, "SELECT recommend_reward_type, recommend_reward_idx, recommend_reward_count FROM recommend_reward_info WHERE idx = $a", row + 1);
-                if (reward == null) return;
-                var list = (JArray)box["list"];
-                list.Add(new JObject { { "uid", list.Select(m => (long)m["uid"]).DefaultIfEmpty(0).Max() + 1 }, { "state", 0 }, { "title", "" },
-                    { "sent_time", box["current_server_time"] }, { "read_time", 0 }, { "read_due_time", 0 }, { "delete_due_time", 0 },
-                    { "contents", new JObject { { "type", 3 }, { "selected_idx", row }, { "idx", 0 }, { "text", "" } } },
-                    { "items", new JArray(new JObject { { "type", Convert.ToInt64(reward[0]) }, { "idx", Convert.ToInt64(reward[1]) }, { "count", Convert.ToInt64(reward[2]) } }) } });
-                data["note"]["news"]["mailbox"] = 1;
-            }
+            var reward = Row("SELECT recommend_reward_type, recommend_reward_idx, recommend_reward_count FROM recommend_reward_info WHERE idx = $a", row + 1);
+            if (reward == null) return;
+            var list = (JArray)box["list"];
+            list.Add(new JObject { { "uid", list.Select(m => (long)m["uid"]).DefaultIfEmpty(0).Max() + 1 }, { "state", 0 }, { "title", "" },
+                { "sent_time", box["current_server_time"] }, { "read_time", 0 }, { "read_due_time", 0 }, { "delete_due_time", 0 },
+                { "contents", new JObject { { "type", 3 }, { "selected_idx", row }, { "idx", 0 }, { "text", "" } } },
+                { "items", new JArray(new JObject { { "type", reward[0] }, { "idx", reward[1] }, { "count", reward[2] } }) } });
+            data["note"]["news"]["mailbox"] = 1;
         }
 
         // A mail read (mailbox.read: a mail's uid; read_all 1: every mail): an unread mail (state 0) still inside its read_due_time
@@ -1608,12 +1604,7 @@ namespace StandIn.Servers
             // The raid go-battle (raid.latest_phase_idx) goes only for a raid_boss_info boss; else the challenge entry is
             // refused (INVALID_CONDITION_MENTAL_MODEL).
             var raidGo = query.SelectToken("challenge.raid.latest_phase_idx");
-            if (raidGo != null)
-                using (var c = new SqliteConnection(MasterDb))
-                {
-                    c.Open();
-                    if (Row(c, "SELECT idx FROM raid_boss_info WHERE idx = $a", (long)raidGo) == null) return "INVALID_CONDITION_MENTAL_MODEL";
-                }
+            if (raidGo != null && Row("SELECT idx FROM raid_boss_info WHERE idx = $a", (long)raidGo) == null) return "INVALID_CONDITION_MENTAL_MODEL";
             return null;
         }
 
