@@ -118,11 +118,7 @@ public class DockTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_setformation"));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "formation page open");
-        RunningGame.Tap(lobby.GetPageManager(PageName.SetFormation).transform.Find("view/Layer_Depth_1/middle/info00/btn_p_ship"));
-        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Hanger, 300), "ship list open");
-        var list = lobby.GetPageManager(PageName.Hanger).GetComponentInChildren<talnorio.Mainlobby.Warehouse.WarehouseInfoListMain>().transform;
-        RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().Single(i => i.Uid == (long)RunningGame.Game.Data["ships"].Last()["uid"]));
-        RunningGame.Tap(list.Find("okBtn"));
+        var list = LobbyTests.PickShip(0, (long)RunningGame.Game.Data["ships"].Last()["uid"]);
         Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.IsShow && PopupOk.Instance.TEXT == Localization.Get("ui_111"), 100), "refused: one character a fleet");
         RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy").ToString(), Is.EqualTo(fleets), "the fleets unchanged");

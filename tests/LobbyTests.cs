@@ -26,6 +26,18 @@ public class LobbyTests
 
     static void Tap(PageName page, string path) { RunningGame.Tap(Find(page, path)); }
 
+    /// <summary>On the formation page: a place's ship button, the ship list, the ship tapped and its OK. Gives the list.</summary>
+    internal static Transform PickShip(int place, long uid)
+    {
+        var lobby = scene_mainlobby.Instance;
+        Tap(PageName.SetFormation, "view/Layer_Depth_1/middle/info0" + place + "/btn_p_ship");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Hanger, 300), "ship list open");
+        var list = lobby.GetPageManager(PageName.Hanger).GetComponentInChildren<talnorio.Mainlobby.Warehouse.WarehouseInfoListMain>().transform;
+        RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().Single(i => i.Uid == uid));
+        RunningGame.Tap(list.Find("okBtn"));
+        return list;
+    }
+
     /// <summary>A mission the list shows: not an event mission (the event popup's) nor a progress mission (its tab's progress bar's).</summary>
     static bool Listed(JToken m)
     {
@@ -149,11 +161,7 @@ public class LobbyTests
         // Two different ships (two characters: same_character / 100) join it, each in its place.
         foreach (var put in new[] { new { place = 0, uid = 102L }, new { place = 1, uid = 103L } })
         {
-            Tap(PageName.SetFormation, "view/Layer_Depth_1/middle/info0" + put.place + "/btn_p_ship");
-            Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Hanger, 300), "ship list open");
-            var list = lobby.GetPageManager(PageName.Hanger).GetComponentInChildren<talnorio.Mainlobby.Warehouse.WarehouseInfoListMain>().transform;
-            RunningGame.Tap(list.GetComponentsInChildren<talnorio.Mainlobby.Warehouse.WarehouseCharItem>().First(i => i.Uid == put.uid));
-            RunningGame.Tap(list.Find("okBtn"));
+            PickShip(put.place, put.uid);
             Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "back on the formation page");
         }
         Assert.That(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy").Select(f => f.Select(u => (long)u)),
