@@ -2,7 +2,7 @@
 // formations with their path movers and paths, the map node with its path list, the effects node),
 // the following camera, the UI root with its layers and the battle UI pieces (the buttons a player
 // uses wired to their handlers as the prefab wired them), and the ship prefab
-// shape (ship controller, cameras, controller/effect nodes, turrets) on the blank ship models and
+// shape (ship controller, cameras, controller/effect nodes, turrets and their weapons) on the blank ship models and
 // the raid bosses' models.
 using System.Linq;
 using talnorio.Battle;
@@ -213,6 +213,20 @@ public static partial class StartScene
         var controller = raidBoss ? ship.AddComponent<ControllerShipRaidBoss>() : ship.AddComponent<ControllerShip>();
         controller.prefab_destroyEff = Resources.Load<GameObject>("prefab_destroyEff");
         controller.prefab_bossDieEff = Resources.Load<GameObject>("prefab_bossDieEff");
+        Weapons(ship);
+    }
+
+    /// <summary>Each turret node's weapon beside it, as the prefab held it: its turret, and the mount's
+    /// core (a child the weapon turns toward the target) while the node keeps the ship's heading,
+    /// against which the firing angle is reckoned. Covers every node under Node_Turrets lacking one.</summary>
+    static void Weapons(GameObject ship)
+    {
+        foreach (Transform node in Child(ship, "Node_Turrets").transform)
+        {
+            var turret = node.GetComponent<NodeTurretBase>();
+            if (turret == null || node.GetComponent<ControllerWeapon>() != null) continue;
+            Put<ControllerWeapon>(node.gameObject, "coreNode", Child(node.gameObject, "core"), "nodeTurretBase", new[] { turret });
+        }
     }
 
     /// <summary>A projectile prefab: the shell (a trigger sphere on a kinematic body, its View)

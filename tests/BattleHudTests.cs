@@ -4,6 +4,7 @@ using NUnit.Framework;
 using talnorio.Battle;
 using talnorio.Battle.UI;
 using talnorio.Mainlobby;
+using UniRx;
 using UnityEngine;
 using static BattleTests;
 
@@ -78,6 +79,63 @@ public class BattleHudTests
         var other = enemies.First(e => e != focused.TargetShip);
         RunningGame.Tap(rows[(int)other.Position]);
         Assert.That(focused.TargetShip, Is.SameAs(other), "the tapped enemy is the focused ship's target");
+        GiveUpPvp();
+    }
+
+    [Test]
+    public void AWonBattlesResultFillsItsExpBarsThroughItsOpeningClipsEvents()
+    {
+        var seeded = (JArray)RunningGame.Game.Data["ships"].DeepClone();
+        var account = RunningGame.Game.Data["account"].DeepClone();
+        var starts = new System.Collections.Generic.Dictionary<GameObject, float>();
+        using (MessageBroker.Default.Receive<ControllerExpBar.MsgInit>().Subscribe(m => starts[m.ownObj] = m.slideValue))
+        {
+            StartDailyBattle(1);
+            var view = Ui("Layer_Depth_2/ResultWin/View");
+            Assert.That(RunningGame.RunUntil(() => view.gameObject.activeInHierarchy, 3000), "won, the result shows");
+            // The user's bar and each fleet ship's, set to their old exp by the clip's first event.
+            var bars = view.GetComponentsInChildren<ControllerExpBar>().Select(b => b.GetComponent<UISlider>()).ToArray();
+            Assert.That(bars.Length, Is.EqualTo(4));
+            Assert.That(RunningGame.RunUntil(() => starts.Count == bars.Length, 100), "each bar starts at its old exp");
+            // The later events fill them with dailystage_info's user_exp and ship_exp.
+            var user = view.Find("avatar/spr_exp_bg").GetComponent<UISlider>();
+            var now = RunningGame.Game.Data["account"];
+            Assert.That(RunningGame.RunUntil(() => Mathf.Abs(user.value - (float)(long)now["exp"] / (long)now["max_exp"]) < 0.001f, 200), "the user's bar fills to its new exp");
+            Assert.That(RunningGame.RunUntil(() => bars.All(b => b.value > starts[b.gameObject]), 100), "each bar rose from its start");
+            ResultOk("ResultWin");
+        }
+        WarehouseTests.RestoreShips(seeded);
+        WarehouseTests.Store("account", account);
+    }
+
+    [Test]
+    public void ALaserHoldsFireWhileItsTargetIsOutsideItsArcAndFiresOnceItIsInside()
+    {
+        Pvp();
+        // The right-hand ship's laser keeps the ship's heading; ship_info's laser_angle is its arc.
+        var ship = ControllerShip.table.Values.Single(s => s.myTeam == scene_battle.Team.BLUE && s.Position == BattleData.Position.RIGHT);
+        var laser = ship.GetComponentInChildren<NodeLaser>().transform;
+        int arc = SelectQR.QRFirst_int("laser_angle", "ship_info", "idx=" + ship.idx);
+        System.Func<ControllerShip, float> bearing = e => Vector3.Angle(laser.forward, e.transform.position - laser.position);
+        var enemies = ControllerShip.table.Values.Where(s => s.myTeam == scene_battle.Team.RED).OrderBy(bearing).ToArray();
+        ControllerShip inside = enemies.First(), outside = enemies.Last();
+        Assert.That(bearing(inside), Is.LessThan(arc));
+        Assert.That(bearing(outside), Is.GreaterThan(arc));
+        System.Func<ControllerShip, Transform> row = e => Ui("Layer_Depth_1/Top/EnemyList/view/HPEnemy0" + (int)e.Position);
+        System.Func<bool> shot = () => Object.FindObjectsOfType<ControllerProjectileLaser>().Any(l => Vector3.Distance(l.transform.position, laser.position) < 3f);
+
+        // Its info focuses the ship; the enemy list's row aims it outside the arc.
+        string slot = "Layer_Depth_1/Bottom/SkillBtn/" + ship.Position;
+        RunningGame.Tap(Ui(slot));
+        RunningGame.Tap(row(outside));
+        Assert.That(ship.TargetShip, Is.SameAs(outside));
+        var button = Ui(slot + "/skill02_idx");
+        Assert.That(RunningGame.RunUntil(() => button.Find("obj_angle").gameObject.activeSelf, 600), "charged, the laser's out-of-arc mark shows");
+        RunningGame.Tap(button);
+        Assert.That(RunningGame.RunUntil(shot, 60), Is.False, "the laser holds fire");
+        RunningGame.Tap(row(inside));
+        Assert.That(RunningGame.RunUntil(shot, 100), "inside its arc, it fires");
+        Assert.That(button.Find("obj_angle").gameObject.activeSelf, Is.False);
         GiveUpPvp();
     }
 

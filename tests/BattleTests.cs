@@ -99,6 +99,8 @@ public class BattleTests
     [Test]
     public void AFoughtBattleIsWonWhenTheFleetsShotsSinkTheEnemyAndItsOkReturnsToTheLobbyWithTheReward()
     {
+        var seeded = (JArray)RunningGame.Game.Data["ships"].DeepClone();
+        var account = RunningGame.Game.Data["account"].DeepClone();
         var battle = StartDailyBattle(1);
         long goldBefore = (long)RunningGame.Game.Data["finance"]["gold"];
         var enemy = Team(scene_battle.Team.RED)[0];
@@ -111,6 +113,9 @@ public class BattleTests
         Assert.That((long)RunningGame.Game.Data.SelectToken("battle.tactics.result.win"), Is.EqualTo(1));
         long reward = SelectQR.QRFirst_int("reward1_count", "fleet_info", "idx=1");
         Assert.That((long)RunningGame.Game.Data["finance"]["gold"], Is.EqualTo(goldBefore + reward), "the fleet's gold reward is paid");
+        // The win's exp (dailystage_info) taken back, for the tests that count on the seed's levels.
+        WarehouseTests.RestoreShips(seeded);
+        WarehouseTests.Store("account", account);
     }
 
     [Test]

@@ -370,14 +370,16 @@ CREATE TABLE "dailystage_info" (
   "idx" INTEGER,
   "name" TEXT,
   "goal" INTEGER,
-  "img" TEXT
+  "img" TEXT,
+  "user_exp" INTEGER,
+  "ship_exp" INTEGER
 );
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img") VALUES (13001, 'daily_name_1', 1, 'Textures/daily_1');
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img") VALUES (13002, 'daily_name_2', 1, 'Textures/daily_2');
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img") VALUES (13003, 'daily_name_3', 1, 'Textures/daily_3');
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img") VALUES (13101, 'daily_name_hard_1', 1, 'Textures/daily_1');
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img") VALUES (13102, 'daily_name_hard_2', 1, 'Textures/daily_2');
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img") VALUES (13103, 'daily_name_hard_3', 1, 'Textures/daily_3');
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13001, 'daily_name_1', 1, 'Textures/daily_1', 30, 40);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13002, 'daily_name_2', 1, 'Textures/daily_2', 30, 40);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13003, 'daily_name_3', 1, 'Textures/daily_3', 40, 60);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13101, 'daily_name_hard_1', 1, 'Textures/daily_1', 50, 80);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13102, 'daily_name_hard_2', 1, 'Textures/daily_2', 50, 80);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13103, 'daily_name_hard_3', 1, 'Textures/daily_3', 60, 100);
 
 CREATE TABLE "dormitoryslot_info" (
   "dia" INTEGER,
@@ -1211,63 +1213,63 @@ INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VAL
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_1', 1, 20, 0, 10);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -30, 0, -50);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -30, 0, -40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -27, 0, -47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -20, 0, -50);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -13, 0, -47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -10, 0, -40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -13, 0, -33);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -20, 0, -30);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -27, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -20, 0, -30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -13, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -10, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -13, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -20, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -27, 0, -47);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_0', 1, -30, 0, -40);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 0, 0, -50);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 0, 0, -40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 3, 0, -47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 10, 0, -50);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 17, 0, -47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 20, 0, -40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 17, 0, -33);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 10, 0, -30);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 3, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 10, 0, -30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 17, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 20, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 17, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 10, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 3, 0, -47);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_1', 1, 0, 0, -40);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 30, 0, -50);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 30, 0, -40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 33, 0, -47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 40, 0, -50);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 47, 0, -47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 50, 0, -40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 47, 0, -33);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 40, 0, -30);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 33, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 40, 0, -30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 47, 0, -33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 50, 0, -40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 47, 0, -47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 40, 0, -50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 33, 0, -47);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_blue_2', 1, 30, 0, -40);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -30, 0, 50);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -30, 0, 40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -27, 0, 47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -20, 0, 50);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -13, 0, 47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -10, 0, 40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -13, 0, 33);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -20, 0, 30);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -27, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -20, 0, 30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -13, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -10, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -13, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -20, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -27, 0, 47);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_0', 1, -30, 0, 40);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 0, 0, 50);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 0, 0, 40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 3, 0, 47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 10, 0, 50);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 17, 0, 47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 20, 0, 40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 17, 0, 33);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 10, 0, 30);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 3, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 10, 0, 30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 17, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 20, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 17, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 10, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 3, 0, 47);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_1', 1, 0, 0, 40);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 30, 0, 50);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 30, 0, 40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 33, 0, 47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 40, 0, 50);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 47, 0, 47);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 50, 0, 40);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 47, 0, 33);
-INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 40, 0, 30);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 33, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 40, 0, 30);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 47, 0, 33);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 50, 0, 40);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 47, 0, 47);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 40, 0, 50);
+INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 33, 0, 47);
 INSERT INTO "route_info" ("path_name", "type", "node_X", "node_Y", "node_Z") VALUES ('path_red_2', 1, 30, 0, 40);
 
 CREATE TABLE "scenario_text" (

@@ -1481,14 +1481,25 @@ namespace StandIn.Servers
         }
 
         // The battle result (cmd Complete): a win (every red ship sunk, a blue one afloat) pays the enemy fleet's
-        // fleet_info rewards (Grant). The answer's battle.tactics.result holds the user's and the ships' level/exp
-        // (unchanged here) and the rewards.
+        // fleet_info rewards (Grant); a won daily battle (type 1) gives the user its dailystage_info stage's user_exp
+        // (userlevel_info's steps) and each of the fleet's ships its ship_exp (GainExp, up to the ship's next breakthrough
+        // gate). The answer's battle.tactics.result holds the user's and the ships' level/exp, old and new, and the rewards.
         private void CompleteBattle(JObject sent)
         {
             var red = sent.SelectToken("ships.red") as JArray ?? new JArray();
             var blue = sent.SelectToken("ships.blue") as JArray ?? new JArray();
             bool win = red.All(s => (long)s["hp"] <= 0) && blue.Any(s => (long)s["hp"] > 0);
             var reward = new JArray();
+            var account = Account();
+            var ships = new JObject();
+            var fought = blue.Select(s => (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (string)x["uid"] == (string)s["uid"])).Where(x => x != null).ToList();
+            foreach (var s in blue)
+            {
+                var stored = fought.FirstOrDefault(x => (string)x["uid"] == (string)s["uid"]);
+                long level = stored != null ? (long?)stored["level"] ?? 1 : 1, exp = stored != null ? (long?)stored["exp"] ?? 0 : 0;
+                ships[(string)s["uid"]] = new JObject { { "level", new JObject { { "old", level } } }, { "exp", new JObject { { "old", exp } } } };
+            }
+            long userLevel = (long?)account["level"] ?? 1, userExp = (long?)account["exp"] ?? 0;
             if (win)
                 using (var c = new SqliteConnection(MasterDb))
                 {
@@ -1499,20 +1510,30 @@ namespace StandIn.Servers
                         var row = Row(c, "SELECT reward" + i + "_type, reward" + i + "_idx, reward" + i + "_count FROM fleet_info WHERE idx = $a", fleet != null ? (long)fleet : 0);
                         if (row != null && !(row[0] is DBNull) && Convert.ToInt64(row[0]) != 0) Grant(c, Convert.ToInt64(row[0]), Convert.ToInt64(row[1]), Convert.ToInt64(row[2]), reward);
                     }
+                    var gain = (long?)data.SelectToken("battle.type") == 1 ? Row(c, "SELECT user_exp, ship_exp FROM dailystage_info WHERE idx = $a", (long?)data.SelectToken("battle.stage_idx") ?? 0) : null;
+                    if (gain != null)
+                    {
+                        GainExp(account, Convert.ToInt64(gain[0]), long.MaxValue, "userlevel_info");
+                        Accrue(account, "userlevel_info");
+                        foreach (var stored in fought)
+                        {
+                            var next = Row(c, "SELECT needed_level FROM ship_breakthrough_augment WHERE ship_idx = $a AND breakthrough_count = $b", (long)stored["ship_idx"], ((long?)stored["breakthrough"] ?? 0) + 1);
+                            GainExp(stored, Convert.ToInt64(gain[1]), next != null ? Convert.ToInt64(next[0]) : long.MaxValue);
+                            Accrue(stored);
+                        }
+                    }
                 }
-            var account = Account();
-            var ships = new JObject();
             foreach (var s in blue)
             {
-                var stored = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (string)x["uid"] == (string)s["uid"]);
-                long level = stored != null ? (long?)stored["level"] ?? 1 : 1, exp = stored != null ? (long?)stored["exp"] ?? 0 : 0;
-                ships[(string)s["uid"]] = new JObject { { "level", new JObject { { "old", level }, { "new", level } } }, { "exp", new JObject { { "old", exp }, { "new", exp } } } };
+                var stored = fought.FirstOrDefault(x => (string)x["uid"] == (string)s["uid"]);
+                ships[(string)s["uid"]]["level"]["new"] = stored != null ? stored["level"] : ships[(string)s["uid"]]["level"]["old"];
+                ships[(string)s["uid"]]["exp"]["new"] = stored != null ? stored["exp"] : ships[(string)s["uid"]]["exp"]["old"];
             }
-            long userLevel = (long?)account["level"] ?? 1, userExp = (long?)account["exp"] ?? 0;
             var battle = data["battle"] as JObject;
             if (battle == null) data["battle"] = battle = new JObject();
             battle["tactics"] = new JObject { { "result", new JObject {
-                { "win", win ? 1 : 0 }, { "user", new JObject { { "level", new JObject { { "old", userLevel }, { "new", userLevel } } }, { "exp", new JObject { { "old", userExp }, { "new", userExp } } } } },
+                { "win", win ? 1 : 0 }, { "user", new JObject { { "level", new JObject { { "old", userLevel }, { "new", account["level"] ?? userLevel } } },
+                    { "exp", new JObject { { "old", userExp }, { "new", account["exp"] ?? userExp } } } } },
                 { "ships", ships }, { "reward", reward } } } };
         }
 
@@ -1826,22 +1847,22 @@ namespace StandIn.Servers
             }
         }
 
-        // Adds exp to a level (a ship's or a resting slot's level, exp, max_exp): each level takes shiplevel_info's step, up to
-        // top (where the exp left over is lost) or the table's last level (where the exp runs on).
-        private void GainExp(JToken holder, long earned, long top)
+        // Adds exp to a level (a ship's or a resting slot's level, exp, max_exp; the user's with userlevel_info): each level
+        // takes the table's step, up to top (where the exp left over is lost) or the table's last level (where the exp runs on).
+        private void GainExp(JToken holder, long earned, long top, string table = "shiplevel_info")
         {
             long level = (long)holder["level"], exp = (long)holder["exp"] + earned, step;
-            while ((step = LevelStep(level)) > 0 && exp >= step && LevelStep(level + 1) > 0 && level < top) { exp -= step; level++; }
+            while ((step = LevelStep(level, table)) > 0 && exp >= step && LevelStep(level + 1, table) > 0 && level < top) { exp -= step; level++; }
             holder["level"] = level;
             holder["exp"] = level == top ? 0 : exp;
-            holder["max_exp"] = LevelStep(level);
+            holder["max_exp"] = LevelStep(level, table);
         }
 
-        // A ship's exp counted from level 1, as the growth preview reads it: accrued_max_exp is shiplevel_info's experience_max
-        // of its level, accrued_exp what it has of it.
-        private void Accrue(JToken ship)
+        // A ship's (or with userlevel_info the user's) exp counted from level 1, as the growth preview reads it: accrued_max_exp
+        // is the table's experience_max of its level, accrued_exp what it has of it.
+        private void Accrue(JToken ship, string table = "shiplevel_info")
         {
-            var row = Row("SELECT experience_max FROM shiplevel_info WHERE level = $a", (long)ship["level"]);
+            var row = Row("SELECT experience_max FROM " + table + " WHERE level = $a", (long)ship["level"]);
             ship["accrued_max_exp"] = row == null ? 0 : row[0];
             ship["accrued_exp"] = (long)ship["accrued_max_exp"] - (long)ship["max_exp"] + (long)ship["exp"];
         }
@@ -1854,10 +1875,11 @@ namespace StandIn.Servers
             meal["consuming_end_time"] = resting == 0 || left == 0 ? 0 : (long)meal["exp_refreshed_time"] + left / resting * Hour;
         }
 
-        // The exp a ship's level takes: shiplevel_info's experience_max runs on from level to level; 0 past the table.
-        private long LevelStep(long level)
+        // The exp a ship's level takes (or the user's, with userlevel_info): the table's experience_max runs on from level to
+        // level; 0 past the table.
+        private long LevelStep(long level, string table = "shiplevel_info")
         {
-            var row = Row("SELECT a.experience_max - ifnull((SELECT b.experience_max FROM shiplevel_info AS b WHERE b.level = a.level - 1), 0) FROM shiplevel_info AS a WHERE a.level = $a", level);
+            var row = Row("SELECT a.experience_max - ifnull((SELECT b.experience_max FROM " + table + " AS b WHERE b.level = a.level - 1), 0) FROM " + table + " AS a WHERE a.level = $a", level);
             return row == null ? 0 : row[0];
         }
 
