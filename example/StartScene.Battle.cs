@@ -3,7 +3,7 @@
 // the following camera, the UI root with its layers and the battle UI pieces (the buttons a player
 // uses wired to their handlers as the prefab wired them), and the ship prefab
 // shape (ship controller, cameras, controller/effect nodes, turrets) on the blank ship models and
-// the raid bosses' models.
+// the raid bosses' models, and the ships' special skill cutscenes.
 using System.Linq;
 using talnorio.Battle;
 using talnorio.Battle.UI;
@@ -186,7 +186,10 @@ public static partial class StartScene
         }
 
         foreach (var idx in new[] { "1001", "1002", "1003", "1901", "1904" })
+        {
             ShipPrefab(SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx));
+            SkillCutscene(SelectQR.QRFirst_string("model_skill", "ship_info", "idx=" + idx));
+        }
         // The raid boss's model carries the boss's own ship controller.
         foreach (var model in SelectQR.QR<string>("boss_model", "raid_boss_info", "1=1").Distinct())
             ShipPrefab(model, true);
@@ -212,7 +215,20 @@ public static partial class StartScene
         Child(ship, "Node_Turrets/laser").AddComponent<NodeLaser>().prefabLaser = laser;
         var controller = raidBoss ? ship.AddComponent<ControllerShipRaidBoss>() : ship.AddComponent<ControllerShip>();
         controller.prefab_destroyEff = Resources.Load<GameObject>("prefab_destroyEff");
+        // A boss's sinking plays its timeline (its "main" director's length) before its fleet goes down.
         controller.prefab_bossDieEff = Resources.Load<GameObject>("prefab_bossDieEff");
+        if (controller.prefab_bossDieEff.transform.Find("main") == null) Child(controller.prefab_bossDieEff, "main").AddComponent<UnityEngine.Playables.PlayableDirector>().duration = 3;
+    }
+
+    /// <summary>A special skill's cutscene (ship_info model_skill, played away from the battle): its timeline, whose length the
+    /// battle waits out, and the skill's hit, dealt on the targets once the cutscene is taken away.</summary>
+    static void SkillCutscene(string path)
+    {
+        var skill = Resources.Load<GameObject>(path);
+        if (skill.GetComponent<ControllerSpecialSkillTimeline>() != null) return;
+        Child(skill, "timeline").AddComponent<UnityEngine.Playables.PlayableDirector>().duration = 3;
+        skill.AddComponent<ControllerSpecialSkillTimeline>();
+        skill.AddComponent<ControllerSpecialSkillDefaultDmg>();
     }
 
     /// <summary>A projectile prefab: the shell (a trigger sphere on a kinematic body, its View)

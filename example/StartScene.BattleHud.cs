@@ -1,7 +1,7 @@
 // What scene_battle's UI held for the battle's HUD and result, put in as the scene file would: the
 // own fleet's info per position (HP gauges, name, portrait, death mark, bubbles) and their align,
-// the enemy list's rows, the boss warning and boss info, the raid phase panels, the zoom and speed
-// x2 buttons, the PvP power badge, the result's animation events and exp bars.
+// the enemy list's rows, the boss warning and boss info, the bonus ships' text, marks and icons, the raid
+// phase panels, the zoom and speed x2 buttons, the PvP power badge, the result's animation events and exp bars.
 using talnorio.Battle;
 using talnorio.Battle.UI;
 using UnityEngine;
@@ -65,6 +65,27 @@ public static partial class StartScene
         Child(bossInfo, "view").SetActive(false);
         Put<ControllerBossInfo>(bossInfo);
 
+        // Bonus ships: the bonus ship's mark, the text rising over each ship given its bonus, the recovery's effect on
+        // each healed ship; the attack and defence bonus icons (each its view, shown while its bonus lasts: the first
+        // shown takes the UP slot, a second DOWN) with their flash.
+        battle.prefab_ship_BonusFX = Effect("prefab_ship_BonusFX", false);
+        battle.prefab_Battle_buff_durability_FX = Effect("prefab_Battle_buff_durability_FX", true);
+        battle.prefab_ui_BonusText = Resources.Load<GameObject>("prefab_ui_BonusText");
+        if (battle.prefab_ui_BonusText.GetComponent<ControllerBonusText>() == null)
+        {
+            Child(battle.prefab_ui_BonusText, "View/Label").AddComponent<UILabel>();
+            battle.prefab_ui_BonusText.AddComponent<ControllerBonusText>();
+        }
+        var bonus = Child(ui, "Layer_Depth_1/Top/BonusIcon");
+        Child(bonus, "Refnode/DOWN").transform.localPosition = Vector3.down * 60;
+        Child(bonus, "Refnode/UP");
+        foreach (var mode in new[] { ControllerBonusIcon.eMODE.ATTK, ControllerBonusIcon.eMODE.DEF })
+        {
+            var icon = Child(bonus, mode.ToString());
+            Child(icon, "View").AddComponent<UISprite>().gameObject.SetActive(false);
+            Put<ControllerBonusIcon>(icon, "eMode", mode, "prefab_FX", Effect("prefab_BonusIcon_FX", true));
+        }
+
         // The raid's phase panels, each the boss's HP bar; phase 3's the damage dealt.
         var phase1 = Child(ui, "Layer_Depth_1/Top/PhaseInfo1");
         var phase2 = Child(ui, "Layer_Depth_1/Top/PhaseInfo2");
@@ -123,6 +144,16 @@ public static partial class StartScene
         var bar = Child(parent, "Progress_HP");
         bar.AddComponent<UIProgressBar>();
         Put<ControllerHPBar>(bar, "easeDuration", 0.5f);
+    }
+
+    /// <summary>An effect prefab (an asset): its particles, a one-shot one destroying itself once they end.</summary>
+    static GameObject Effect(string path, bool oneShot)
+    {
+        var fx = Resources.Load<GameObject>(path);
+        if (fx.GetComponent<ParticleSystem>() != null) return fx;
+        fx.AddComponent<ParticleSystem>();
+        if (oneShot) fx.AddComponent<ParticleAutoDestroy>();
+        return fx;
     }
 
     /// <summary>An animation clip of the given length, added to the animation under its name.</summary>

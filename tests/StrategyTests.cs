@@ -57,9 +57,9 @@ public class StrategyTests
         Assert.That(RunningGame.RunUntil(() => FleetSavedAt(node), 1500), "the fleet sailed to the tapped node and it was saved");
     }
 
-    /// <summary>A battle started from the map, played out to the fleet's win, and its result's OK: back on the map.
-    /// Gives the player's funds as the battle left them.</summary>
-    static Newtonsoft.Json.Linq.JToken WinTheBattle(BattleMode mode)
+    /// <summary>A battle started from the map, played out to the fleet's win, and its result's OK: back on the map, the stage's
+    /// result shown (its enemies sunk, or all but those left when its boss sank). Gives the player's funds as the battle left them.</summary>
+    static Newtonsoft.Json.Linq.JToken WinTheBattle(BattleMode mode, int enemiesLeft = 0)
     {
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         Assert.That((int)RunningGame.Game.Data["battle"]["str_to_tac"]["standby_info"][0]["battle_mode"], Is.EqualTo((int)mode));
@@ -68,7 +68,7 @@ public class StrategyTests
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
         RunningGame.Tap(BattleTests.Ui("Layer_Depth_2/ResultWin/View/btn_ok"));
         Assert.That(RunningGame.RunUntil(() => Main != null && Main.transform.Find("result").gameObject.activeSelf, 3000), "back on the map, the enemy sunk, the stage's result shows");
-        Assert.That(Ships.EnemyShipList, Is.Empty);
+        Assert.That(Ships.EnemyShipList.Count, Is.EqualTo(enemiesLeft));
         return funds;
     }
 
@@ -214,6 +214,61 @@ public class StrategyTests
         Assert.That((int)RunningGame.Game.Data["chapter"]["trophy_reward_states"][0], Is.EqualTo(2), "the box received");
         RunningGame.Tap(popup.Find("btn_OK"));
         Assert.That(popup.gameObject.activeSelf, Is.False);
+    }
+
+    /// <summary>Stage 1-3, opened by 1-2's win, has the boss (fleet_info 3, boss_type 1) on node 3: its battle opens with the
+    /// boss warning, then the boss info shows the boss's HP; the boss sunk wins the stage, though another fleet is left.</summary>
+    [Test, Order(5)]
+    public void TheBossBattleOpensWithTheWarningAndTheBossInfoShowsTheBosssHp()
+    {
+        StartStage(2);
+        SailTo(2);
+        TapMap(Node(3));
+        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && BattleTests.Ui("Layer_Depth_2/BossWarning/View").gameObject.activeSelf, 3000), "the boss warning shows");
+        var boss = ControllerShip.table.Values.Single(s => s.myTeam == Team.RED);
+        Assert.That(boss.eType, Is.EqualTo(ControllerShip.eTYPE.BOSS));
+        var info = BattleTests.Ui("Layer_Depth_1/Top/BossInfo/view");
+        Assert.That(RunningGame.RunUntil(() => info.gameObject.activeSelf, 600), "then the boss info");
+        Assert.That(info.Find("Label_Enemy").GetComponent<UILabel>().text, Is.EqualTo(scene_battle.Instance.GetShipName(boss.idx)));
+        int hp = boss.HP;
+        Assert.That(RunningGame.RunUntil(() => boss.HP < hp, 3000), "hit");
+        Assert.That(RunningGame.RunUntil(() => Mathf.Abs(info.Find("Progress_HP").GetComponent<UIProgressBar>().value - (float)boss.HP / boss.MAXHP) < 0.001f, 100), "the boss's HP");
+        WinTheBattle(BattleMode.ATTK, 1);
+        Assert.That(RunningGame.Game.Data["chapter"]["cleared_stages"].Select(s => (long)s["stage_idx"]), Does.Contain(11003L), "1-3 won");
+        Retreat();
+    }
+
+    /// <summary>Stage 1-3's fleet on node 4 (fleet_info 4) is a bonus ship, marked as one, whose bonus is a recovery of 30% of
+    /// durability (3000): sunk, it heals the player's hit ships and shows the bonus over each.</summary>
+    [Test, Order(6)]
+    public void SinkingTheBonusShipHealsThePlayersShipsAndShowsTheBonus()
+    {
+        StartStage(2);
+        SailTo(2);
+        TapMap(Node(4));
+        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
+        var bonus = ControllerShip.table.Values.Single(s => s.myTeam == Team.RED);
+        Assert.That(bonus.Node_FX.Find("prefab_ship_BonusFX(Clone)"), Is.Not.Null, "the bonus ship's mark");
+        var mine = ControllerShip.table.Values.Where(s => s.myTeam == Team.BLUE).ToArray();
+        int[] before = null;
+        var texts = BattleTests.Ui("Layer_Depth_1/Middle");
+        Assert.That(RunningGame.RunUntil(() =>
+        {
+            if (bonus.eState != ControllerShip.eSTATE.DEATH) before = mine.Select(s => s.HP).ToArray();
+            return texts.GetComponentsInChildren<talnorio.Battle.UI.ControllerBonusText>().Any();
+        }, 6000), "sunk, it gives its bonus");
+        var hit = Enumerable.Range(0, mine.Length).Where(i => before[i] > 0 && before[i] < mine[i].MAXHP).ToArray();
+        Assert.That(hit, Is.Not.Empty, "the enemy hit the fleet");
+        Assert.That(hit.Select(i => mine[i].HP > before[i]), Is.All.True, "the hit ships healed");
+        Assert.That(texts.GetComponentsInChildren<talnorio.Battle.UI.ControllerBonusText>().Select(t => t.ShipUID + " " + t.transform.Find("View/Label").GetComponent<UILabel>().text),
+            Is.EquivalentTo(mine.Where(s => s.eState == ControllerShip.eSTATE.LIVE).Select(s => s.UID + " Bonus: durability +30%")), "the bonus over each ship afloat");
+        Assert.That(RunningGame.RunUntil(() => BattleTests.Ui("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 3000), "the battle won");
+        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
+        RunningGame.Tap(BattleTests.Ui("Layer_Depth_2/ResultWin/View/btn_ok"));
+        Assert.That(RunningGame.RunUntil(() => Main != null && Main.transform.Find("retreatBtn").GetComponent<UIButton>().enabled, 3000), "back on the map, the boss still on it");
+        Retreat();
     }
 
     /// <summary>A tap on an enemy's node away from the fleet opens its info panel; its sortie sails the fleet onto the enemy and starts the attack,

@@ -1293,7 +1293,7 @@ namespace StandIn.Servers
         }
 
         // A new strategy battle (the client sends its map and no enemies) gets the enemy fleets that the
-        // master DB places on that map: one fleet a position naming one, with its lead ship.
+        // master DB places on that map: one fleet a position naming one, with its lead ship (carrying the fleet's Bonus).
         private void PlaceEnemyFleets(JObject query)
         {
             var map = query.SelectToken("battle.strategy.map_idx");
@@ -1303,14 +1303,14 @@ namespace StandIn.Servers
             using (var cmd = c.CreateCommand())
             {
                 c.Open();
-                cmd.CommandText = "SELECT p.enemy_fleet, s.idx, s.durability, s.operation, s.power FROM strategymap_position AS p JOIN fleet_info AS f ON f.idx = p.enemy_fleet "
+                cmd.CommandText = "SELECT p.enemy_fleet, s.idx, s.durability, s.operation, s.power, f.bonus_type, f.bonus_amount FROM strategymap_position AS p JOIN fleet_info AS f ON f.idx = p.enemy_fleet "
                     + "JOIN ship_info AS s ON s.idx = f.ship1_idx WHERE p.strategymap_idx = $map AND p.enemy_fleet > 0 ORDER BY p.number";
                 cmd.Parameters.AddWithValue("$map", (long)map);
                 using (var r = cmd.ExecuteReader())
                     while (r.Read())
-                        fleets.Add(new JObject { { "fleet_idx", r.GetInt64(0) }, { "atk_type", 2 }, { "ship_info", new JArray(new JObject {
+                        fleets.Add(new JObject { { "fleet_idx", r.GetInt64(0) }, { "atk_type", 2 }, { "ship_info", new JArray(Bonus(new JObject {
                             { "uid", 0 }, { "idx", r.GetInt64(1) }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", r.GetInt64(4) },
-                            { "hp", r.GetInt64(2) }, { "maxHp", r.GetInt64(2) }, { "mp", r.GetInt64(3) }, { "maxMp", r.GetInt64(3) } }) } });
+                            { "hp", r.GetInt64(2) }, { "maxHp", r.GetInt64(2) }, { "mp", r.GetInt64(3) }, { "maxMp", r.GetInt64(3) } }, r.GetValue(5), r.GetValue(6))) } });
             }
         }
 
@@ -1327,16 +1327,16 @@ namespace StandIn.Servers
             using (var cmd = c.CreateCommand())
             {
                 c.Open();
-                cmd.CommandText = "SELECT f.idx, s.idx, s.durability, s.operation, s.power FROM fleet_info AS f JOIN ship_info AS s ON s.idx = f.ship1_idx "
+                cmd.CommandText = "SELECT f.idx, s.idx, s.durability, s.operation, s.power, f.bonus_type, f.bonus_amount FROM fleet_info AS f JOIN ship_info AS s ON s.idx = f.ship1_idx "
                     + "ORDER BY f.idx = $stage DESC, f.idx LIMIT 1";
                 cmd.Parameters.AddWithValue("$stage", (long?)battle["stage_idx"] ?? 0);
                 var challengeFleet = ChallengeEnemy(c, battle);
                 if (challengeFleet != null) fleets.Add(challengeFleet);
                 else using (var r = cmd.ExecuteReader())
                     while (r.Read())
-                        fleets.Add(new JObject { { "fleet_idx", r.GetInt64(0) }, { "atk_type", 2 }, { "ship_info", new JArray(new JObject {
+                        fleets.Add(new JObject { { "fleet_idx", r.GetInt64(0) }, { "atk_type", 2 }, { "ship_info", new JArray(Bonus(new JObject {
                             { "uid", 0 }, { "idx", r.GetInt64(1) }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", r.GetInt64(4) },
-                            { "hp", r.GetInt64(2) }, { "maxHp", r.GetInt64(2) }, { "mp", r.GetInt64(3) }, { "maxMp", r.GetInt64(3) } }) } });
+                            { "hp", r.GetInt64(2) }, { "maxHp", r.GetInt64(2) }, { "mp", r.GetInt64(3) }, { "maxMp", r.GetInt64(3) } }, r.GetValue(5), r.GetValue(6))) } });
                 cmd.CommandText = "SELECT min(idx) FROM tacticsmap_info";
                 var mapIdx = cmd.ExecuteScalar();
                 battle["str_to_tac"]["tacticsmap_idx"] = mapIdx is long ? (long)mapIdx : 0;
@@ -1378,11 +1378,19 @@ namespace StandIn.Servers
         // such stage.
         private static JObject InfiniteWave(SqliteConnection c, long stage)
         {
-            var row = Row(c, "SELECT f.idx, s.idx, s.durability, s.operation, s.power FROM infinitestage_info AS i JOIN fleet_info AS f ON f.idx = i.fleet_idx "
+            var row = Row(c, "SELECT f.idx, s.idx, s.durability, s.operation, s.power, f.bonus_type, f.bonus_amount FROM infinitestage_info AS i JOIN fleet_info AS f ON f.idx = i.fleet_idx "
                 + "JOIN ship_info AS s ON s.idx = f.ship1_idx WHERE i.idx = $a", stage);
-            return row == null ? null : new JObject { { "fleet_idx", Convert.ToInt64(row[0]) }, { "atk_type", 2 }, { "ship_info", new JArray(new JObject {
+            return row == null ? null : new JObject { { "fleet_idx", Convert.ToInt64(row[0]) }, { "atk_type", 2 }, { "ship_info", new JArray(Bonus(new JObject {
                 { "uid", 0 }, { "idx", Convert.ToInt64(row[1]) }, { "fleet_pos", 0 }, { "is_live", 1 }, { "level", 1 }, { "power", Convert.ToInt64(row[4]) },
-                { "hp", Convert.ToInt64(row[2]) }, { "maxHp", Convert.ToInt64(row[2]) }, { "mp", Convert.ToInt64(row[3]) }, { "maxMp", Convert.ToInt64(row[3]) } }) } };
+                { "hp", Convert.ToInt64(row[2]) }, { "maxHp", Convert.ToInt64(row[2]) }, { "mp", Convert.ToInt64(row[3]) }, { "maxMp", Convert.ToInt64(row[3]) } }, row[5], row[6])) } };
+        }
+
+        // A fleet's bonus (fleet_info bonus_type and bonus_amount) on its lead ship, whose sinking gives it to the other side;
+        // a fleet without one (NULL) leaves the ship without the keys, as the client tells a bonus ship by the key.
+        private static JObject Bonus(JObject ship, object type, object amount)
+        {
+            if (type is string) { ship["bonus_type"] = (string)type; ship["bonus_amount"] = Convert.ToInt64(amount); }
+            return ship;
         }
 
         // The end of a PvP, raid or infinite battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
