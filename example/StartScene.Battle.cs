@@ -28,7 +28,7 @@ public static partial class StartScene
     {
         var battle = root.GetComponent<scene_battle>();
         var world = Child(root, "node_root_3d");
-        // Each ship node moves on its own path of the shared path list (a ship node's first child
+        // Each ship node moves on its path of the shared path list, a path a team's position (a ship node's first child
         // is its ship model, replaced on load); the path's name picks its route_info points.
         var pathList = Child(world, "node_env/common/PathList");
         foreach (var team in new[] { "blue", "red" })
@@ -36,7 +36,8 @@ public static partial class StartScene
                 for (int i = 0; i < 3; i++)
                 {
                     var node = Child(world, "node_ships/node_" + team + "team/node_form" + form + "/node_" + i);
-                    var path = Child(pathList, "node_form" + form + "/path_" + team + "_" + i).AddComponent<MotionPath>();
+                    var shared = Child(pathList, "path_" + team + "_" + i);
+                    var path = shared.GetComponent<MotionPath>() ?? shared.AddComponent<MotionPath>();
                     node.AddComponent<ControllerPathMove>().motionPath = path;
                 }
         Child(world, "node_fx");
@@ -185,7 +186,7 @@ public static partial class StartScene
             Put<ControllerPotrait>(portrait);
         }
 
-        foreach (var idx in new[] { "1001", "1002", "1003", "1901", "1904" })
+        foreach (var idx in SelectQR.QR<object>("idx", "ship_info", "1=1"))
         {
             ShipPrefab(SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx));
             SkillCutscene(SelectQR.QRFirst_string("model_skill", "ship_info", "idx=" + idx));
@@ -193,6 +194,7 @@ public static partial class StartScene
         // The raid boss's model carries the boss's own ship controller.
         foreach (var model in SelectQR.QR<string>("boss_model", "raid_boss_info", "1=1").Distinct())
             ShipPrefab(model, true);
+        BattleSkills();
     }
 
     /// <summary>The shape of a ship prefab on the blank model that Resources.Load gives for its path.</summary>

@@ -72,7 +72,7 @@ public class PvpTests
         RunningGame.Tap(duel.Find("obj_p_posc_my/My_TeamChar_c/btn_change"));
         var ships = GameObject.Find("Popup_ShipList").transform;
         Assert.That(RunningGame.RunUntil(() => ships.Find("obj_p_view").gameObject.activeSelf, 300), "ship list open");
-        Assert.That(Rows<CharItemManager>(ships).Length, Is.EqualTo(3));
+        Assert.That(Rows<CharItemManager>(ships).Length, Is.EqualTo(7), "the seven ships of the player");
         RunningGame.Tap(ships.Find("btn_p_filter"));
         var filter = GameObject.Find("Popup_PVPFilter").transform.Find("view");
         Assert.That(RunningGame.RunUntil(() => filter.gameObject.activeSelf, 100), "filter open");

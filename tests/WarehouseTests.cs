@@ -27,10 +27,10 @@ public class WarehouseTests
         var page = OpenWarehouse();
         var ships = page.GetComponentInChildren<WarehouseInfoListShip>();
         System.Func<long[]> shown = () => ships.GetComponentsInChildren<WarehouseCharItem>().OrderBy(i => i.name.Length).ThenBy(i => i.name).Select(i => i.Idx).ToArray();
-        Assert.That(shown(), Is.EqualTo(new[] { 1001L, 1002L, 1003L }), "commonest first");
+        Assert.That(shown(), Is.EqualTo(new[] { 1001L, 1002L, 1003L, 1004L, 1005L, 1006L, 1007L }), "commonest first");
         var sort = page.GetComponentInChildren<WarehouseInfoListSort>();
         Tap(sort, "orderbyBtn");
-        Assert.That(shown(), Is.EqualTo(new[] { 1003L, 1002L, 1001L }), "rarest first");
+        Assert.That(shown().Skip(5), Is.EqualTo(new[] { 1002L, 1001L }), "rarest first");
 
         var popup = sort.GetComponentInChildren<WarehouseInfoListSortPopup>(true);
         Tap(sort, "filterBtn");

@@ -1,0 +1,187 @@
+using System.Linq;
+using NUnit.Framework;
+using talnorio.Battle;
+using talnorio.Battle.Skill;
+using talnorio.Mainlobby;
+using Newtonsoft.Json.Linq;
+using UniRx;
+using UnityEngine;
+
+/// <summary>The skills of ships 1004-1006 (seeded in the warehouse, put in the first fleet by taps), fired by their
+/// buttons in the daily stage against the strong ship 1904 (stage 13003).</summary>
+public class BattleSkillTests
+{
+    static long[] fleet;
+
+    static Transform Formation(string path) { return scene_mainlobby.Instance.GetPageManager(PageName.SetFormation).transform.Find("view/Layer_Depth_1/" + path); }
+
+    /// <summary>The formation page's first fleet made of the ships, a place each, chosen from the ship list; its back to the main page.</summary>
+    static void PutInFleet(long[] uids)
+    {
+        var lobby = RunningGame.MainPage();
+        RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_setformation"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "formation page open");
+        var now = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).ToArray();
+        for (int i = 0; i < uids.Length; i++)
+            if (now[i] != uids[i])
+            {
+                LobbyTests.PickShip(i, uids[i]);
+                Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "back on the formation page");
+            }
+        Assert.That(RunningGame.RunUntil(() => RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).SequenceEqual(uids), 300), "the fleet saved");
+        RunningGame.Tap(Formation("top/btn_p_back"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
+    }
+
+    static JToken challenge;
+
+    /// <summary>The fleet and the challenge tries as the class found them.</summary>
+    [OneTimeSetUp]
+    public void Keep()
+    {
+        fleet = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).ToArray();
+        challenge = RunningGame.Game.Data["challenge"];
+    }
+
+    /// <summary>A battle of a fleet of skill ships (104-106 unless named), put in the first fleet, on the daily stage 13003
+    /// (its tries full: each test spends its own).</summary>
+    static scene_battle Battle(params long[] uids)
+    {
+        EndBattle();
+        PutInFleet(uids.Length == 0 ? new[] { 104L, 105L, 106L } : uids);
+        var full = challenge.DeepClone();
+        full["daily"]["available_tickets"] = new JArray(3, 3, 3);
+        WarehouseTests.Store("challenge", full);
+        var page = ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1/BattleDaily");
+        RunningGame.Tap(page.Find("btn_p_dailyon3"));
+        return BattleTests.Sortie(page.Find("btn_p_start"));
+    }
+
+    /// <summary>The test's battle given up, or over and left by its result's OK.</summary>
+    [TearDown]
+    public static void EndBattle()
+    {
+        if (scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.RESULT)
+            BattleTests.ResultOk(RunningGame.RunUntil(() => BattleTests.Ui("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 600) ? "ResultWin" : "ResultLose");
+        BattleTests.Leave();
+    }
+
+    /// <summary>The first fleet and the tries as they were.</summary>
+    [OneTimeTearDown]
+    public void PutBack()
+    {
+        PutInFleet(fleet);
+        WarehouseTests.Store("challenge", challenge);
+    }
+
+    /// <summary>A ship's skill button tapped once it is ready.</summary>
+    static ControllerShip Fire(string uid, ControllerShip.SkillColType sct, SkillBase.SkillType kind)
+    {
+        var ship = ControllerShip.table[uid];
+        Assert.That(ship.GetSkillType(sct), Is.EqualTo(kind));
+        var button = BattleTests.Ui("Layer_Depth_1/Bottom/SkillBtn/" + ship.Position + "/" + sct);
+        Assert.That(RunningGame.RunUntil(() => button.GetComponent<UIButton>().isEnabled, 1200), kind + " ready");
+        RunningGame.Tap(button);
+        return ship;
+    }
+
+    /// <summary>Damage messages from a ship to a ship while frames run until the condition holds.</summary>
+    static System.Collections.Generic.List<ControllerShip.MsgDamage> Hits(string from, string to, System.Func<bool> until, int frames)
+    {
+        var hits = new System.Collections.Generic.List<ControllerShip.MsgDamage>();
+        using (MessageBroker.Default.Receive<ControllerShip.MsgDamage>().Where(m => m.FromShipUID == from && m.ToShipUID == to).Subscribe(hits.Add))
+            RunningGame.RunUntil(until, frames);
+        return hits;
+    }
+
+    /// <summary>A missile tapped: its shell flies and, landed, hits the target.</summary>
+    static void Shell(ControllerShip.SkillColType sct, SkillBase.SkillType kind)
+    {
+        Battle();
+        var ship = Fire("104", sct, kind);
+        System.Func<bool> flying = () => Object.FindObjectsOfType<ControllerProjectile>().Any(p => p.SkillType == kind && p.gameObject.activeInHierarchy);
+        Assert.That(RunningGame.RunUntil(flying, 900), kind + " flies");
+        Assert.That(Hits("104", ship.TargetShip.UID, () => !flying(), 1500), Is.Not.Empty, "and hits");
+    }
+
+    [Test]
+    public void AMissileAndATorpedoFlyToTheTargetAndHitIt()
+    {
+        Shell(ControllerShip.SkillColType.skill01_idx, SkillBase.SkillType.MISSILE);
+        Shell(ControllerShip.SkillColType.skill02_idx, SkillBase.SkillType.TORPEDO);
+    }
+
+    [Test]
+    public void AHealRestoresTheHPOfTheFleetsMostDamagedShip()
+    {
+        Battle();
+        Assert.That(RunningGame.RunUntil(() => ControllerShip.table.Values.Any(s => s.myTeam == scene_battle.Team.BLUE && s.HP < s.MAXHP), 3000), "a ship of the fleet hit");
+        var healed = new System.Collections.Generic.List<string>();
+        var hp = ControllerShip.table.Values.ToDictionary(s => s.UID, s => (long)s.HP);
+        using (MessageBroker.Default.Receive<talnorio.Battle.UI.ControllerHPBar.MsgHPBar>().Subscribe(m =>
+        {
+            if (hp.ContainsKey(m.ShipUID) && m.HP > hp[m.ShipUID]) healed.Add(m.ShipUID);
+            hp[m.ShipUID] = m.HP;
+        }))
+        {
+            Fire("105", ControllerShip.SkillColType.skill01_idx, SkillBase.SkillType.HEAL);
+            Assert.That(RunningGame.RunUntil(() => healed.Count > 0, 900), "a ship's HP goes up from what it was");
+        }
+        Assert.That(ControllerShip.table[healed[0]].myTeam, Is.EqualTo(scene_battle.Team.BLUE), "one of the healer's fleet");
+    }
+
+    /// <summary>A shield skill tapped: its field on the ships (a trigger of the shield's tag that enemy shells stop at) for its time.</summary>
+    static void Shield(string uid, ControllerShip.SkillColType sct, SkillBase.SkillType kind, string tag, int ships)
+    {
+        Battle();
+        Fire(uid, sct, kind);
+        System.Func<int> fields = () => ControllerShip.table.Values.Count(s => s.Node_FX.GetComponentsInChildren<Collider>().Any(c => c.tag == tag));
+        Assert.That(RunningGame.RunUntil(() => fields() == ships, 300), kind + " put on");
+        Assert.That(RunningGame.RunUntil(() => fields() == 0, 1200), "and gone after its time");
+    }
+
+    [Test]
+    public void AKleinFieldCoversEveryShipOfTheFleetAndANegateItsShip()
+    {
+        Shield("105", ControllerShip.SkillColType.skill02_idx, SkillBase.SkillType.KLEINFIELD, "TacticsColliderKleinfield", 3);
+        Shield("106", ControllerShip.SkillColType.skill01_idx, SkillBase.SkillType.NEGATE, "TacticsColliderNegate", 1);
+    }
+
+    [Test]
+    public void RaidenStrikesTheTargetWithDamageOverTime()
+    {
+        Battle();
+        var ship = Fire("106", ControllerShip.SkillColType.skill02_idx, SkillBase.SkillType.RAIDEN);
+        var target = ship.TargetShip;
+        bool struck = false;
+        System.Func<bool> dot = () => target.Node_FX.GetComponentInChildren<ControllerDotDamage>() != null;
+        var hits = Hits("106", target.UID, () => (struck |= dot()) && !dot(), 900);
+        Assert.That(struck, "the raiden's lightning on the target");
+        Assert.That(hits.Count(h => h.dmgDelta == 37), Is.GreaterThanOrEqualTo(3), "its value (37) each 500 ms, dot_count (3) times");
+    }
+
+    [Test]
+    public void ThePassiveSkillRaisesTheShipsAvoidanceWhenItIsHit()
+    {
+        Battle();
+        var ship = ControllerShip.table["104"];
+        Assert.That(ship.GetComponentInChildren<NodePassiveSkillDataCollection>(), Is.Not.Null, "node_skill_14's node");
+        Assert.That(RunningGame.RunUntil(() => ship.buff_avoid >= 20, 3000), "hit, the ship's avoidance goes up by the skill's value (20)");
+    }
+
+    [Test]
+    public void ATappedSpecialSkillPlaysItsCutInAndThenDealsItsDamage()
+    {
+        Battle();
+        var ship = ControllerShip.table["104"];
+        var button = BattleTests.Ui("Layer_Depth_1/Bottom/SkillBtn/" + ship.Position + "/special_skill_idx");
+        Assert.That(RunningGame.RunUntil(() => button.GetComponent<UIButton>().isEnabled, 3000), "special skill ready");
+        var hits = new System.Collections.Generic.List<ControllerShip.MsgDamage>();
+        using (MessageBroker.Default.Receive<ControllerShip.MsgDamage>().Where(m => m.FromShipUID == "104" && m.dmgType == talnorio.Battle.UI.ControllerDamageText.TYPE.CRITICAL).Subscribe(hits.Add))
+        {
+            RunningGame.Tap(button);
+            Assert.That(scene_battle.Instance.SpecialSkillCasterShip, Is.SameAs(ship), "its cut-in plays");
+            Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.SpecialSkillCasterShip == null && hits.Count > 0, 1500), "over, its damage dealt");
+        }
+    }
+}
