@@ -202,7 +202,7 @@ public static partial class StartScene
     {
         var ship = Resources.Load<GameObject>(path);
         if (ship.GetComponent<ControllerShip>() != null) return;
-        ship.AddComponent<BoxCollider>().size = new Vector3(10, 5, 40);
+        ship.AddComponent<BoxCollider>().size = new Vector3(4, 5, 10);
         var cams = Child(ship, "Node_Cameras");
         foreach (var name in new[] { "Normal", "ZoomIn", "ZoomOut", "Raid" }) Child(cams, name).AddComponent<Camera>();
         cams.AddComponent<CameraOrbit>();

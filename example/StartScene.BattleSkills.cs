@@ -52,7 +52,7 @@ public static partial class StartScene
         var decoy = Resources.Load<GameObject>("prefab_decoy");
         if (decoy.GetComponent<ControllerDecoy>() != null) return decoy;
         decoy.tag = "TacticsShip";
-        decoy.AddComponent<BoxCollider>().size = new Vector3(10, 5, 40);
+        decoy.AddComponent<BoxCollider>().size = new Vector3(4, 5, 10);
         var model = Child(decoy, "model");
         Child(model, "ModelRoot");
         Child(decoy, "effect").AddComponent<ParticleSystem>();

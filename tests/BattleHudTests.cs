@@ -12,12 +12,17 @@ using static BattleTests;
 /// in battles started as the player taps.</summary>
 public class BattleHudTests
 {
-    static JToken challenge;
+    static JToken challenge, ships, account;
 
     /// <summary>The challenge tries as this class found them, the daily ones full: each test spends its own,
-    /// and the class leaves them as it found them.</summary>
+    /// and the class leaves them, and the ships and account that a won battle raises, as it found them.</summary>
     [OneTimeSetUp]
-    public void Keep() { challenge = RunningGame.Game.Data["challenge"]; }
+    public void Keep()
+    {
+        challenge = RunningGame.Game.Data["challenge"];
+        ships = RunningGame.Game.Data["ships"].DeepClone();
+        account = RunningGame.Game.Data["account"].DeepClone();
+    }
 
     [SetUp]
     public void Refill()
@@ -29,7 +34,12 @@ public class BattleHudTests
     }
 
     [OneTimeTearDown]
-    public void PutBack() { WarehouseTests.Store("challenge", challenge); }
+    public void PutBack()
+    {
+        WarehouseTests.Store("challenge", challenge);
+        WarehouseTests.RestoreShips((JArray)ships);
+        WarehouseTests.Store("account", account);
+    }
 
     static float Bar(string path) { return Ui(path).GetComponent<UIProgressBar>().value; }
 
@@ -85,8 +95,6 @@ public class BattleHudTests
     [Test]
     public void AWonBattlesResultFillsItsExpBarsThroughItsOpeningClipsEvents()
     {
-        var seeded = (JArray)RunningGame.Game.Data["ships"].DeepClone();
-        var account = RunningGame.Game.Data["account"].DeepClone();
         var starts = new System.Collections.Generic.Dictionary<GameObject, float>();
         using (MessageBroker.Default.Receive<ControllerExpBar.MsgInit>().Subscribe(m => starts[m.ownObj] = m.slideValue))
         {
@@ -104,8 +112,6 @@ public class BattleHudTests
             Assert.That(RunningGame.RunUntil(() => bars.All(b => b.value > starts[b.gameObject]), 100), "each bar rose from its start");
             ResultOk("ResultWin");
         }
-        WarehouseTests.RestoreShips(seeded);
-        WarehouseTests.Store("account", account);
     }
 
     [Test]

@@ -33,14 +33,16 @@ public class BattleSkillTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 
-    static JToken challenge;
+    static JToken challenge, ships, account;
 
-    /// <summary>The fleet and the challenge tries as the class found them.</summary>
+    /// <summary>The fleet, the challenge tries, and the ships and account that a won battle raises, as the class found them.</summary>
     [OneTimeSetUp]
     public void Keep()
     {
         fleet = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).ToArray();
         challenge = RunningGame.Game.Data["challenge"];
+        ships = RunningGame.Game.Data["ships"].DeepClone();
+        account = RunningGame.Game.Data["account"].DeepClone();
     }
 
     /// <summary>A battle of a fleet of skill ships (104-106 unless named), put in the first fleet, on the daily stage 13003
@@ -66,12 +68,14 @@ public class BattleSkillTests
         BattleTests.Leave();
     }
 
-    /// <summary>The first fleet and the tries as they were.</summary>
+    /// <summary>The first fleet, the tries, the ships and the account as they were.</summary>
     [OneTimeTearDown]
     public void PutBack()
     {
         PutInFleet(fleet);
         WarehouseTests.Store("challenge", challenge);
+        WarehouseTests.RestoreShips((JArray)ships);
+        WarehouseTests.Store("account", account);
     }
 
     /// <summary>A ship's skill button tapped once it is ready.</summary>
@@ -128,6 +132,19 @@ public class BattleSkillTests
             Assert.That(RunningGame.RunUntil(() => healed.Count > 0, 900), "a ship's HP goes up from what it was");
         }
         Assert.That(ControllerShip.table[healed[0]].myTeam, Is.EqualTo(scene_battle.Team.BLUE), "one of the healer's fleet");
+    }
+
+    [Test]
+    public void ADecoyLeftOnTheRouteDrawsTheEnemysFire()
+    {
+        // Ship 107 leads, so the enemy aims at it: its passive decoy, left ahead of it, takes the shells and sinks.
+        Battle(107, 104, 105);
+        var ship = Fire("107", ControllerShip.SkillColType.skill01_idx, SkillBase.SkillType.PAS_DECOY);
+        Assert.That(RunningGame.RunUntil(() => ship.goDecoy != null, 900), "a decoy left on its route");
+        var decoy = ship.goDecoy;
+        Assert.That(RunningGame.RunUntil(() => decoy == null, 1500), "the enemy's shells sink it");
+        var active = Fire("107", ControllerShip.SkillColType.skill02_idx, SkillBase.SkillType.ACT_DECOY);
+        Assert.That(RunningGame.RunUntil(() => ControllerShip.table.Values.Any(s => s.myTeam == active.myTeam && s.goDecoy != null), 900), "the active decoy left by an ally");
     }
 
     /// <summary>A shield skill tapped: its field on the ships (a trigger of the shield's tag that enemy shells stop at) for its time.</summary>
