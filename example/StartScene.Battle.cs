@@ -213,7 +213,7 @@ public static partial class StartScene
         Child(ship, "Node_Turrets/cannon").AddComponent<NodeCannon>().prefabFlyFX = Projectile<ControllerProjectileCannon>("prefab_cannon_fly");
         Child(ship, "Node_Turrets/autocannon").AddComponent<NodeAutocannon>().prefabFlyFX = Projectile<ControllerProjectileAutocannon>("prefab_autocannon_fly");
         var laser = Projectile<ControllerProjectileLaser>("prefab_laser");
-        if (laser.GetComponentInChildren<LineRenderer>() == null) Child(laser, "beam").AddComponent<LineRenderer>();
+        if (laser.GetComponentInChildren<LineRenderer>(true) == null) Child(laser, "beam").AddComponent<LineRenderer>();
         Child(ship, "Node_Turrets/laser").AddComponent<NodeLaser>().prefabLaser = laser;
         var controller = raidBoss ? ship.AddComponent<ControllerShipRaidBoss>() : ship.AddComponent<ControllerShip>();
         controller.prefab_destroyEff = Resources.Load<GameObject>("prefab_destroyEff");

@@ -24,7 +24,7 @@ public static partial class StartScene
     /// <summary>The turret nodes under Node_Turrets that fire the skills other than the cannon and laser.</summary>
     static void SkillTurrets(GameObject ship)
     {
-        if (ship.GetComponentInChildren<NodeMissile>() != null) return;
+        if (ship.GetComponentInChildren<NodeMissile>(true) != null) return;
         foreach (var mode in new[] { NodeMissile.eMODE.MISSILE, NodeMissile.eMODE.TORPEDO })
         {
             var fly = Projectile<ControllerProjectile>("prefab_" + mode.ToString().ToLower() + "_fly");
@@ -40,7 +40,7 @@ public static partial class StartScene
         if (dot.GetComponent<ControllerDotDamage>() == null) Asset<ControllerDotDamage>(dot, "prefab_thunderFX", Effect("prefab_thunderFX"));
         Asset<NodeRaiden>(Child(ship, "Node_Turrets/raiden"), "prefab_dotdmg", dot, "prefab_lightning_flyfx", Effect("prefab_lightning_flyfx"), "prefab_lightning_strokefx", Effect("prefab_lightning_strokefx"));
         var decoy = Projectile<ControllerProjectileDecoy>("prefab_decoy_fly");
-        if (decoy.GetComponentInChildren<ParticleSystem>() == null) Child(decoy, "View/fire").AddComponent<ParticleSystem>();
+        if (decoy.GetComponentInChildren<ParticleSystem>(true) == null) Child(decoy, "View/fire").AddComponent<ParticleSystem>();
         Field(typeof(ControllerProjectileBase), "prefab_bombFX").SetValue(decoy.GetComponent<ControllerProjectileDecoy>(), Decoy());
         Asset<NodePassiveDecoy>(Child(ship, "Node_Turrets/passivedecoy"), "prefabMisile", decoy);
         Asset<NodeActiveDecoy>(Child(ship, "Node_Turrets/activedecoy"), "prefabMisile", decoy);

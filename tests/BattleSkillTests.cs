@@ -174,7 +174,7 @@ public class BattleSkillTests
         System.Func<bool> dot = () => target.Node_FX.GetComponentInChildren<ControllerDotDamage>() != null;
         var hits = Hits("106", target.UID, () => (struck |= dot()) && !dot(), 900);
         Assert.That(struck, "the raiden's lightning on the target");
-        Assert.That(hits.Count(h => h.dmgDelta == 37), Is.GreaterThanOrEqualTo(3), "its value (37) each 500 ms, dot_count (3) times");
+        Assert.That(hits.Count(h => h.dmgDelta == 37), Is.EqualTo(3), "its value (37) each 500 ms, dot_count (3) times");
     }
 
     [Test]
