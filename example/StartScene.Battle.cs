@@ -188,13 +188,15 @@ public static partial class StartScene
 
         foreach (var idx in SelectQR.QR<object>("idx", "ship_info", "1=1"))
         {
-            ShipPrefab(SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx));
+            string model = SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx);
+            ShipPrefab(model);
+            SkillTurrets(Resources.Load<GameObject>(model));
             SkillCutscene(SelectQR.QRFirst_string("model_skill", "ship_info", "idx=" + idx));
         }
         // The raid boss's model carries the boss's own ship controller.
         foreach (var model in SelectQR.QR<string>("boss_model", "raid_boss_info", "1=1").Distinct())
             ShipPrefab(model, true);
-        BattleSkills();
+        PassiveSkillNodes();
     }
 
     /// <summary>The shape of a ship prefab on the blank model that Resources.Load gives for its path.</summary>
@@ -261,13 +263,7 @@ public static partial class StartScene
         var shell = fly.AddComponent<T>();
         foreach (var fx in new[] { "prefab_ShootFX", "prefab_bombFX", "prefab_MissfireFX" })
         {
-            var effect = Resources.Load<GameObject>(path + "_" + fx);
-            if (effect.GetComponent<ParticleAutoDestroy>() == null)
-            {
-                effect.AddComponent<ParticleSystem>();
-                effect.AddComponent<ParticleAutoDestroy>();
-            }
-            typeof(ControllerProjectileBase).GetField(fx, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(shell, effect);
+            typeof(ControllerProjectileBase).GetField(fx, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(shell, Effect(path + "_" + fx, true));
         }
         Placeholders.Fill(shell);
         return fly;

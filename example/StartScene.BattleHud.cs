@@ -130,8 +130,7 @@ public static partial class StartScene
         Clip(anim, "Battle_PvPResult00", 2f);
         Put<ControllerResultWinAniEvent>(result);
         Put<ControllerPvPResult_touch>(Child(result, "PvPInfo"), "anim", anim);
-        var levelUp = Resources.Load<GameObject>("prefab_levelup_fx");
-        if (levelUp.GetComponent<ParticleSystem>() == null) levelUp.AddComponent<ParticleSystem>();
+        Effect("prefab_levelup_fx", false);
         Put<ControllerExpBar>(Child(result, "avatar/spr_exp_bg"), "levelUpFXPath", "prefab_levelup_fx", "expDelta", Child(result, "avatar/Label_EXP/Label_EXP001").GetComponent<UILabel>());
         for (int i = 0; i < 3; i++)
             Put<ControllerExpBar>(Child(result, "TeamInfo/Spr_team00/Char0" + i + "/EXP"), "levelUpFXPath", "prefab_levelup_fx",

@@ -8,20 +8,14 @@ using UnityEngine;
 
 public static partial class StartScene
 {
-    static void BattleSkills()
+    static void PassiveSkillNodes()
     {
-        foreach (var idx in SelectQR.QR<object>("idx", "ship_info", "1=1"))
-        {
-            var ship = Resources.Load<GameObject>(SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx));
-            SkillTurrets(ship);
-            Weapons(ship);
-        }
         var passives = new[] { typeof(NodePassiveSkillDataCollection), typeof(NodePassiveSkillStrongDefense), typeof(NodePassiveSkillRapidReload), typeof(NodePassiveSkillGlobalAggro),
             typeof(NodePassiveSkillActSonar), typeof(NodePassiveSkillPasSonar), typeof(NodePassiveSkillRapidBattle), typeof(NodePassiveSkillRoarOfBattle) };
         for (int i = 0; i < passives.Length; i++) PassiveNode(SelectQR.QRFirst_string("node_prefab", "mentalmodel_skill", "idx=" + (14 + i)), passives[i]);
     }
 
-    /// <summary>The turret nodes under Node_Turrets that fire the skills other than the cannon and laser.</summary>
+    /// <summary>The turret nodes under Node_Turrets that fire the skills other than the cannon and laser, each with its weapon.</summary>
     static void SkillTurrets(GameObject ship)
     {
         if (ship.GetComponentInChildren<NodeMissile>(true) != null) return;
@@ -31,19 +25,20 @@ public static partial class StartScene
             foreach (var smoke in new[] { "View/fire", "View/torpedo_light" }) Child(fly, smoke).AddComponent<ParticleSystem>();
             Asset<NodeMissile>(Child(ship, "Node_Turrets/" + mode.ToString().ToLower()), "eMode", mode, "prefabMisile", fly);
         }
-        var cast = Effect("prefab_healing_0");
+        var cast = Effect("prefab_healing_0", false);
         Child(cast, "Particle System_3");
-        Asset<NodeHealing>(Child(ship, "Node_Turrets/healing"), "prefab_healing_0", cast, "prefab_healing_1", Effect("prefab_healing_1"), "prefab_healing_2", Effect("prefab_healing_2"));
+        Asset<NodeHealing>(Child(ship, "Node_Turrets/healing"), "prefab_healing_0", cast, "prefab_healing_1", Effect("prefab_healing_1", false), "prefab_healing_2", Effect("prefab_healing_2", false));
         Asset<NodeKleinField>(Child(ship, "Node_Turrets/kleinfield"), "prefab_kleinField", Shield("prefab_kleinfield_shield", "TacticsColliderKleinfield"));
         Asset<NodeNegate>(Child(ship, "Node_Turrets/negate"), "prefab_circle", Shield("prefab_negate_circle", "TacticsColliderNegate"));
         var dot = Resources.Load<GameObject>("prefab_dotdmg");
-        if (dot.GetComponent<ControllerDotDamage>() == null) Asset<ControllerDotDamage>(dot, "prefab_thunderFX", Effect("prefab_thunderFX"));
-        Asset<NodeRaiden>(Child(ship, "Node_Turrets/raiden"), "prefab_dotdmg", dot, "prefab_lightning_flyfx", Effect("prefab_lightning_flyfx"), "prefab_lightning_strokefx", Effect("prefab_lightning_strokefx"));
+        if (dot.GetComponent<ControllerDotDamage>() == null) Asset<ControllerDotDamage>(dot, "prefab_thunderFX", Effect("prefab_thunderFX", false));
+        Asset<NodeRaiden>(Child(ship, "Node_Turrets/raiden"), "prefab_dotdmg", dot, "prefab_lightning_flyfx", Effect("prefab_lightning_flyfx", false), "prefab_lightning_strokefx", Effect("prefab_lightning_strokefx", false));
         var decoy = Projectile<ControllerProjectileDecoy>("prefab_decoy_fly");
         if (decoy.GetComponentInChildren<ParticleSystem>(true) == null) Child(decoy, "View/fire").AddComponent<ParticleSystem>();
         Field(typeof(ControllerProjectileBase), "prefab_bombFX").SetValue(decoy.GetComponent<ControllerProjectileDecoy>(), Decoy());
         Asset<NodePassiveDecoy>(Child(ship, "Node_Turrets/passivedecoy"), "prefabMisile", decoy);
         Asset<NodeActiveDecoy>(Child(ship, "Node_Turrets/activedecoy"), "prefabMisile", decoy);
+        Weapons(ship);
     }
 
     /// <summary>The decoy a decoy shell leaves on its ship's route: a ship's collider that shells hit, its model copy and effect.</summary>
@@ -76,24 +71,16 @@ public static partial class StartScene
         var passive = node.AddComponent(type);
         foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(GameObject) && f.Name.StartsWith("prefab_")))
         {
-            var fx = Effect(path + "_" + f.Name);
+            var fx = Effect(path + "_" + f.Name, false);
             if (fx.GetComponent<Animator>() == null) fx.AddComponent<Animator>();
             f.SetValue(passive, fx);
         }
     }
 
-    /// <summary>A one-shot particle prefab.</summary>
-    static GameObject Effect(string path)
-    {
-        var effect = Resources.Load<GameObject>(path);
-        if (effect.GetComponent<ParticleSystem>() == null) effect.AddComponent<ParticleSystem>();
-        return effect;
-    }
-
     /// <summary>A shield put on a ship: its effect with an animator, and a trigger collider of the tag shells stop at.</summary>
     static GameObject Shield(string path, string tag)
     {
-        var shield = Effect(path);
+        var shield = Effect(path, false);
         if (shield.GetComponent<Animator>() != null) return shield;
         shield.AddComponent<Animator>();
         shield.tag = tag;

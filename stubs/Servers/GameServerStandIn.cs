@@ -1500,12 +1500,11 @@ namespace StandIn.Servers
             var reward = new JArray();
             var account = Account();
             var ships = new JObject();
-            var fought = blue.Select(s => (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (string)x["uid"] == (string)s["uid"])).Where(x => x != null).ToList();
             foreach (var s in blue)
             {
-                var stored = fought.FirstOrDefault(x => (string)x["uid"] == (string)s["uid"]);
+                var stored = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(x => (string)x["uid"] == (string)s["uid"]);
                 long level = stored != null ? (long?)stored["level"] ?? 1 : 1, exp = stored != null ? (long?)stored["exp"] ?? 0 : 0;
-                ships[(string)s["uid"]] = new JObject { { "level", new JObject { { "old", level } } }, { "exp", new JObject { { "old", exp } } } };
+                ships[(string)s["uid"]] = new JObject { { "level", new JObject { { "old", level }, { "new", level } } }, { "exp", new JObject { { "old", exp }, { "new", exp } } } };
             }
             long userLevel = (long?)account["level"] ?? 1, userExp = (long?)account["exp"] ?? 0;
             if (win)
@@ -1523,20 +1522,16 @@ namespace StandIn.Servers
                     {
                         GainExp(account, Convert.ToInt64(gain[0]), long.MaxValue, "userlevel_info");
                         Accrue(account, "userlevel_info");
-                        foreach (var stored in fought)
+                        foreach (var stored in (data["ships"] as JArray ?? new JArray()).Where(x => ships[(string)x["uid"]] != null))
                         {
                             var next = Row(c, "SELECT needed_level FROM ship_breakthrough_augment WHERE ship_idx = $a AND breakthrough_count = $b", (long)stored["ship_idx"], ((long?)stored["breakthrough"] ?? 0) + 1);
                             GainExp(stored, Convert.ToInt64(gain[1]), next != null ? Convert.ToInt64(next[0]) : long.MaxValue);
                             Accrue(stored);
+                            ships[(string)stored["uid"]]["level"]["new"] = stored["level"];
+                            ships[(string)stored["uid"]]["exp"]["new"] = stored["exp"];
                         }
                     }
                 }
-            foreach (var s in blue)
-            {
-                var stored = fought.FirstOrDefault(x => (string)x["uid"] == (string)s["uid"]);
-                ships[(string)s["uid"]]["level"]["new"] = stored != null ? stored["level"] : ships[(string)s["uid"]]["level"]["old"];
-                ships[(string)s["uid"]]["exp"]["new"] = stored != null ? stored["exp"] : ships[(string)s["uid"]]["exp"]["old"];
-            }
             var battle = data["battle"] as JObject;
             if (battle == null) data["battle"] = battle = new JObject();
             battle["tactics"] = new JObject { { "result", new JObject {
