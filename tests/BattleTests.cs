@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 /// <summary>The battle scene, started from the challenge page's daily stages as the player taps, and its buttons.</summary>
 public class BattleTests
 {
-    static Transform DailyPage() { return ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1/BattleDaily"); }
+    internal static Transform DailyPage() { return ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1/BattleDaily"); }
 
     static JArray Tickets() { return (JArray)RunningGame.Game.Data["challenge"]["daily"]["available_tickets"]; }
 

@@ -19,8 +19,8 @@ public class ChallengeTests
         return lobby;
     }
 
-    static Transform Part(scene_mainlobby lobby, string name) { return lobby.GetPageManager(PageName.BattleInfinite).transform.Find("view/Layer_Depth_1/" + name); }
-    static string Text(Transform t, string name) { return t.Find(name).GetComponent<UILabel>().text; }
+    internal static Transform Part(scene_mainlobby lobby, string name) { return lobby.GetPageManager(PageName.BattleInfinite).transform.Find("view/Layer_Depth_1/" + name); }
+    internal static string Text(Transform t, string name) { return t.Find(name).GetComponent<UILabel>().text; }
 
     /// <summary>The page's go-battle in the page's mode, fought to its result, whose OK leads back to the lobby.</summary>
     static void GoBattle(Transform start, EChapterSpecies mode)

@@ -77,7 +77,7 @@ public class DormitoryTests
     }
 
     /// <summary>Opens the base's dormitory; returns its view.</summary>
-    static Transform OpenDormitory(out Transform layer)
+    internal static Transform OpenDormitory(out Transform layer)
     {
         layer = BaseTests.OpenBase();
         RunningGame.Tap(layer.Find("btn_p_dormitory"));

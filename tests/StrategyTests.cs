@@ -10,15 +10,15 @@ using static talnorio.Battle.scene_battle;
 /// <summary>The strategy scene, started from the stage detail and played by taps on the map.</summary>
 public class StrategyTests
 {
-    static StrategyMain Main { get { var go = GameObject.FindGameObjectWithTag("StrategyMain"); return go == null ? null : go.GetComponent<StrategyMain>(); } }
+    internal static StrategyMain Main { get { var go = GameObject.FindGameObjectWithTag("StrategyMain"); return go == null ? null : go.GetComponent<StrategyMain>(); } }
     static StrategyShipMgr Ships { get { return Main.GetComponentInChildren<StrategyShipMgr>(); } }
-    static StrategyShipPos Node(int number) { return Object.FindObjectsOfType<StrategyShipPos>().Single(p => p.Idx == number); }
+    internal static StrategyShipPos Node(int number) { return Object.FindObjectsOfType<StrategyShipPos>().Single(p => p.Idx == number); }
     /// <summary>The stage's story while it plays.</summary>
     static talnorio.Global.ControllerDialog Story { get { return Object.FindObjectOfType<talnorio.Global.ControllerDialog>(); } }
 
     /// <summary>Opens the detail of stage 1-1 (or the one given) from the stage select (the one a stage's result led back to, else
     /// the main page's) and taps its start, the story setting left as it is.</summary>
-    static void OpenStage(int stage = 0)
+    internal static void OpenStage(int stage = 0)
     {
         var lobby = scene_mainlobby.Instance;
         if (!RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && lobby.server_chapter != null, 30)) lobby = HardStageTests.NormalStageSelect();
@@ -28,7 +28,7 @@ public class StrategyTests
     }
 
     /// <summary>Starts stage 1-1 (or the one given) unless a fresh one is on, and waits until the map is the player's.</summary>
-    static void StartStage(int stage = 0)
+    internal static void StartStage(int stage = 0)
     {
         if (Main != null && Main.IsFirstInitEnd && FleetSavedAt(1) && (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 0
             && (long)RunningGame.Game.Data["battle"]["stage_idx"] == 11001 + stage) return;
@@ -40,7 +40,7 @@ public class StrategyTests
     }
 
     /// <summary>The player's tap on the map: the mouse over the object, pressed for a frame and let go.</summary>
-    static void TapMap(Component target)
+    internal static void TapMap(Component target)
     {
         Input.mousePosition = Main.GetComponentInChildren<StrategyCamera>().GetComponent<Camera>().WorldToScreenPoint(target.transform.position);
         Input.SetMouseButton(0, true);
@@ -51,7 +51,7 @@ public class StrategyTests
 
     static bool FleetSavedAt(int node) { return (int)RunningGame.Game.Data["battle"]["strategy"]["my_fleet"][0]["pos_idx"] == node; }
 
-    static void SailTo(int node)
+    internal static void SailTo(int node)
     {
         TapMap(Node(node));
         Assert.That(RunningGame.RunUntil(() => FleetSavedAt(node), 1500), "the fleet sailed to the tapped node and it was saved");
@@ -59,7 +59,7 @@ public class StrategyTests
 
     /// <summary>A battle started from the map, played out to the fleet's win, and its result's OK: back on the map, the stage's
     /// result shown (its enemies sunk, or all but those left when its boss sank). Gives the player's funds as the battle left them.</summary>
-    static Newtonsoft.Json.Linq.JToken WinTheBattle(BattleMode mode, int enemiesLeft = 0)
+    internal static Newtonsoft.Json.Linq.JToken WinTheBattle(BattleMode mode, int enemiesLeft = 0)
     {
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         Assert.That((int)RunningGame.Game.Data["battle"]["str_to_tac"]["standby_info"][0]["battle_mode"], Is.EqualTo((int)mode));

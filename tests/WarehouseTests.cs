@@ -11,7 +11,7 @@ using UnityEngine;
 /// <summary>The warehouse, item storage, skill lab and user info pages, driven through their own buttons against the stand-in server.</summary>
 public class WarehouseTests
 {
-    static Transform OpenWarehouse()
+    internal static Transform OpenWarehouse()
     {
         Assert.That(RunningGame.ReachLobby(), "lobby reached");
         Singleton<MainLobbyUtilManager>.Instance.GoToWareHouse();
@@ -181,7 +181,7 @@ public class WarehouseTests
         Tap(page.GetComponentInChildren<WarehouseGrowth>(), "backBtn");
     }
 
-    static Transform OpenFromMain(string button, PageName page)
+    internal static Transform OpenFromMain(string button, PageName page)
     {
         var lobby = RunningGame.MainPage();
         RunningGame.RunUntil(() => false, 32); // the main page lets one tap a second through, whichever button

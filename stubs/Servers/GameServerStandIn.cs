@@ -21,6 +21,7 @@ namespace StandIn.Servers
         private const string Prefix = "crimis-arpeggio-game_server_";
         // The refusals the client tells by their code name (arpeggio.net.protocol.Code).
         private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_TICKET", 305 }, { "INVALID_CONDITION_MENTAL_MODEL", 203 } };
+        private const int AccountTransfer = 9;
         private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdModify = 16, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
         private readonly object sync = new object();
@@ -263,11 +264,18 @@ namespace StandIn.Servers
             return res;
         }
 
+        // A device transfer (account_type 9) names the account's uid and its transfer_password (kept by the device popup's
+        // account.transfer): the account moves to the device (its username); a wrong uid or code is refused.
         private JObject Login(JObject req)
         {
             var a = Account();
             string username = (string)req["username"];
-            if (!Registered(username, (string)req["social_id"]))
+            if ((int?)req["account_type"] == AccountTransfer)
+            {
+                if ((long?)req["uid"] != (long?)a["uid"] || (string)req["password"] == null || (string)req["password"] != (string)a["transfer_password"]) return Refusal("wrong transfer code");
+                a["username"] = username;
+            }
+            else if (!Registered(username, (string)req["social_id"]))
             {
                 a["username"] = username;
                 var nick = (string)req["nickname"];
@@ -364,12 +372,14 @@ namespace StandIn.Servers
             if (missionReward != null && missionReward.Count > 0) changed = true;
             if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.infinite") != null)
             {
-                if (!StartInfinite(query.SelectToken("challenge.infinite"))) return Refusal("NOT_ENOUGH_TICKET");
+                string refusal = StartInfinite(query.SelectToken("challenge.infinite"));
+                if (refusal != null) return Refusal(refusal);
                 changed = true;
             }
             if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.daily.latest_stage_idx") != null)
             {
-                if (!StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx"))) return Refusal("NOT_ENOUGH_TICKET");
+                string refusal = StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx"));
+                if (refusal != null) return Refusal(refusal);
                 changed = true;
             }
             if (query.SelectToken("challenge.infinite_ranking_list") != null) { RankInfinite(); changed = true; }
@@ -572,8 +582,8 @@ namespace StandIn.Servers
         // complete_time has passed is complete (state 3). An order names its dock (ship_building.dock_idx): with
         // ship_building_info_idx a build starts on a free dock (state 1), taking the recipe's items and currency (core and
         // blueprint as many as sent), making its ship or one of its group's ships drawn by grade rate, done build_time
-        // seconds from now; build_fast takes a building ticket to complete a building dock now; move_ship puts a complete
-        // dock's ship among the player's ships and frees the dock. Added (cmd Add, ship_building 1), the first locked dock
+        // seconds from now (a build counted: achievement ship_building); build_fast takes a building ticket to complete a
+        // building dock now; move_ship puts a complete dock's ship among the player's ships and frees the dock. Added (cmd Add, ship_building 1), the first locked dock
         // opens for dock_expand_cost diamonds. The answer of an order is that dock under its index.
         private string Docks(JObject query, int cmd, out JObject answer)
         {
@@ -641,6 +651,7 @@ namespace StandIn.Servers
                     dock["state"] = 2;
                     dock["ship_idx"] = ship;
                     dock["complete_time"] = now + n(2) * 1000;
+                    Achieve("ship_building");
                 }
                 else if (order["build_fast"] != null)
                 {
@@ -879,13 +890,13 @@ namespace StandIn.Servers
         }
 
         // An infinite run's start (cmd Challenge, challenge.infinite: 1 from the first stage, {max_stage_idx} to take
-        // up a broken-off run there) takes a ticket, an extra one when none is left; with neither it is refused.
-        private bool StartInfinite(JToken start)
+        // up a broken-off run there) takes a ticket (SpendTicket; an extra one's price is reset_price<11 - extra tickets left>,
+        // as the page reckons it). Returns why it is refused, else null.
+        private string StartInfinite(JToken start)
         {
             var infinite = (JObject)data["challenge"]["infinite"];
-            string ticket = (long)infinite["available_ticket"] > 0 ? "available_ticket" : (long)infinite["available_extra_ticket"] > 0 ? "available_extra_ticket" : null;
-            if (ticket == null) return false;
-            infinite[ticket] = (long)infinite[ticket] - 1;
+            string refused = SpendTicket((JValue)infinite["available_ticket"], (JValue)infinite["available_extra_ticket"], "challenge_infinite", 11 - (long)infinite["available_extra_ticket"]);
+            if (refused != null) return refused;
             using (var c = new SqliteConnection(MasterDb))
             using (var cmd = c.CreateCommand())
             {
@@ -894,12 +905,31 @@ namespace StandIn.Servers
                 infinite["latest_stage_idx"] = start is JObject ? (long)start["max_stage_idx"] : (long)cmd.ExecuteScalar();
                 if (!(start is JObject)) infinite["total_nanomaterial"] = 0;
             }
-            return true;
+            return null;
+        }
+
+        // A go-battle's ticket: a free one, else an extra one, paid for in diamonds at the mode's challenge_info
+        // reset_price<column> the client's popup shows (too few: NOT_ENOUGH_DIAMOND); with neither, NOT_ENOUGH_TICKET.
+        // Returns why it is refused, else null.
+        private string SpendTicket(JValue free, JValue extra, string mode, long column)
+        {
+            var ticket = (long)free > 0 ? free : (long)extra > 0 ? extra : null;
+            if (ticket == null) return "NOT_ENOUGH_TICKET";
+            if (ticket == extra)
+            {
+                long price = Row("SELECT reset_price" + column + " FROM challenge_info WHERE name = $a", mode)[0];
+                var finance = (JObject)data["finance"];
+                if ((long)finance["diamond"] < price) return "NOT_ENOUGH_DIAMOND";
+                finance["diamond"] = (long)finance["diamond"] - price;
+            }
+            ticket.Value = (long)ticket - 1;
+            return null;
         }
 
         // A daily go-battle (cmd Challenge, challenge.daily.latest_stage_idx) takes a ticket of the stage's slot (its place
-        // among dailystage_info's stages, three slots), an extra one when none is left; with neither it is refused.
-        private bool StartDaily(long stage)
+        // among dailystage_info's stages, three slots; SpendTicket, an extra one's price reset_price<max_extra_ticket - extra
+        // tickets left + 1>). Returns why it is refused, else null.
+        private string StartDaily(long stage)
         {
             var daily = (JObject)data["challenge"]["daily"];
             int slot;
@@ -908,11 +938,11 @@ namespace StandIn.Servers
                 c.Open();
                 slot = (int)(Convert.ToInt64(Row(c, "SELECT count(*) FROM dailystage_info WHERE idx < $a", stage)[0]) % 3);
             }
-            string ticket = (long)daily["available_tickets"][slot] > 0 ? "available_tickets" : (long)daily["available_extra_tickets"][slot] > 0 ? "available_extra_tickets" : null;
-            if (ticket == null) return false;
-            daily[ticket][slot] = (long)daily[ticket][slot] - 1;
+            var extra = (JValue)daily["available_extra_tickets"][slot];
+            string refused = SpendTicket((JValue)daily["available_tickets"][slot], extra, "challenge_daily", (long)daily["max_extra_ticket"] - (long)extra + 1);
+            if (refused != null) return refused;
             daily["latest_stage_idx"] = stage;
-            return true;
+            return null;
         }
 
         // The infinite mode's ranking (challenge.infinite_ranking_list asked): the other captains on the stored board and
@@ -963,14 +993,15 @@ namespace StandIn.Servers
         }
 
         // An event mission's reward claim (mission.reward.mission_idx, an event mission being idx 37000 and up): a mission
-        // the player's list holds as claimable (state 1) becomes received (state 2) and pays its eventmission_info rewards
-        // (Grant). Anything else changes nothing.
+        // the player's list holds as claimable (state 1) becomes received (state 2), is counted (achievement
+        // mission_accomplished) and pays its eventmission_info rewards (Grant). Anything else changes nothing.
         private bool ClaimEventMission(long idx)
         {
             var mission = (data.SelectToken("mission.list") as JArray ?? new JArray()).FirstOrDefault(m => (long)m["mission_idx"] == idx);
             var finance = data["finance"] as JObject;
             if (idx < 37000 || mission == null || (long)mission["state"] != 1 || finance == null) return false;
             mission["state"] = 2;
+            Achieve("mission_accomplished");
             using (var c = new SqliteConnection(MasterDb))
             {
                 c.Open();
@@ -984,8 +1015,8 @@ namespace StandIn.Servers
 
         // A mission's reward claim (mission.reward: its mission_idx, or types: every claimable mission of those mission_info
         // types): a mission the player's list holds as claimable (state 1) becomes received (state 2) and pays its
-        // mission_info rewards. Event missions (37000 and up) are ClaimEventMission's. The answer's mission.reward lists
-        // what was paid: nothing for an unfinished or already received mission.
+        // mission_info rewards, each counted (achievement mission_accomplished, as ClaimEventMission's event missions, 37000
+        // and up, are). The answer's mission.reward lists what was paid: nothing for an unfinished or already received mission.
         private JArray ClaimMissions(JObject claim)
         {
             var named = claim["mission_idx"];
@@ -1001,6 +1032,7 @@ namespace StandIn.Servers
                         + "FROM mission_info WHERE idx = $a", mission["mission_idx"]);
                     if (row == null || (named != null ? (long)named != (long)mission["mission_idx"] : !types.Contains((string)row[0]))) continue;
                     mission["state"] = 2;
+                    Achieve("mission_accomplished");
                     for (int i = 1; i <= 7; i += 3)
                         if (Convert.ToInt64(row[i]) != 0) Grant(c, Convert.ToInt64(row[i]), Convert.ToInt64(row[i + 1]), Convert.ToInt64(row[i + 2]), given);
                 }
@@ -1144,14 +1176,14 @@ namespace StandIn.Servers
         // The chapter a query names (a chapter read, a stage's go battle) is the one in play, answered as "chapter": the one in
         // play before is kept in chapter_progress under its idx, and the named one comes back from there (a chapter never played
         // is its idx alone with max_stage_idx 0: the client opens it at its first stage). A go battle (an update naming the
-        // stage) is also the account's last chapter play.
+        // stage) is also the account's last chapter play, and a sortie counted (achievement chapter_sortie).
         private bool PlayChapter(JObject query, bool update)
         {
             var named = query.SelectToken("chapter.chapter_idx");
             if (named == null || named.Type != JTokenType.Integer || (long)named == 0) return false;
             var stage = query.SelectToken("chapter.latest_stage_idx");
             var last = Account()["last_chapter_play"] as JObject;
-            if (update && stage != null && last != null) { last["chapter_idx"] = named; last["latest_stage_idx"] = stage; }
+            if (update && stage != null && last != null) { last["chapter_idx"] = named; last["latest_stage_idx"] = stage; Achieve("chapter_sortie"); }
             var current = data["chapter"] as JObject;
             if (current != null && (long?)current["chapter_idx"] == (long)named) return update;
             var kept = data["chapter_progress"] as JObject;
@@ -1166,7 +1198,8 @@ namespace StandIn.Servers
 
         // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
         // counter shows, 500 gold and 1 diamond for each enemy fleet sunk (all of the map's), and the stage joins the
-        // chapter's cleared stages with the goals it earned. The answer's battle.strategy.result lists the rewards.
+        // chapter's cleared stages with the goals it earned, and a win is counted (achievement chapter_win). The answer's
+        // battle.strategy.result lists the rewards.
         private JArray EndStrategy(int result)
         {
             var reward = new JArray();
@@ -1188,26 +1221,29 @@ namespace StandIn.Servers
             EarnGoals(battle, (JArray)stage["stage_earn_trophy"], sunk);
             stage["destroyed_enemy_count"] = sunk;
             OpenNextStage(chapter, (long)battle["stage_idx"]);
+            Achieve("chapter_win");
             return reward;
         }
 
         // An attack started on the map (an update's battle.str_to_tac.standby_info entry in battle mode 1, ATTK) spends the
-        // nanomaterial the map asks for it: for each ship of the fleet played (the formation's fleet of the last chapter play),
-        // its nanomaterial_info row (the ship's class and grade) gives grade_consume, the column of the lowest
+        // nanomaterial the map asks for it, reckoned as the client's panel reckons it (Fuc.GoBattleRequireNanomaterial): for
+        // each ship afloat (is_live 1) of the strategy fleet attacking (battle.strategy.my_fleet, by the entry's
+        // my_fleet_idx), its nanomaterial_info row (the ship's class and grade) gives grade_consume, the column of the lowest
         // nanomaterial_level (common_info) reaching the ship's level, and breakthrough_consume of its breakthrough.
         private void SpendAttack(JObject query)
         {
             var standby = query.SelectToken("battle.str_to_tac.standby_info") as JArray;
-            if (standby == null || !standby.Any(x => (long?)x["battle_mode"] == 1)) return;
-            var fleet = (JArray)data.SelectToken("main_lobby.setFormation.navy[" + ((long?)Account().SelectToken("last_chapter_play.fleet_idx") ?? 0) + "]");
+            var attack = standby == null ? null : standby.FirstOrDefault(x => (long?)x["battle_mode"] == 1);
+            if (attack == null) return;
+            var fleet = (data.SelectToken("battle.strategy.my_fleet") as JArray ?? new JArray()).FirstOrDefault(f => (long?)f["fleet_idx"] == ((long?)attack["my_fleet_idx"] ?? 0));
             using (var c = new SqliteConnection(MasterDb))
             {
                 c.Open();
-                foreach (var ship in data["ships"].Where(x => fleet.Any(uid => (long)uid == (long)x["uid"])))
+                foreach (var ship in (fleet?["ship_info"] as JArray ?? new JArray()).Where(x => (long?)x["is_live"] == 1))
                 {
-                    var level = Row(c, "SELECT MIN(title) FROM common_info WHERE title LIKE 'nanomaterial_level%' AND value >= $a", ship["level"]);
+                    var level = Row(c, "SELECT MIN(title) FROM common_info WHERE title LIKE 'nanomaterial_level%' AND value >= $a", (long)ship["level"]);
                     var cost = Row(c, "SELECT n.grade_consume + n." + level[0] + " + n.breakthrough_consume" + (long)ship["breakthrough"]
-                        + " FROM nanomaterial_info AS n JOIN ship_info AS s ON s.class = n.class AND s.grade = n.grade WHERE s.idx = $a", ship["ship_idx"]);
+                        + " FROM nanomaterial_info AS n JOIN ship_info AS s ON s.class = n.class AND s.grade = n.grade WHERE s.idx = $a", (long)ship["idx"]);
                     data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - Convert.ToInt64(cost[0]);
                 }
             }
@@ -1393,7 +1429,7 @@ namespace StandIn.Servers
             return ship;
         }
 
-        // The end of a PvP, raid or infinite battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
+        // The end of a PvP, daily, raid or infinite battle (cmd Complete, after CompleteBattle). PvP (type 4) is won, as the client counts it,
         // while a ship of the player's fleet is afloat: common_info pvp_win_point (else pvp_lose_point) is added to the
         // pvp point, a win or lose counted (and the achievement's pvp_win), the battle entered in the history, the opponent let go; the answer's
         // battle.tactics.result.pvp has the grade, point and added_point. Raid (type 5): the damage the fleet delivered (its
@@ -1415,16 +1451,26 @@ namespace StandIn.Servers
                     long added = Convert.ToInt64(Row(c, "SELECT value FROM common_info WHERE title = $a", win ? "pvp_win_point" : "pvp_lose_point")[0]);
                     pvp["point"] = ((long?)pvp["point"] ?? 0) + added;
                     pvp[win ? "win" : "lose"] = ((long?)pvp[win ? "win" : "lose"] ?? 0) + 1;
-                    var achievement = Account()["achievement"] as JObject;
-                    if (win && achievement != null) achievement["pvp_win"] = ((long?)achievement["pvp_win"] ?? 0) + 1;
+                    if (win) Achieve("pvp_win");
                     RecordPvp(pvp.SelectToken("battle.opponent"), win, added);
                     pvp.Remove("battle");
                     result["win"] = win ? 1 : 0;
                     result["pvp"] = new JObject { { "grade", pvp["grade"] }, { "point", pvp["point"] }, { "added_point", added } };
                 }
+                // A daily battle (type 1) won enters its stage in challenge.daily.cleared_stages ({stage_idx, clear_cnt}),
+                // which opens the slot's hard stage.
+                var daily = data.SelectToken("challenge.daily.cleared_stages") as JArray;
+                if (type == 1 && daily != null && (long)result["win"] == 1)
+                {
+                    var cleared = daily.FirstOrDefault(x => (long)x["stage_idx"] == (long)sent["stage_idx"]);
+                    if (cleared == null) daily.Add(cleared = new JObject { { "stage_idx", sent["stage_idx"] }, { "clear_cnt", 0 } });
+                    cleared["clear_cnt"] = (long)cleared["clear_cnt"] + 1;
+                }
                 // An infinite wave (type 2) won: the run goes on at the stage's next_idx (the last stage again after the
-                // last), its fleet placed as the battle's enemy for the next wave; the wave's nanomaterial adds to the run's
-                // total. The answer's battle.tactics.result.infinite has the stage and the total.
+                // last), its fleet placed as the battle's enemy for the next wave, and max_wave is at least the won stage's place
+                // in infinitestage_info; the wave's nanomaterial adds to the run's total; the ships the fleet sank in the run
+                // (its ships' destroyed_ship, counted on from wave to wave) raise max_destroyed_ship and todays_max_destroyed_ship.
+                // The answer's battle.tactics.result.infinite has the stage and the total.
                 var infinite = data.SelectToken("challenge.infinite") as JObject;
                 if (type == 2 && infinite != null)
                 {
@@ -1436,7 +1482,10 @@ namespace StandIn.Servers
                         infinite["latest_stage_idx"] = next;
                         infinite["max_stage_idx"] = Math.Max((long)infinite["max_stage_idx"], next);
                         data["battle"]["strategy"]["enemy_fleet"] = new JArray(InfiniteWave(c, next));
+                        infinite["max_wave"] = Math.Max((long)infinite["max_wave"], Convert.ToInt64(Row(c, "SELECT count(*) FROM infinitestage_info WHERE idx <= $a", stage)[0]));
                     }
+                    foreach (var record in new[] { "max_destroyed_ship", "todays_max_destroyed_ship" })
+                        infinite[record] = Math.Max((long)infinite[record], blue.Sum(s => (long?)s["destroyed_ship"] ?? 0));
                     infinite["total_nanomaterial"] = (long)infinite["total_nanomaterial"]
                         + ((JArray)result["reward"]).Where(r => Currency(c, (long)r["type"], (long)r["idx"]) == "nanomaterial").Sum(r => (long)r["count"]);
                     result["infinite"] = new JObject { { "latest_stage_idx", next }, { "total_nanomaterial", infinite["total_nanomaterial"] } };
@@ -1465,6 +1514,13 @@ namespace StandIn.Servers
             ((JArray)history["offense_list"]).Insert(0, new JObject { { "name", opponent["nickname"] }, { "level", opponent["level"] }, { "win", win ? 1 : 0 },
                 { "added_point", added }, { "mental_model_idx", opponent["mental_model_idx"] }, { "power", (opponent["defense_fleet"] ?? new JArray()).Sum(s => (long?)s["power"] ?? 0) },
                 { "point", opponent["point"] }, { "grade", opponent["grade"] } });
+        }
+
+        // One more of an account.achievement counter, as the user page shows them (sorties, wins, ships built, missions).
+        private void Achieve(string counter)
+        {
+            var achievement = Account()["achievement"] as JObject;
+            if (achievement != null) achievement[counter] = ((long?)achievement[counter] ?? 0) + 1;
         }
 
         // Whether the stored values at a path (a JSON path, wildcards allowed) hold a stage idx.
@@ -1524,8 +1580,7 @@ namespace StandIn.Servers
                         Accrue(account, "userlevel_info");
                         foreach (var stored in (data["ships"] as JArray ?? new JArray()).Where(x => ships[(string)x["uid"]] != null))
                         {
-                            var next = Row(c, "SELECT needed_level FROM ship_breakthrough_augment WHERE ship_idx = $a AND breakthrough_count = $b", (long)stored["ship_idx"], ((long?)stored["breakthrough"] ?? 0) + 1);
-                            GainExp(stored, Convert.ToInt64(gain[1]), next != null ? Convert.ToInt64(next[0]) : long.MaxValue);
+                            GainExp(stored, Convert.ToInt64(gain[1]), LevelCap(stored));
                             Accrue(stored);
                             ships[(string)stored["uid"]]["level"]["new"] = stored["level"];
                             ships[(string)stored["uid"]]["exp"]["new"] = stored["exp"];
@@ -1610,8 +1665,9 @@ namespace StandIn.Servers
                 result["rewards"] = new JArray();
                 if (mode == "raid") result["got_reward"] = 0;
             }
-            // The PvP go-battle (pvp.battle.opponent {username}, an opponent of the list) spends a ticket (none left:
-            // NOT_ENOUGH_TICKET), counts a sortie (achievement pvp_sortie) and keeps the opponent as pvp.battle.opponent.
+            // The PvP go-battle (pvp.battle.opponent {username}, an opponent of the list) spends a ticket (SpendTicket, an
+            // extra one's price reset_price<max_extra_ticket - extra tickets left + 1>), counts a sortie (achievement
+            // pvp_sortie) and keeps the opponent as pvp.battle.opponent.
             var duel = query.SelectToken("challenge.pvp.battle.opponent.username");
             if (duel != null)
             {
@@ -1619,11 +1675,10 @@ namespace StandIn.Servers
                 var pvp = (JObject)data["challenge"]["pvp"];
                 var opponent = (data.SelectToken("challenge.pvp_opponent_list.list") as JArray ?? new JArray()).FirstOrDefault(o => (string)o["username"] == (string)duel);
                 if (opponent == null) return "no such opponent: " + duel;
-                if (((long?)pvp["available_ticket"] ?? 0) <= 0) return "NOT_ENOUGH_TICKET";
-                pvp["available_ticket"] = (long)pvp["available_ticket"] - 1;
+                string refused = SpendTicket((JValue)pvp["available_ticket"], (JValue)pvp["available_extra_ticket"], "challenge_pvp", (long)pvp["max_extra_ticket"] - (long)pvp["available_extra_ticket"] + 1);
+                if (refused != null) return refused;
                 pvp["battle"] = new JObject { { "opponent", opponent.DeepClone() } };
-                var achievement = Account()["achievement"] as JObject;
-                if (achievement != null) achievement["pvp_sortie"] = ((long?)achievement["pvp_sortie"] ?? 0) + 1;
+                Achieve("pvp_sortie");
             }
             // The raid go-battle (raid.latest_phase_idx) goes only for a raid_boss_info boss; else the challenge entry is
             // refused (INVALID_CONDITION_MENTAL_MODEL).
@@ -1682,7 +1737,8 @@ namespace StandIn.Servers
         // amount (at least the row's min_mineral) into finance and starts its mining again. dormitory.kitchen.buy_food
         // {idx, count} pays food_info's price count times into the kitchen's storage (under 999 of a kind).
         // dormitory.kitchen.calc_exp feeds the resting ships from the meal, one food a ship an hour since the last
-        // reckoning, each (its slot and the ship in ships) earning the dormitory's exp_per_hour an hour (a level's exp is shiplevel_info's step).
+        // reckoning, each (its slot and the ship in ships) earning the dormitory's exp_per_hour an hour (a level's exp is shiplevel_info's step),
+        // up to the ship's next breakthrough's needed_level (LevelCap), where the rest's exp is lost.
         // dormitory.kitchen.consume_food [{idx, count}] takes that food from the storage into the meal (food_info's food_amount
         // each, the meal held to the storage level's food_max), after reckoning the meal so far. dormitory.slots.<index> {uid}
         // puts that ship (or none, uid 0) into an open slot, after reckoning the meal so far; a ship rests in one slot at most.
@@ -1844,9 +1900,21 @@ namespace StandIn.Servers
                 slot["old_accrued_exp"] = slot["accrued_exp"];
                 slot["earned_exp"] = earned;
                 slot["accrued_exp"] = (long)slot["accrued_exp"] + earned;
-                GainExp(slot, earned, long.MaxValue);
                 var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(s => (long)s["uid"] == (long)slot["uid"]);
-                if (ship != null) { GainExp(ship, earned, long.MaxValue); Accrue(ship); } // the rest's exp is the ship's
+                long cap = ship == null ? long.MaxValue : LevelCap(ship);
+                GainExp(slot, earned, cap);
+                if (ship != null) { GainExp(ship, earned, cap); Accrue(ship); } // the rest's exp is the ship's
+            }
+        }
+
+        // The level a ship's exp stops at: its next breakthrough's needed_level (ship_breakthrough_augment), none after the last.
+        private long LevelCap(JToken ship)
+        {
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                var next = Row(c, "SELECT needed_level FROM ship_breakthrough_augment WHERE ship_idx = $a AND breakthrough_count = $b", ship["ship_idx"], ((long?)ship["breakthrough"] ?? 0) + 1);
+                return next != null ? Convert.ToInt64(next[0]) : long.MaxValue;
             }
         }
 
@@ -1898,7 +1966,7 @@ namespace StandIn.Servers
         }
 
         // The first row of a master DB query with one value ($a), as numbers; null when none.
-        private long[] Row(string sql, long value)
+        private long[] Row(string sql, object value)
         {
             using (var c = new SqliteConnection(MasterDb))
             {
