@@ -1198,8 +1198,7 @@ namespace StandIn.Servers
 
         // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
         // counter shows, 500 gold and 1 diamond for each enemy fleet sunk (all of the map's), and the stage joins the
-        // chapter's cleared stages with the goals it earned, and a win is counted (achievement chapter_win). The answer's
-        // battle.strategy.result lists the rewards.
+        // chapter's cleared stages with the goals it earned. The answer's battle.strategy.result lists the rewards.
         private JArray EndStrategy(int result)
         {
             var reward = new JArray();
@@ -1221,7 +1220,7 @@ namespace StandIn.Servers
             EarnGoals(battle, (JArray)stage["stage_earn_trophy"], sunk);
             stage["destroyed_enemy_count"] = sunk;
             OpenNextStage(chapter, (long)battle["stage_idx"]);
-            Achieve("chapter_win");
+            Achieve("chapter_win"); // the stage's win, counted for the user page
             return reward;
         }
 
