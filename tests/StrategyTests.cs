@@ -20,6 +20,7 @@ public class StrategyTests
     /// the main page's) and taps its start, the story setting left as it is.</summary>
     static void OpenStage(int stage = 0)
     {
+        Assert.That(RunningGame.ReachLobby(), "lobby reached");
         var lobby = scene_mainlobby.Instance;
         if (!RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && lobby.server_chapter != null, 30)) lobby = HardStageTests.NormalStageSelect();
         RunningGame.Tap(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage" + stage));
@@ -217,9 +218,10 @@ public class StrategyTests
     }
 
     /// <summary>Stage 1-3, opened by 1-2's win, has the boss (fleet_info 3, boss_type 1) on node 3: its battle opens with the
-    /// boss warning, then the boss info shows the boss's HP; the boss sunk wins the stage, though another fleet is left.</summary>
+    /// boss warning, then the boss info shows the boss's HP; the boss sunk wins the stage, though another fleet is left, and
+    /// the stage pays for the one fleet sunk what the map's reward counter shows.</summary>
     [Test, Order(5)]
-    public void TheBossBattleOpensWithTheWarningAndTheBossInfoShowsTheBosssHp()
+    public void TheBossBattleOpensWithTheWarningAndTheBossInfoShowsTheBosssHpAndItsWinPaysForOneFleetSunk()
     {
         StartStage(2);
         SailTo(2);
@@ -234,8 +236,9 @@ public class StrategyTests
         int hp = boss.HP;
         Assert.That(RunningGame.RunUntil(() => boss.HP < hp, 3000), "hit");
         Assert.That(RunningGame.RunUntil(() => Mathf.Abs(info.Find("Progress_HP").GetComponent<UIProgressBar>().value - (float)boss.HP / boss.MAXHP) < 0.001f, 100), "the boss's HP");
-        WinTheBattle(BattleMode.ATTK, 1);
-        Assert.That(RunningGame.Game.Data["chapter"]["cleared_stages"].Select(s => (long)s["stage_idx"]), Does.Contain(11003L), "1-3 won");
+        var funds = WinTheBattle(BattleMode.ATTK, 1);
+        Assert.That(new[] { "gold", "diamond" }.Select(k => (long)RunningGame.Game.Data["finance"][k] - (long)funds[k]), Is.EqualTo(new[] { 500, 1 }), "1-3 won, paid for one fleet");
+        Assert.That((long)RunningGame.Game.Data["chapter"]["cleared_stages"].Single(s => (long)s["stage_idx"] == 11003)["destroyed_enemy_count"], Is.EqualTo(1), "one fleet sunk");
         Retreat();
     }
 
@@ -269,6 +272,38 @@ public class StrategyTests
         RunningGame.Tap(BattleTests.Ui("Layer_Depth_2/ResultWin/View/btn_ok"));
         Assert.That(RunningGame.RunUntil(() => Main != null && Main.transform.Find("retreatBtn").GetComponent<UIButton>().enabled, 3000), "back on the map, the boss still on it");
         Retreat();
+    }
+
+    /// <summary>A stage left in the middle is kept on the server as the map saved it: the fleet sailed to node 2, the session
+    /// lost (the server restarted), the end of turn brings the session popup, whose OK goes back to the title, whose tap logs
+    /// in again. The lobby comes up with no exception, the stage select offers 1-1 to go on with, and its tap takes the stage
+    /// up again, the fleet on node 2 with its ships, to be played to its result, which leads back to the stage select.</summary>
+    [Test]
+    public void AStageLeftInTheMiddleIsTakenUpAgainAfterALostSession()
+    {
+        StartStage();
+        SailTo(2);
+        var ships = Ships.MyShipList.Single().GetComponent<StrategyShip>().Data["ship_info"].Select(s => (long)s["uid"]).ToArray();
+        RunningGame.RestartGameServer();
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
+        var title = RunningGame.SessionPopupToTitle();
+        var errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + "\n" + stack); };
+        Application.logMessageReceived += log;
+        RunningGame.Tap(title.TouchScreenCollider);
+        var stage = HardStageTests.NormalStageSelect().GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage0");
+        Assert.That(stage.GetComponentsInChildren<Transform>(true).Single(t => t.name == "sortie").gameObject.activeSelf, "1-1 is offered to go on with");
+        RunningGame.Tap(stage);
+        Assert.That(RunningGame.RunUntil(() => Main != null && Main.IsFirstInitEnd && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, 6000), "the stage taken up");
+        var fleet = Ships.MyShipList.Single().GetComponent<StrategyShip>();
+        Assert.That(fleet.CurPosIdx(), Is.EqualTo(2), "the fleet back on node 2");
+        Assert.That(fleet.Data["ship_info"].Select(s => (long)s["uid"]), Is.EqualTo(ships), "with its ships");
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
+        WinTheBattle(BattleMode.DEF);
+        Retreat();
+        RunningGame.MainPage();
+        Application.logMessageReceived -= log;
+        Assert.That(errors, Is.Empty, "no exception on the way");
     }
 
     /// <summary>A tap on an enemy's node away from the fleet opens its info panel; its sortie sails the fleet onto the enemy and starts the attack,

@@ -26,10 +26,7 @@ public class TutorialTests
         var lobby = RunningGame.MainPage();
         RunningGame.RestartGameServer(d => { d["account"]["tutorial_step"] = 0; d["account"]["tutorial_complete"] = 0; });
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_setformation"));
-        Assert.That(RunningGame.RunUntil(() => PopupSessionFail.Instance.View.gameObject.activeSelf, 300), "the session popup");
-        RunningGame.Tap(PopupSessionFail.Instance.View.Find("btnYes"));
-        scene_title title = null;
-        Assert.That(RunningGame.RunUntil(() => (title = Object.FindObjectOfType<scene_title>()) != null && title.TouchScreenCollider.enabled, 600), "the title waits for its tap");
+        var title = RunningGame.SessionPopupToTitle();
         var errors = new System.Collections.Generic.List<string>();
         Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + "\n" + stack); };
         Application.logMessageReceived += log;

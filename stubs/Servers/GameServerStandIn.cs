@@ -1165,14 +1165,14 @@ namespace StandIn.Servers
         }
 
         // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
-        // counter shows, 500 gold and 1 diamond for each enemy fleet sunk (all of the map's), and the stage joins the
+        // counter shows, 500 gold and 1 diamond for each enemy fleet the map marks sunk (is_destroy), and the stage joins the
         // chapter's cleared stages with the goals it earned. The answer's battle.strategy.result lists the rewards.
         private JArray EndStrategy(int result)
         {
             var reward = new JArray();
             var battle = data["battle"] as JObject;
             if (result != 1 || battle == null) return reward;
-            long sunk = (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray()).Count;
+            long sunk = (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray()).Count(f => (long?)f["is_destroy"] == 1);
             var finance = data["finance"] as JObject;
             foreach (var pay in new[] { new { idx = 101, key = "gold", count = 500 * sunk }, new { idx = 100, key = "diamond", count = sunk } })
             {
@@ -1534,6 +1534,10 @@ namespace StandIn.Servers
                 }
             var battle = data["battle"] as JObject;
             if (battle == null) data["battle"] = battle = new JObject();
+            // A won battle of a stage's map (type 0) sinks the enemy fleet it was fought with, marked on the map as its return marks it.
+            var fought = win && (long?)battle["type"] == 0 ? (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray())
+                .FirstOrDefault(f => (long?)f["fleet_idx"] == (long?)battle.SelectToken("str_to_tac.enemy_fleet_idx")) : null;
+            if (fought != null) fought["is_destroy"] = 1;
             battle["tactics"] = new JObject { { "result", new JObject {
                 { "win", win ? 1 : 0 }, { "user", new JObject { { "level", new JObject { { "old", userLevel }, { "new", account["level"] ?? userLevel } } },
                     { "exp", new JObject { { "old", userExp }, { "new", account["exp"] ?? userExp } } } } },
@@ -1922,16 +1926,25 @@ namespace StandIn.Servers
             return new JObject { { "ret_code", FailedToGetSessionBySid }, { "message", "FAILED_TO_GET_SESSION_BY_SID" } };
         }
 
-        // Objects merge key by key; any other value replaces.
+        // Objects merge key by key; arrays element by element as the client sends them (its saves send only what changed):
+        // an empty element keeps what is stored there, an object or array element merges into the stored one, and the
+        // array takes the sent length; any other value replaces.
         private static void Merge(JObject target, JObject source)
         {
             foreach (var p in source.Properties())
             {
-                var t = target[p.Name] as JObject;
-                var s = p.Value as JObject;
-                if (t != null && s != null) Merge(t, s);
-                else target[p.Name] = p.Value.DeepClone();
+                var merged = Merge(target[p.Name], p.Value);
+                if (merged != target[p.Name]) target[p.Name] = merged;
             }
+        }
+
+        private static JToken Merge(JToken stored, JToken sent)
+        {
+            if (stored is JObject && sent is JObject) { Merge((JObject)stored, (JObject)sent); return stored; }
+            var storedItems = stored as JArray;
+            if (storedItems == null || !(sent is JArray)) return sent.DeepClone();
+            return new JArray(sent.Select((item, i) => i >= storedItems.Count ? item.DeepClone()
+                : item is JContainer && !item.HasValues ? storedItems[i] : Merge(storedItems[i], item)));
         }
 
         // An empty object (or a non-object) removes the key; a non-empty object removes the nested keys it names.

@@ -187,7 +187,7 @@ namespace talnorio.Mainlobby
                     stage.IsHard = SQLMainLobbyQuery.IsHardStage(stage.stageIdx);
                 }
             }
-            PageName _NextPage = stage.IsHard ? PageName.StageDetailHard : PageName.StageDetail;
+            PageName _NextPage = stage.IsHard ? PageName.BattleFormationHardCheck : PageName.BattleFormationCheck;
             FleetManager fleetManager = new FleetManager();
             // The relay record stores three ships, one per fleet slot, restored in order.
             for (int i = 0; i < 3; i++)
