@@ -34,6 +34,12 @@ public class StrategyTests
             && (long)RunningGame.Game.Data["battle"]["stage_idx"] == 11001 + stage) return;
         Retreat();
         OpenStage(stage);
+        AwaitMap();
+    }
+
+    /// <summary>Waits until the map of the stage started is the player's.</summary>
+    static void AwaitMap()
+    {
         Assert.That(RunningGame.RunUntil(() => Main != null && Main.IsFirstInitEnd && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, 6000), "strategy scene up");
         RunningGame.RunUntil(() => false, 60);
         Assert.That(RunningGame.RunUntil(() => Story == null, 300), "no story left over the map");
@@ -216,9 +222,47 @@ public class StrategyTests
         Assert.That(popup.gameObject.activeSelf, Is.False);
     }
 
+    /// <summary>Chapter 11000's hidden stage, closed: its lock's tap opens the tip with its title and text (master data). The
+    /// chapter's last stage won (1-3, its boss sunk), the server opens the hidden stage (hiddenstage_info 12001), which the stage
+    /// select the result led back to shows; its tap opens its detail, and it is played on its own map to its win, which the server records.</summary>
+    [Test, Order(5)]
+    public void TheHiddenStageOpensOnceTheChaptersStagesAreWonAndIsPlayedOnItsMap()
+    {
+        Retreat();
+        var lobby = HardStageTests.NormalStageSelect();
+        var hidden = lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Hidden");
+        RunningGame.Tap(hidden.Find("Lock"));
+        Assert.That(hidden.Find("Tip").gameObject.activeSelf, "the lock opens its tip");
+        Assert.That(new[] { "TipTitle", "TipText" }.Select(l => hidden.Find("Tip/Spr_infoFrame/" + l).GetComponent<UILabel>().text),
+            Is.EqualTo(new[] { "Hidden stage", "Win every stage of First Sea to open it." }));
+        RunningGame.Tap(hidden.Find("Tip/Btn_Cancel"));
+
+        StartStage(2);
+        SailTo(2);
+        TapMap(Node(3));
+        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        WinTheBattle(BattleMode.ATTK, 1);
+        Assert.That((long)RunningGame.Game.Data["chapter"]["hidden_stage_idx"], Is.EqualTo(12001), "1-3 won, the server opened the hidden stage");
+        Retreat();
+        lobby = scene_mainlobby.Instance; // the lobby the result led back to
+        hidden = lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Hidden");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && hidden.Find("HiddenStage").gameObject.activeInHierarchy, 300), "the stage select shows it");
+        Assert.That(hidden.Find("HiddenStage/label_StageName").GetComponent<UILabel>().text, Is.EqualTo("Hidden 1"));
+        RunningGame.Tap(hidden.Find("HiddenStage"));
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "its detail opens");
+        RunningGame.Tap(lobby.GetPageManager(PageName.StageDetail).transform.Find("view/Layer_Depth_2/bottom/btn_Start"));
+        AwaitMap();
+        Assert.That(new[] { "battle.stage_idx", "battle.strategy.map_idx" }.Select(k => (long)RunningGame.Game.Data.SelectToken(k)), Is.EqualTo(new[] { 12001L, 101L }), "on its map");
+        SailTo(2);
+        RunningGame.Tap(Main.transform.Find("btn_turn"));
+        WinTheBattle(BattleMode.DEF);
+        Assert.That(RunningGame.Game.Data["chapter"]["cleared_stages"].Select(s => (long)s["stage_idx"]), Does.Contain(12001L), "the server entered it as cleared");
+        Retreat();
+    }
+
     /// <summary>Stage 1-3, opened by 1-2's win, has the boss (fleet_info 3, boss_type 1) on node 3: its battle opens with the
     /// boss warning, then the boss info shows the boss's HP; the boss sunk wins the stage, though another fleet is left.</summary>
-    [Test, Order(5)]
+    [Test, Order(6)]
     public void TheBossBattleOpensWithTheWarningAndTheBossInfoShowsTheBosssHp()
     {
         StartStage(2);
@@ -241,7 +285,7 @@ public class StrategyTests
 
     /// <summary>Stage 1-3's fleet on node 4 (fleet_info 4) is a bonus ship, marked as one, whose bonus is a recovery of 30% of
     /// durability (3000): sunk, it heals the player's hit ships and shows the bonus over each.</summary>
-    [Test, Order(6)]
+    [Test, Order(7)]
     public void SinkingTheBonusShipHealsThePlayersShipsAndShowsTheBonus()
     {
         StartStage(2);

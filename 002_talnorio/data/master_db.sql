@@ -611,11 +611,13 @@ CREATE TABLE "hiddenstage_info" (
   "story_end" TEXT,
   "name" TEXT,
   "goal2" INTEGER,
-  "goal3" INTEGER
+  "goal3" INTEGER,
+  "tip_title" TEXT,
+  "tip_text" TEXT
 );
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12001, 11000, 'hidden_name_1', '', '0', '0', 101, 1, 2, 3);
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12002, 11000, 'hidden_name_2', '', '0', '0', 102, 1, 2, 3);
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12003, 11000, 'hidden_name_3', '', '0', '0', 103, 1, 2, 3);
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "tip_title", "tip_text") VALUES (12001, 11000, 'hidden_name_1', '', '0', '0', 101, 1, 2, 3, 'hidden_tip_title', 'hidden_tip_text_11000');
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "tip_title", "tip_text") VALUES (12002, 11000, 'hidden_name_2', '', '0', '0', 102, 1, 2, 3, 'hidden_tip_title', 'hidden_tip_text_11000');
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "tip_title", "tip_text") VALUES (12003, 11000, 'hidden_name_3', '', '0', '0', 103, 1, 2, 3, 'hidden_tip_title', 'hidden_tip_text_11000');
 
 CREATE TABLE "infinitestage_info" (
   "name" TEXT,
@@ -1850,6 +1852,8 @@ INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('s
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_name_11001', 'Stage 1-1', 'Stage 1-1', 'Stage 1-1', 'Stage 1-1');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_text_11001', 'Stage 1', 'Stage 1', 'Stage 1', 'Stage 1');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('hidden_name_1', 'Hidden 1', 'Hidden 1', 'Hidden 1', 'Hidden 1');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('hidden_tip_title', 'Hidden stage', 'Hidden stage', 'Hidden stage', 'Hidden stage');
+INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('hidden_tip_text_11000', 'Win every stage of First Sea to open it.', 'Win every stage of First Sea to open it.', 'Win every stage of First Sea to open it.', 'Win every stage of First Sea to open it.');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('goal_desc_1', 'Goal 1', 'Goal 1', 'Goal 1', 'Goal 1');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('stage_13001', 'Daily mode 1', 'Daily mode 1', 'Daily mode 1', 'Daily mode 1');
 INSERT INTO "stage_text" ("code", "ko_kr", "ja_jp", "en_us", "ch_zn") VALUES ('daily_name_1', 'Daily 1', 'Daily 1', 'Daily 1', 'Daily 1');

@@ -664,7 +664,7 @@ public static class SQLMainLobbyQuery
 
     /// <summary>
     /// The hidden stage of the chapter (hiddenstage_info), locked while the chapter's hidden stage
-    /// is not open.
+    /// is not open; the lock's tip shows its tip_title and tip_text (stage_text codes).
     /// </summary>
     public static void GetHiddenStageObjInfo(ChapterInfo chapterInfo, ref StageObjInfo hiddenStageObj)
     {
@@ -676,6 +676,9 @@ public static class SQLMainLobbyQuery
         hiddenStageObj.HiddenTipTitle = string.Empty;
         if (FillStageObjInfo(hiddenStageObj, stageIdx, true) < 0)
             return;
+        DataRow tip = Query("select tip_title, tip_text from hiddenstage_info where idx = ?1", stageIdx).Rows[0];
+        hiddenStageObj.HiddenTipTitle = LocalizeGet(Convert.ToString(tip["tip_title"]), "stage_text");
+        hiddenStageObj.HiddenTipText = LocalizeGet(Convert.ToString(tip["tip_text"]), "stage_text");
         hiddenStageObj.chaptername = chapterInfo.chapterName;
         hiddenStageObj.locked = !chapterInfo.HiddenOpen;
         hiddenStageObj.isCurrentOpenStage = chapterInfo.HiddenOpen && !hiddenStageObj.IsCleared;

@@ -1229,7 +1229,8 @@ namespace StandIn.Servers
         }
 
         // A won story stage opens the chapter's next one (stage_info by idx) as its max_stage_idx; the chapter's last one
-        // clears the chapter (the account's cleared_chapters, whereupon the client opens the next chapter of its kind).
+        // clears the chapter (the account's cleared_chapters, whereupon the client opens the next chapter of its kind) and,
+        // every stage of it won, opens its hidden stage (hidden_stage_idx: the chapter's first hiddenstage_info row, if any).
         private void OpenNextStage(JObject chapter, long stageIdx)
         {
             var next = Row("SELECT (SELECT min(n.idx) FROM stage_info AS n WHERE n.chapter_idx = s.chapter_idx AND n.idx > s.idx), s.chapter_idx FROM stage_info AS s WHERE s.idx = $a", stageIdx);
@@ -1237,6 +1238,8 @@ namespace StandIn.Servers
             if (next[0] > ((long?)chapter["max_stage_idx"] ?? 0)) chapter["max_stage_idx"] = next[0];
             var cleared = Account()["cleared_chapters"] as JArray;
             if (next[0] == 0 && cleared != null && !cleared.Any(x => (long)x == next[1])) cleared.Add(next[1]);
+            if (next[0] == 0 && ((long?)chapter["hidden_stage_idx"] ?? 0) == 0)
+                chapter["hidden_stage_idx"] = Row("SELECT min(idx) FROM hiddenstage_info WHERE chapter_idx = $a", next[1])[0];
         }
 
         // A chapter's trophy box claimed (chapter.trophy_reward_idx, the box's index): once the chapter's stages have earned the
