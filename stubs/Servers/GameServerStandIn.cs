@@ -1197,14 +1197,14 @@ namespace StandIn.Servers
         }
 
         // The end of a strategy stage (cmd REWARD, battle.strategy.result 1 = won): a won stage pays what the map's reward
-        // counter shows, 500 gold and 1 diamond for each enemy fleet sunk (all of the map's), and the stage joins the
+        // counter shows, 500 gold and 1 diamond for each enemy fleet the map marks sunk (is_destroy), and the stage joins the
         // chapter's cleared stages with the goals it earned. The answer's battle.strategy.result lists the rewards.
         private JArray EndStrategy(int result)
         {
             var reward = new JArray();
             var battle = data["battle"] as JObject;
             if (result != 1 || battle == null) return reward;
-            long sunk = (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray()).Count;
+            long sunk = (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray()).Count(f => (long?)f["is_destroy"] == 1);
             var finance = data["finance"] as JObject;
             foreach (var pay in new[] { new { idx = 101, key = "gold", count = 500 * sunk }, new { idx = 100, key = "diamond", count = sunk } })
             {
@@ -1264,7 +1264,8 @@ namespace StandIn.Servers
         }
 
         // A won story stage opens the chapter's next one (stage_info by idx) as its max_stage_idx; the chapter's last one
-        // clears the chapter (the account's cleared_chapters, whereupon the client opens the next chapter of its kind).
+        // clears the chapter (the account's cleared_chapters, whereupon the client opens the next chapter of its kind) and,
+        // every stage of it won, opens its hidden stage (hidden_stage_idx: the chapter's first hiddenstage_info row, if any).
         private void OpenNextStage(JObject chapter, long stageIdx)
         {
             var next = Row("SELECT (SELECT min(n.idx) FROM stage_info AS n WHERE n.chapter_idx = s.chapter_idx AND n.idx > s.idx), s.chapter_idx FROM stage_info AS s WHERE s.idx = $a", stageIdx);
@@ -1272,6 +1273,8 @@ namespace StandIn.Servers
             if (next[0] > ((long?)chapter["max_stage_idx"] ?? 0)) chapter["max_stage_idx"] = next[0];
             var cleared = Account()["cleared_chapters"] as JArray;
             if (next[0] == 0 && cleared != null && !cleared.Any(x => (long)x == next[1])) cleared.Add(next[1]);
+            if (next[0] == 0 && ((long?)chapter["hidden_stage_idx"] ?? 0) == 0)
+                chapter["hidden_stage_idx"] = Row("SELECT min(idx) FROM hiddenstage_info WHERE chapter_idx = $a", next[1])[0];
         }
 
         // A chapter's trophy box claimed (chapter.trophy_reward_idx, the box's index): once the chapter's stages have earned the
@@ -1588,6 +1591,10 @@ namespace StandIn.Servers
                 }
             var battle = data["battle"] as JObject;
             if (battle == null) data["battle"] = battle = new JObject();
+            // A won battle of a stage's map (type 0) sinks the enemy fleet it was fought with, marked on the map as its return marks it.
+            var fought = win && (long?)battle["type"] == 0 ? (battle.SelectToken("strategy.enemy_fleet") as JArray ?? new JArray())
+                .FirstOrDefault(f => (long?)f["fleet_idx"] == (long?)battle.SelectToken("str_to_tac.enemy_fleet_idx")) : null;
+            if (fought != null) fought["is_destroy"] = 1;
             battle["tactics"] = new JObject { { "result", new JObject {
                 { "win", win ? 1 : 0 }, { "user", new JObject { { "level", new JObject { { "old", userLevel }, { "new", account["level"] ?? userLevel } } },
                     { "exp", new JObject { { "old", userExp }, { "new", account["exp"] ?? userExp } } } } },
@@ -1989,16 +1996,25 @@ namespace StandIn.Servers
             return new JObject { { "ret_code", FailedToGetSessionBySid }, { "message", "FAILED_TO_GET_SESSION_BY_SID" } };
         }
 
-        // Objects merge key by key; any other value replaces.
+        // Objects merge key by key; arrays element by element as the client sends them (its saves send only what changed):
+        // an empty element keeps what is stored there, an object or array element merges into the stored one, and the
+        // array takes the sent length; any other value replaces.
         private static void Merge(JObject target, JObject source)
         {
             foreach (var p in source.Properties())
             {
-                var t = target[p.Name] as JObject;
-                var s = p.Value as JObject;
-                if (t != null && s != null) Merge(t, s);
-                else target[p.Name] = p.Value.DeepClone();
+                var merged = Merge(target[p.Name], p.Value);
+                if (merged != target[p.Name]) target[p.Name] = merged;
             }
+        }
+
+        private static JToken Merge(JToken stored, JToken sent)
+        {
+            if (stored is JObject && sent is JObject) { Merge((JObject)stored, (JObject)sent); return stored; }
+            var storedItems = stored as JArray;
+            if (storedItems == null || !(sent is JArray)) return sent.DeepClone();
+            return new JArray(sent.Select((item, i) => i >= storedItems.Count ? item.DeepClone()
+                : item is JContainer && !item.HasValues ? storedItems[i] : Merge(storedItems[i], item)));
         }
 
         // An empty object (or a non-object) removes the key; a non-empty object removes the nested keys it names.
