@@ -24,12 +24,15 @@ public class BattleTests
         return Sortie(page.Find("btn_p_start"));
     }
 
-    /// <summary>A page's go-battle: yes to its question, then the battle scene up to the fight.</summary>
-    internal static scene_battle Sortie(Transform start)
+    /// <summary>A page's go-battle: yes to its question (or questions: an extra ticket's price first), then the battle scene up to the fight.</summary>
+    internal static scene_battle Sortie(Transform start, int questions = 1)
     {
         RunningGame.Tap(start);
-        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
-        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
+        for (int i = 0; i < questions; i++)
+        {
+            Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
+            RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
+        }
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
         return scene_battle.Instance;

@@ -14,7 +14,8 @@ public class TicketsRecordsAndCountersTests
 {
     static JToken challenge, finance, ships, account, items, dormitory;
 
-    /// <summary>The data the tests change, kept to be put back: the tests after count on the seed's tickets, ships and items.</summary>
+    /// <summary>The data the tests change, kept to be put back (the daily, infinite and PvP tickets and records, the ships, items,
+    /// funds, account and dormitory): the tests after count on the seed's.</summary>
     [OneTimeSetUp]
     public void Keep()
     {
@@ -31,24 +32,15 @@ public class TicketsRecordsAndCountersTests
     public void PutBack()
     {
         RunningGame.MainPage();
-        WarehouseTests.Store("challenge", challenge);
+        WarehouseTests.Store("challenge", new JObject { { "daily", challenge["daily"] }, { "infinite", challenge["infinite"] }, { "pvp", challenge["pvp"] } });
         WarehouseTests.Store("finance", finance);
-        WarehouseTests.RestoreShips((JArray)ships);
+        var seeded = (JArray)ships.DeepClone();
+        var broken = seeded.Single(s => (long)s["uid"] == 101); // the ship broken through: its breakthrough's exp back to none too
+        broken["breakthrough_exp"] = broken["breakthrough_exp"] ?? 0;
+        WarehouseTests.RestoreShips(seeded);
         WarehouseTests.Store("account", account);
         WarehouseTests.Store("item_storage", items);
         WarehouseTests.Store("base", new JObject { { "dormitory", dormitory } });
-    }
-
-    static void Yes()
-    {
-        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "asked");
-        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
-    }
-
-    static void BattleStarts()
-    {
-        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
-        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
     }
 
     static long Diamonds() { return (long)RunningGame.Game.Data["finance"]["diamond"]; }
@@ -107,9 +99,7 @@ public class TicketsRecordsAndCountersTests
         WarehouseTests.Store("finance", new JObject { { "diamond", 100 } });
         var page = BattleTests.DailyPage();
         RunningGame.Tap(page.Find("btn_p_dailyon1"));
-        RunningGame.Tap(page.Find("btn_p_start"));
-        Yes();
-        BattleStarts();
+        BattleTests.Sortie(page.Find("btn_p_start")); // the extra try's price asked
         Assert.That(Diamonds(), Is.EqualTo(90), "the extra try paid");
         Assert.That((long)RunningGame.Game.Data["challenge"]["daily"]["available_extra_tickets"][0], Is.EqualTo(0));
         BattleTests.ResultOk("ResultWin");
@@ -134,10 +124,7 @@ public class TicketsRecordsAndCountersTests
         var lobby = ChallengeTests.Open("btn_p_infinite", PageName.BattleInfinite);
         var page = ChallengeTests.Part(lobby, "BattleInfinite");
         Assert.That(RunningGame.RunUntil(() => ChallengeTests.Text(page, "label_p_trycount") == "1/3", 300), "the extra ticket counted");
-        RunningGame.Tap(page.Find("btn_p_start"));
-        Yes();
-        Yes();
-        BattleStarts();
+        BattleTests.Sortie(page.Find("btn_p_start"), 2); // the extra ticket's price asked, then the run
         Assert.That(Diamonds(), Is.EqualTo(0), "the extra ticket paid");
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.STATUS == scene_battle.Status.RESULT && StrToTacData.Instance.resultData.Value<int>("result") == 2, 20000), "the run ends");
         BattleTests.ResultOk("ResultWin");
@@ -158,16 +145,15 @@ public class TicketsRecordsAndCountersTests
         WarehouseTests.Store("challenge", new JObject { { "pvp", new JObject { { "available_ticket", 0 }, { "available_extra_ticket", 1 }, { "max_extra_ticket", 2 } } } });
         WarehouseTests.Store("finance", new JObject { { "diamond", 10 } });
         var duel = PvpTests.GoBattle(PvpTests.OpenMode("btn_p_pvp", PageName.BattlePVP, "label_p_score"));
-        Yes();
+        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the extra ticket's price asked");
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.IsShow && PopupOk.Instance.TEXT == Localization.Get("ui_880"), 300), "too few diamonds (NOT_ENOUGH_DIAMOND)");
         RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
         Assert.That((long)RunningGame.Game.Data["challenge"]["pvp"]["available_extra_ticket"], Is.EqualTo(1), "the ticket kept");
         Assert.That(Diamonds(), Is.EqualTo(10), "nothing paid");
 
         WarehouseTests.Store("finance", new JObject { { "diamond", 30 } });
-        RunningGame.Tap(duel.Find("btn_p_pvpstart"));
-        Yes();
-        BattleStarts();
+        BattleTests.Sortie(duel.Find("btn_p_pvpstart"));
         Assert.That(Diamonds(), Is.EqualTo(10), "20 diamonds paid");
         Assert.That((long)RunningGame.Game.Data["challenge"]["pvp"]["available_extra_ticket"], Is.EqualTo(0), "the extra ticket used");
         BattleTests.GiveUp();
@@ -175,8 +161,8 @@ public class TicketsRecordsAndCountersTests
         RunningGame.MainPage();
     }
 
-    /// <summary>Back on the title (the session ended), the account link's device transfer: a wrong code is refused, the one the
-    /// options' device popup kept logs in.</summary>
+    /// <summary>Back on the title (the session ended), the account link's device transfer: a wrong code is refused, the account's
+    /// transfer code (as the options' device popup keeps it) logs in.</summary>
     [Test]
     public void ADeviceTransferWithAWrongCodeIsRefusedAndWithItsCodeLogsIn()
     {
