@@ -22,6 +22,22 @@ public class ChallengeTests
     static Transform Part(scene_mainlobby lobby, string name) { return lobby.GetPageManager(PageName.BattleInfinite).transform.Find("view/Layer_Depth_1/" + name); }
     static string Text(Transform t, string name) { return t.Find(name).GetComponent<UILabel>().text; }
 
+    /// <summary>The pictures of a fleet_info row's rewards, a picture a reward row.</summary>
+    internal static string[] RewardImages(long fleet)
+    {
+        var rows = Enumerable.Range(1, 12).Where(i => SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet) != 0).ToArray();
+        Assert.That(rows.Length, Is.GreaterThan(0));
+        return rows.Select(i =>
+        {
+            string img, frame, type;
+            SQLMainLobbyQuery.GetRewardImg(SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet), SelectQR.QRFirst_int("reward" + i + "_idx", "fleet_info", "idx=" + fleet), out img, out frame, out type);
+            return img;
+        }).ToArray();
+    }
+
+    /// <summary>The pictures of a reward list's tiles.</summary>
+    internal static string[] Tiles(Transform list) { return PvpTests.Rows<StageDetailReward>(list).Select(r => r.spriteRewardImg.spriteName).ToArray(); }
+
     /// <summary>The page's go-battle in the page's mode, fought to its result, whose OK leads back to the lobby.</summary>
     static void GoBattle(Transform start, EChapterSpecies mode)
     {
@@ -74,16 +90,7 @@ public class ChallengeTests
         Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_trycount") != "", 300), "the infinite answer reached the page");
         long best = (long)RunningGame.Game.Data["challenge"]["infinite"]["max_stage_idx"], tickets = (long)RunningGame.Game.Data["challenge"]["infinite"]["available_ticket"];
         // The best stage's rewards: its fleet's (fleet_info) reward rows.
-        var rewards = PvpTests.Rows<StageDetailReward>(Part(lobby, "BattleCommon/RewardList"));
-        long fleet = SelectQR.QRFirst_int("fleet_idx", "infinitestage_info", "idx=" + best);
-        var rows = Enumerable.Range(1, 12).Where(i => SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet) != 0).ToArray();
-        Assert.That(rows.Length, Is.GreaterThan(0));
-        Assert.That(rewards.Select(r => r.spriteRewardImg.spriteName), Is.EqualTo(rows.Select(i =>
-        {
-            string img, frame, type;
-            SQLMainLobbyQuery.GetRewardImg(SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet), SelectQR.QRFirst_int("reward" + i + "_idx", "fleet_info", "idx=" + fleet), out img, out frame, out type);
-            return img;
-        })), "a row a reward, with its picture");
+        Assert.That(Tiles(Part(lobby, "BattleCommon/RewardList")), Is.EqualTo(RewardImages(SelectQR.QRFirst_int("fleet_idx", "infinitestage_info", "idx=" + best))), "a row a reward, with its picture");
         var battle = BattleTests.Sortie(page.Find("btn_p_breakon"));
         Assert.That(StrToTacData.Instance.rootData.Value<long>("stage_idx"), Is.EqualTo(best), "the run goes on at its best stage");
         Assert.That((long)RunningGame.Game.Data["challenge"]["infinite"]["available_ticket"], Is.EqualTo(tickets - 1), "for a ticket");

@@ -55,12 +55,44 @@ public class LobbyTests
         Assert.That(rows.Length, Is.EqualTo(2), "a row a fleet");
         RunningGame.Tap(rows[1]);
         Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_challenge_play.daily.fleet_idx") == 1, 300), "fleet 2 kept for the daily battles");
+        Assert.That(parts.Find("BattleCommon").GetComponentsInChildren<UILabel>().Count(l => l.name.StartsWith("label_p_dename")), Is.EqualTo(2), "its empty third place shows no name");
         RunningGame.Tap(parts.Find("BattleDaily/btn_p_dailyon3"));
         BattleTests.Sortie(parts.Find("BattleDaily/btn_p_start"));
         Assert.That(talnorio.Battle.ControllerShip.table.Values.Where(s => s.myTeam == talnorio.Battle.scene_battle.Team.BLUE).Select(s => s.UID), Is.EquivalentTo(new[] { "102", "103" }), "fleet 2's ships fight");
         BattleTests.GiveUp();
         Assert.That(RunningGame.RunUntil(() => talnorio.Battle.scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
         RunningGame.MainPage();
+    }
+
+    /// <summary>Fleet 2 holds ships 102 and 103 from the test before; the stages' fleet is put back to fleet 1 after.</summary>
+    [Test]
+    public void FleetTwoPickedInTheStageDetailsChooserShowsAtOnceAndSailsTheStage()
+    {
+        var lobby = HardStageTests.NormalStageSelect();
+        Tap(PageName.StageSelect, "view/Layer_Depth_1/road_1/Stage0");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
+        var chooser = Find(PageName.StageDetail, "view/Layer_Depth_2/middle/obj_p_selectfleetmanager").transform;
+        RunningGame.Tap(chooser);
+        RunningGame.Tap(PvpTests.Rows<FleetItemManager>(chooser)[1]);
+        var power = Find(PageName.StageDetail, "label_FleetPower").GetComponent<UILabel>();
+        Assert.That(RunningGame.RunUntil(() => power.text == PvpTests.Power(102, 103), 300), "fleet 2 shown at once");
+        Assert.That(SailStage().SelectToken("strategy.my_fleet[0].ship_info").Select(s => (long)s["uid"]), Is.EqualTo(new[] { 102L, 103 }), "fleet 2 sails");
+        lobby.packetManager.Challenge_Request_ChangeModeFleet(0, FormationModifyMode.Scenario);
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_chapter_play.fleet_idx") == 0, 300), "fleet 1 put back");
+        RunningGame.MainPage();
+    }
+
+    /// <summary>The stage detail's go-battle, the stage's story skipped: the stage's battle data once its map is loaded,
+    /// then the retreat to the lobby.</summary>
+    static JObject SailStage()
+    {
+        var detail = (Page_StageDetail_Manager)scene_mainlobby.Instance.GetPageManager(PageName.StageDetail);
+        if (detail.CheckPlayStory) Tap(PageName.StageDetail, "btn_ChangePlayStory"); // the player skips the stage's story
+        Assert.That(detail.CheckPlayStory, Is.False);
+        Tap(PageName.StageDetail, "view/Layer_Depth_2/bottom/btn_Start");
+        Assert.That(RunningGame.RunUntil(() => Object.FindObjectOfType<talnorio.Strategy.StrategyMain>() != null && !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 6000), "the stage starts");
+        try { return JObject.Parse(talnorio.databox.Core.data["battle"].Value); }
+        finally { RunningGame.RunUntil(() => false, 60); StrategyTests.Retreat(); }
     }
 
     [Test]
@@ -252,19 +284,10 @@ public class LobbyTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageSelect, 300), "the detail's back goes to the stage select");
         Tap(PageName.StageSelect, "view/Layer_Depth_1/road_1/Stage0");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
-        var detail = (Page_StageDetail_Manager)lobby.GetPageManager(PageName.StageDetail);
-        if (detail.CheckPlayStory) Tap(PageName.StageDetail, "btn_ChangePlayStory"); // the player skips the stage's story
-        Assert.That(detail.CheckPlayStory, Is.False);
-        Tap(PageName.StageDetail, "view/Layer_Depth_2/bottom/btn_Start");
-        Assert.That(RunningGame.RunUntil(() => Object.FindObjectOfType<talnorio.Strategy.StrategyMain>() != null && !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 6000), "the stage starts");
-        try
-        {
-            var battle = JObject.Parse(talnorio.databox.Core.data["battle"].Value);
-            Assert.That((long)battle["stage_idx"], Is.EqualTo(11001));
-            Assert.That(battle.SelectToken("strategy.my_fleet[0].ship_info").Select(s => (long)s["uid"]),
-                Is.EqualTo(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u)), "the stage's fleet is the first fleet");
-        }
-        finally { RunningGame.RunUntil(() => false, 60); StrategyTests.Retreat(); }
+        var battle = SailStage();
+        Assert.That((long)battle["stage_idx"], Is.EqualTo(11001));
+        Assert.That(battle.SelectToken("strategy.my_fleet[0].ship_info").Select(s => (long)s["uid"]),
+            Is.EqualTo(RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u)), "the stage's fleet is the first fleet");
 
         lobby = RunningGame.MainPage();
         RunningGame.Tap(lobby.GetPageManager(PageName.Main).transform.Find("view/Layer_Depth_1/bottom/btn_p_gamestart"));

@@ -37,6 +37,9 @@ public class PvpTests
 
     internal static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }
 
+    /// <summary>A fleet's power as the pages show it: the sum of its ships'.</summary>
+    internal static string Power(params long[] uids) { return uids.Sum(u => scene_mainlobby.Instance.lobbyAblityManager.GetShipPower(u)).ToString("#,##0"); }
+
     internal static long Held(long idx) { return RunningGame.Game.Data["item_storage"].SelectTokens("*.list[?(@.idx == " + idx + ")].count").Sum(c => (long)c); }
 
     [Test]
@@ -94,8 +97,8 @@ public class PvpTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 
-    /// <summary>The page's start, the list's first opponent, then the matching popup's battle button; returns the popup.</summary>
-    internal static Transform GoBattle(Transform page)
+    /// <summary>The page's start, then the list's first opponent: the matching popup.</summary>
+    static Transform Duel(Transform page)
     {
         RunningGame.Tap(page.Find("btn_p_pvpstart").gameObject);
         var matching = Object.FindObjectOfType<Popup_PVPMatchingListManager>().transform;
@@ -103,6 +106,13 @@ public class PvpTests
         RunningGame.Tap(Rows<MatchingItemManager>(matching)[0].transform.Find("ButtonBattle"));
         var duel = GameObject.Find("Popup_PVPMatching").transform;
         Assert.That(RunningGame.RunUntil(() => duel.Find("obj_p_view").gameObject.activeSelf, 300), "matching popup open");
+        return duel;
+    }
+
+    /// <summary>The matching popup's battle button against the list's first opponent; returns the popup.</summary>
+    internal static Transform GoBattle(Transform page)
+    {
+        var duel = Duel(page);
         RunningGame.Tap(duel.Find("btn_p_pvpstart"));
         return duel;
     }
@@ -230,6 +240,50 @@ public class PvpTests
         RunningGame.Tap(page.Find("btn_p_cancel"));
         Assert.That(!rules.gameObject.activeSelf && fleet.gameObject.activeSelf, "closed, the fleet shown again");
         RunningGame.Tap(page.Find("btn_p_back"));
+        RunningGame.MainPage();
+    }
+
+    /// <summary>After the league's last ticket was spent (the class's tests run in name order): the test gives one, which
+    /// its battle spends, and puts the attack fleet back to fleet 1. Fleet 2 holds ships 102 and 103 (LobbyTests).</summary>
+    [Test]
+    public void TheAttackFleetPickedInTheMatchingPopupShowsAtOnceAndFights()
+    {
+        WarehouseTests.Store("challenge", JObject.Parse("{ pvp: { available_ticket: 1 } }"));
+        var duel = Duel(OpenPvp());
+        var chooser = duel.Find("obj_p_view/obj_p_selectfleetmanager");
+        RunningGame.Tap(chooser);
+        RunningGame.Tap(Rows<FleetItemManager>(chooser)[1]);
+        Assert.That(RunningGame.RunUntil(() => Text(duel, "label_p_teampower_my") == Power(102, 103), 300), "fleet 2 shown at once");
+        RunningGame.Tap(duel.Find("btn_p_pvpstart"));
+        Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
+        Assert.That(ControllerShip.table.Values.Where(s => s.myTeam == scene_battle.Team.BLUE).Select(s => s.UID), Is.EquivalentTo(new[] { "102", "103" }), "fleet 2 fights");
+        RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
+        BattleTests.GiveUp();
+        BattleTests.ResultOk("ResultWin");
+        scene_mainlobby.Instance.packetManager.Challenge_Request_ChangeModeFleet(0, FormationModifyMode.PVP_Offense);
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_challenge_play.pvp.offense_fleet_idx") == 0, 300), "fleet 1 put back");
+        RunningGame.MainPage();
+    }
+
+    /// <summary>Fleet 2 (two ships, LobbyTests) picked for the defence, then fleet 1 again.</summary>
+    [Test]
+    public void TheDefenceFleetPickedStandsInTheDefenceViewAtOnce()
+    {
+        var page = OpenPvp();
+        var view = Object.FindObjectOfType<DefenseFleet3DManager>().transform.Find("obj_p_view");
+        System.Func<string> models = () => string.Join(" ", new[] { "obj_p_posl", "obj_p_posc", "obj_p_posr" }.Select(p => string.Concat(view.Find(p).Cast<Transform>().Select(t => t.name))));
+        var chooser = page.Find("obj_p_selectfleetmanager");
+        foreach (int pick in new[] { 1, 0 })
+        {
+            var fleet = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[" + pick + "]").Select(u => (long)u).ToArray();
+            string standing = string.Join(" ", fleet.Select(u => u == 0 ? "" : "mm_mainlobby_" + SQLMainLobbyQuery.GetShipIdxByUid(u)));
+            RunningGame.Tap(chooser);
+            RunningGame.Tap(Rows<FleetItemManager>(chooser)[pick]);
+            RunningGame.RunUntil(() => models() == standing, 300);
+            Assert.That(models(), Is.EqualTo(standing), "the fleet picked stands at once");
+            Assert.That(Text(page, "label_p_fleetpower"), Is.EqualTo(Power(fleet)), "with its power");
+        }
+        RunningGame.Tap(page.Find("btn_p_back").gameObject);
         RunningGame.MainPage();
     }
 }

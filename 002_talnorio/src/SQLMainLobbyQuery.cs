@@ -618,6 +618,9 @@ public static class SQLMainLobbyQuery
             string description = QueryOneString("select description from goal_info where idx = ?1", Convert.ToString(row[dbTable.Columns[2 + i]]));
             stage.arrayStrGoalDesc_InDetail[i] = LocalizeGet(description, "stage_text");
         }
+        // The rewards of the map's enemy fleets, in the order of their places.
+        AddFleetRewards(stage.listReward, "select f.* from strategymap_position as p join fleet_info as f on f.idx = p.enemy_fleet where p.strategymap_idx = ?1 order by p.number",
+            row[dbTable.Columns[5]]);
 
         stage.IsCleared = false;
         for (int i = 0; i < stage.arrayTroppy.Length; i++)
@@ -750,6 +753,7 @@ public static class SQLMainLobbyQuery
             info.title = LocalizeGet(Convert.ToString(row["name"]), "stage_text");
             info.imgPath = Convert.ToString(row["img"]);
             info.context = LocalizeGet(QueryOneString("select description from goal_info where idx = ?1", Convert.ToString(row["goal"])), "stage_text");
+            AddFleetRewards(info.listReward, challengeFleetQuery, info.stageIdx);
             if (daily == null)
                 continue;
 
@@ -796,22 +800,41 @@ public static class SQLMainLobbyQuery
         // The stage a broken-off run is taken up at (max_stage_idx): its fleet's rewards, and the
         // gold among them.
         battleInfiniteUIInfo.breakGold = 0;
-        DataTable dbTable = Query("select f.* from infinitestage_info as i join fleet_info as f on f.idx = i.fleet_idx where i.idx = ?1", infinite.max_stage_idx);
-        for (int i = 1; dbTable.Rows.Count > 0 && i <= 12; i++)
+        AddFleetRewards(battleInfiniteUIInfo.listReward, "select f.* from infinitestage_info as i join fleet_info as f on f.idx = i.fleet_idx where i.idx = ?1", infinite.max_stage_idx);
+        foreach (Reward reward in battleInfiniteUIInfo.listReward)
         {
-            DataRow row = dbTable.Rows[0];
-            Reward reward = new Reward();
-            reward.rewardType = StringToLong(Convert.ToString(row["reward" + i + "_type"]));
-            reward.rewardIdx = StringToLong(Convert.ToString(row["reward" + i + "_idx"]));
-            reward.rewardCount = StringToLong(Convert.ToString(row["reward" + i + "_count"]));
-            if (reward.rewardType == 0)
-                continue;
-            GetRewardImg(reward.rewardType, reward.rewardIdx, out reward.rewardImageName, out reward.rewardImageBGName, out reward.rewardImgType);
-            battleInfiniteUIInfo.listReward.Add(reward);
             if (GetCurrencyTitle(reward.rewardType, reward.rewardIdx) == "gold")
                 battleInfiniteUIInfo.breakGold += (int)reward.rewardCount;
         }
     }
+
+    /// <summary>
+    /// The rewards the fleet_info rows a query gives pay (reward1 to reward12, a type of 0 for
+    /// none), added to the list with their pictures in row order.
+    /// </summary>
+    static void AddFleetRewards(List<Reward> listReward, string fleetQuery, object value)
+    {
+        foreach (DataRow row in Query(fleetQuery, value).Rows)
+        {
+            for (int i = 1; i <= 12; i++)
+            {
+                Reward reward = new Reward();
+                reward.rewardType = StringToLong(Convert.ToString(row["reward" + i + "_type"]));
+                reward.rewardIdx = StringToLong(Convert.ToString(row["reward" + i + "_idx"]));
+                reward.rewardCount = StringToLong(Convert.ToString(row["reward" + i + "_count"]));
+                if (reward.rewardType == 0)
+                    continue;
+                GetRewardImg(reward.rewardType, reward.rewardIdx, out reward.rewardImageName, out reward.rewardImageBGName, out reward.rewardImgType);
+                listReward.Add(reward);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The fleet a battle started from the lobby meets (daily and simulation stages): the
+    /// fleet_info row of the stage's idx, else the first row.
+    /// </summary>
+    const string challengeFleetQuery = "select * from fleet_info order by idx = ?1 desc, idx limit 1";
 
     /// <summary>
     /// The infinite mode ranking rows, in the server's order, as the ranking list shows them.
@@ -859,6 +882,7 @@ public static class SQLMainLobbyQuery
         battleSimulationUIInfo.goal_value = Convert.ToString(row["goal_value"]);
         battleSimulationUIInfo.comment1 = Convert.ToString(row["comment1"]);
         battleSimulationUIInfo.comment2 = Convert.ToString(row["comment2"]);
+        AddFleetRewards(battleSimulationUIInfo.listReward, challengeFleetQuery, stageIdx);
     }
 
     static readonly string[] shipStatColumns = {

@@ -23,9 +23,9 @@ namespace talnorio.Mainlobby
         {
             this.InitUIObj();
             MessageBroker.Default.Receive<MsgServerDataChange>().TakeUntilDestroy<MsgServerDataChange>(this).Where<MsgServerDataChange>(delegate (MsgServerDataChange _x) {
-                // Reacts to full refreshes (none) or PvP challenge changes, and only while a PvP
-                // or challenge page is open.
-                return ((_x.key == EServerDataKey.none) || ((_x.key == EServerDataKey.challenge) && (_x.challengekey == EServerDataChallengeKey.pvp)));
+                // Reacts to account changes (the defence fleet picked) or PvP challenge changes, and
+                // only while a PvP or challenge page is open.
+                return ((_x.key == EServerDataKey.account) || ((_x.key == EServerDataKey.challenge) && (_x.challengekey == EServerDataChallengeKey.pvp)));
             }).Subscribe<MsgServerDataChange>(delegate (MsgServerDataChange _x) {
                 if ((scene_mainlobby.Instance.NowPage == PageName.BattlePVP) || (scene_mainlobby.Instance.NowPage == PageName.MainChallenge))
                 {

@@ -102,11 +102,11 @@ namespace talnorio.Mainlobby
                 }
             });
 
-            // Challenge pvp changes always pass. The None key passes only while this page is
-            // current. The handler then checks again that the lobby is still on the PVP or
+            // Challenge pvp changes always pass. An account change (the defence fleet picked)
+            // passes only while this page is current. The handler then checks again that the lobby is still on the PVP or
             // challenge page, since the reply may arrive after the player has left.
             MessageBroker.Default.Receive<MsgServerDataChange>().TakeUntilDestroy(this).
-                Where(a => ((a.key == EServerDataKey.challenge && a.challengekey == EServerDataChallengeKey.pvp) || a.key == EServerDataKey.None && scene_mainlobby.Instance.NowPage == PageName.BattlePVP)).Subscribe(_x =>
+                Where(a => ((a.key == EServerDataKey.challenge && a.challengekey == EServerDataChallengeKey.pvp) || a.key == EServerDataKey.account && scene_mainlobby.Instance.NowPage == PageName.BattlePVP)).Subscribe(_x =>
             {
                     if (scene_mainlobby.Instance.server_account == null)
                     {
@@ -120,9 +120,9 @@ namespace talnorio.Mainlobby
 
                     ShowDefenseFleetInfo();
 
-                    // A None change only refreshes the defense fleet. The league timer, labels and
-                    // reward check wait for real pvp data.
-                    if (_x.key == EServerDataKey.None)
+                    // An account change only refreshes the defense fleet. The league timer, labels
+                    // and reward check wait for real pvp data.
+                    if (_x.key == EServerDataKey.account)
                     {
                         return;
                     }

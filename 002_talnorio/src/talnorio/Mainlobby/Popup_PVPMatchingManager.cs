@@ -402,7 +402,7 @@ namespace talnorio.Mainlobby
             // This reacts to account info changes, unless a battle start has suppressed them, and
             // to pvp challenge changes. It only acts while the PVP page is showing.
             Observable.Where(MessageBroker.Default.Receive<MsgServerDataChange>().TakeUntilDestroy(this),
-                            _x => _x.key == EServerDataKey.info && startBattleDontRefreshAccount == false || 
+                            _x => _x.key == EServerDataKey.account && startBattleDontRefreshAccount == false || 
                                   _x.key == EServerDataKey.challenge && _x.challengekey == EServerDataChallengeKey.pvp)
                 .Subscribe(_x =>
                 {
