@@ -68,18 +68,24 @@ public class LobbyTests
     [Test]
     public void FleetTwoPickedInTheStageDetailsChooserShowsAtOnceAndSailsTheStage()
     {
+        PickStageFleet(1);
+        var power = Find(PageName.StageDetail, "label_FleetPower").GetComponent<UILabel>();
+        Assert.That(RunningGame.RunUntil(() => power.text == PvpTests.Power(102, 103), 300), "fleet 2 shown at once");
+        Assert.That(SailStage().SelectToken("strategy.my_fleet[0].ship_info").Select(s => (long)s["uid"]), Is.EqualTo(new[] { 102L, 103 }), "fleet 2 sails");
+        PickStageFleet(0);
+        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_chapter_play.fleet_idx") == 0, 300), "fleet 1 put back");
+        RunningGame.MainPage();
+    }
+
+    /// <summary>Stage 1-1's detail opened from the stage select and the fleet of the given row picked in its chooser.</summary>
+    static void PickStageFleet(int row)
+    {
         var lobby = HardStageTests.NormalStageSelect();
         Tap(PageName.StageSelect, "view/Layer_Depth_1/road_1/Stage0");
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
         var chooser = Find(PageName.StageDetail, "view/Layer_Depth_2/middle/obj_p_selectfleetmanager").transform;
         RunningGame.Tap(chooser);
-        RunningGame.Tap(PvpTests.Rows<FleetItemManager>(chooser)[1]);
-        var power = Find(PageName.StageDetail, "label_FleetPower").GetComponent<UILabel>();
-        Assert.That(RunningGame.RunUntil(() => power.text == PvpTests.Power(102, 103), 300), "fleet 2 shown at once");
-        Assert.That(SailStage().SelectToken("strategy.my_fleet[0].ship_info").Select(s => (long)s["uid"]), Is.EqualTo(new[] { 102L, 103 }), "fleet 2 sails");
-        lobby.packetManager.Challenge_Request_ChangeModeFleet(0, FormationModifyMode.Scenario);
-        Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_chapter_play.fleet_idx") == 0, 300), "fleet 1 put back");
-        RunningGame.MainPage();
+        RunningGame.Tap(PvpTests.Rows<FleetItemManager>(chooser)[row]);
     }
 
     /// <summary>The stage detail's go-battle, the stage's story skipped: the stage's battle data once its map is loaded,

@@ -260,7 +260,10 @@ public class PvpTests
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
         BattleTests.GiveUp();
         BattleTests.ResultOk("ResultWin");
-        scene_mainlobby.Instance.packetManager.Challenge_Request_ChangeModeFleet(0, FormationModifyMode.PVP_Offense);
+        duel = Duel(OpenPvp()); // fleet 1 picked again, and the popup left by its cancel
+        RunningGame.Tap(chooser);
+        RunningGame.Tap(Rows<FleetItemManager>(chooser)[0]);
+        RunningGame.Tap(duel.Find("btn_p_cancel"));
         Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_challenge_play.pvp.offense_fleet_idx") == 0, 300), "fleet 1 put back");
         RunningGame.MainPage();
     }

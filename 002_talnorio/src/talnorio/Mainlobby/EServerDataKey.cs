@@ -2,11 +2,13 @@ namespace talnorio.Mainlobby
 {
 	/// <summary>
 	/// Top-level sections of the game data. The lower-case names are the server JSON keys and the
-	/// databox keys (ToString() is sent as is). None is the unset value of a change message.
+	/// databox keys (ToString() is sent as is). None is the unset value of a change message; none
+	/// names a change that is tied to no section.
 	/// </summary>
 	public enum EServerDataKey
 	{
 		None,
+		none,
 		account,
 		finance,
 		chapter,
@@ -19,5 +21,6 @@ namespace talnorio.Mainlobby
 		challenge,
 		ship_building,
 		note,
+		info,
 	}
 }
