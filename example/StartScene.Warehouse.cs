@@ -59,6 +59,7 @@ static class WarehouseParts
         { "SkillCurIconInfo.actObj", new[] { typeof(TweenPosition), typeof(TweenScale) } },
         { "WarehouseRTP.shipbg", new[] { typeof(MeshRenderer) } },
         { "Warehouse2DModel.char2dView", new[] { typeof(UITexture) } },
+        { "Warehouse2DModel.model2dView", new[] { typeof(UITexture) } },
         { "WarehouseCrewSimpleInfo.abilityTitleObjList", new[] { typeof(UILabel) } },
         { "WarehouseCrewSimpleInfo.abilityValObjList", new[] { typeof(UILabel) } },
         { "WarehouseGrowthInfoShipInfo.growthLockObj", new[] { typeof(UILabel) } },

@@ -54,6 +54,16 @@ public class RunningGame
         Chat.AccountBySid = Game.AccountBySid;
     }
 
+    /// <summary>The session popup an ended session brings, its OK, and the title it goes back to, waiting for its tap.</summary>
+    public static scene_title SessionPopupToTitle()
+    {
+        Assert.That(RunUntil(() => talnorio.Global.UI.PopupSessionFail.Instance.View.gameObject.activeSelf, 300), "the session popup");
+        Tap(talnorio.Global.UI.PopupSessionFail.Instance.View.Find("btnYes"));
+        scene_title title = null;
+        Assert.That(RunUntil(() => (title = UnityEngine.Object.FindObjectOfType<scene_title>()) != null && title.TouchScreenCollider.enabled, 600), "the title waits for its tap");
+        return title;
+    }
+
     /// <summary>Runs frames, with the player's part, until the condition holds.</summary>
     public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
     {

@@ -10,7 +10,7 @@ using static talnorio.Battle.scene_battle;
 /// <summary>The strategy scene, started from the stage detail and played by taps on the map.</summary>
 public class StrategyTests
 {
-    static StrategyMain Main { get { var go = GameObject.FindGameObjectWithTag("StrategyMain"); return go == null ? null : go.GetComponent<StrategyMain>(); } }
+    internal static StrategyMain Main { get { var go = GameObject.FindGameObjectWithTag("StrategyMain"); return go == null ? null : go.GetComponent<StrategyMain>(); } }
     static StrategyShipMgr Ships { get { return Main.GetComponentInChildren<StrategyShipMgr>(); } }
     static StrategyShipPos Node(int number) { return Object.FindObjectsOfType<StrategyShipPos>().Single(p => p.Idx == number); }
     /// <summary>The stage's story while it plays.</summary>
@@ -28,7 +28,7 @@ public class StrategyTests
     }
 
     /// <summary>Starts stage 1-1 (or the one given) unless a fresh one is on, and waits until the map is the player's.</summary>
-    static void StartStage(int stage = 0)
+    internal static void StartStage(int stage = 0)
     {
         if (Main != null && Main.IsFirstInitEnd && FleetSavedAt(1) && (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 0
             && (long)RunningGame.Game.Data["battle"]["stage_idx"] == 11001 + stage) return;

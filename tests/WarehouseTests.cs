@@ -11,7 +11,7 @@ using UnityEngine;
 /// <summary>The warehouse, item storage, skill lab and user info pages, driven through their own buttons against the stand-in server.</summary>
 public class WarehouseTests
 {
-    static Transform OpenWarehouse()
+    internal static Transform OpenWarehouse()
     {
         Assert.That(RunningGame.ReachLobby(), "lobby reached");
         Singleton<MainLobbyUtilManager>.Instance.GoToWareHouse();

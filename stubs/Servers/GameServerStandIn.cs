@@ -343,6 +343,7 @@ namespace StandIn.Servers
             if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0, out openedSlot); changed = true; }
             if (refused == null && (cmd & CmdModify) != 0 && query["account"] is JObject) { refused = ModifyAccount((JObject)query["account"]); changed = true; }
             if (refused == null && (cmd & CmdUpdate) != 0) refused = Develop(query) ?? ReinforceCrew(query) ?? Research(query);
+            if (refused == null && (cmd & (CmdAdd | CmdUpdate)) != 0) refused = LobbyOrders(query, cmd);
             if (refused != null) return Refusal(refused);
             if ((cmd & CmdUpdate) != 0 && ChooseFleet(query)) changed = true;
             if ((cmd & CmdUpdate) != 0) SpendAttack(query);
@@ -1630,6 +1631,94 @@ namespace StandIn.Servers
             var raidGo = query.SelectToken("challenge.raid.latest_phase_idx");
             if (raidGo != null && Row("SELECT idx FROM raid_boss_info WHERE idx = $a", (long)raidGo) == null) return "INVALID_CONDITION_MENTAL_MODEL";
             return null;
+        }
+
+        // The lobby's orders, answered here and not stored as sent. main_lobby as a plain value (cmd Add) adds an empty fleet
+        // to setFormation.navy for common_info fleet_expand_cost diamonds (too few refuse: NOT_ENOUGH_DIAMOND); ships as an
+        // object keyed by uid (cmd Update) sets each named ship's crew_list; chapter.fallback gives the saved stage up (the
+        // battle is cleared). Lists refreshed are RefreshList's. Returns why an order is refused, else null.
+        private string LobbyOrders(JObject query, int cmd)
+        {
+            if ((cmd & CmdAdd) != 0 && query["main_lobby"] is JValue)
+            {
+                query.Remove("main_lobby");
+                var finance = (JObject)data["finance"];
+                long cost = Common("fleet_expand_cost");
+                if ((long)finance["diamond"] < cost) return "NOT_ENOUGH_DIAMOND";
+                finance["diamond"] = (long)finance["diamond"] - cost;
+                ((JArray)data.SelectToken("main_lobby.setFormation.navy")).Add(new JArray(0, 0, 0));
+            }
+            if ((cmd & CmdUpdate) == 0) return null;
+            var crews = query["ships"] as JObject;
+            if (crews != null)
+            {
+                query.Remove("ships");
+                foreach (var order in crews.Properties())
+                {
+                    var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(s => (string)s["uid"] == order.Name);
+                    if (ship != null && order.Value["crew_list"] != null) ship["crew_list"] = order.Value["crew_list"].DeepClone();
+                }
+            }
+            var fallback = query.SelectToken("chapter.fallback");
+            if (fallback != null)
+            {
+                fallback.Parent.Remove();
+                data["battle"] = new JObject { { "is_save", 0 } };
+            }
+            return RefreshList(query, "pvp_opponent_list", "challenge.pvp_opponent_list") ?? RefreshList(query, "pvp_store", "challenge.pvp_store.refresh")
+                ?? RefreshList(query, "raid_store", "challenge.raid_store.refresh");
+        }
+
+        // A challenge list refreshed (the order at the path given): the PvP opponent list is drawn again from the league's
+        // captains (pvp_league.players), those not on it first in a random order, as many as it held; a shop's list is its
+        // shop_info rows (shop_type pvp_shop or raid_shop), all on sale. Before its time (pvp_opponent_cooltime minutes,
+        // pvpshop_reset_time or raidshop_reset_time hours after the list's start_time, on the challenge's clock) a refresh
+        // costs pvp_reset_price PvP coins (the raid shop raid_reset_price raid coins); the list then starts again. Returns
+        // why it is refused (not enough coins), else null.
+        private string RefreshList(JObject query, string list, string path)
+        {
+            var order = query.SelectToken(path);
+            if (order == null || order.Type != JTokenType.Integer) return null;
+            order.Parent.Remove();
+            var challenge = (JObject)data["challenge"];
+            var stored = (JObject)challenge[list];
+            bool raid = list == "raid_store";
+            long now = Tick(challenge), due = (long)stored["start_time"]
+                + (list == "pvp_opponent_list" ? Common("pvp_opponent_cooltime") * 60000 : Common(raid ? "raidshop_reset_time" : "pvpshop_reset_time") * Hour);
+            string coin = raid ? "raid_coin" : "pvp_coin";
+            long price = now < due ? Common(raid ? "raid_reset_price" : "pvp_reset_price") : 0, held = (long?)data["finance"][coin] ?? 0;
+            if (held < price) return "not enough " + coin;
+            data["finance"][coin] = held - price;
+            stored["start_time"] = now;
+            if (list == "pvp_opponent_list")
+            {
+                var listed = ((JArray)stored["list"]).Select(o => (string)o["username"]).ToList();
+                var drawn = (data.SelectToken("pvp_league.players") as JArray ?? new JArray()).OrderBy(p => listed.Contains((string)p["username"])).ThenBy(p => random.Next());
+                stored["list"] = new JArray(drawn.Take(Math.Max(listed.Count, 1)).Select(p => p.DeepClone()));
+                return null;
+            }
+            var rows = new JArray();
+            using (var c = new SqliteConnection(MasterDb))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                cmd.CommandText = "SELECT idx, item_index, item_count FROM shop_info WHERE shop_type = $a ORDER BY priority";
+                cmd.Parameters.AddWithValue("$a", raid ? "raid_shop" : "pvp_shop");
+                using (var r = cmd.ExecuteReader())
+                    while (r.Read()) rows.Add(new JObject { { "uid", r.GetInt64(0) }, { "idx", r.GetInt64(1) }, { "count", r.GetInt64(2) }, { "state", 0 } });
+            }
+            stored["list"] = rows;
+            return null;
+        }
+
+        // A common_info value.
+        private long Common(string title)
+        {
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                return Convert.ToInt64(Row(c, "SELECT value FROM common_info WHERE title = $a", title)[0]);
+            }
         }
 
         // An item joins the slot holding it already, else the expendable items.
