@@ -260,7 +260,8 @@ public class PvpTests
         RunningGame.RunUntil(() => !talnorio.Global.SceneManager.Instance.isAleadySceneLoading, 500);
         BattleTests.GiveUp();
         BattleTests.ResultOk("ResultWin");
-        duel = Duel(OpenPvp()); // fleet 1 picked again, and the popup left by its cancel
+        duel = Duel(OpenPvp()); // fleet 1 picked again (the lobby is loaded anew), and the popup left by its cancel
+        chooser = duel.Find("obj_p_view/obj_p_selectfleetmanager");
         RunningGame.Tap(chooser);
         RunningGame.Tap(Rows<FleetItemManager>(chooser)[0]);
         RunningGame.Tap(duel.Find("btn_p_cancel"));
