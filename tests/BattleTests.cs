@@ -65,6 +65,35 @@ public class BattleTests
 
     static ControllerShip[] Team(scene_battle.Team team) { return ControllerShip.table.Values.Where(s => s.myTeam == team).ToArray(); }
 
+    /// <summary>The daily page shows what a go with the chosen fleet costs in nanomaterial; the go spends it on the server, and a
+    /// go with less held than that is refused by the server, which the page tells by ui_655, nothing spent.</summary>
+    [Test]
+    public void DailyGoSpendsWhatThePageShowsItCostsAndWithTooLittleNanomaterialIsRefused()
+    {
+        var page = DailyPage();
+        RunningGame.Tap(page.Find("btn_p_dailyon3"));
+        var pay = page.Find("label_p_pay").GetComponent<UILabel>();
+        Assert.That(RunningGame.RunUntil(() => pay.text != "" && pay.text != "0", 300), "the cost shown");
+        long cost = long.Parse(pay.text), held = (long)RunningGame.Game.Data["finance"]["nanomaterial"];
+        Sortie(page.Find("btn_p_start"));
+        Leave();
+        var finance = RunningGame.Game.Data["finance"];
+        Assert.That((long)finance["nanomaterial"], Is.EqualTo(held - cost), "the go spent it");
+
+        var low = finance.DeepClone();
+        low["nanomaterial"] = cost - 1;
+        WarehouseTests.Store("finance", low);
+        long tickets = (long)Tickets()[2];
+        RunningGame.Tap(DailyPage().Find("btn_p_start"));
+        Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
+        Assert.That(RunningGame.RunUntil(() => PopupOk.Instance.gameObject.activeInHierarchy && PopupOk.Instance.TEXT == Localization.Get("ui_655"), 300), "refused for too little nanomaterial");
+        RunningGame.Tap(PopupOk.Instance.View.Find("btnYes"));
+        Assert.That((long)RunningGame.Game.Data["finance"]["nanomaterial"] + " " + (long)Tickets()[2], Is.EqualTo((cost - 1) + " " + tickets), "nothing spent");
+        WarehouseTests.Store("finance", finance);
+        RunningGame.MainPage();
+    }
+
     [Test]
     public void DailyPageShowsItsTriesAndAGoBattleSpendsOneAndLoadsTheFleetAndTheEnemyOnTheirRoutes()
     {

@@ -63,6 +63,29 @@ public class LobbyTests
         RunningGame.MainPage();
     }
 
+    /// <summary>The formation page shows a ship's four skill icons (mentalmodel_skill by its ship_info skills) and its names from
+    /// the text tables, and in its details the nanomaterial its sortie costs: ship 103 (class SS, grade SSR, level 1,
+    /// breakthrough 2: grade_consume 10, nanomaterial_level1 5, breakthrough_consume2 20).</summary>
+    [Test]
+    public void FormationPageShowsEachShipsSkillIconsNamesAndNanomaterialFromTheMasterData()
+    {
+        var lobby = Lobby();
+        Tap(PageName.Main, "view/Layer_Depth_1/bottom/btn_p_setformation");
+        Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.SetFormation, 300), "formation page open");
+        int place = RunningGame.Game.Data.SelectToken("main_lobby.setFormation.navy[0]").Select(u => (long)u).ToList().IndexOf(103);
+        var info = Find(PageName.SetFormation, "view/Layer_Depth_1/middle/info0" + place).transform;
+        System.Func<string, string> sprite = name => info.Find(name).GetComponent<UISprite>().spriteName, label = name => info.Find(name).GetComponent<UILabel>().text;
+        var icons = new[] { "icon_skill_1", "icon_skill_2", "icon_skill_3", "icon_skill_4" };
+        // The special and passive sprites serve both views.
+        Assert.That(new[] { "spr_p_defaultskill1", "spr_p_defaultskill2", "spr_p_special", "spr_p_passive" }.Select(sprite), Is.EqualTo(icons));
+        Assert.That(label("label_p_defaultmatchcrewname"), Is.EqualTo("Mental model 1003"));
+        RunningGame.Tap(info.Find("btn_p_moreinfo"));
+        Assert.That(RunningGame.RunUntil(() => label("label_p_shipname") == "Ship 1003", 100), "its details open");
+        Assert.That(new[] { "label_p_mentalmodel_name", "label_p_shiptype", "label_p_nanomaterial" }.Select(label), Is.EqualTo(new[] { "Mental model 1003", "SS", "35" }));
+        Assert.That(new[] { "spr_p_skill1", "spr_p_skill2" }.Select(sprite), Is.EqualTo(icons.Take(2)));
+        RunningGame.MainPage();
+    }
+
     [Test]
     public void MainPageShowsThePlayersDataFromTheServer()
     {

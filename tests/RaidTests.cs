@@ -63,12 +63,14 @@ public class RaidTests
         Assert.That(canStart(), Is.False, "no start before a target is picked");
         RunningGame.Tap(page.Find("btn_p_attack01"));
         Assert.That(canStart(), "the pick shows the start");
+        long nanomaterial = (long)RunningGame.Game.Data["finance"]["nanomaterial"], cost = long.Parse(Text(page, "label_p_payon"));
         RunningGame.Tap(page.Find("btn_p_start"));
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.gameObject.activeInHierarchy, 300), "the battle is asked for");
         RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         var battle = scene_battle.Instance;
         Assert.That(battle.CurrGameMode, Is.EqualTo(EChapterSpecies.BattleRaid));
+        Assert.That(nanomaterial - (long)RunningGame.Game.Data["finance"]["nanomaterial"], Is.EqualTo(cost).And.Positive, "the go spent what the page showed");
         // The enemy is phase 1's first boss (raid_boss_info 138001), with what it has not taken yet of its durability.
         var boss = ControllerShip.table.Values.Single(s => s.myTeam == scene_battle.Team.RED);
         Assert.That(boss, Is.InstanceOf<ControllerShipRaidBoss>());

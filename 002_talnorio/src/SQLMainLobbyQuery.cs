@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using Newtonsoft.Json.Linq;
 using talnorio.Mainlobby;
 
 /// <summary>
@@ -432,13 +433,19 @@ public static class SQLMainLobbyQuery
     }
 
     /// <summary>
-    /// Nanomaterial a ship needs to sortie: its total ability's nanomaterial.
+    /// Nanomaterial a ship needs to sortie, as the strategy map reckons an attack
+    /// (Fuc.GoBattleRequireNanomaterial): its class and grade's nanomaterial_info row at the ship's
+    /// level and breakthrough.
     /// </summary>
     public static int GetRequireNano(long shipIdx, long shipUid)
     {
-        if (shipIdx == 0 || shipUid == 0 || scene_mainlobby.Instance == null)
+        if (shipIdx == 0 || shipUid == 0 || scene_mainlobby.Instance == null || scene_mainlobby.Instance.server_ships == null)
             return 0;
-        return (int)scene_mainlobby.Instance.lobbyAblityManager.GetShipTotalAbility(shipUid).nanomaterial;
+        Ships ship = scene_mainlobby.Instance.server_ships.Find(_x => _x.uid == shipUid);
+        if (ship == null)
+            return 0;
+        return talnorio.Strategy.Fuc.GoBattleRequireNanomaterial(new JArray(new JObject {
+            { "is_live", 1 }, { "idx", shipIdx }, { "level", ship.level }, { "breakthrough", ship.breakthrough } }));
     }
 
     /// <summary>
@@ -907,8 +914,9 @@ public static class SQLMainLobbyQuery
     }
 
     /// <summary>
-    /// A ship's table row for the lobby: pictures, names, class, base stats (ship_info) and the
-    /// per-level growth (ship_level_augment). A ship with no row leaves shipInfo as it was.
+    /// A ship's table row for the lobby: pictures, names (from their text tables), class, its four
+    /// skills' icons (mentalmodel_skill), base stats (ship_info) and the per-level growth
+    /// (ship_level_augment). A ship with no row leaves shipInfo as it was.
     /// </summary>
     public static void GetShipInfoSQL(long shipIdx, ref Lobby_Sql_ShipInfo shipInfo)
     {
@@ -920,9 +928,14 @@ public static class SQLMainLobbyQuery
         shipInfo.idx = shipIdx;
         shipInfo.model_2D_strategy = Convert.ToString(row["model_2D_strategy"]);
         shipInfo.MM_model_2d = Convert.ToString(row["MM_model_2d"]);
-        shipInfo.ship_name = Convert.ToString(row["ship_name"]);
-        shipInfo.class_name = Convert.ToString(row["class_name"]);
-        shipInfo.mentalmodel_name = Convert.ToString(row["mentalmodel_name"]);
+        shipInfo.ship_name = LocalizeGet(Convert.ToString(row["ship_name"]), "ship_text");
+        shipInfo.class_name = LocalizeGet(Convert.ToString(row["class_name"]), "ui_text");
+        shipInfo.mentalmodel_name = LocalizeGet(Convert.ToString(row["mentalmodel_name"]), "MM_text");
+        Func<string, string> skillIcon = column => QueryOneString("select icon from mentalmodel_skill where idx = ?1", StringToLong(Convert.ToString(row[column])));
+        shipInfo.skill_icon1 = skillIcon("skill01_idx");
+        shipInfo.skill_icon2 = skillIcon("skill02_idx");
+        shipInfo.skill_special = skillIcon("special_skill_idx");
+        shipInfo.skill_passive = skillIcon("passive_skill_idx");
         shipInfo._class = Convert.ToString(row["class"]);
         shipInfo.ability = ReadAbility(dbTable, row);
 

@@ -20,7 +20,7 @@ namespace StandIn.Servers
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
         // The refusals the client tells by their code name (arpeggio.net.protocol.Code).
-        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_TICKET", 305 }, { "INVALID_CONDITION_MENTAL_MODEL", 203 } };
+        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_NANOMATERIAL", 303 }, { "NOT_ENOUGH_TICKET", 305 }, { "INVALID_CONDITION_MENTAL_MODEL", 203 } };
         private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdModify = 16, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
         private readonly object sync = new object();
@@ -369,7 +369,8 @@ namespace StandIn.Servers
             }
             if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.daily.latest_stage_idx") != null)
             {
-                if (!StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx"))) return Refusal("NOT_ENOUGH_TICKET");
+                string lack = SpendGo("daily", () => StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx")));
+                if (lack != null) return Refusal(lack);
                 changed = true;
             }
             if (query.SelectToken("challenge.infinite_ranking_list") != null) { RankInfinite(); changed = true; }
@@ -1192,14 +1193,33 @@ namespace StandIn.Servers
         }
 
         // An attack started on the map (an update's battle.str_to_tac.standby_info entry in battle mode 1, ATTK) spends the
-        // nanomaterial the map asks for it: for each ship of the fleet played (the formation's fleet of the last chapter play),
-        // its nanomaterial_info row (the ship's class and grade) gives grade_consume, the column of the lowest
-        // nanomaterial_level (common_info) reaching the ship's level, and breakthrough_consume of its breakthrough.
+        // nanomaterial the map asks for the fleet played (the formation's fleet of the last chapter play).
         private void SpendAttack(JObject query)
         {
             var standby = query.SelectToken("battle.str_to_tac.standby_info") as JArray;
             if (standby == null || !standby.Any(x => (long?)x["battle_mode"] == 1)) return;
-            var fleet = (JArray)data.SelectToken("main_lobby.setFormation.navy[" + ((long?)Account().SelectToken("last_chapter_play.fleet_idx") ?? 0) + "]");
+            data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - FleetNanomaterial(Account().SelectToken("last_chapter_play.fleet_idx"));
+        }
+
+        // A daily or raid go-battle spends what the mode's chosen fleet (last_challenge_play.<mode>.fleet_idx) costs in
+        // nanomaterial, as a map attack does, once the go itself (its ticket) is taken; with too little nanomaterial it
+        // is refused (NOT_ENOUGH_NANOMATERIAL), without a ticket NOT_ENOUGH_TICKET, and nothing is spent.
+        private string SpendGo(string mode, Func<bool> go)
+        {
+            long cost = FleetNanomaterial(Account().SelectToken("last_challenge_play." + mode + ".fleet_idx"));
+            if ((long)data["finance"]["nanomaterial"] < cost) return "NOT_ENOUGH_NANOMATERIAL";
+            if (!go()) return "NOT_ENOUGH_TICKET";
+            data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - cost;
+            return null;
+        }
+
+        // The nanomaterial a sortie of the formation's fleet costs, as the map reckons it: for each of its ships, its
+        // nanomaterial_info row (the ship's class and grade) gives grade_consume, the column of the lowest
+        // nanomaterial_level (common_info) reaching the ship's level, and breakthrough_consume of its breakthrough.
+        private long FleetNanomaterial(JToken fleetIdx)
+        {
+            var fleet = (JArray)data.SelectToken("main_lobby.setFormation.navy[" + ((long?)fleetIdx ?? 0) + "]");
+            long total = 0;
             using (var c = new SqliteConnection(MasterDb))
             {
                 c.Open();
@@ -1208,9 +1228,10 @@ namespace StandIn.Servers
                     var level = Row(c, "SELECT MIN(title) FROM common_info WHERE title LIKE 'nanomaterial_level%' AND value >= $a", ship["level"]);
                     var cost = Row(c, "SELECT n.grade_consume + n." + level[0] + " + n.breakthrough_consume" + (long)ship["breakthrough"]
                         + " FROM nanomaterial_info AS n JOIN ship_info AS s ON s.class = n.class AND s.grade = n.grade WHERE s.idx = $a", ship["ship_idx"]);
-                    data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - Convert.ToInt64(cost[0]);
+                    total += Convert.ToInt64(cost[0]);
                 }
             }
+            return total;
         }
 
         // A won stage's goals (its stage_info or hiddenstage_info goal1..3, each a goal_info row) reckoned from the finished
@@ -1626,10 +1647,10 @@ namespace StandIn.Servers
                 if (achievement != null) achievement["pvp_sortie"] = ((long?)achievement["pvp_sortie"] ?? 0) + 1;
             }
             // The raid go-battle (raid.latest_phase_idx) goes only for a raid_boss_info boss; else the challenge entry is
-            // refused (INVALID_CONDITION_MENTAL_MODEL).
+            // refused (INVALID_CONDITION_MENTAL_MODEL). It spends its fleet's nanomaterial (SpendGo).
             var raidGo = query.SelectToken("challenge.raid.latest_phase_idx");
             if (raidGo != null && Row("SELECT idx FROM raid_boss_info WHERE idx = $a", (long)raidGo) == null) return "INVALID_CONDITION_MENTAL_MODEL";
-            return null;
+            return raidGo != null ? SpendGo("raid", () => true) : null;
         }
 
         // An item joins the slot holding it already, else the expendable items.
