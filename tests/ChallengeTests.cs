@@ -30,6 +30,26 @@ public class ChallengeTests
         RunningGame.MainPage();
     }
 
+    /// <summary>The daily page shows the picked stage's recommended power (dailystage_info), the simulation page its stage's
+    /// (simulationstage_info, stage 14003 while not cleared) and, by name, the ship of the enemy fleet its battle is fought
+    /// against (fleet_info 1's lead ship 1901, the fleet's one ship).</summary>
+    [Test]
+    public void DailyAndSimulationPagesShowTheStagesRecommendedPowerAndTheSimulationsEnemyShipsByName()
+    {
+        var lobby = Open("btn_p_daily", PageName.BattleDaily);
+        RunningGame.Tap(Part(lobby, "BattleDaily/btn_p_dailyon3"));
+        var common = Part(lobby, "BattleCommon");
+        Assert.That(common.Find("obj_p_powerboth").gameObject.activeSelf && Text(common, "label_p_derecommendpower_b") == "3,000", "stage 13003's");
+        RunningGame.MainPage();
+
+        var page = Part(Open("btn_p_simulation", PageName.BattleSimulation), "BattleSimulation");
+        Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_level") == "Simulation 3", 300), "the stage shown");
+        Assert.That(common.Find("obj_p_powerboth").gameObject.activeSelf && Text(common, "label_p_derecommendpower_b") == "3,500", "stage 14003's");
+        Assert.That(Text(page, "label_p_enemyname1"), Is.EqualTo("Ship 1901"));
+        Assert.That(new[] { "obj_p_enemy1", "obj_p_enemy2", "obj_p_enemy3" }.Select(o => page.Find(o).gameObject.activeSelf), Is.EqualTo(new[] { true, false, false }));
+        RunningGame.MainPage();
+    }
+
     [Test]
     public void InfinitePageShowsTheRunAndItsStartSpendsATicketOnAnInfiniteBattleFoughtWaveByWaveToItsEnd()
     {

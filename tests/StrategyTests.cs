@@ -17,23 +17,25 @@ public class StrategyTests
     static talnorio.Global.ControllerDialog Story { get { return Object.FindObjectOfType<talnorio.Global.ControllerDialog>(); } }
 
     /// <summary>Opens the detail of stage 1-1 (or the one given) from the stage select (the one a stage's result led back to, else
-    /// the main page's) and taps its start, the story setting left as it is.</summary>
-    static void OpenStage(int stage = 0)
+    /// the main page's), hands it to the look given, and taps its start, the story setting left as it is.</summary>
+    static void OpenStage(int stage = 0, System.Action<Transform> look = null)
     {
         var lobby = scene_mainlobby.Instance;
         if (!RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && lobby.server_chapter != null, 30)) lobby = HardStageTests.NormalStageSelect();
         RunningGame.Tap(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage" + stage));
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "stage detail open");
+        if (look != null) look(lobby.GetPageManager(PageName.StageDetail).transform);
         RunningGame.Tap(lobby.GetPageManager(PageName.StageDetail).transform.Find("view/Layer_Depth_2/bottom/btn_Start"));
     }
 
-    /// <summary>Starts stage 1-1 (or the one given) unless a fresh one is on, and waits until the map is the player's.</summary>
-    static void StartStage(int stage = 0)
+    /// <summary>Starts stage 1-1 (or the one given) unless a fresh one is on (and no look at its detail is asked for), and waits
+    /// until the map is the player's.</summary>
+    static void StartStage(int stage = 0, System.Action<Transform> look = null)
     {
-        if (Main != null && Main.IsFirstInitEnd && FleetSavedAt(1) && (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 0
+        if (look == null && Main != null && Main.IsFirstInitEnd && FleetSavedAt(1) && (int)RunningGame.Game.Data["battle"]["strategy"]["turn_cnt"] == 0
             && (long)RunningGame.Game.Data["battle"]["stage_idx"] == 11001 + stage) return;
         Retreat();
-        OpenStage(stage);
+        OpenStage(stage, look);
         Assert.That(RunningGame.RunUntil(() => Main != null && Main.IsFirstInitEnd && !Singleton<talnorio.Global.SceneManager>.Instance.isAleadySceneLoading, 6000), "strategy scene up");
         RunningGame.RunUntil(() => false, 60);
         Assert.That(RunningGame.RunUntil(() => Story == null, 300), "no story left over the map");
@@ -286,6 +288,26 @@ public class StrategyTests
         RunningGame.Tap(info.transform.Find("startBattle"));
         WinTheBattle(BattleMode.ATTK);
         Assert.That(nanomaterial - (long)RunningGame.Game.Data["finance"]["nanomaterial"], Is.EqualTo(cost).And.Positive, "the server spent the nanomaterial the panel asked");
+    }
+
+    /// <summary>Stage 1-1's detail lists the enemy its map places (fleet 1's lead ship 1901, level 1, class BC), the stage's
+    /// recommended power (stage_info) and what an attack with the chosen fleet costs: what the map's attack then asks.</summary>
+    [Test]
+    public void StageDetailListsItsEnemyAndRecommendedPowerAndTheNanomaterialTheMapsAttackThenAsks()
+    {
+        string cost = null;
+        System.Func<Component, string, string> text = (c, name) => c.transform.Find(name).GetComponent<UILabel>().text;
+        StartStage(0, detail =>
+        {
+            var enemy = detail.GetComponentsInChildren<StageDetailEnemyChar>().Single();
+            Assert.That(text(enemy, "labelLevel") + " " + text(enemy, "labelClass"), Is.EqualTo("1 BC"));
+            Assert.That(text(detail, "label_RecommendPower"), Is.EqualTo("1,500"));
+            cost = text(detail, "labelRequireNM");
+        });
+        SailTo(2);
+        TapMap(Node(3));
+        var info = Main.GetComponentInChildren<StrategyEnemyShipInfo>(true);
+        Assert.That(info.GetComponentsInChildren<UILabel>(true).Single(l => l.name == "pointLabel").text, Is.EqualTo(cost).And.Not.EqualTo("0"));
     }
 
     /// <summary>Map 101's node 2 shows its attack buff; the fleet ending its move there gets it, and the node's buff is spent.</summary>

@@ -377,14 +377,15 @@ CREATE TABLE "dailystage_info" (
   "goal" INTEGER,
   "img" TEXT,
   "user_exp" INTEGER,
-  "ship_exp" INTEGER
+  "ship_exp" INTEGER,
+  "recommend_power" INTEGER
 );
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13001, 'daily_name_1', 1, 'Textures/daily_1', 30, 40);
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13002, 'daily_name_2', 1, 'Textures/daily_2', 30, 40);
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13003, 'daily_name_3', 1, 'Textures/daily_3', 40, 60);
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13101, 'daily_name_hard_1', 1, 'Textures/daily_1', 50, 80);
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13102, 'daily_name_hard_2', 1, 'Textures/daily_2', 50, 80);
-INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp") VALUES (13103, 'daily_name_hard_3', 1, 'Textures/daily_3', 60, 100);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp", "recommend_power") VALUES (13001, 'daily_name_1', 1, 'Textures/daily_1', 30, 40, 1500);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp", "recommend_power") VALUES (13002, 'daily_name_2', 1, 'Textures/daily_2', 30, 40, 2000);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp", "recommend_power") VALUES (13003, 'daily_name_3', 1, 'Textures/daily_3', 40, 60, 3000);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp", "recommend_power") VALUES (13101, 'daily_name_hard_1', 1, 'Textures/daily_1', 50, 80, 4000);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp", "recommend_power") VALUES (13102, 'daily_name_hard_2', 1, 'Textures/daily_2', 50, 80, 4500);
+INSERT INTO "dailystage_info" ("idx", "name", "goal", "img", "user_exp", "ship_exp", "recommend_power") VALUES (13103, 'daily_name_hard_3', 1, 'Textures/daily_3', 60, 100, 5000);
 
 CREATE TABLE "dormitoryslot_info" (
   "dia" INTEGER,
@@ -611,11 +612,12 @@ CREATE TABLE "hiddenstage_info" (
   "story_end" TEXT,
   "name" TEXT,
   "goal2" INTEGER,
-  "goal3" INTEGER
+  "goal3" INTEGER,
+  "recommend_power" INTEGER
 );
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12001, 11000, 'hidden_name_1', '', '0', '0', 101, 1, 2, 3);
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12002, 11000, 'hidden_name_2', '', '0', '0', 102, 1, 2, 3);
-INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (12003, 11000, 'hidden_name_3', '', '0', '0', 103, 1, 2, 3);
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (12001, 11000, 'hidden_name_1', '', '0', '0', 101, 1, 2, 3, 2500);
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (12002, 11000, 'hidden_name_2', '', '0', '0', 102, 1, 2, 3, 3000);
+INSERT INTO "hiddenstage_info" ("idx", "chapter_idx", "name", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (12003, 11000, 'hidden_name_3', '', '0', '0', 103, 1, 2, 3, 3500);
 
 CREATE TABLE "infinitestage_info" (
   "name" TEXT,
@@ -1689,11 +1691,12 @@ CREATE TABLE "simulationstage_info" (
   "goal" INTEGER,
   "goal_value" TEXT,
   "comment1" TEXT,
-  "comment2" TEXT
+  "comment2" TEXT,
+  "recommend_power" INTEGER
 );
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14001, 'simul_name_1', 1, 0, '', '', 'simul_comment_ready');
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14002, 'simul_name_2', 1, 6, '11001', 'simul_comment_need_stage', 'simul_comment_ready');
-INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2") VALUES (14003, 'simul_name_3', 1, 4, '1101', 'simul_comment_need_1002', 'simul_comment_ready');
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2", "recommend_power") VALUES (14001, 'simul_name_1', 1, 0, '', '', 'simul_comment_ready', 2000);
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2", "recommend_power") VALUES (14002, 'simul_name_2', 1, 6, '11001', 'simul_comment_need_stage', 'simul_comment_ready', 2500);
+INSERT INTO "simulationstage_info" ("idx", "name", "tacticsmap_idx", "goal", "goal_value", "comment1", "comment2", "recommend_power") VALUES (14003, 'simul_name_3', 1, 4, '1101', 'simul_comment_need_1002', 'simul_comment_ready', 3500);
 
 CREATE TABLE "skill_research" (
   "idx" INTEGER,
@@ -1824,14 +1827,15 @@ CREATE TABLE "stage_info" (
   "strategymap_idx" INTEGER,
   "story_end" TEXT,
   "goal2" INTEGER,
-  "goal3" INTEGER
+  "goal3" INTEGER,
+  "recommend_power" INTEGER
 );
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11001, 11000, 'stage_name_11001', 'stage_text_11001', 'chapter_num_11000', 'story_img_11001', 'Prefabs/scene_global/dialogs/prefab_story_11001', '0', 101, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11002, 11000, 'stage_name_11002', 'stage_text_11002', 'chapter_num_11000', 'story_img_11002', '0', '0', 102, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11003, 11000, 'stage_name_11003', 'stage_text_11003', 'chapter_num_11000', 'story_img_11003', '0', '0', 103, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11101, 11100, 'stage_name_11101', 'stage_text_11001', 'chapter_num_11100', 'story_img_11001', '0', '0', 101, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11102, 11100, 'stage_name_11102', 'stage_text_11002', 'chapter_num_11100', 'story_img_11002', '0', '0', 102, 1, 2, 3);
-INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3") VALUES (11103, 11100, 'stage_name_11103', 'stage_text_11003', 'chapter_num_11100', 'story_img_11003', '0', '0', 103, 1, 2, 3);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (11001, 11000, 'stage_name_11001', 'stage_text_11001', 'chapter_num_11000', 'story_img_11001', 'Prefabs/scene_global/dialogs/prefab_story_11001', '0', 101, 1, 2, 3, 1500);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (11002, 11000, 'stage_name_11002', 'stage_text_11002', 'chapter_num_11000', 'story_img_11002', '0', '0', 102, 1, 2, 3, 2000);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (11003, 11000, 'stage_name_11003', 'stage_text_11003', 'chapter_num_11000', 'story_img_11003', '0', '0', 103, 1, 2, 3, 2500);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (11101, 11100, 'stage_name_11101', 'stage_text_11001', 'chapter_num_11100', 'story_img_11001', '0', '0', 101, 1, 2, 3, 3000);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (11102, 11100, 'stage_name_11102', 'stage_text_11002', 'chapter_num_11100', 'story_img_11002', '0', '0', 102, 1, 2, 3, 3500);
+INSERT INTO "stage_info" ("idx", "chapter_idx", "name", "stage_Text", "chapter_text", "story_image", "story_begin", "story_end", "strategymap_idx", "goal1", "goal2", "goal3", "recommend_power") VALUES (11103, 11100, 'stage_name_11103', 'stage_text_11003', 'chapter_num_11100', 'story_img_11003', '0', '0', 103, 1, 2, 3, 4000);
 
 CREATE TABLE "stage_text" (
   "code" TEXT,

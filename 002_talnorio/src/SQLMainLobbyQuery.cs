@@ -603,8 +603,9 @@ public static class SQLMainLobbyQuery
     }
 
     /// <summary>
-    /// Fills a stage from its row of stage_info or hiddenstage_info: names, goal texts, and from
-    /// the server chapter whether it is cleared and the trophies it won. Returns the row's
+    /// Fills a stage from its row of stage_info or hiddenstage_info: names, goal texts, from the
+    /// server chapter whether it is cleared and the trophies it won, its enemies, recommended power
+    /// and the nanomaterial its attack costs. Returns the row's
     /// strategy map, or -1 when the stage has no row.
     /// </summary>
     static long FillStageObjInfo(StageObjInfo stage, long stageIdx, bool hidden)
@@ -640,7 +641,22 @@ public static class SQLMainLobbyQuery
             }
         }
         stage.isReceivedFirstReward = stage.IsCleared;
-        return StringToLong(Convert.ToString(row[dbTable.Columns[5]]));
+
+        // The enemies the stand-in places on the stage's map (a fleet a position, its lead ship at level 1), the
+        // stage's recommended power, and the nanomaterial an attack with the chapter's chosen fleet costs.
+        long mapIdx = StringToLong(Convert.ToString(row[dbTable.Columns[5]]));
+        stage.listStageEnemy.Clear();
+        foreach (DataRow enemy in Query("select s.model_2D_strategy, s.class from strategymap_position as p join fleet_info as f on f.idx = p.enemy_fleet "
+            + "join ship_info as s on s.idx = f.ship1_idx where p.strategymap_idx = ?1 and p.enemy_fleet > 0 order by p.number", mapIdx).Rows)
+            stage.listStageEnemy.Add(new StageObjInfo.StageEnemyInfo(Convert.ToString(enemy["model_2D_strategy"]), 1, Convert.ToString(enemy["class"])));
+        stage.recommendPower = QueryOneLong("select recommend_power from " + (hidden ? "hiddenstage_info" : "stage_info") + " where idx = ?1", stageIdx);
+        if (scene_mainlobby.Instance != null && scene_mainlobby.Instance.server_account != null && scene_mainlobby.Instance.server_account.last_chapter_play != null)
+        {
+            FleetManager fleet = new FleetManager();
+            SQLSetFleetManagerByFleetIndex(ref fleet, (int)scene_mainlobby.Instance.server_account.last_chapter_play.fleet_idx);
+            stage.requireNM = GetRequireNano(fleet);
+        }
+        return mapIdx;
     }
 
     /// <summary>
@@ -737,13 +753,13 @@ public static class SQLMainLobbyQuery
 
     /// <summary>
     /// The daily stages (dailystage_info in idx order: the first three are the normal slots, the
-    /// next three the hard ones) with the tickets the server grants, and the next daily reset
-    /// (common_info day_reset_time, an hour of the day) as their end time.
+    /// next three the hard ones) with their recommended power, the tickets the server grants, and
+    /// the next daily reset (common_info day_reset_time, an hour of the day) as their end time.
     /// </summary>
     public static void GetBattleDailyUIInfo(ref BattleDailyUIInfo battleDailyUIInfo, Challenge.Daily daily)
     {
         battleDailyUIInfo.Init();
-        DataTable dbTable = Query("select idx, name, goal, img from dailystage_info order by idx");
+        DataTable dbTable = Query("select idx, name, goal, img, recommend_power from dailystage_info order by idx");
         for (int i = 0; i < 6; i++)
         {
             BattleDailyUIInfo.DailyInfo info = i < 3 ? battleDailyUIInfo.arrayNormalDailyInfo[i] : battleDailyUIInfo.arrayHardDailyInfo[i - 3];
@@ -756,6 +772,7 @@ public static class SQLMainLobbyQuery
             info.stageIdx = StringToLong(Convert.ToString(row["idx"]));
             info.title = LocalizeGet(Convert.ToString(row["name"]), "stage_text");
             info.imgPath = Convert.ToString(row["img"]);
+            info.recommendPower = StringToInt(Convert.ToString(row["recommend_power"]));
             info.context = LocalizeGet(QueryOneString("select description from goal_info where idx = ?1", Convert.ToString(row["goal"])), "stage_text");
             if (daily == null)
                 continue;
@@ -846,12 +863,13 @@ public static class SQLMainLobbyQuery
     /// <summary>
     /// A simulation stage (simulationstage_info) and the one after it in idx order (0 after the
     /// last), with the goal that opens it (goal_info idx, 0 for none, and its value) and the
-    /// stage_text codes of its comments (comment1 while the goal is not met, comment2 once it is).
+    /// stage_text codes of its comments (comment1 while the goal is not met, comment2 once it is),
+    /// its recommended power and its enemy fleet.
     /// </summary>
     public static void GetBattleSimulationUIInfo(ref BattleSimulationUIInfo battleSimulationUIInfo, long stageIdx)
     {
         battleSimulationUIInfo.Init();
-        DataTable dbTable = Query("select idx, name, goal, goal_value, comment1, comment2 from simulationstage_info where idx = ?1", stageIdx);
+        DataTable dbTable = Query("select idx, name, goal, goal_value, comment1, comment2, recommend_power from simulationstage_info where idx = ?1", stageIdx);
         if (dbTable.Rows.Count == 0)
         {
             battleSimulationUIInfo.comment2 = null;
@@ -866,6 +884,20 @@ public static class SQLMainLobbyQuery
         battleSimulationUIInfo.goal_value = Convert.ToString(row["goal_value"]);
         battleSimulationUIInfo.comment1 = Convert.ToString(row["comment1"]);
         battleSimulationUIInfo.comment2 = Convert.ToString(row["comment2"]);
+        battleSimulationUIInfo.recommendPower = StringToInt(Convert.ToString(row["recommend_power"]));
+
+        // The enemy fleet the stand-in places for a challenge stage: the fleet_info row of the stage's idx (else the
+        // first row), its lead ship the one ship; the other slots are empty (no name).
+        DataTable enemy = Query("select s.ship_name, s.model_2D_strategy, s.MM_model_2d from fleet_info as f join ship_info as s on s.idx = f.ship1_idx "
+            + "order by f.idx = ?1 desc, f.idx limit 1", stageIdx);
+        for (int i = 0; i < battleSimulationUIInfo.enemyFleet.Length; i++)
+        {
+            BattleSimulationUIInfo.EnemyVerssel ship = battleSimulationUIInfo.enemyFleet[i];
+            DataRow shipRow = i < enemy.Rows.Count ? enemy.Rows[i] : null;
+            ship.shipName = shipRow == null ? null : LocalizeGet(Convert.ToString(shipRow["ship_name"]), "ship_text");
+            ship.shipImgPath = shipRow == null ? null : Convert.ToString(shipRow["model_2D_strategy"]);
+            ship.mentalImgPath = shipRow == null ? null : Convert.ToString(shipRow["MM_model_2d"]);
+        }
     }
 
     static readonly string[] shipStatColumns = {
