@@ -22,11 +22,47 @@ public class ChallengeTests
     internal static Transform Part(scene_mainlobby lobby, string name) { return lobby.GetPageManager(PageName.BattleInfinite).transform.Find("view/Layer_Depth_1/" + name); }
     internal static string Text(Transform t, string name) { return t.Find(name).GetComponent<UILabel>().text; }
 
+    /// <summary>The pictures of a fleet_info row's rewards, a picture a reward row.</summary>
+    internal static string[] RewardImages(long fleet)
+    {
+        var rows = Enumerable.Range(1, 12).Where(i => SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet) != 0).ToArray();
+        Assert.That(rows.Length, Is.GreaterThan(0));
+        return rows.Select(i =>
+        {
+            string img, frame, type;
+            SQLMainLobbyQuery.GetRewardImg(SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet), SelectQR.QRFirst_int("reward" + i + "_idx", "fleet_info", "idx=" + fleet), out img, out frame, out type);
+            return img;
+        }).ToArray();
+    }
+
+    /// <summary>The pictures of a reward list's tiles.</summary>
+    internal static string[] Tiles(Transform list) { return PvpTests.Rows<StageDetailReward>(list).Select(r => r.spriteRewardImg.spriteName).ToArray(); }
+
     /// <summary>The page's go-battle in the page's mode, fought to its result, whose OK leads back to the lobby.</summary>
     static void GoBattle(Transform start, EChapterSpecies mode)
     {
         Assert.That(BattleTests.Sortie(start).CurrGameMode, Is.EqualTo(mode));
         BattleTests.ResultOk("ResultWin", 20000);
+        RunningGame.MainPage();
+    }
+
+    /// <summary>The daily page shows the picked stage's recommended power (dailystage_info), the simulation page its stage's
+    /// (simulationstage_info, stage 14003 while not cleared) and, by name, the ship of the enemy fleet its battle is fought
+    /// against (fleet_info 1's lead ship 1901, the fleet's one ship).</summary>
+    [Test]
+    public void DailyAndSimulationPagesShowTheStagesRecommendedPowerAndTheSimulationsEnemyShipsByName()
+    {
+        var lobby = Open("btn_p_daily", PageName.BattleDaily);
+        RunningGame.Tap(Part(lobby, "BattleDaily/btn_p_dailyon3"));
+        var common = Part(lobby, "BattleCommon");
+        Assert.That(common.Find("obj_p_powerboth").gameObject.activeSelf && Text(common, "label_p_derecommendpower_b") == "3,000", "stage 13003's");
+        RunningGame.MainPage();
+
+        var page = Part(Open("btn_p_simulation", PageName.BattleSimulation), "BattleSimulation");
+        Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_level") == "Simulation 3", 300), "the stage shown");
+        Assert.That(common.Find("obj_p_powerboth").gameObject.activeSelf && Text(common, "label_p_derecommendpower_b") == "3,500", "stage 14003's");
+        Assert.That(Text(page, "label_p_enemyname1"), Is.EqualTo("Ship 1901"));
+        Assert.That(new[] { "obj_p_enemy1", "obj_p_enemy2", "obj_p_enemy3" }.Select(o => page.Find(o).gameObject.activeSelf), Is.EqualTo(new[] { true, false, false }));
         RunningGame.MainPage();
     }
 
@@ -74,16 +110,7 @@ public class ChallengeTests
         Assert.That(RunningGame.RunUntil(() => Text(page, "label_p_trycount") != "", 300), "the infinite answer reached the page");
         long best = (long)RunningGame.Game.Data["challenge"]["infinite"]["max_stage_idx"], tickets = (long)RunningGame.Game.Data["challenge"]["infinite"]["available_ticket"];
         // The best stage's rewards: its fleet's (fleet_info) reward rows.
-        var rewards = PvpTests.Rows<StageDetailReward>(Part(lobby, "BattleCommon/RewardList"));
-        long fleet = SelectQR.QRFirst_int("fleet_idx", "infinitestage_info", "idx=" + best);
-        var rows = Enumerable.Range(1, 12).Where(i => SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet) != 0).ToArray();
-        Assert.That(rows.Length, Is.GreaterThan(0));
-        Assert.That(rewards.Select(r => r.spriteRewardImg.spriteName), Is.EqualTo(rows.Select(i =>
-        {
-            string img, frame, type;
-            SQLMainLobbyQuery.GetRewardImg(SelectQR.QRFirst_int("reward" + i + "_type", "fleet_info", "idx=" + fleet), SelectQR.QRFirst_int("reward" + i + "_idx", "fleet_info", "idx=" + fleet), out img, out frame, out type);
-            return img;
-        })), "a row a reward, with its picture");
+        Assert.That(Tiles(Part(lobby, "BattleCommon/RewardList")), Is.EqualTo(RewardImages(SelectQR.QRFirst_int("fleet_idx", "infinitestage_info", "idx=" + best))), "a row a reward, with its picture");
         var battle = BattleTests.Sortie(page.Find("btn_p_breakon"));
         Assert.That(StrToTacData.Instance.rootData.Value<long>("stage_idx"), Is.EqualTo(best), "the run goes on at its best stage");
         Assert.That((long)RunningGame.Game.Data["challenge"]["infinite"]["available_ticket"], Is.EqualTo(tickets - 1), "for a ticket");

@@ -20,7 +20,7 @@ namespace StandIn.Servers
         public const int FailedToGetSessionBySid = 101;
         private const string Prefix = "crimis-arpeggio-game_server_";
         // The refusals the client tells by their code name (arpeggio.net.protocol.Code).
-        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_TICKET", 305 }, { "INVALID_CONDITION_MENTAL_MODEL", 203 } };
+        private static readonly Dictionary<string, int> Codes = new Dictionary<string, int> { { "NOT_ENOUGH_GOLD", 301 }, { "NOT_ENOUGH_DIAMOND", 302 }, { "NOT_ENOUGH_NANOMATERIAL", 303 }, { "NOT_ENOUGH_TICKET", 305 }, { "INVALID_CONDITION_MENTAL_MODEL", 203 } };
         private const int AccountTransfer = 9;
         private const int CmdAdd = 1, CmdGet = 2, CmdUpdate = 4, CmdDelete = 8, CmdModify = 16, CmdSell = 32, CmdItemStorage = 64, CmdComplete = 256, CmdChallenge = 512, CmdReward = 1024;
 
@@ -351,6 +351,7 @@ namespace StandIn.Servers
             if (refused == null && query["base"] is JObject) { refused = Base((JObject)query["base"], (cmd & (CmdAdd | CmdUpdate)) != 0, out openedSlot); changed = true; }
             if (refused == null && (cmd & CmdModify) != 0 && query["account"] is JObject) { refused = ModifyAccount((JObject)query["account"]); changed = true; }
             if (refused == null && (cmd & CmdUpdate) != 0) refused = Develop(query) ?? ReinforceCrew(query) ?? Research(query);
+            if (refused == null && (cmd & (CmdAdd | CmdUpdate)) != 0) refused = LobbyOrders(query, cmd);
             if (refused != null) return Refusal(refused);
             if ((cmd & CmdUpdate) != 0 && ChooseFleet(query)) changed = true;
             if ((cmd & CmdUpdate) != 0) SpendAttack(query);
@@ -378,8 +379,8 @@ namespace StandIn.Servers
             }
             if ((cmd & CmdChallenge) != 0 && query.SelectToken("challenge.daily.latest_stage_idx") != null)
             {
-                string refusal = StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx"));
-                if (refusal != null) return Refusal(refusal);
+                string lack = SpendGo("daily", () => StartDaily((long)query.SelectToken("challenge.daily.latest_stage_idx")));
+                if (lack != null) return Refusal(lack);
                 changed = true;
             }
             if (query.SelectToken("challenge.infinite_ranking_list") != null) { RankInfinite(); changed = true; }
@@ -1225,27 +1226,57 @@ namespace StandIn.Servers
         }
 
         // An attack started on the map (an update's battle.str_to_tac.standby_info entry in battle mode 1, ATTK) spends the
-        // nanomaterial the map asks for it, reckoned as the client's panel reckons it (Fuc.GoBattleRequireNanomaterial): for
-        // each ship afloat (is_live 1) of the strategy fleet attacking (battle.strategy.my_fleet, by the entry's
-        // my_fleet_idx), its nanomaterial_info row (the ship's class and grade) gives grade_consume, the column of the lowest
-        // nanomaterial_level (common_info) reaching the ship's level, and breakthrough_consume of its breakthrough.
+        // nanomaterial the map asks for it, reckoned as the client's panel reckons it (Fuc.GoBattleRequireNanomaterial): the
+        // ships afloat (is_live 1) of the strategy fleet attacking (battle.strategy.my_fleet, by the entry's my_fleet_idx).
         private void SpendAttack(JObject query)
         {
             var standby = query.SelectToken("battle.str_to_tac.standby_info") as JArray;
             var attack = standby == null ? null : standby.FirstOrDefault(x => (long?)x["battle_mode"] == 1);
             if (attack == null) return;
             var fleet = (data.SelectToken("battle.strategy.my_fleet") as JArray ?? new JArray()).FirstOrDefault(f => (long?)f["fleet_idx"] == ((long?)attack["my_fleet_idx"] ?? 0));
+            var afloat = (fleet?["ship_info"] as JArray ?? new JArray()).Where(x => (long?)x["is_live"] == 1);
+            data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - Nanomaterial(afloat.Select(x => new[] { (long)x["idx"], (long)x["level"], (long)x["breakthrough"] }));
+        }
+
+        // A daily or raid go-battle spends what the mode's chosen fleet (last_challenge_play.<mode>.fleet_idx) costs in
+        // nanomaterial, as a map attack does, once the go itself (its ticket) is taken; with too little nanomaterial it
+        // is refused (NOT_ENOUGH_NANOMATERIAL), as it is when the go is (go gives why: no ticket, too few diamonds for an
+        // extra one), and nothing is spent.
+        private string SpendGo(string mode, Func<string> go)
+        {
+            long cost = FleetNanomaterial(Account().SelectToken("last_challenge_play." + mode + ".fleet_idx"));
+            if ((long)data["finance"]["nanomaterial"] < cost) return "NOT_ENOUGH_NANOMATERIAL";
+            string refused = go();
+            if (refused != null) return refused;
+            data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - cost;
+            return null;
+        }
+
+        // The nanomaterial a sortie of the formation's fleet costs, as the map reckons it (Nanomaterial of its ships).
+        private long FleetNanomaterial(JToken fleetIdx)
+        {
+            var fleet = (JArray)data.SelectToken("main_lobby.setFormation.navy[" + ((long?)fleetIdx ?? 0) + "]");
+            return Nanomaterial(data["ships"].Where(x => fleet.Any(uid => (long)uid == (long)x["uid"])).Select(x => new[] { (long)x["ship_idx"], (long)x["level"], (long)x["breakthrough"] }));
+        }
+
+        // The nanomaterial ships (each its ship_info idx, level and breakthrough) cost to sortie: for each, its nanomaterial_info
+        // row (the ship's class and grade) gives grade_consume, the column of the lowest nanomaterial_level (common_info)
+        // reaching the ship's level, and breakthrough_consume of its breakthrough.
+        private long Nanomaterial(IEnumerable<long[]> ships)
+        {
+            long total = 0;
             using (var c = new SqliteConnection(MasterDb))
             {
                 c.Open();
-                foreach (var ship in (fleet?["ship_info"] as JArray ?? new JArray()).Where(x => (long?)x["is_live"] == 1))
+                foreach (var ship in ships)
                 {
-                    var level = Row(c, "SELECT MIN(title) FROM common_info WHERE title LIKE 'nanomaterial_level%' AND value >= $a", (long)ship["level"]);
-                    var cost = Row(c, "SELECT n.grade_consume + n." + level[0] + " + n.breakthrough_consume" + (long)ship["breakthrough"]
-                        + " FROM nanomaterial_info AS n JOIN ship_info AS s ON s.class = n.class AND s.grade = n.grade WHERE s.idx = $a", (long)ship["idx"]);
-                    data["finance"]["nanomaterial"] = (long)data["finance"]["nanomaterial"] - Convert.ToInt64(cost[0]);
+                    var level = Row(c, "SELECT MIN(title) FROM common_info WHERE title LIKE 'nanomaterial_level%' AND value >= $a", ship[1]);
+                    var cost = Row(c, "SELECT n.grade_consume + n." + level[0] + " + n.breakthrough_consume" + ship[2]
+                        + " FROM nanomaterial_info AS n JOIN ship_info AS s ON s.class = n.class AND s.grade = n.grade WHERE s.idx = $a", ship[0]);
+                    total += Convert.ToInt64(cost[0]);
                 }
             }
+            return total;
         }
 
         // A won stage's goals (its stage_info or hiddenstage_info goal1..3, each a goal_info row) reckoned from the finished
@@ -1687,10 +1718,98 @@ namespace StandIn.Servers
                 Achieve("pvp_sortie");
             }
             // The raid go-battle (raid.latest_phase_idx) goes only for a raid_boss_info boss; else the challenge entry is
-            // refused (INVALID_CONDITION_MENTAL_MODEL).
+            // refused (INVALID_CONDITION_MENTAL_MODEL). It spends its fleet's nanomaterial (SpendGo).
             var raidGo = query.SelectToken("challenge.raid.latest_phase_idx");
             if (raidGo != null && Row("SELECT idx FROM raid_boss_info WHERE idx = $a", (long)raidGo) == null) return "INVALID_CONDITION_MENTAL_MODEL";
+            return raidGo != null ? SpendGo("raid", () => null) : null;
+        }
+
+        // The lobby's orders, answered here and not stored as sent. main_lobby as a plain value (cmd Add) adds an empty fleet
+        // to setFormation.navy for common_info fleet_expand_cost diamonds (too few refuse: NOT_ENOUGH_DIAMOND); ships as an
+        // object keyed by uid (cmd Update) sets each named ship's crew_list; chapter.fallback gives the saved stage up (the
+        // battle is cleared). Lists refreshed are RefreshList's. Returns why an order is refused, else null.
+        private string LobbyOrders(JObject query, int cmd)
+        {
+            if ((cmd & CmdAdd) != 0 && query["main_lobby"] is JValue)
+            {
+                query.Remove("main_lobby");
+                var finance = (JObject)data["finance"];
+                long cost = Common("fleet_expand_cost");
+                if ((long)finance["diamond"] < cost) return "NOT_ENOUGH_DIAMOND";
+                finance["diamond"] = (long)finance["diamond"] - cost;
+                ((JArray)data.SelectToken("main_lobby.setFormation.navy")).Add(new JArray(0, 0, 0));
+            }
+            if ((cmd & CmdUpdate) == 0) return null;
+            var crews = query["ships"] as JObject;
+            if (crews != null)
+            {
+                query.Remove("ships");
+                foreach (var order in crews.Properties())
+                {
+                    var ship = (data["ships"] as JArray ?? new JArray()).FirstOrDefault(s => (string)s["uid"] == order.Name);
+                    if (ship != null && order.Value["crew_list"] != null) ship["crew_list"] = order.Value["crew_list"].DeepClone();
+                }
+            }
+            var fallback = query.SelectToken("chapter.fallback");
+            if (fallback != null)
+            {
+                fallback.Parent.Remove();
+                data["battle"] = new JObject { { "is_save", 0 } };
+            }
+            return RefreshList(query, "pvp_opponent_list", "challenge.pvp_opponent_list") ?? RefreshList(query, "pvp_store", "challenge.pvp_store.refresh")
+                ?? RefreshList(query, "raid_store", "challenge.raid_store.refresh");
+        }
+
+        // A challenge list refreshed (the order at the path given): the PvP opponent list is drawn again from the league's
+        // captains (pvp_league.players), those not on it first in a random order, as many as it held; a shop's list is its
+        // shop_info rows (shop_type pvp_shop or raid_shop), all on sale. Before its time (pvp_opponent_cooltime minutes,
+        // pvpshop_reset_time or raidshop_reset_time hours after the list's start_time, on the challenge's clock) a refresh
+        // costs pvp_reset_price PvP coins (the raid shop raid_reset_price raid coins); the list then starts again. Returns
+        // why it is refused (not enough coins), else null.
+        private string RefreshList(JObject query, string list, string path)
+        {
+            var order = query.SelectToken(path);
+            if (order == null || order.Type != JTokenType.Integer) return null;
+            order.Parent.Remove();
+            var challenge = (JObject)data["challenge"];
+            var stored = (JObject)challenge[list];
+            bool raid = list == "raid_store";
+            long now = Tick(challenge), due = (long)stored["start_time"]
+                + (list == "pvp_opponent_list" ? Common("pvp_opponent_cooltime") * 60000 : Common(raid ? "raidshop_reset_time" : "pvpshop_reset_time") * Hour);
+            string coin = raid ? "raid_coin" : "pvp_coin";
+            long price = now < due ? Common(raid ? "raid_reset_price" : "pvp_reset_price") : 0, held = (long?)data["finance"][coin] ?? 0;
+            if (held < price) return "not enough " + coin;
+            data["finance"][coin] = held - price;
+            stored["start_time"] = now;
+            if (list == "pvp_opponent_list")
+            {
+                var listed = ((JArray)stored["list"]).Select(o => (string)o["username"]).ToList();
+                var drawn = (data.SelectToken("pvp_league.players") as JArray ?? new JArray()).OrderBy(p => listed.Contains((string)p["username"])).ThenBy(p => random.Next());
+                stored["list"] = new JArray(drawn.Take(Math.Max(listed.Count, 1)).Select(p => p.DeepClone()));
+                return null;
+            }
+            var rows = new JArray();
+            using (var c = new SqliteConnection(MasterDb))
+            using (var cmd = c.CreateCommand())
+            {
+                c.Open();
+                cmd.CommandText = "SELECT idx, item_index, item_count FROM shop_info WHERE shop_type = $a ORDER BY priority";
+                cmd.Parameters.AddWithValue("$a", raid ? "raid_shop" : "pvp_shop");
+                using (var r = cmd.ExecuteReader())
+                    while (r.Read()) rows.Add(new JObject { { "uid", r.GetInt64(0) }, { "idx", r.GetInt64(1) }, { "count", r.GetInt64(2) }, { "state", 0 } });
+            }
+            stored["list"] = rows;
             return null;
+        }
+
+        // A common_info value.
+        private long Common(string title)
+        {
+            using (var c = new SqliteConnection(MasterDb))
+            {
+                c.Open();
+                return Convert.ToInt64(Row(c, "SELECT value FROM common_info WHERE title = $a", title)[0]);
+            }
         }
 
         // An item joins the slot holding it already, else the expendable items.
