@@ -8,7 +8,8 @@ using UniRx;
 using UnityEngine;
 
 /// <summary>The skills of ships 1004-1006 (seeded in the warehouse, put in the first fleet by taps), fired by their
-/// buttons in the daily stage against the strong ship 1904 (stage 13003).</summary>
+/// buttons in the daily stage against the strong ship 1904 (stage 13003); the shields against ship 1905's missiles and
+/// torpedoes (the hard stage 13102).</summary>
 public class BattleSkillTests
 {
     static long[] fleet;
@@ -47,15 +48,25 @@ public class BattleSkillTests
 
     /// <summary>A battle of a fleet of skill ships (104-106 unless named), put in the first fleet, on the daily stage 13003
     /// (its tries full: each test spends its own).</summary>
-    static scene_battle Battle(params long[] uids)
+    static scene_battle Battle(params long[] uids) { return Daily(false, uids); }
+
+    /// <summary>The same, or on the hard stage of the daily slot 2 (13102, its normal stage taken as cleared), chosen from the
+    /// difficulty list.</summary>
+    static scene_battle Daily(bool hard, params long[] uids)
     {
         EndBattle();
         PutInFleet(uids.Length == 0 ? new[] { 104L, 105L, 106L } : uids);
         var full = challenge.DeepClone();
         full["daily"]["available_tickets"] = new JArray(3, 3, 3);
+        if (hard) full["daily"]["cleared_stages"] = new JArray(new JObject { { "stage_idx", 13002 } });
         WarehouseTests.Store("challenge", full);
         var page = ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1/BattleDaily");
-        RunningGame.Tap(page.Find("btn_p_dailyon3"));
+        RunningGame.Tap(page.Find(hard ? "btn_p_dailyon2" : "btn_p_dailyon3"));
+        if (hard)
+        {
+            RunningGame.Tap(page.Find("btn_p_deshowlist"));
+            RunningGame.Tap(page.Find("btn_p_hard"));
+        }
         return BattleTests.Sortie(page.Find("btn_p_start"));
     }
 
@@ -78,34 +89,37 @@ public class BattleSkillTests
         WarehouseTests.Store("account", account);
     }
 
-    /// <summary>A ship's skill button tapped once it is ready.</summary>
-    static ControllerShip Fire(string uid, ControllerShip.SkillColType sct, SkillBase.SkillType kind)
+    /// <summary>A ship's skill button tapped once it is ready (and the condition, if given, holds).</summary>
+    static ControllerShip Fire(string uid, ControllerShip.SkillColType sct, SkillBase.SkillType kind, System.Func<bool> when = null)
     {
         var ship = ControllerShip.table[uid];
         Assert.That(ship.GetSkillType(sct), Is.EqualTo(kind));
         var button = BattleTests.Ui("Layer_Depth_1/Bottom/SkillBtn/" + ship.Position + "/" + sct);
-        Assert.That(RunningGame.RunUntil(() => button.GetComponent<UIButton>().isEnabled, 1200), kind + " ready");
+        Assert.That(RunningGame.RunUntil(() => button.GetComponent<UIButton>().isEnabled && (when == null || when()), 1200), kind + " ready");
         RunningGame.Tap(button);
         return ship;
     }
 
-    /// <summary>Damage messages from a ship to a ship while frames run until the condition holds.</summary>
-    static System.Collections.Generic.List<ControllerShip.MsgDamage> Hits(string from, string to, System.Func<bool> until, int frames)
+    /// <summary>Damage messages from a ship to a ship (dealt by a flying shell of the kind, if named: the hit lands where that shell is)
+    /// while frames run until the condition holds.</summary>
+    static System.Collections.Generic.List<ControllerShip.MsgDamage> Hits(string from, string to, System.Func<bool> until, int frames, SkillBase.SkillType shell = SkillBase.SkillType.NONE)
     {
         var hits = new System.Collections.Generic.List<ControllerShip.MsgDamage>();
-        using (MessageBroker.Default.Receive<ControllerShip.MsgDamage>().Where(m => m.FromShipUID == from && m.ToShipUID == to).Subscribe(hits.Add))
+        using (MessageBroker.Default.Receive<ControllerShip.MsgDamage>().Where(m => m.FromShipUID == from && m.ToShipUID == to
+            && (shell == SkillBase.SkillType.NONE || Flying(shell).Any(p => p.transform.position == m.hitPos))).Subscribe(hits.Add))
             RunningGame.RunUntil(until, frames);
         return hits;
     }
 
-    /// <summary>A missile tapped: its shell flies and, landed, hits the target.</summary>
+    static ControllerProjectile[] Flying(SkillBase.SkillType kind) { return Object.FindObjectsOfType<ControllerProjectile>().Where(p => p.SkillType == kind && p.gameObject.activeInHierarchy).ToArray(); }
+
+    /// <summary>A missile tapped: its shell flies and lands within seconds, its own hit on the target.</summary>
     static void Shell(ControllerShip.SkillColType sct, SkillBase.SkillType kind)
     {
         Battle();
         var ship = Fire("104", sct, kind);
-        System.Func<bool> flying = () => Object.FindObjectsOfType<ControllerProjectile>().Any(p => p.SkillType == kind && p.gameObject.activeInHierarchy);
-        Assert.That(RunningGame.RunUntil(flying, 900), kind + " flies");
-        Assert.That(Hits("104", ship.TargetShip.UID, () => !flying(), 1500), Is.Not.Empty, "and hits");
+        Assert.That(RunningGame.RunUntil(() => Flying(kind).Any(), 900), kind + " flies");
+        Assert.That(Hits("104", ship.TargetShip.UID, () => !Flying(kind).Any(), 150, kind), Is.Not.Empty, "and hits within 5 seconds");
     }
 
     [Test]
@@ -144,7 +158,8 @@ public class BattleSkillTests
         var decoy = ship.goDecoy;
         Assert.That(RunningGame.RunUntil(() => decoy == null, 1500), "the enemy's shells sink it");
         var active = Fire("107", ControllerShip.SkillColType.skill02_idx, SkillBase.SkillType.ACT_DECOY);
-        Assert.That(RunningGame.RunUntil(() => ControllerShip.table.Values.Any(s => s.myTeam == active.myTeam && s.goDecoy != null), 900), "the active decoy left by an ally");
+        // Seen as it is left: the enemy's shells may sink it before its ship takes it as its decoy.
+        Assert.That(RunningGame.RunUntil(() => Object.FindObjectsOfType<ControllerDecoy>().Any(d => d.ParentShip.myTeam == active.myTeam), 900), "the active decoy left by an ally");
     }
 
     /// <summary>A shield skill tapped: its field on the ships (a trigger of the shield's tag that enemy shells stop at) for its time.</summary>
@@ -162,6 +177,25 @@ public class BattleSkillTests
     {
         Shield("105", ControllerShip.SkillColType.skill02_idx, SkillBase.SkillType.KLEINFIELD, "TacticsColliderKleinfield", 3);
         Shield("106", ControllerShip.SkillColType.skill01_idx, SkillBase.SkillType.NEGATE, "TacticsColliderNegate", 1);
+    }
+
+    [Test]
+    public void AKleinFieldStopsTheEnemysMissileAndANegateItsTorpedoBeforeTheyReachTheShip()
+    {
+        // Stage 13102's enemy (ship 1905) fires missiles and torpedoes at the leading ship, 106; the fleet fires none.
+        Daily(true, 106, 105, 104);
+        var covered = ControllerShip.table["106"];
+        var enemy = ControllerShip.table.Values.Single(s => s.myTeam == scene_battle.Team.RED);
+        Assert.That(RunningGame.RunUntil(() => enemy.TargetShip == covered, 300), "the enemy aims at the leading ship");
+        foreach (var shield in new[] { new { uid = "105", sct = ControllerShip.SkillColType.skill02_idx, kind = SkillBase.SkillType.KLEINFIELD, stops = SkillBase.SkillType.MISSILE },
+            new { uid = "106", sct = ControllerShip.SkillColType.skill01_idx, kind = SkillBase.SkillType.NEGATE, stops = SkillBase.SkillType.TORPEDO } })
+        {
+            // The shield is put on as the enemy's shell leaves it.
+            ControllerProjectile shell = null;
+            Fire(shield.uid, shield.sct, shield.kind, () => (shell = Flying(shield.stops).FirstOrDefault(p => Vector3.Distance(p.transform.position, enemy.transform.position) < 15)) != null);
+            Assert.That(RunningGame.RunUntil(() => !shell.gameObject.activeInHierarchy, 150), shield.stops + " over within seconds");
+            Assert.That(Vector3.Distance(shell.transform.position, covered.transform.position), Is.GreaterThan(20f), "stopped at the " + shield.kind + " (30 around the ship), short of its hull");
+        }
     }
 
     [Test]
