@@ -121,13 +121,14 @@ public static partial class StartScene
         Put<ControllerMultiplePower>(power);
 
         // The won result: its opening clip's events fill the exp bars (the user's and each ship's)
-        // and light the stars; the PvP result moves on by a touch.
+        // and light the stars; the PvP result's opening clip moves on to its next by a touch.
         var result = Child(ui, "Layer_Depth_2/ResultWin/View");
         var anim = result.GetComponent<Animation>();
         var open = Clip(anim, "Battle_ResultWin00", 2f);
         foreach (var e in new[] { "InitAllExpBar:0.1", "PlayStar:0.5", "PlayUserExpBar:1", "PlayExpBar:1.2" })
             open.AddEvent(new AnimationEvent { functionName = e.Split(':')[0], time = float.Parse(e.Split(':')[1], System.Globalization.CultureInfo.InvariantCulture) });
         Clip(anim, "Battle_PvPResult00", 2f);
+        Clip(anim, "Battle_PvPResult01", 2f);
         Put<ControllerResultWinAniEvent>(result);
         Put<ControllerPvPResult_touch>(Child(result, "PvPInfo"), "anim", anim);
         Effect("prefab_levelup_fx", false);

@@ -183,6 +183,22 @@ public class BattleHudTests
     }
 
     [Test]
+    public void APvpResultsTouchAfterItsOpeningClipPlaysItsNextClip()
+    {
+        Pvp();
+        GiveUp();
+        var anim = Ui("Layer_Depth_2/ResultWin/View").GetComponent<Animation>();
+        System.Action touch = () => { Input.SetMouseButton(0, true); RunningGame.RunUntil(() => false, 1); Input.SetMouseButton(0, false); };
+        Assert.That(RunningGame.RunUntil(() => anim.IsPlaying("Battle_PvPResult00"), 600), "the result opens with its clip");
+        touch();
+        Assert.That(anim.IsPlaying("Battle_PvPResult00"), "a touch while it plays does nothing");
+        Assert.That(RunningGame.RunUntil(() => !anim.IsPlaying("Battle_PvPResult00"), 300), "the opening clip over");
+        touch();
+        Assert.That(anim.IsPlaying("Battle_PvPResult01"), "a touch plays the next clip");
+        ResultOk("ResultWin");
+    }
+
+    [Test]
     public void PvpShowsItsPowerBadgeWhenTheMultipleRises()
     {
         Pvp();

@@ -498,7 +498,8 @@ namespace UnityEngine
     {
         public static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
         public static bool anyKey { get { return Held.Count > 0; } }
-        public static bool anyKeyDown { get { return false; } }
+        /// <summary>A key (SetKey) or mouse button (SetMouseButton) gone down this frame.</summary>
+        public static bool anyKeyDown { get { return Held.Any(GetKeyDown) || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
         public static int touchCount { get { return 0; } }
@@ -507,7 +508,10 @@ namespace UnityEngine
         public static Touch GetTouch(int i) { return new Touch(); }
         public static Touch[] touches { get { return new Touch[0]; } }
         public static bool GetKey(KeyCode k) { return Held.Contains(k); }
-        public static bool GetKeyDown(KeyCode k) { return false; }
+        static readonly Dictionary<KeyCode, int> keyChangedFrame = new Dictionary<KeyCode, int>();
+        /// <summary>The player's part presses (true) or lets go of a key between frames; the next frame reads it as down.</summary>
+        public static void SetKey(KeyCode k, bool held) { if (Held.Contains(k) == held) return; if (held) Held.Add(k); else Held.Remove(k); keyChangedFrame[k] = Time.frameCount + 1; }
+        public static bool GetKeyDown(KeyCode k) { int frame; return Held.Contains(k) && keyChangedFrame.TryGetValue(k, out frame) && frame == Time.frameCount; }
         public static bool GetKeyUp(KeyCode k) { return false; }
         public static bool GetKey(string k) { return false; }
         public static bool GetKeyDown(string k) { return false; }
