@@ -191,7 +191,7 @@ public static partial class StartScene
             string model = SelectQR.QRFirst_string("ship_model_3d", "ship_info", "idx=" + idx);
             ShipPrefab(model);
             SkillTurrets(Resources.Load<GameObject>(model));
-            SkillCutscene(SelectQR.QRFirst_string("model_skill", "ship_info", "idx=" + idx));
+            SkillCutscene(SelectQR.QRFirst_string("model_skill", "ship_info", "idx=" + idx), SelectQR.QRFirst_int("special_skill_idx", "ship_info", "idx=" + idx));
         }
         // The raid boss's model carries the boss's own ship controller.
         foreach (var model in SelectQR.QR<string>("boss_model", "raid_boss_info", "1=1").Distinct())
@@ -239,14 +239,17 @@ public static partial class StartScene
     }
 
     /// <summary>A special skill's cutscene (ship_info model_skill, played away from the battle): its timeline, whose length the
-    /// battle waits out, and the skill's hit, dealt on the targets once the cutscene is taken away.</summary>
-    static void SkillCutscene(string path)
+    /// battle waits out, and the skill's hit, dealt on the targets once the cutscene is taken away; a skill striking over time
+    /// (mentalmodel_skill dot_count) holds the raiden's, whose timeline is its CM_Cmera camera's.</summary>
+    static void SkillCutscene(string path, int special)
     {
         var skill = Resources.Load<GameObject>(path);
         if (skill.GetComponent<ControllerSpecialSkillTimeline>() != null) return;
-        Child(skill, "timeline").AddComponent<UnityEngine.Playables.PlayableDirector>().duration = 3;
+        bool overTime = SelectQR.QRFirst_int("dot_count", "mentalmodel_skill", "idx=" + special) > 0;
+        Child(skill, overTime ? "CM_Cmera" : "timeline").AddComponent<UnityEngine.Playables.PlayableDirector>().duration = 3;
         skill.AddComponent<ControllerSpecialSkillTimeline>();
-        skill.AddComponent<ControllerSpecialSkillDefaultDmg>();
+        if (overTime) skill.AddComponent<ControllerSpecialSkillRaiden>();
+        else skill.AddComponent<ControllerSpecialSkillDefaultDmg>();
     }
 
     /// <summary>A projectile prefab: the shell (a trigger sphere on a kinematic body, its View)

@@ -33,9 +33,9 @@ public class BattleSkillTests
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.Main, 300), "back to the main page");
     }
 
-    static JToken challenge, ships, account;
+    static JToken challenge, ships, account, finance;
 
-    /// <summary>The fleet, the challenge tries, and the ships and account that a won battle raises, as the class found them.</summary>
+    /// <summary>The fleet, the challenge tries, and the ships, account and finance that a won battle raises, as the class found them.</summary>
     [OneTimeSetUp]
     public void Keep()
     {
@@ -43,11 +43,15 @@ public class BattleSkillTests
         challenge = RunningGame.Game.Data["challenge"];
         ships = RunningGame.Game.Data["ships"].DeepClone();
         account = RunningGame.Game.Data["account"].DeepClone();
+        finance = RunningGame.Game.Data["finance"].DeepClone();
     }
 
     /// <summary>A battle of a fleet of skill ships (104-106 unless named), put in the first fleet, on the daily stage 13003
     /// (its tries full: each test spends its own).</summary>
-    static scene_battle Battle(params long[] uids)
+    static scene_battle Battle(params long[] uids) { return Battle(3, uids); }
+
+    /// <summary>The battle on the daily stage of a slot (1 to 3).</summary>
+    static scene_battle Battle(int slot, long[] uids)
     {
         EndBattle();
         PutInFleet(uids.Length == 0 ? new[] { 104L, 105L, 106L } : uids);
@@ -55,20 +59,25 @@ public class BattleSkillTests
         full["daily"]["available_tickets"] = new JArray(3, 3, 3);
         WarehouseTests.Store("challenge", full);
         var page = ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1/BattleDaily");
-        RunningGame.Tap(page.Find("btn_p_dailyon3"));
+        RunningGame.Tap(page.Find("btn_p_dailyon" + slot));
         return BattleTests.Sortie(page.Find("btn_p_start"));
     }
 
-    /// <summary>The test's battle given up, or over and left by its result's OK.</summary>
+    /// <summary>The test's battle given up (an infinite run then ends on its result), or over and left by its result's OK.</summary>
     [TearDown]
     public static void EndBattle()
     {
+        if (scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE && scene_battle.Instance.CurrGameMode == EChapterSpecies.BattleInfinite)
+        {
+            BattleTests.GiveUp();
+            RunningGame.RunUntil(() => scene_battle.Instance.STATUS == scene_battle.Status.RESULT, 600);
+        }
         if (scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.RESULT)
             BattleTests.ResultOk(RunningGame.RunUntil(() => BattleTests.Ui("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 600) ? "ResultWin" : "ResultLose");
         BattleTests.Leave();
     }
 
-    /// <summary>The first fleet, the tries, the ships and the account as they were.</summary>
+    /// <summary>The first fleet, the tries, the ships, the account and the finance as they were.</summary>
     [OneTimeTearDown]
     public void PutBack()
     {
@@ -76,6 +85,7 @@ public class BattleSkillTests
         WarehouseTests.Store("challenge", challenge);
         WarehouseTests.RestoreShips((JArray)ships);
         WarehouseTests.Store("account", account);
+        WarehouseTests.Store("finance", finance);
     }
 
     /// <summary>A ship's skill button tapped once it is ready.</summary>
@@ -186,19 +196,81 @@ public class BattleSkillTests
         Assert.That(RunningGame.RunUntil(() => ship.buff_avoid >= 20, 3000), "hit, the ship's avoidance goes up by the skill's value (20)");
     }
 
+    /// <summary>The enemy ship afloat.</summary>
+    static ControllerShip Enemy() { return ControllerShip.table.Values.SingleOrDefault(s => s.myTeam == scene_battle.Team.RED && s.eState == ControllerShip.eSTATE.LIVE); }
+
+    [Test]
+    public void TheEnemyShipsPassivesFireOnTheirConditionsAndAnActiveSonarStandsOnItsShip()
+    {
+        // Daily stage 1's ship 1901 at or above half its HP (passive 21's condition 5, value 50): its roar of battle raises the attack of its cannon.
+        Battle(1, new long[0]);
+        var ship = Enemy();
+        var cannon = ship.GetComponentInChildren<NodeCannon>();
+        int attack = cannon.ATTK();
+        Assert.That(ship.GetComponentInChildren<NodePassiveSkillRoarOfBattle>(), Is.Not.Null, "1901's roar of battle");
+        Assert.That(RunningGame.RunUntil(() => cannon.ATTK() > attack, 300), "fired, its cannon's attack up");
+
+        // Stage 3's ship 1904 likewise (passive 19): its passive sonar raises its accuracy by 20.
+        Battle();
+        ship = Enemy();
+        Assert.That(ship.GetComponentInChildren<NodePassiveSkillPasSonar>(), Is.Not.Null, "1904's passive sonar");
+        Assert.That(RunningGame.RunUntil(() => ship.buff_accuracy == 20, 300), "fired, its accuracy up");
+
+        // The infinite run: its first wave's ship 1902, at full HP (passive 20's value 100), has its rapid battle cut its
+        // skills' cool-down to 80%; the second wave's 1903 carries an active sonar.
+        EndBattle();
+        var page = ChallengeTests.Open("btn_p_infinite", PageName.BattleInfinite).GetPageManager(PageName.BattleInfinite).transform.Find("view/Layer_Depth_1/BattleInfinite");
+        BattleTests.Sortie(page.Find("btn_p_start"));
+        Assert.That(RunningGame.RunUntil(() => Enemy() != null && Enemy().GetComponentInChildren<NodePassiveSkillRapidBattle>() != null, 300), "the first wave's ship with its rapid battle");
+        ship = Enemy();
+        Assert.That(ship.idx, Is.EqualTo("1902"));
+        float cooltime = ship.Node_Cooltimer_Skill0.FinalCooltimeDuration;
+        Assert.That(RunningGame.RunUntil(() => ship.Node_Cooltimer_Skill0.FinalCooltimeDuration < cooltime, 300), "fired");
+        Assert.That(ship.Node_Cooltimer_Skill0.FinalCooltimeDuration, Is.EqualTo(cooltime * 0.8f).Within(1e-3));
+        Assert.That(RunningGame.RunUntil(() => Enemy() != null && Enemy().idx == "1903" && Enemy().GetComponentInChildren<NodePassiveSkillActSonar>() != null, 3000), "the second wave's 1903 with its active sonar");
+    }
+
+    /// <summary>A ship's special skill button tapped once it is ready: its cut-in plays.</summary>
+    static ControllerShip Special(string uid)
+    {
+        var ship = ControllerShip.table[uid];
+        var button = BattleTests.Ui("Layer_Depth_1/Bottom/SkillBtn/" + ship.Position + "/special_skill_idx");
+        Assert.That(RunningGame.RunUntil(() => button.GetComponent<UIButton>().isEnabled, 3000), "special skill ready");
+        RunningGame.Tap(button);
+        Assert.That(scene_battle.Instance.SpecialSkillCasterShip, Is.SameAs(ship), "its cut-in plays");
+        return ship;
+    }
+
     [Test]
     public void ATappedSpecialSkillPlaysItsCutInAndThenDealsItsDamage()
     {
         Battle();
-        var ship = ControllerShip.table["104"];
-        var button = BattleTests.Ui("Layer_Depth_1/Bottom/SkillBtn/" + ship.Position + "/special_skill_idx");
-        Assert.That(RunningGame.RunUntil(() => button.GetComponent<UIButton>().isEnabled, 3000), "special skill ready");
         var hits = new System.Collections.Generic.List<ControllerShip.MsgDamage>();
         using (MessageBroker.Default.Receive<ControllerShip.MsgDamage>().Where(m => m.FromShipUID == "104" && m.dmgType == talnorio.Battle.UI.ControllerDamageText.TYPE.CRITICAL).Subscribe(hits.Add))
         {
-            RunningGame.Tap(button);
-            Assert.That(scene_battle.Instance.SpecialSkillCasterShip, Is.SameAs(ship), "its cut-in plays");
+            Special("104");
             Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.SpecialSkillCasterShip == null && hits.Count > 0, 1500), "over, its damage dealt");
         }
+    }
+
+    [Test]
+    public void ARaidenSpecialSkillTappedStrikesItsTargetOverTimeOnceItsCutInEnds()
+    {
+        Battle();
+        var ship = Special("106");
+        var target = ship.TargetShip;
+        Assert.That(scene_battle.Instance.GetComponentInChildren<ControllerSpecialSkillRaiden>(), Is.Not.Null, "the raiden's cut-in");
+        // Each strike is special skill 22's value (50) over the ship's attack_raiden (100); its HP after each, and when.
+        var hp = new System.Collections.Generic.List<int>();
+        var at = new System.Collections.Generic.List<float>();
+        using (MessageBroker.Default.Receive<ControllerShip.MsgDamage>().Where(m => m.FromShipUID == "106" && m.ToShipUID == target.UID && m.dmgDelta == 150).Subscribe(m => { hp.Add(target.HP); at.Add(Time.time); }))
+        {
+            Assert.That(RunningGame.RunUntil(() => scene_battle.Instance.SpecialSkillCasterShip == null, 600), "the cut-in ends");
+            Assert.That(hp, Is.Empty, "nothing struck while it played");
+            Assert.That(RunningGame.RunUntil(() => hp.Count == 3 && target.Node_FX.GetComponentInChildren<ControllerDotDamage>() == null, 900), "its dot_count (3) strikes");
+        }
+        Assert.That(hp, Is.Unique.And.Ordered.Descending, "its HP falling at each");
+        Assert.That(at[1] - at[0], Is.EqualTo(0.5f).Within(0.1f), "its dot_interval (500 ms) apart");
+        Assert.That(at[2] - at[1], Is.EqualTo(0.5f).Within(0.1f));
     }
 }

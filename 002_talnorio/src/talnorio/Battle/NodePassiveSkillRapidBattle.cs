@@ -68,9 +68,8 @@ namespace talnorio.Battle
 
             defaultConditionHandler = null;
 
-            // Waits until the toggle is OFF, since ForceConditionExcute only publishes while it is
-            // OFF.
-            while (IsToggleOn != Switch.OFF) { yield return null; }
+            // Waits until the ship's turrets are switched on, as CoLaunchSkill launches only then.
+            while (IsToggleOn != Switch.ON) { yield return null; }
             while (scene_battle.Instance.STATUS != scene_battle.Status.PLAYBATTLE) { yield return null; }
             // Evaluated once only; if the HP or rate check fails here, this skill never activates
             // in the battle.
@@ -81,7 +80,7 @@ namespace talnorio.Battle
 
         void ForceConditionExcute()
         {
-            if (ParentShip.eState == ControllerShip.eSTATE.LIVE && IsToggleOn == Switch.OFF && IsLaunchCondition && LaunchRate == true)
+            if (ParentShip.eState == ControllerShip.eSTATE.LIVE && IsToggleOn == Switch.ON && IsLaunchCondition && LaunchRate == true)
             {
                 MessageBroker.Default.Publish(new NodeTurretBase.MsgUseSkill()
                 {
