@@ -80,8 +80,6 @@ public class BattleSkillTests
             BattleTests.GiveUp();
             RunningGame.RunUntil(() => scene_battle.Instance.STATUS == scene_battle.Status.RESULT, 600);
         }
-        if (scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.RESULT)
-            BattleTests.ResultOk(RunningGame.RunUntil(() => BattleTests.Ui("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 600) ? "ResultWin" : "ResultLose");
         BattleTests.Leave();
     }
 

@@ -12,6 +12,23 @@ using Newtonsoft.Json.Linq;
 /// <summary>The battle scene, started from the challenge page's daily stages as the player taps, and its buttons.</summary>
 public class BattleTests
 {
+    static JToken ships, account;
+
+    /// <summary>The ships and account as the class found them, put back after it: a battle the fleet happens to win raises them.</summary>
+    [OneTimeSetUp]
+    public void Keep()
+    {
+        ships = RunningGame.Game.Data["ships"].DeepClone();
+        account = RunningGame.Game.Data["account"].DeepClone();
+    }
+
+    [OneTimeTearDown]
+    public void PutBack()
+    {
+        WarehouseTests.RestoreShips((JArray)ships);
+        WarehouseTests.Store("account", account);
+    }
+
     internal static Transform DailyPage() { return ChallengeTests.Open("btn_p_daily", PageName.BattleDaily).GetPageManager(PageName.BattleDaily).transform.Find("view/Layer_Depth_1/BattleDaily"); }
 
     static JArray Tickets() { return (JArray)RunningGame.Game.Data["challenge"]["daily"]["available_tickets"]; }
@@ -58,9 +75,11 @@ public class BattleTests
         RunningGame.Tap(PopupYesNo.Instance.View.Find("btnYes"));
     }
 
-    /// <summary>Leaves a battle still being fought by giving it up.</summary>
+    /// <summary>Leaves a battle still being fought by giving it up, or one already over by its result's OK.</summary>
     internal static void Leave()
     {
+        if (scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.RESULT)
+            ResultOk(RunningGame.RunUntil(() => Ui("Layer_Depth_2/ResultWin/View").gameObject.activeInHierarchy, 600) ? "ResultWin" : "ResultLose");
         if (scene_battle.Instance == null || scene_battle.Instance.STATUS != scene_battle.Status.PLAYBATTLE) return;
         GiveUp();
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance == null, 2000) && RunningGame.ReachLobby(), "back in the lobby");
