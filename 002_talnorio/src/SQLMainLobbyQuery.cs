@@ -914,8 +914,7 @@ public static class SQLMainLobbyQuery
 
         // The enemy fleet the stand-in places for a challenge stage: the fleet_info row of the stage's idx (else the
         // first row), its lead ship the one ship; the other slots are empty (no name).
-        DataTable enemy = Query("select s.ship_name, s.model_2D_strategy, s.MM_model_2d from fleet_info as f join ship_info as s on s.idx = f.ship1_idx "
-            + "order by f.idx = ?1 desc, f.idx limit 1", stageIdx);
+        DataTable enemy = Query("select s.ship_name, s.model_2D_strategy, s.MM_model_2d from (" + challengeFleetQuery + ") as f join ship_info as s on s.idx = f.ship1_idx", stageIdx);
         for (int i = 0; i < battleSimulationUIInfo.enemyFleet.Length; i++)
         {
             BattleSimulationUIInfo.EnemyVerssel ship = battleSimulationUIInfo.enemyFleet[i];
