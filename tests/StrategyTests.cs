@@ -66,6 +66,15 @@ public class StrategyTests
         Assert.That(RunningGame.RunUntil(() => FleetSavedAt(node), 1500), "the fleet sailed to the tapped node and it was saved");
     }
 
+    /// <summary>The stage given (1-1 is 0) started, the fleet sailed to node 2, and the enemy on the node given attacked by its info's sortie.</summary>
+    static void Attack(int stage, int node)
+    {
+        StartStage(stage);
+        SailTo(2);
+        TapMap(Node(node));
+        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+    }
+
     /// <summary>A battle started from the map, played out to the fleet's win, and its result's OK: back on the map, the stage's
     /// result shown (its enemies sunk, or all but those left when its boss sank). Gives the player's funds as the battle left them.</summary>
     internal static Newtonsoft.Json.Linq.JToken WinTheBattle(BattleMode mode, int enemiesLeft = 0)
@@ -198,10 +207,7 @@ public class StrategyTests
         var lobby = scene_mainlobby.Instance;
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.BattleFormationCheck && lobby.server_chapter != null, 300), "back from 1-1's win, the chapter in");
         Assert.That(lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage1/Lock").gameObject.activeSelf, Is.False, "1-2 is open");
-        StartStage(1);
-        SailTo(2);
-        TapMap(Node(3));
-        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        Attack(1, 3);
         WinTheBattle(BattleMode.ATTK);
         Assert.That(RunningGame.Game.Data["chapter"]["cleared_stages"].Select(s => (long)s["stage_idx"]), Does.Contain(11002L), "1-2 won");
         Retreat();
@@ -240,10 +246,7 @@ public class StrategyTests
             Is.EqualTo(new[] { "Hidden stage", "Win every stage of First Sea to open it." }));
         RunningGame.Tap(hidden.Find("Tip/Btn_Cancel"));
 
-        StartStage(2);
-        SailTo(2);
-        TapMap(Node(3));
-        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        Attack(2, 3);
         WinTheBattle(BattleMode.ATTK, 1);
         Assert.That((long)RunningGame.Game.Data["chapter"]["hidden_stage_idx"], Is.EqualTo(12001), "1-3 won, the server opened the hidden stage");
         Retreat();
@@ -269,10 +272,7 @@ public class StrategyTests
     [Test, Order(6)]
     public void TheBossBattleOpensWithTheWarningAndTheBossInfoShowsTheBosssHpAndItsWinPaysForOneFleetSunk()
     {
-        StartStage(2);
-        SailTo(2);
-        TapMap(Node(3));
-        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        Attack(2, 3);
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && BattleTests.Ui("Layer_Depth_2/BossWarning/View").gameObject.activeSelf, 3000), "the boss warning shows");
         var boss = ControllerShip.table.Values.Single(s => s.myTeam == Team.RED);
         Assert.That(boss.eType, Is.EqualTo(ControllerShip.eTYPE.BOSS));
@@ -293,10 +293,7 @@ public class StrategyTests
     [Test, Order(7)]
     public void SinkingTheBonusShipHealsThePlayersShipsAndShowsTheBonus()
     {
-        StartStage(2);
-        SailTo(2);
-        TapMap(Node(4));
-        RunningGame.Tap(Main.GetComponentInChildren<StrategyEnemyShipInfo>(true).transform.Find("startBattle"));
+        Attack(2, 4);
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         var bonus = ControllerShip.table.Values.Single(s => s.myTeam == Team.RED);
         Assert.That(bonus.Node_FX.Find("prefab_ship_BonusFX(Clone)"), Is.Not.Null, "the bonus ship's mark");

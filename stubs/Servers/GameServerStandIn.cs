@@ -1803,14 +1803,7 @@ namespace StandIn.Servers
         }
 
         // A common_info value.
-        private long Common(string title)
-        {
-            using (var c = new SqliteConnection(MasterDb))
-            {
-                c.Open();
-                return Convert.ToInt64(Row(c, "SELECT value FROM common_info WHERE title = $a", title)[0]);
-            }
-        }
+        private long Common(string title) { return Row("SELECT value FROM common_info WHERE title = $a", title)[0]; }
 
         // An item joins the slot holding it already, else the expendable items.
         private void AddItem(long idx, long count)
