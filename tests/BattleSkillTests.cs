@@ -235,7 +235,7 @@ public class BattleSkillTests
     static ControllerShip Enemy() { return ControllerShip.table.Values.SingleOrDefault(s => s.myTeam == scene_battle.Team.RED && s.eState == ControllerShip.eSTATE.LIVE); }
 
     [Test]
-    public void TheEnemyShipsPassivesFireOnTheirConditionsAndAnActiveSonarStandsOnItsShip()
+    public void TheEnemyShipsPassivesFireOnTheirConditionsAndAnActiveSonarsTorpedoReachesItsTarget()
     {
         // Daily stage 1's ship 1901 at or above half its HP (passive 21's condition 5, value 50): its roar of battle raises the attack of its cannon.
         Daily(1, false);
@@ -262,7 +262,36 @@ public class BattleSkillTests
         float cooltime = ship.Node_Cooltimer_Skill0.FinalCooltimeDuration;
         Assert.That(RunningGame.RunUntil(() => ship.Node_Cooltimer_Skill0.FinalCooltimeDuration < cooltime, 300), "fired");
         Assert.That(ship.Node_Cooltimer_Skill0.FinalCooltimeDuration, Is.EqualTo(cooltime * 0.8f).Within(1e-3));
-        Assert.That(RunningGame.RunUntil(() => Enemy() != null && Enemy().idx == "1903" && Enemy().GetComponentInChildren<NodePassiveSkillActSonar>() != null, 3000), "the second wave's 1903 with its active sonar");
+
+        // Hit, 1903 fires its active sonar's torpedo (passive 18) at its target: it lands there, its effect on that ship and
+        // that ship's accuracy down by the skill's value (20) while it lasts.
+        string aimed = null;
+        using (MessageBroker.Default.Receive<NodeTurretBase.MsgUseSkill>().Where(m => m.SkillType == SkillBase.SkillType.PASSIVE && ControllerShip.table.ContainsKey(m.FromShipUID)
+            && ControllerShip.table[m.FromShipUID].idx == "1903").Subscribe(m => aimed = aimed ?? m.ToShipUID))
+        {
+            Assert.That(RunningGame.RunUntil(() => Enemy() != null && Enemy().idx == "1903" && Enemy().GetComponentInChildren<NodePassiveSkillActSonar>() != null, 3000), "the second wave's 1903 with its active sonar");
+            Assert.That(RunningGame.RunUntil(() => aimed != null && Fx(ControllerShip.table[aimed].transform, "prefab_SonarFx") && ControllerShip.table[aimed].buff_accuracy == -20, 900), "its torpedo on the ship it was aimed at");
+        }
+    }
+
+    static bool Fx(Transform on, string prefab) { return on.GetComponentsInChildren<Transform>().Any(t => t.name.Contains(prefab)); }
+
+    [Test]
+    public void TheFleetsRapidReloadShortensItsSkillsCoolDownsAndItsGlobalAggroDrawsTheEnemysFire()
+    {
+        // 106's rapid reload (passive 16) fires once the turrets are on, halving (its value 50) its skills' cool-downs: half
+        // those of 107's skills, whose cooltime (3000 ms) and ship's operation are the same.
+        Battle(104, 106, 107);
+        var reload = ControllerShip.table["106"];
+        var aggro = ControllerShip.table["107"];
+        Assert.That(RunningGame.RunUntil(() => Fx(reload.Node_FX, "node_skill_16_prefab_fx"), 300), "its effect on the ship");
+        Assert.That(reload.Node_Cooltimer_Skill0.FinalCooltimeDuration, Is.EqualTo(aggro.Node_Cooltimer_Skill0.FinalCooltimeDuration * 0.5f).Within(1e-3));
+        Assert.That(reload.Node_Cooltimer_Skill1.FinalCooltimeDuration, Is.EqualTo(aggro.Node_Cooltimer_Skill1.FinalCooltimeDuration * 0.5f).Within(1e-3));
+
+        // The enemy aims at the leading ship, 104; once a ship of the fleet is hit, 107's global aggro (passive 17) draws its aim.
+        var enemy = Enemy();
+        Assert.That(RunningGame.RunUntil(() => enemy.TargetShip != null, 300) && enemy.TargetShip.UID == "104", "the enemy aims at the leader");
+        Assert.That(RunningGame.RunUntil(() => enemy.TargetShip == aggro && Fx(aggro.Node_FX, "node_skill_17_prefab_fx"), 900), "then at 107, its effect on it");
     }
 
     /// <summary>A ship's special skill button tapped once it is ready: its cut-in plays.</summary>

@@ -82,7 +82,7 @@ namespace talnorio.Battle
 
                     // The rate is rolled only after the other checks pass, because &&
                     // short-circuits; each qualifying hit gets one fresh roll.
-                    return (IsMyTeam(_x.ToShipUID) && IsToggleOn == Switch.OFF && ParentShip.eState == ControllerShip.eSTATE.LIVE && IsLaunchRate == bool_fromSelf);
+                    return (IsMyTeam(_x.ToShipUID) && IsToggleOn == Switch.ON && ParentShip.eState == ControllerShip.eSTATE.LIVE && IsLaunchRate == bool_fromSelf);
                 }).Subscribe(_x =>
                 {
                     // While the skill is running, a qualifying hit resets the elapsed time to

@@ -73,7 +73,7 @@ namespace talnorio.Battle
             // to launch on each change; CoLaunchSkill skips when currFx already exists.
             this.gameObject.ObserveEveryValueChanged(_x => ParentShip.HP)
                 .TakeUntilDestroy(this)
-                .Where(_x => ParentShip.eState == ControllerShip.eSTATE.LIVE && IsToggleOn == Switch.OFF && IsLaunchCondition && LaunchRate == true)
+                .Where(_x => ParentShip.eState == ControllerShip.eSTATE.LIVE && IsToggleOn == Switch.ON && IsLaunchCondition && LaunchRate == true)
                 .Subscribe(_x =>
                 {
                     MessageBroker.Default.Publish(new NodeTurretBase.MsgUseSkill()
@@ -113,9 +113,9 @@ namespace talnorio.Battle
                     coLast = StartCoroutine(co_DestroyFX());
                 });
 
-            // Also makes one launch attempt at start, once the toggle is OFF, so a ship at full HP
-            // can activate without taking damage.
-            while (IsToggleOn != Switch.OFF) { yield return null; }
+            // Also makes one launch attempt at start, once the ship's turrets are switched on (as
+            // CoLaunchSkill launches only then), so a ship at full HP can activate without taking damage.
+            while (IsToggleOn != Switch.ON) { yield return null; }
             ForceConditionExcute();
             int cc = 0;
             yield return null;
@@ -123,7 +123,7 @@ namespace talnorio.Battle
 
         void ForceConditionExcute()
         {
-            if (ParentShip.eState == ControllerShip.eSTATE.LIVE && IsToggleOn == Switch.OFF && IsLaunchCondition && LaunchRate == true)
+            if (ParentShip.eState == ControllerShip.eSTATE.LIVE && IsToggleOn == Switch.ON && IsLaunchCondition && LaunchRate == true)
             {
                 MessageBroker.Default.Publish(new NodeTurretBase.MsgUseSkill()
                 {
