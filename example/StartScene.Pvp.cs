@@ -55,6 +55,11 @@ public static partial class StartScene
         var mine = Child(slots, "My_TeamChar");
         mine.AddComponent<TweenPosition>();
         Put<MatchingVersselManager_My>(mine, "arrayStar", StarsOf(mine));
+        // A place's ship (its labels, picture and stars) stands under obj_exist, hidden with it while the place is empty; the
+        // delete button under the change's OK, which shows while the place is chosen.
+        foreach (var part in new[] { "label_level", "label_power", "label_name", "label_class", "tex_char" }.Concat(Enumerable.Range(0, 5).Select(i => "star" + i)))
+            mine.transform.Find(part).SetParent(mine.transform.Find("obj_exist"), false);
+        mine.transform.Find("btn_chardelete").SetParent(mine.transform.Find("btn_changeok"), false);
         Put<Popup_PVPMatchingManager>(duel, "prefabEnemy", enemy, "prefabMy", mine).transform.Find("obj_p_view").gameObject.SetActive(false);
         AddShipList(ui);
 

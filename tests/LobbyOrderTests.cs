@@ -169,12 +169,15 @@ public class LobbyOrderTests
 
         // Another stage tapped asks to go on with the saved one or give it up: given up.
         var lobby = HardStageTests.NormalStageSelect();
-        var stage = lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1/Stage1");
+        var road = lobby.GetPageManager(PageName.StageSelect).transform.Find("view/Layer_Depth_1/road_1");
+        var stage = road.Find("Stage1");
+        Assert.That(PvpTests.Shows(road.Find("Stage0"), "sortie"), "1-1 marked as on sortie");
         RunningGame.Tap(stage);
         Assert.That(RunningGame.RunUntil(() => PopupYesNo.Instance.IsShow, 300), "go on or give up");
         RunningGame.Tap(PopupYesNo.Instance.View.Find("btnNo"));
         Assert.That(RunningGame.RunUntil(() => RunningGame.Game.Data["battle"].ToString() == new JObject { { "is_save", 0 } }.ToString(), 300), "the battle cleared");
         Assert.That(RunningGame.RunUntil(() => !PopupYesNo.Instance.IsShow && lobby.relayPlay.isRelay == 0, 100), "the game knows");
+        Assert.That(PvpTests.Shows(road.Find("Stage0"), "sortie"), Is.False, "and its mark is gone at once");
         RunningGame.Tap(stage);
         Assert.That(RunningGame.RunUntil(() => lobby.NowPage == PageName.StageDetail, 300), "the stage's detail opens, no popup");
         Assert.That(PopupYesNo.Instance.IsShow, Is.False);

@@ -71,6 +71,8 @@ public class LobbyTests
         PickStageFleet(1);
         var power = Find(PageName.StageDetail, "label_FleetPower").GetComponent<UILabel>();
         Assert.That(RunningGame.RunUntil(() => power.text == PvpTests.Power(102, 103), 300), "fleet 2 shown at once");
+        var third = Find(PageName.StageDetail, "view/Layer_Depth_2/middle/Mental2").transform;
+        Assert.That(PvpTests.Shows(third, "label_MentalName") || PvpTests.Shows(third, "tex_Mental"), Is.False, "its empty third place shows no ship");
         Assert.That(SailStage().SelectToken("strategy.my_fleet[0].ship_info").Select(s => (long)s["uid"]), Is.EqualTo(new[] { 102L, 103 }), "fleet 2 sails");
         PickStageFleet(0);
         Assert.That(RunningGame.RunUntil(() => (long)RunningGame.Game.Data.SelectToken("account.last_chapter_play.fleet_idx") == 0, 300), "fleet 1 put back");

@@ -37,6 +37,9 @@ public class PvpTests
 
     internal static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }
 
+    /// <summary>Whether the widget of the name under the object shows (it is there, its parents active).</summary>
+    internal static bool Shows(Transform t, string name) { return t.GetComponentsInChildren<Transform>(true).Single(c => c.name == name).gameObject.activeInHierarchy; }
+
     /// <summary>A fleet's power as the pages show it: the sum of its ships'.</summary>
     internal static string Power(params long[] uids) { return uids.Sum(u => scene_mainlobby.Instance.lobbyAblityManager.GetShipPower(u)).ToString("#,##0"); }
 
@@ -254,6 +257,16 @@ public class PvpTests
         RunningGame.Tap(chooser);
         RunningGame.Tap(Rows<FleetItemManager>(chooser)[1]);
         Assert.That(RunningGame.RunUntil(() => Text(duel, "label_p_teampower_my") == Power(102, 103), 300), "fleet 2 shown at once");
+        Assert.That(Shows(duel.Find("obj_p_posr_my/My_TeamChar_r"), "label_name") || Shows(duel.Find("obj_p_posr_my/My_TeamChar_r"), "tex_char"), Is.False, "its empty third place shows no ship");
+        // A place's delete shows once its change is tapped, and empties that place only; the ship list's cancel puts it back.
+        var first = duel.Find("obj_p_posc_my/My_TeamChar_c");
+        Assert.That(Shows(first, "btn_chardelete"), Is.False, "no delete before a place is chosen");
+        RunningGame.Tap(first.Find("btn_change"));
+        Assert.That(Shows(first, "btn_chardelete"), "the chosen place's delete");
+        RunningGame.Tap(first.GetComponentsInChildren<UIButton>().Single(b => b.name == "btn_chardelete"));
+        Assert.That(RunningGame.RunUntil(() => Text(duel, "label_p_teampower_my") == Power(103), 300) && !Shows(first, "label_name") && Shows(duel.Find("obj_p_posl_my/My_TeamChar_l"), "label_name"), "that place emptied");
+        RunningGame.Tap(GameObject.Find("Popup_ShipList").transform.Find("btn_p_cancel"));
+        Assert.That(RunningGame.RunUntil(() => Text(duel, "label_p_teampower_my") == Power(102, 103) && Shows(first, "label_name"), 300), "put back");
         RunningGame.Tap(duel.Find("btn_p_pvpstart"));
         Assert.That(RunningGame.RunUntil(() => scene_battle.Instance != null && scene_battle.Instance.STATUS == scene_battle.Status.PLAYBATTLE, 3000), "the battle starts");
         Assert.That(ControllerShip.table.Values.Where(s => s.myTeam == scene_battle.Team.BLUE).Select(s => s.UID), Is.EquivalentTo(new[] { "102", "103" }), "fleet 2 fights");

@@ -175,6 +175,7 @@ public class StrategyTests
         Assert.That(new[] { "gold", "diamond" }.Select(k => (long)RunningGame.Game.Data["finance"][k] - (long)funds[k]), Is.EqualTo(new[] { 500, 1 }), "and paid the stage's rewards");
         Assert.That(Main.transform.Find("result").GetComponentsInChildren<StrategyResultItem>().Select(r => r.transform.Find("label").GetComponent<UILabel>().text),
             Is.EqualTo(new[] { "500", "1" }), "which the result lists");
+        Assert.That(new[] { "enemy", "damage" }.Select(l => Main.transform.Find("result/" + l).GetComponent<UILabel>().text), Is.EqualTo(new[] { "1", "0" }), "with the enemy ship sunk and none of the fleet's");
         Retreat(); // by the result's OK
         var lobby = scene_mainlobby.Instance;
         var select = lobby.GetPageManager(PageName.StageSelect);

@@ -409,7 +409,8 @@ namespace talnorio.Mainlobby
                 }
             }
             // ------------ end relay play
-            if (scene_mainlobby.Instance.NowPage == PageName.StageSelect)
+            // Drawn while this page shows, under whichever of its page names it was opened.
+            if (scene_mainlobby.Instance.GetPageManager(scene_mainlobby.Instance.NowPage) == this)
             {
                 ShowChaperInfo();
             }

@@ -1025,6 +1025,9 @@ namespace talnorio.Strategy
 			// remaining. With 6 total and 4 remaining, the count grows by 2.
 			num3 += num2 - num;
 			Singleton<StrategyData>.Instance.rootBattleData["strategy"]["my_ship_destory_cnt"] = num3;
+			// The enemy's losses likewise, for the stage's result.
+			Singleton<StrategyData>.Instance.rootBattleData["strategy"]["enemy_ship_destory_cnt"] = Singleton<StrategyData>.Instance.rootBattleData["strategy"].Value<int>("enemy_ship_destory_cnt")
+				+ jToken.Value<int>("enemy_team_total_cnt") - jToken.Value<int>("enemy_team_remain_cnt");
 			StrategyShip component3 = _win.GetComponent<StrategyShip>();
 			// The winner moves onto the fought-over node only when it belongs to the attacking
 			// side. Otherwise the result is handled right away without any movement.
