@@ -12,8 +12,8 @@ public class FixPlanPos : MonoBehaviour {
 
     private void FitPosScale()
     {
-        // Placed just past the far clip plane.
-        var distance = cam.farClipPlane + 0.001f;
+        // Placed just inside the far clip plane.
+        var distance = cam.farClipPlane - 0.001f;
         var posVec = new Vector3(0, 0, distance);
         // Frustum height at that distance is 2·tan(fov/2)·d. With a 60° fov and d = 10 that is
         // about 11.55, and the width is that times aspect.
