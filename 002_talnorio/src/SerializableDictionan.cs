@@ -165,7 +165,7 @@ public class SerializableDictionaryBase<TKey, TValue>
 	public Dictionary<TKey, TValue>.Enumerator GetEnumerator()
 	{
 		if (_dict == null)
-			return new Dictionary<TKey, TValue>.Enumerator();
+			return new Dictionary<TKey, TValue>().GetEnumerator();
 		return _dict.GetEnumerator();
 	}
 
