@@ -31,9 +31,9 @@ public class TestScene : MonoBehaviour {
             foreach (JToken val in update) {
                 val["uid"] = "hey";
             }
-            // Only the matched entries are serialized. A five-entry array with one match is stored
-            // back as a one-entry array.
-            string x = JsonConvert.SerializeObject(update);
+            // The whole array is serialized. A five-entry array with one match is stored
+            // back as a five-entry array.
+            string x = JsonConvert.SerializeObject(arr);
             Core.data["crews"].Value = x;
         }
         yield return null;
