@@ -595,7 +595,7 @@ namespace arpeggio.net {
         private void addDateIfNone(JsonObject[] data) {
             // The time is taken once in UTC, so every datum in this batch gets the same stamp, and
             // the zzz part always reads +00:00. Entries that already have a date keep it.
-            string now = DateTime.UtcNow.ToString("yyyy-MM-ddTHH\\:mm\\:ss.fffffffzzz");
+            string now = DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH\\:mm\\:ss.fffffffzzz");
             foreach (JsonObject datum in data) {
                 if (!datum.ContainsKey("date")) {
                     datum.Add("date", now);
