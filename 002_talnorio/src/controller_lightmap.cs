@@ -107,6 +107,10 @@ public class LightMapSwitcher : MonoBehaviour {
         if (inst_gacha != null) {
             Destroy(inst_gacha);
         }
+
+        if (prefab_gacha != null) {
+            inst_gacha = Instantiate(prefab_gacha);
+        }
     }
 
     // Debug
