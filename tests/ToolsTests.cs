@@ -44,6 +44,13 @@ public class ToolsTests
         var tool = DbTool("1", "First");
         try
         {
+            // A download that fails (no DB on the server) keeps no version and leaves the load to be tried again.
+            File.Delete(Path.Combine(ToolsScene.Files(), "test.db"));
+            Click(tool.btn_load);
+            Assert.That(RunningGame.RunUntil(() => tool.btn_load.interactable, 300), "the load can be tried again");
+            Assert.That(PlayerPrefs.HasKey("version"), Is.False, "no version kept");
+
+            Serve("1", "First");
             Click(tool.btn_load);
             Assert.That(RunningGame.RunUntil(() => tool.btn_load.interactable, 300), "first DB came down");
 

@@ -27,6 +27,8 @@ public class main : UnityEngine.MonoBehaviour {
 	public string url_version = "https://www.dropbox.com/s/SHARE_ID/test.db?dl=0";
 	private string dbPath;
 	private SQLiteDB dbHandler;
+	// Version response waiting to be stored until its database download succeeds.
+	private string pendingVersion;
 
 	// Use this for initialization
 	void Start () {
@@ -56,7 +58,7 @@ public class main : UnityEngine.MonoBehaviour {
 
 		btn_load.OnClickAsObservable().Subscribe (_click => {
 
-			// Turned back on only when a database download succeeds.
+			// Turned back on when a database download ends or the version request fails.
 			btn_load.interactable = false;
 
 			proc_chk_version_download();
@@ -100,11 +102,13 @@ public class main : UnityEngine.MonoBehaviour {
 				// The version response is JSON. "localdb" is compared as a string, and
 				// "url_localdb" is the download address.
 				var rootVersion = MiniJSON.Decode(_version) as Dictionary<string, object>;
+				pendingVersion = null;
 				var comp_version = UnityEngine.PlayerPrefs.GetString("version", "__NONE__");
 
 				// "__NONE__" means no version has been stored yet.
 				if( "__NONE__" == comp_version )
 				{
+					pendingVersion = _version;
 					doDownloadDB ( (string)rootVersion["url_localdb"] );
 				}
 				else
@@ -116,15 +120,17 @@ public class main : UnityEngine.MonoBehaviour {
 
 					if(localdb != comp_localdb)
 					{
+						pendingVersion = _version;
 						doDownloadDB ( (string)rootVersion["url_localdb"] );
 					}
 				}
 
-				// The whole response is stored as received. This runs before any download started
-				// above has finished.
-				UnityEngine.PlayerPrefs.SetString("version", _version) ;
+				// The whole response is stored as received. When a download was started above,
+				// it is stored only after that download succeeds.
+				if( pendingVersion == null )
+					UnityEngine.PlayerPrefs.SetString("version", _version) ;
 			}, except_ => {
-				btn_load.interactable = false;
+				btn_load.interactable = true;
 			});
 	}
 
@@ -146,10 +152,14 @@ public class main : UnityEngine.MonoBehaviour {
 				// Replaces any existing file at dbPath.
 				File.WriteAllBytes ( dbPath, data );
 
+				if( pendingVersion != null )
+					UnityEngine.PlayerPrefs.SetString("version", pendingVersion) ;
+
 				btn_load.interactable = true;
 
 			}, ex => {
 				print (ex.Message);
+				btn_load.interactable = true;
 			});
 	}
 
