@@ -52,6 +52,8 @@ public class SqliteDBMgr : Singleton<SqliteDBMgr> {
   }
 
   void ShowPreloadPopup(string Title, string Text) {
+    // A popup already open, such as the preload scene's retry on ERROR, keeps its OK.
+    if (PopupBase<PopupOk_Preload>.Instance.IsShow) return;
     PopupBase<PopupOk_Preload>.Instance.TITLE = Title;
     PopupBase<PopupOk_Preload>.Instance.TEXT = Text;
     PopupBase<PopupOk_Preload>.Instance.OnOk = () => { };
@@ -202,6 +204,7 @@ public class SqliteDBMgr : Singleton<SqliteDBMgr> {
 
   // 다운로드에 실패 했을 경우 재시도 안내 팝업
   void DownloadRetry(string url, string sqlite3_version, string md5_from_server) {
+    if (PopupBase<PopupOk_Preload>.Instance.IsShow) return;
     PopupBase<PopupOk_Preload>.Instance.TITLE = "Download DB";
     PopupBase<PopupOk_Preload>.Instance.TEXT = "Retry?";
     PopupBase<PopupOk_Preload>.Instance.OnOk = () => { };

@@ -167,8 +167,8 @@ public class scene_preload : MonoBehaviour
                         errorMsg = "download retry?",
                         callback = () =>
                         {
-                            MainThreadDispatcher.StartCoroutine(
-                                co_dbversion_chk());
+                            Observable.FromCoroutine(co_dbversion_chk)
+                                .Subscribe(_ => { }, () => iscomplete = true);
                         }
                     });
                 }
@@ -176,10 +176,13 @@ public class scene_preload : MonoBehaviour
         }
         catch (Exception e)
         {
-            // Any exception thrown from Init ends the wait; only timeouts also offer a retry.
-            iscomplete = true;
-
+            // A timeout from Init offers a retry whose completion ends the wait; any other
+            // exception is rethrown.
             arpeggio.net.protocol.TimeoutException te = e as arpeggio.net.protocol.TimeoutException;
+            if (te == null)
+            {
+                throw;
+            }
             if (te != null)
             {
                 MessageBroker.Default.Publish(new MsgErrorPopup
@@ -188,8 +191,8 @@ public class scene_preload : MonoBehaviour
                     errorMsg = "download retry?",
                     callback = () =>
                     {
-                        MainThreadDispatcher.StartCoroutine(
-                            co_dbversion_chk());
+                        Observable.FromCoroutine(co_dbversion_chk)
+                            .Subscribe(_ => { }, () => iscomplete = true);
                     }
                 });
             }
