@@ -310,6 +310,7 @@ public class scene_title : MonoBehaviour {
 			// Touch is re-enabled on any login error. Only INVALID_VERSION shows a popup, and its
 			// OK button quits the app.
 			TouchScreenCollider.enabled = true;
+			BlockScreen.UnBlock( "login" );
 			Error err = ex as Error;
 			Code errCode = (Code)err.code;
 			switch (errCode) {
