@@ -1,4 +1,4 @@
-// Stand-in for the iTween tween library: Hash, ValueTo, MoveTo/MoveFrom (to a position or along a path), RotateTo, Stop, Count and the path helpers, run on the frame loop.
+// Stand-in for the iTween tween library: Hash, ValueTo, MoveTo/MoveFrom (to a position or along a path), RotateTo, Stop (all or one kind), Count and the path helpers, run on the frame loop.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -70,6 +70,12 @@ public class iTween : MonoBehaviour
     }
 
     public static void Stop(GameObject target) { if (target != null) foreach (var t in target.GetComponents<iTween>()) t.Dispose(); }
+
+    /// <summary>Stops the object's tweens of one kind ("move", "rotate", "value").</summary>
+    public static void Stop(GameObject target, string type)
+    {
+        if (target != null) foreach (var t in target.GetComponents<iTween>()) if (string.Equals(t.kind.ToString(), type, StringComparison.OrdinalIgnoreCase)) t.Dispose();
+    }
 
     /// <summary>Number of tweens on the object.</summary>
     public static int Count(GameObject target) { return target == null ? 0 : target.GetComponents<iTween>().Length; }

@@ -43,7 +43,9 @@ namespace talnorio.Battle
             // Two separate samples give an offset on x and z only. With the default QuakeAmount of
             // (10, 1, 1), x falls within ±10 and z within ±1.
             quakeOffset_pos = new Vector3(Random.insideUnitSphere.x * currQuakeAmount.x, 0, Random.insideUnitSphere.z * currQuakeAmount.z);
-            Vector3 targetAt = this.transform.localPosition + quakeOffset_pos;
+            iTween.Stop(gameObject, "move");
+            this.transform.localPosition = originPos;
+            Vector3 targetAt = originPos + quakeOffset_pos;
 
             // MoveFrom jumps to the offset and springs back elastically to the current local
             // position over 0.5 s.
