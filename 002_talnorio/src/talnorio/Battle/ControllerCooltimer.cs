@@ -217,8 +217,7 @@ namespace talnorio.Battle
                     }
                 }
                 // Durations are stored in milliseconds and returned in seconds. While the value is
-                // unresolved, -1 comes back as -0.001, so callers comparing against -1 never see
-                // it.
+                // unresolved, -1 comes back as -0.001, which Play checks for.
                 return coolTimeDuration / 1000f;
             }
         }
@@ -321,7 +320,7 @@ namespace talnorio.Battle
         {
             // A Play with no resolvable cooldown destroys the whole game object instead of
             // starting.
-            if (CoolTimeDuration <= -1f)
+            if (CoolTimeDuration <= -0.001f)
             {
                 Destroy(this.gameObject);
                 return;
