@@ -37,7 +37,7 @@ namespace talnorio.Battle
                     targetFollowShip = transform.parent.GetComponentInChildren<ControllerPathMove>().transform;
             }
             
-            offset_distance = transform.position - targetFollowShip.position;
+            offset_distance = Quaternion.Inverse(targetFollowShip.rotation) * (transform.position - targetFollowShip.position);
             lastPit_rotation = targetFollowShip.rotation;
 
             currAng = 0f;
