@@ -83,10 +83,9 @@ namespace talnorio.Battle{
             if (this.parentShip != null && this.parentShip.TargetShip != null)
                 target = this.parentShip.TargetShip;
 
-            // This reads parentShip.TargetShip before the null check on target below, so the check
-            // above does not guard this line.
-            Transform targetTr = parentShip.TargetShip.GetTargetTrans();
-            randPos = this.parentShip.TargetShip.GetTargetTransOffset();
+            // These read the target only when one was found above.
+            Transform targetTr = target != null ? target.GetTargetTrans() : null;
+            randPos = target != null ? target.GetTargetTransOffset() : Vector3.zero;
 
             if (target != null)
             {

@@ -160,6 +160,8 @@ namespace talnorio.Battle
         /// </summary>
         protected override IEnumerator MoveProjectile()
         {
+            // With no target the beam is not drawn, and the shot goes on to its ending.
+            if (parentShip.TargetShip == null) yield break;
             var targetTr = parentShip.TargetShip.GetTargetTrans();
             randPos = parentShip.TargetShip.GetTargetTransOffset();
             turret = (NodeLaser)turretInfo;
