@@ -62,10 +62,6 @@ namespace talnorio.Battle
         #region IEnumerator를 이용하는 방식
         protected override IEnumerator MoveProjectile()
         {
-            // TargetShip is read here before the null check further down.
-            Transform targetTr = parentShip.TargetShip.GetTargetTrans();
-            Vector3 randPos = this.parentShip.TargetShip.GetTargetTransOffset();
-
             this.turret = (NodeAutocannon)this.turretInfo;
             this.view = this.transform.Find("View");
 
@@ -75,6 +71,8 @@ namespace talnorio.Battle
 
             if (targetShip != null)
             {
+                Transform targetTr = targetShip.GetTargetTrans();
+                Vector3 randPos = targetShip.GetTargetTransOffset();
                 this.accumTime = 0.0f;
 
                 path[0] = this.transform.position;
