@@ -42,15 +42,15 @@ namespace talnorio.Battle
     protected override IEnumerator MoveProjectile()
     {
       this.turret = (NodeCannon)this.turretInfo;
-      // The target is dereferenced here before the null check below, so a missing target throws.
-      var targetTr = this.parentShip.TargetShip.GetTargetTrans();
-      var randPos = this.parentShip.TargetShip.GetTargetTransOffset();
+      // The target is dereferenced only after the null check below.
 
       Vector3[] path = new Vector3[3];
 
       var targetShip = this.parentShip.TargetShip;
       if (targetShip != null)
       {
+        var targetTr = targetShip.GetTargetTrans();
+        var randPos = targetShip.GetTargetTransOffset();
         Vector3 dirToTarget = (targetTr.position + randPos) - this.transform.position;
 
         float distance = dirToTarget.magnitude;
