@@ -703,7 +703,7 @@ namespace talnorio.Battle
                             {
                             }
                             int breakthroughOptional = this.GetShipInfo().Value<int>((object) "breakthrough");
-                            int num4 = SelectQR.BreakThroughTotal("accuracy", Convert.ToInt64(this.idx), breakthroughOptional);
+                            int num4 = SelectQR.BreakThroughTotal("avoid", Convert.ToInt64(this.idx), breakthroughOptional);
                             this._BaseAvoid = (int) (num1 + num2 * (num3 - 1) * 0.01f + num4);
                             break;
                     }
