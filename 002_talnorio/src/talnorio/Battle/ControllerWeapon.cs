@@ -35,7 +35,7 @@ namespace talnorio.Battle {
                 coreTran = null;
             }
 
-            if (nodeTurretBase == null) {
+            if (nodeTurretBase == null || nodeTurretBase.Length == 0) {
                 nodeTurretBase = new NodeTurretBase[1];
                 nodeTurretBase[0] = gameObject.GetComponent<NodeTurretBase>();
             }
