@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using System;
 using UniRx;
 using UniRx.Diagnostics;
@@ -26,6 +27,7 @@ namespace talnorio.Battle
         private bool IsLaunched = false; //이벤트시에 한번 이상 기동되는 것을 방지      
         private int lastHP;
         private GameObject currFx;
+        private List<ControllerShip> debuffedShips = new List<ControllerShip>();
         private Coroutine coLast;
 
 
@@ -173,18 +175,20 @@ namespace talnorio.Battle
         /// </summary>
         private IEnumerator co_DestroyFX()
         {
-            if (currFx == null)
+            if (currFx == null && debuffedShips.Count == 0)
                 yield break;
             
-            Destroy(currFx);
+            if (currFx != null)
+                Destroy(currFx);
             currFx = null;
             coLast = null;
             
-            TargetLogic.Do(ParentShip, Convert.ToInt32(ParentShip.GetSkillIDX(ControllerShip.SkillColType.passive_skill_idx)), (ControllerShip _ship) =>
+            foreach (ControllerShip _ship in debuffedShips)
             {
                 MsgAddBuff msg = new MsgAddBuff() { eMode = NodeTurretProjectile.MsgAddBuff.eMODE.ACCURACY, ShipUID = _ship.UID, skt = global::talnorio.Battle.Skill.SkillBase.SkillType.NONE, value_buff = value };
                 MessageBroker.Default.Publish(msg);
-            });
+            }
+            debuffedShips.Clear();
 
         }
         protected override IEnumerator CoLaunchSkill()
@@ -310,6 +314,7 @@ namespace talnorio.Battle
                 // only attached to a living target.
                 MsgAddBuff msg = new MsgAddBuff() { eMode = NodeTurretProjectile.MsgAddBuff.eMODE.ACCURACY, ShipUID = _ship.UID, skt = global::talnorio.Battle.Skill.SkillBase.SkillType.NONE, value_buff = -value };
                 MessageBroker.Default.Publish(msg);
+                debuffedShips.Add(_ship);
             });
 
             if (targetShip.eState != ControllerShip.eSTATE.DEATH)
