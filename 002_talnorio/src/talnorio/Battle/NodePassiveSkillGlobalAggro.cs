@@ -184,7 +184,7 @@ namespace talnorio.Battle
                 _ship.FindNearTargetShip();
             });
 
-            yield return co_DestroyFX();
+            if (currFx != null && coLast == null) yield return co_DestroyFX();
 
             // Back to idle, so later hits launch the skill instead of extending it.
             duration = -1;
