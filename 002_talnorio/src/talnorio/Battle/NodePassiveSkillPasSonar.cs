@@ -73,8 +73,8 @@ namespace talnorio.Battle
                         SkillType = SkillType.PASSIVE
                     });
 
-                    // The cancel watcher fires the first frame the rate roll fails; each frame
-                    // rolls again, so with rate 90 it usually fires within a few frames.
+                    // The cancel watcher fires the first frame the HP condition stops holding
+                    // while the ship is alive.
                     Regist_Skill_CancelCondition();
                 });
         }
@@ -84,11 +84,11 @@ namespace talnorio.Battle
             var observable2 = Observable.EveryUpdate()
                 .TakeUntilDestroy(this)
                 .Where(_x =>
-                { return ParentShip.eState == ControllerShip.eSTATE.LIVE && IsRate == false; })
+                { return ParentShip.eState == ControllerShip.eSTATE.LIVE && !IsLaunch; })
                 .Take(count: 1)
                 .Subscribe(_x =>
                 {
-                    coLast = StartCoroutine(co_DestroyFX());
+                    StartCoroutine(co_DestroyFX());
                 });
         }
 
@@ -213,7 +213,7 @@ namespace talnorio.Battle
             TargetLogic.Do(ParentShip, System.Convert.ToInt32(ParentShip.GetSkillIDX(ControllerShip.SkillColType.passive_skill_idx)), _ship =>
             {
                 targetShip = _ship;
-                currFx.transform.parent = _ship.Node_FX;
+                if (currFx != null) currFx.transform.parent = _ship.Node_FX;
 
                 // Publishes -value to reverse the accuracy buff added at launch, so each launch
                 // and its cancel must come as a pair.
