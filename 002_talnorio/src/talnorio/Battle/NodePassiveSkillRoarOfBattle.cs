@@ -90,7 +90,7 @@ namespace talnorio.Battle
         {
             Observable.EveryUpdate()
                 .TakeUntilDestroy(this)
-                .Where(_x => ParentShip.eState == ControllerShip.eSTATE.LIVE && !IsRate)
+                .Where(_x => ParentShip.eState == ControllerShip.eSTATE.LIVE && IsCancelSkill && currFx != null && coLast == null)
                 .Take(1)
                 .Subscribe(_x =>
                 {
@@ -175,6 +175,7 @@ namespace talnorio.Battle
             if (currFx != null) yield break;
             currFx = GameObject.Instantiate(prefab_fx) as GameObject;
             ControllerShip targetShip = null;
+            List<ControllerShip> buffedShips = new List<ControllerShip>();
             // The buff is sent only when value_type is 1, as a fraction, e.g. value 20 gives +0.2
             // attack.
             TargetLogic.Do(ParentShip, System.Convert.ToInt32(ParentShip.GetSkillIDX(ControllerShip.SkillColType.passive_skill_idx)), _ship =>
@@ -189,6 +190,7 @@ namespace talnorio.Battle
                     msg.skt = Skill.SkillBase.SkillType.NONE;
                     msg.value_buff = value / 100f;
                     MessageBroker.Default.Publish(msg);
+                    buffedShips.Add(_ship);
                 }
             });
             currFx.transform.localPosition = Vector3.zero;
@@ -197,16 +199,18 @@ namespace talnorio.Battle
 
             while (!IsCancelSkill) yield return null;
 
-            yield return co_DestroyFX();
+            if (coLast == null) yield return coLast = StartCoroutine(co_DestroyFX());
 
-            NodeTurretProjectile.MsgAddBuff msgRemove = new NodeTurretProjectile.MsgAddBuff();
-            msgRemove.eMode = NodeTurretProjectile.MsgAddBuff.eMODE.ATTK;
-            msgRemove.ShipUID = ParentShip.UID;
-            msgRemove.skt = Skill.SkillBase.SkillType.NONE;
-            // The removal goes to ParentShip with the negated value, so it cancels the add only
-            // when TargetLogic picked the ship itself.
-            msgRemove.value_buff = -(value / 100f);
-            MessageBroker.Default.Publish(msgRemove);
+            foreach (ControllerShip buffedShip in buffedShips)
+            {
+                NodeTurretProjectile.MsgAddBuff msgRemove = new NodeTurretProjectile.MsgAddBuff();
+                msgRemove.eMode = NodeTurretProjectile.MsgAddBuff.eMODE.ATTK;
+                msgRemove.ShipUID = buffedShip.UID;
+                msgRemove.skt = Skill.SkillBase.SkillType.NONE;
+                // The removal goes to each ship that received the buff, with the negated value.
+                msgRemove.value_buff = -(value / 100f);
+                MessageBroker.Default.Publish(msgRemove);
+            }
 
             yield return null;
         }
