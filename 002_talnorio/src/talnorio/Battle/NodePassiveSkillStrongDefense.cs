@@ -119,21 +119,22 @@ namespace talnorio.Battle
                 yield break;
             }
 
-            // ongoing_time_f holds the time in seconds, while the loop below compares duration in
-            // seconds against ongoing_time unscaled.
+            // ongoing_time_f holds the time in seconds, which the loop below compares duration
+            // against.
             float ongoing_time_f = ongoing_time / 1000f;
 
             currFx = GameObject.Instantiate(prefab_fx) as GameObject;
 
             duration = 0;
+            List<ControllerShip> buffedShips = new List<ControllerShip>();
             ControllerShip targetShip = null;
             TargetLogic.Do(ParentShip, System.Convert.ToInt32(ParentShip.GetSkillIDX(ControllerShip.SkillColType.passive_skill_idx)), _ship =>
             {
                 targetShip = _ship;
                 currFx.transform.parent = _ship.Node_FX;
 
-                // The buff comes 1 s after launch and is dropped if the effect is destroyed first,
-                // yet the removal below is always sent.
+                // The buff comes 1 s after launch and is dropped if the effect is destroyed first;
+                // the removal below goes only to the ships whose buff was added.
                 Observable.Timer(System.TimeSpan.FromSeconds(1f))
                 .TakeUntilDestroy(currFx)
                 .Subscribe(_xx =>
@@ -146,6 +147,7 @@ namespace talnorio.Battle
                         msg.skt = Skill.SkillBase.SkillType.NONE;
                         msg.value_buff = value / 100f;
                         MessageBroker.Default.Publish(msg);
+                        buffedShips.Add(_ship);
                     }
                 });
             });
@@ -153,20 +155,23 @@ namespace talnorio.Battle
             currFx.transform.localRotation = Quaternion.identity;
             currFx.transform.localScale = Vector3.one;
 
-            while (duration <= ongoing_time)
+            while (duration <= ongoing_time_f)
             {
                 duration += Time.deltaTime;
                 yield return null;
             }
-            yield return co_DestroyFX();
+            if (currFx != null) yield return co_DestroyFX();
 
             #region 結束狀態
-            NodeTurretProjectile.MsgAddBuff msg0 = new NodeTurretProjectile.MsgAddBuff();
-            msg0.eMode = NodeTurretProjectile.MsgAddBuff.eMODE.DEF;
-            msg0.ShipUID = ParentShip.UID;
-            msg0.skt = Skill.SkillBase.SkillType.NONE;
-            msg0.value_buff = -(value / 100f);
-            MessageBroker.Default.Publish(msg0);
+            foreach (ControllerShip buffedShip in buffedShips)
+            {
+                NodeTurretProjectile.MsgAddBuff msg0 = new NodeTurretProjectile.MsgAddBuff();
+                msg0.eMode = NodeTurretProjectile.MsgAddBuff.eMODE.DEF;
+                msg0.ShipUID = buffedShip.UID;
+                msg0.skt = Skill.SkillBase.SkillType.NONE;
+                msg0.value_buff = -(value / 100f);
+                MessageBroker.Default.Publish(msg0);
+            }
 
             // The buff is back to inactive so the next HP change publishes a fresh launch.
             duration = -1f;
