@@ -114,6 +114,7 @@ namespace talnorio.Battle
                 while (currPer <= 1)
                 {
                     // The end point is refreshed every step so the bolt follows a moving target.
+                    if (target == null) break;
                     adjustTargetPos = target.transform.position;
                     adjustTargetPos.y = bc.size.y * heightMultiply;
                     path[3] = adjustTargetPos;
@@ -148,13 +149,16 @@ namespace talnorio.Battle
 
             yield return MoveProjectile(objFlyFx.transform);
 
-            if (prefab_lightning_strokefx == null) yield break;
-            var objStrokeFX = GameObject.Instantiate(prefab_lightning_strokefx) as GameObject;
-            objStrokeFX.name = "StrokeFX";
-            objStrokeFX.transform.parent = scene_battle.Instance.node_fx;
-            // This reads ParentShip.TargetShip again, which may have changed during the flight.
-            objStrokeFX.transform.position = ParentShip.TargetShip.transform.position;
             Destroy(objFlyFx);
+            if (prefab_lightning_strokefx == null) yield break;
+            if (ParentShip.TargetShip != null)
+            {
+                var objStrokeFX = GameObject.Instantiate(prefab_lightning_strokefx) as GameObject;
+                objStrokeFX.name = "StrokeFX";
+                objStrokeFX.transform.parent = scene_battle.Instance.node_fx;
+                // This reads ParentShip.TargetShip again, which may have changed during the flight.
+                objStrokeFX.transform.position = ParentShip.TargetShip.transform.position;
+            }
             ControllerShip.SkillColType sct = ParentShip.FindSkillColType(SkillBase.SkillType.RAIDEN);
             string skillidx = ParentShip.GetSkillIDX(sct);
             // The damage per tick comes from the mentalmodel_skill row that matches this turret's
