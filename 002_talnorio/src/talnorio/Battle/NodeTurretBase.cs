@@ -65,7 +65,7 @@ namespace talnorio.Battle
                 // the subscription ends when the turret is destroyed.
                 MessageBroker.Default.Receive<ControllerCooltimer.MsgCooltimeSubscribe>()
                     .TakeUntilDestroy(turretBase)
-                    .Where(_x => _x.SkillType == turretBase.SkillType && _x.ToShipUID == turretBase.ParentShip.UID)
+                    .Where(_x => turretBase.ParentShip != null && _x.SkillType == turretBase.SkillType && _x.ToShipUID == turretBase.ParentShip.UID)
                     .Subscribe(_x =>
                     {
                         // A ratio of 1 or more marks the cooldown as finished, e.g. currCooltime 5
