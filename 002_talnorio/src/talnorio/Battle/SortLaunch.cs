@@ -103,9 +103,9 @@ namespace talnorio.Battle {
             if (list.Count == 1) {
                 return true; // process done
             }
-            // Falls back to position only when the longest cooldowns tie; the order here replaces
-            // the cooldown order entirely, so items are no longer grouped by cooldown.
-            list = list.OrderByDescending(_x => _x.position).ToList();
+            // Falls back to position only when the longest cooldowns tie; the order here keeps
+            // the cooldown order first, so items stay grouped by cooldown.
+            list = list.OrderByDescending(_x => _x.totalcooltime).ThenByDescending(_x => _x.position).ToList();
 
             // Equal positions for the top two usually mean the same ship offers both skills, which
             // the next step settles.
