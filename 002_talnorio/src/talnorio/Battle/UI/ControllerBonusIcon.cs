@@ -82,7 +82,7 @@ namespace talnorio.Battle.UI
                 // When the other mode's icon shows, a visible icon moves to UP.
                 MessageBroker.Default.Receive<ControllerBonusIcon.MsgShow>()
                     .TakeUntilDestroy(this)
-                    .Where( _x => { bool active = true; return _x.eMode != this.eMode && this.View.gameObject.activeSelf == active; } )
+                    .Where( _x => { bool active = true; return _x.eMode != this.eMode && this.View.gameObject.activeSelf == active && ControllerBonusIcon.showCnt < 2; } )
                         .Subscribe(_x =>
                         {
                             this.MoveTo("Refnode/UP");
