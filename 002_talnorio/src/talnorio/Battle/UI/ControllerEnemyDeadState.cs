@@ -13,6 +13,8 @@ namespace talnorio.Battle.UI
     {
         private UISprite sprite;
 
+        private SerialDisposable shipWatch = new SerialDisposable ();
+
         public string UID = string.Empty;
 
         void Awake ()
@@ -30,20 +32,23 @@ namespace talnorio.Battle.UI
 
                 var ship = ControllerShip.table [UID];
 
-                // These state watchers have no TakeUntilDestroy, so they are added anew each time
-                // UID is set to a registered ship.
-                this.gameObject.ObserveEveryValueChanged (_x => ship.eState).Where (_x => _x == ControllerShip.eSTATE.LIVE)
+                // These state watchers have no TakeUntilDestroy; the previous ship's watchers are
+                // disposed each time UID is set to a registered ship.
+                var watch = new CompositeDisposable ();
+                shipWatch.Disposable = watch;
+
+                watch.Add (this.gameObject.ObserveEveryValueChanged (_x => ship.eState).Where (_x => _x == ControllerShip.eSTATE.LIVE)
                         .Subscribe (_x => {
                             this.sprite.enabled = false;
-                        });
+                        }));
 
-                this.gameObject.ObserveEveryValueChanged (_x => ship.eState).Where (_x => _x == ControllerShip.eSTATE.DEATH)
+                watch.Add (this.gameObject.ObserveEveryValueChanged (_x => ship.eState).Where (_x => _x == ControllerShip.eSTATE.DEATH)
                         .Subscribe (_x => {
                             this.sprite.enabled = false;
                             // Clearing UID on death lets the first watcher fire again and show the
                             // sprite.
                             this.UID = string.Empty;
-                        });
+                        }));
                 
             });
         }
