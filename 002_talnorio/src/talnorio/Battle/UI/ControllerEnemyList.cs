@@ -28,6 +28,8 @@ namespace talnorio.Battle.UI
         /// </summary>
         private Dictionary<string, Transform> dicTable = new Dictionary<string, Transform>();
 
+        private CompositeDisposable tableDisposables = new CompositeDisposable();
+
         private void Awake()
         {
             view = transform.Find("view").transform;
@@ -127,7 +129,7 @@ namespace talnorio.Battle.UI
                             .Subscribe(_x =>
                             {
                                 label_hp.text = string.Format("{0}/{1}", ship.HP, ship.MAXHP);
-                            });
+                            }).AddTo(tableDisposables);
                     }
                 }
                 #endregion
@@ -162,12 +164,13 @@ namespace talnorio.Battle.UI
                         MessageBroker.Default.Publish(new ControllerShip.MsgFindNewTarget { NewTargetShipUID = target.Value.UID });
                     }
                     catch (Exception) { }
-                });
+                }).AddTo(tableDisposables);
             }
         }
 
         private void ClearTable()
         {
+            tableDisposables.Clear();
             dicTable.Clear();
         }
 
