@@ -82,7 +82,7 @@ namespace talnorio.Battle.UI
             {
                 //  HPBar.Player_HPBar も　Enemy_HPBar　ここにセットする
                 MAXHP = ControllerShip.table[ShipUID].MAXHP;
-                HpSetting(ControllerShip.table[ShipUID].HP);
+                HpSetting(isReverse ? MAXHP - ControllerShip.table[ShipUID].HP : ControllerShip.table[ShipUID].HP);
             }
         }
 
