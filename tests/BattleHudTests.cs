@@ -62,6 +62,7 @@ public class BattleHudTests
     public void TheOwnFleetsHpGaugesFallAsHitsLandAndASunkShipShowsItsDeathMark()
     {
         StartDailyBattle(3);
+        Assert.That(new[] { 1, 2, 3 }.Select(i => Ui("Layer_Depth_1/Top/PhaseInfo" + i + "/view").gameObject.activeInHierarchy), Is.All.False, "no raid phase panel");
         Assert.That(RunningGame.RunUntil(() => ControllerShip.table.Values.Any(s => s.myTeam == scene_battle.Team.BLUE && s.HP < s.MAXHP), 3000), "a hit lands");
         var ship = ControllerShip.table.Values.First(s => s.myTeam == scene_battle.Team.BLUE && s.HP < s.MAXHP);
         string info = "Layer_Depth_1/Bottom/SkillBtn/" + ship.Position + "/View/";

@@ -40,7 +40,7 @@ namespace talnorio.Battle.UI
                 yield return null;
             }
 
-            base.Start();
+            yield return StartCoroutine(base.Start());
 
             // A zero-second wait still defers SetInfo to a later frame, after base.Start has run.
             yield return new WaitForSeconds(0f);
