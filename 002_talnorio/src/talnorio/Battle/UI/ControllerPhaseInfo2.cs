@@ -30,7 +30,7 @@ namespace talnorio.Battle.UI
                 yield return null;
             }
 
-            base.Start();
+            yield return StartCoroutine(base.Start());
 
             yield return new WaitForSeconds(0f);
         }
