@@ -33,7 +33,7 @@ namespace talnorio.Battle.UI
         public override IEnumerator Start()
         {
 
-            base.Start();
+            StartCoroutine(base.Start());
 
             // Waits one frame so the view state set by base.Start is applied before binding the
             // bars.
