@@ -2024,19 +2024,16 @@ namespace talnorio.Battle {
                         // The local ship data is updated only after onComplete has run.
                         ProcLocalUpdateShipData();
                     }, _e => {
-                        // Only a timeout offers a retry, which repeats the whole upload. Other
-                        // errors give no callback, so onComplete never runs.
-                        if (_e is TimeoutException) {
-                            PopupYesNo.Instance.TITLE = "TimeOut";
-                            PopupYesNo.Instance.TEXT = "Retry Request to Server?";
-                            PopupYesNo.Instance.Open();
-                            PopupYesNo.Instance.OnYes = () => {
-                                UploadResult(onComplete);
-                                PopupYesNo.Instance.OnYes = () => { };
-                                PopupYesNo.Instance.OnNo = () => { };
-                            };
+                        // Any error offers a retry, which repeats the whole upload.
+                        PopupYesNo.Instance.TITLE = _e is arpeggio.net.protocol.TimeoutException ? "TimeOut" : "Error";
+                        PopupYesNo.Instance.TEXT = "Retry Request to Server?";
+                        PopupYesNo.Instance.Open();
+                        PopupYesNo.Instance.OnYes = () => {
+                            UploadResult(onComplete);
+                            PopupYesNo.Instance.OnYes = () => { };
                             PopupYesNo.Instance.OnNo = () => { };
-                        }
+                        };
+                        PopupYesNo.Instance.OnNo = () => { };
                     });
             }
         }
