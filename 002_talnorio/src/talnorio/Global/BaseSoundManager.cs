@@ -212,11 +212,9 @@ namespace talnorio.Global
 				//fileName 대입 있을때
 				if (_x.fileName.Contains("/")) {
 					string[] arrSoundName = _x.fileName.Split (new char[]{ '/' });
-					// Only a path of the form "dir/name" yields a name. Deeper paths leave the
-					// name empty, and the duplicate and owner checks then run against an empty
-					// string.
-					if(arrSoundName.Length > 0 && arrSoundName.Length < 3) {
-						audioFileName = arrSoundName [1];
+					// The last segment of the path is used as the name, however deep the path.
+					if(arrSoundName.Length > 0) {
+						audioFileName = arrSoundName [arrSoundName.Length - 1];
 					}
 				} else {
 					// '음성파일명'
