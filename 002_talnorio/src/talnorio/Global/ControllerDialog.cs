@@ -396,20 +396,20 @@ namespace talnorio.Global {
 			mainPd.Pause();
 
 			ControllerDialogCaption caption = View.GetComponentInChildren<ControllerDialogCaption>();
-			// When the caption is marked untouchable, the background collider and its tint are
-			// turned off so taps fall through to the awaited target.
-			if (caption != null && caption.isTouchable == false && trBgCollider != null)
+			// The background collider and its tint follow the caption: off when it is marked
+			// untouchable, so taps fall through to the awaited target, and on again otherwise.
+			if (caption != null && trBgCollider != null)
 			{
 				BoxCollider boxCollider = trBgCollider.GetComponent<BoxCollider>();
 				if(boxCollider != null)
 				{
-					boxCollider.enabled = false;
+					boxCollider.enabled = caption.isTouchable;
 				}
 
 				UITexture tex = trBgCollider.GetComponent<UITexture>();
 				if(tex != null)
 				{
-					tex.enabled = false;
+					tex.enabled = caption.isTouchable;
 				}
 			}
 		}
