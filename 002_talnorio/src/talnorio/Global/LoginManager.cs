@@ -101,15 +101,14 @@ namespace talnorio.Global {
             BlockScreen.UnBlock("LoginManager.SocialSignIn");
 
             #region Callback
-            // In title logins with a successful login and callback flag still true, OnSucess runs
-            // twice, once per branch.
+            // In title logins with a successful login, OnSucess runs once from the first branch
+            // regardless of the callback flag.
             if (loginSuccess && isloginInTitle)
             {
                 if (OnSucess != null)
                     OnSucess();
             }
-
-            if (loginSuccess && loginSuccessAndExcuteCallback)
+            else if (loginSuccess && loginSuccessAndExcuteCallback)
             {
                 if (OnSucess != null)
                     OnSucess();
