@@ -108,11 +108,8 @@ namespace talnorio.Mainlobby
             // species matches one already chosen.
             for (int i = 0; i < sortingLocateCondition[0].listShipPower.Count; i++)
             {
-                firstIDX = sortingLocateCondition[0].listShipPower[i].IDX;
-                firstUID = sortingLocateCondition[0].listShipPower[i].UID;
-
-                splitNumerOne_ShipIDX = firstIDX;
-                splitNumerOne_ShipUID = firstUID;
+                splitNumerOne_ShipIDX = sortingLocateCondition[0].listShipPower[i].IDX;
+                splitNumerOne_ShipUID = sortingLocateCondition[0].listShipPower[i].UID;
                 splitNumerOne_ShipSpecies = SQLMainLobbyQuery.GetShipSpecies(splitNumerOne_ShipIDX);
 
                 for (int j = 0; j < sortingLocateCondition[1].listShipPower.Count; j++)
@@ -124,8 +121,6 @@ namespace talnorio.Mainlobby
                         continue;
                     }
 
-                    secondIDX = sortingLocateCondition[1].listShipPower[j].IDX;
-                    secondUID = sortingLocateCondition[1].listShipPower[j].UID;
                     secondSpecies = leftShipSpecies;
 
                     for (int k = 0; k < sortingLocateCondition[2].listShipPower.Count; k++)
@@ -141,6 +136,10 @@ namespace talnorio.Mainlobby
                         // The loops do not stop at the first hit, so the values kept are from the
                         // last valid combination, which is the highest power because each list is
                         // sorted ascending.
+                        firstIDX = splitNumerOne_ShipIDX;
+                        firstUID = splitNumerOne_ShipUID;
+                        secondIDX = sortingLocateCondition[1].listShipPower[j].IDX;
+                        secondUID = sortingLocateCondition[1].listShipPower[j].UID;
                         thirdIDX = sortingLocateCondition[2].listShipPower[k].IDX;
                         thirdUID = sortingLocateCondition[2].listShipPower[k].UID;
                     }
@@ -246,26 +245,30 @@ namespace talnorio.Mainlobby
             // species.
             for (int i = 0; i < sortingLocateCondition[0].listShipPower.Count; i++)
             {
-                firstIDX = sortingLocateCondition[0].listShipPower[i].IDX;
-                firstUID = sortingLocateCondition[0].listShipPower[i].UID;
+                long pickFirstIDX = sortingLocateCondition[0].listShipPower[i].IDX;
+                long pickFirstUID = sortingLocateCondition[0].listShipPower[i].UID;
 
                 for (int j = 0; j < sortingLocateCondition[1].listShipPower.Count; j++)
                 {
-                    if (firstIDX == sortingLocateCondition[1].listShipPower[j].IDX)
+                    if (pickFirstIDX == sortingLocateCondition[1].listShipPower[j].IDX)
                     {
                         continue;
                     }
 
-                    secondIDX = sortingLocateCondition[1].listShipPower[j].IDX;
-                    secondUID = sortingLocateCondition[1].listShipPower[j].UID;
+                    long pickSecondIDX = sortingLocateCondition[1].listShipPower[j].IDX;
+                    long pickSecondUID = sortingLocateCondition[1].listShipPower[j].UID;
 
                     for (int k = 0; k < sortingLocateCondition[2].listShipPower.Count; k++)
                     {
-                        if (sortingLocateCondition[2].listShipPower[k].IDX == firstIDX
-                            || sortingLocateCondition[2].listShipPower[k].IDX == secondIDX)
+                        if (sortingLocateCondition[2].listShipPower[k].IDX == pickFirstIDX
+                            || sortingLocateCondition[2].listShipPower[k].IDX == pickSecondIDX)
                         {
                             continue;
                         }
+                        firstIDX = pickFirstIDX;
+                        firstUID = pickFirstUID;
+                        secondIDX = pickSecondIDX;
+                        secondUID = pickSecondUID;
                         thirdIDX = sortingLocateCondition[2].listShipPower[k].IDX;
                         thirdUID = sortingLocateCondition[2].listShipPower[k].UID;
                     }
@@ -304,14 +307,19 @@ namespace talnorio.Mainlobby
                 listSUN.Add(tmpSun);
             }
 
-            if (!IsRight(firstUID, secondUID, thirdUID, listSUN))
+            long[] slotUID = new long[3];
+            slotUID[(int)sortingLocateCondition[0].listShipPower[0].ArrayIndex] = firstUID;
+            slotUID[(int)sortingLocateCondition[1].listShipPower[0].ArrayIndex] = secondUID;
+            slotUID[(int)sortingLocateCondition[2].listShipPower[0].ArrayIndex] = thirdUID;
+
+            if (!IsRight(slotUID[0], slotUID[1], slotUID[2], listSUN))
             {
                 // When slots 1 and 2 use the same rule, swapping the second and third picks is
                 // also accepted.
                 if (listArrangeEffect[_BuffArrayIdx].arrayMatchType[1].match_type == listArrangeEffect[_BuffArrayIdx].arrayMatchType[2].match_type
                     && listArrangeEffect[_BuffArrayIdx].arrayMatchType[1].match_value == listArrangeEffect[_BuffArrayIdx].arrayMatchType[2].match_value)
                 {
-                    if (!IsRight(firstUID, thirdUID, secondUID, listSUN))
+                    if (!IsRight(slotUID[0], slotUID[2], slotUID[1], listSUN))
                     {
                         return false;
                     }
@@ -421,12 +429,17 @@ namespace talnorio.Mainlobby
             }
 
             // 고정 배치일 경우
-            if (!IsRight(firstUID, secondUID, thirdUID, _ListShipUidNIdx))
+            long[] slotUID = new long[3];
+            slotUID[(int)sortingLocateCondition[0].listShipPower[0].ArrayIndex] = firstUID;
+            slotUID[(int)sortingLocateCondition[1].listShipPower[0].ArrayIndex] = secondUID;
+            slotUID[(int)sortingLocateCondition[2].listShipPower[0].ArrayIndex] = thirdUID;
+
+            if (!IsRight(slotUID[0], slotUID[1], slotUID[2], _ListShipUidNIdx))
             {
                 if (listArrangeEffect[_BuffArrayIdx].arrayMatchType[1].match_type == listArrangeEffect[_BuffArrayIdx].arrayMatchType[2].match_type
                     && listArrangeEffect[_BuffArrayIdx].arrayMatchType[1].match_value == listArrangeEffect[_BuffArrayIdx].arrayMatchType[2].match_value)
                 {
-                    if (!IsRight(firstUID, thirdUID, secondUID, _ListShipUidNIdx))
+                    if (!IsRight(slotUID[0], slotUID[2], slotUID[1], _ListShipUidNIdx))
                     {
                         return false;
                     }
