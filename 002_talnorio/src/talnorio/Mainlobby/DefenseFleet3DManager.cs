@@ -98,16 +98,14 @@ namespace talnorio.Mainlobby
                         long idxByUid = SQLMainLobbyQuery.GetShipIdxByUid(fleetInfo);
                         if (idxByUid == 0L)
                         {
-                            // An unknown ship or a missing model path ends the whole update early.
-                            // The idle timeline is then not published and the ShowPVP3D screen
-                            // block is not lifted.
-                            return;
+                            // An unknown ship or a missing model path skips only this slot.
+                            continue;
                         }
                         string sql = "select MM_model_mainlobby_3d from ship_info where idx = '" + idxByUid.ToString() + "'";
                         string path = SQLMainLobbyQuery.GetSQLData_One_ToString(sql);
                         if (path.Equals(string.Empty) || path.Equals("none"))
                         {
-                            return;
+                            continue;
                         }
                         string name = Singleton<MainLobbyUtilManager>.Instance.GetFileNameFromPath(path);
                         bool moveOnly = false;
