@@ -46,9 +46,10 @@ namespace talnorio.Mainlobby {
 
 			/// <summary>
 			/// Checks run in order and later matches overwrite earlier ones, so InBattle wins over
-			/// UseCrew. The status is never reset to None here.
+			/// UseCrew. The status starts from None on each reload.
 			/// </summary>
 			public void StatusReload() {
+				this.curStatus = ItemStatus.None;
 				if(WarehouseDef.IsCrewUsed(uid)) {
 					this.curStatus = ItemStatus.UseCrew;
 				}
@@ -83,6 +84,7 @@ namespace talnorio.Mainlobby {
 			/// Later checks take precedence: InBattle beats UseMentalModel, which beats InDomitory.
 			/// </summary>
 			public void StatusReload() {
+				this.curStatus = ItemStatus.None;
 				if(WarehouseDef.IsInDomitory(uid)) {
 					this.curStatus = ItemStatus.InDomitory;
 				}
