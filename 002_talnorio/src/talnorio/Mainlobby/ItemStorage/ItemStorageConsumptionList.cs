@@ -56,7 +56,7 @@ namespace talnorio.Mainlobby.ItemStorage
 			{
 				// Single throws if a stored entry has no matching slot or more than one, so call
 				// Create when entries were added or removed.
-				var item = orgItemList.Single(orgItem => orgItem.GetComponent<ItemStorageItem>().Idx == data.Value<long>("item_idx"));
+				var item = orgItemList.Single(orgItem => orgItem.GetComponent<ItemStorageItem>().Idx == data.Value<long>("idx"));
 
 				data.Add("slotIdx", slotIdx++);
 				item.GetComponent<ItemStorageItem>().Refresh(type, "expendable", data);

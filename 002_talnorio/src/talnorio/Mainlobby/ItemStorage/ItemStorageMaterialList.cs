@@ -46,9 +46,9 @@ namespace talnorio.Mainlobby.ItemStorage {
 
             var idx = 0;
             foreach(JObject data in materialItems) {
-                // Single throws unless exactly one existing object has this item_idx. Refresh
+                // Single throws unless exactly one existing object has this idx. Refresh
                 // cannot add items or handle duplicate idx values; Create is needed for that.
-                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("item_idx"));
+                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("idx"));
                 data.Add("slotIdx", idx++);
                 curItem.GetComponent<ItemStorageItem>().Refresh(type, "material", data);
             }

@@ -69,9 +69,9 @@ namespace talnorio.Mainlobby.ItemStorage {
 
             var idx = 0;
             foreach(JObject data in hyugaItems) {
-                // The lookup matches by item_idx across all three categories, so an idx shared
+                // The lookup matches by idx across all three categories, so an idx shared
                 // between categories makes Single throw.
-                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("item_idx"));
+                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("idx"));
                 data.Add("slotIdx", idx++);
                 curItem.GetComponent<ItemStorageItem>().Refresh(type, "hyuga", data);
             }
@@ -79,7 +79,7 @@ namespace talnorio.Mainlobby.ItemStorage {
             var reinforceItems = itemStorage["enhancement"]["list"] as JArray;
             idx = 0;
             foreach(JObject data in reinforceItems) {
-                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("item_idx"));
+                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("idx"));
                 data.Add("slotIdx", idx++);
                 curItem.GetComponent<ItemStorageItem>().Refresh(type, "enhancement", data);
             }
@@ -87,7 +87,7 @@ namespace talnorio.Mainlobby.ItemStorage {
 
             idx = 0;
             foreach(JObject data in itemReinforcements) {
-                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("item_idx"));
+                var curItem = orgItemList.Single(item => item.GetComponent<ItemStorageItem>().Idx == data.Value<long>("idx"));
                 data.Add("slotIdx", idx++);
                 curItem.GetComponent<ItemStorageItem>().Refresh(type, "reinforcement", data);
             }
