@@ -307,6 +307,10 @@ namespace talnorio.Mainlobby.ItemStorage
                         ctrl.Refresh();
                         this.gameObject.SetActive(false);
                         BlockScreen.UnBlock("ItemStorageItemInfo.UseItem");
+                    }, delegate (Exception gex)
+                    {
+                        BlockScreen.UnBlock("ItemStorageItemInfo.UseItem");
+                        this.gameObject.SetActive(false);
                     });
 
                 }, delegate (Exception ex) //에러 발생시 도스 닫아줌
