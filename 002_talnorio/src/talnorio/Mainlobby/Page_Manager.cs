@@ -141,11 +141,15 @@ namespace talnorio.Mainlobby
 
             foreach(var _btnEntry in dictBtnHieracy)
             {
+                if (_btnEntry.Value == null)
+                    continue;
 
                 _btnEntry.Value.enabled = false;
                 // The collider is switched off too, so the button gets no hits at all rather than
                 // only losing its own handling.
-                _btnEntry.Value.gameObject.GetComponent<BoxCollider>().enabled = false;
+                var _collider = _btnEntry.Value.gameObject.GetComponent<BoxCollider>();
+                if (_collider != null)
+                    _collider.enabled = false;
             }
         }
 
