@@ -46,6 +46,10 @@ public class MiniGameTests
         var view = Start("btn_p_minigame1", PageName.MiniGame1);
         var cards = view.GetComponentsInChildren<Prefab_Game1card>(true).Select(c => c.transform).ToList();
         System.Func<Transform, bool> faceUp = c => c.Find("obj_u_cardfront").gameObject.activeSelf;
+        // A pause in the count-down is ignored, as while all cards are shown: neither timer waits for it.
+        Assert.That(RunningGame.RunUntil(() => view.Find("obj_p_precount").gameObject.activeSelf, 120), "the count-down");
+        RunningGame.Tap(view.Find("btn_p_pause"));
+        Assert.That(view.Find("obj_p_pause").gameObject.activeSelf, Is.False, "no pause in the count-down");
         // All cards are shown (count-down, then minigame_flip_time), then turned down for picking.
         Assert.That(RunningGame.RunUntil(() => cards.All(faceUp), 600), "all cards shown");
         Assert.That(RunningGame.RunUntil(() => !cards.Any(faceUp), 600), "turned down to pick");

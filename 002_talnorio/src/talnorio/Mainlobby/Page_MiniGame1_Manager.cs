@@ -216,6 +216,7 @@ namespace talnorio.Mainlobby
                         if (_x.selectedCardIndex != -1)
                         {
                             this.selectedCardIndex = _x.selectedCardIndex;
+                            this.selectedCardIndex2 = -1;
                             MessageBroker.Default.Publish(new UISoundManager.MsgUISound()
                             {
                                 audioClip = cardPickSound,
@@ -280,10 +281,14 @@ namespace talnorio.Mainlobby
                                 // return early. The one-second check therefore has to be started
                                 // again here.
                                 case GameStep.cardpick_click2:
-                                    this.CoroutineCallTimer = StartCoroutine(this.CallTimer(1, () =>
+                                    if (this.selectedCardIndex2 != -1)
                                     {
-                                        this.CheckResult();
-                                    }));
+                                        if (this.CoroutineCallTimer != null) StopCoroutine(this.CoroutineCallTimer);
+                                        this.CoroutineCallTimer = StartCoroutine(this.CallTimer(1, () =>
+                                        {
+                                            this.CheckResult();
+                                        }));
+                                    }
                                     break;
                             }
                             this.gamePause = false;
@@ -311,16 +316,21 @@ namespace talnorio.Mainlobby
                 string type = string.Empty;
                 SQLMainLobbyQuery.GetRewardImg(Type, Idx, ref idx, ref alias, ref type);
 
-                // A reward shown as a texture cannot use the UISprite. The sprite is replaced on
-                // the same object by a UITexture of the same width and height.
+                // A reward shown as a texture cannot use the UISprite. The sprite is hidden and a
+                // UITexture of the same width and height on the same object is shown instead.
                 if (type == "texture")
                 {
                     //for image scale
                     var temp_obj = this.listSprite[(int)eUISprite.spr_p_rewardicon].gameObject;
                     var w = this.listSprite[(int)eUISprite.spr_p_rewardicon].width;
                     var h = this.listSprite[(int)eUISprite.spr_p_rewardicon].height;
-                    UnityEngine.Object.Destroy(this.listSprite[(int)eUISprite.spr_p_rewardicon]);
-                    var temp_tex = temp_obj.gameObject.AddComponent<UITexture>();
+                    this.listSprite[(int)eUISprite.spr_p_rewardicon].enabled = false;
+                    var temp_tex = temp_obj.gameObject.GetComponent<UITexture>();
+                    if (temp_tex == null)
+                    {
+                        temp_tex = temp_obj.gameObject.AddComponent<UITexture>();
+                    }
+                    temp_tex.enabled = true;
                     temp_tex.width = w;
                     temp_tex.height = h;
                   
@@ -328,6 +338,12 @@ namespace talnorio.Mainlobby
                 }
                 else
                 {
+                    var temp_tex = this.listSprite[(int)eUISprite.spr_p_rewardicon].GetComponent<UITexture>();
+                    if (temp_tex != null)
+                    {
+                        temp_tex.enabled = false;
+                    }
+                    this.listSprite[(int)eUISprite.spr_p_rewardicon].enabled = true;
                     this.listSprite[(int)eUISprite.spr_p_rewardicon].spriteName = idx;
                 }
 
@@ -356,8 +372,9 @@ namespace talnorio.Mainlobby
 
         private void CheckResult()
         {
-            // A check that fires while paused is dropped. Resuming from pause restarts it.
-            if (this.pGameStep == GameStep.pause)
+            // A check that fires while paused is dropped. Resuming from pause restarts it. A check
+            // that fires after the round has ended is dropped as well.
+            if (this.pGameStep == GameStep.pause || this.pGameStep == GameStep.gameend)
             {
                 return;
             }
@@ -730,9 +747,9 @@ namespace talnorio.Mainlobby
         {
             listBtn[(int)eUIBtn.btn_p_pause].OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.5f)).Subscribe(_x =>
             {
-                // Pausing is ignored while all cards are face up, because that timer is not
-                // pause-aware.
-                if (pGameStep == GameStep.showallcard)
+                // Pausing is ignored during the countdown and while all cards are face up, because
+                // those timers are not pause-aware.
+                if (pGameStep == GameStep.showallcard || pGameStep == GameStep.count)
                 {
                     return;
                 }
