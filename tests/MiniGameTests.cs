@@ -95,6 +95,17 @@ public class MiniGameTests
         Assert.That(RunningGame.RunUntil(() => container.GetComponentInChildren<MiniGame2_Bullet>() != null, 300), "a missile flies");
         RunningGame.Tap(container.GetComponentInChildren<MiniGame2_Bullet>());
         Assert.That(view.Find("label_p_enemy_count").GetComponent<UILabel>().text, Is.EqualTo("1"), "one caught");
+        // Played on after a pause, or after a give-up taken back, missiles are fired again at once.
+        RunningGame.Tap(view.Find("btn_p_pause"));
+        System.Func<bool> firedAgain = Fired(container);
+        RunningGame.Tap(view.Find("obj_p_pause/btn_p_replay"));
+        Assert.That(RunningGame.RunUntil(firedAgain, 90), "a missile fired after the replay");
+        RunningGame.Tap(view.Find("btn_p_pause"));
+        firedAgain = Fired(container);
+        RunningGame.Tap(view.Find("obj_p_pause/btn_p_giveup"));
+        RunningGame.Tap(PopupYesNo.Instance.View.Find("btnNo"));
+        Assert.That(RunningGame.RunUntil(firedAgain, 90), "a missile fired after the give-up's no");
+        Assert.That(view.Find("obj_p_result").gameObject.activeSelf, Is.False, "no result over the round");
         var result = view.Find("obj_p_result");
         Assert.That(RunningGame.RunUntil(() => view.Find("label_p_clein_field_rate").GetComponent<UILabel>().text == "66", 600), "a missile hits the shield");
         Assert.That(RunningGame.RunUntil(() => result.gameObject.activeSelf, 900), "the shield breaks");
@@ -105,6 +116,13 @@ public class MiniGameTests
         Assert.That(result.Find("label_p_highscore").GetComponent<UILabel>().text, Is.EqualTo(RunningGame.Game.Data["base"]["lounge"]["mini_game2"]["best_score"].ToString()), "best from the server");
         BackToLounge(result, "mini_game2", tickets);
         Assert.That(Time.timeScale, Is.EqualTo(1f), "time runs again");
+    }
+
+    /// <summary>Holds once a missile flies that was not flying when this was asked.</summary>
+    static System.Func<bool> Fired(Transform container)
+    {
+        var flying = container.GetComponentsInChildren<MiniGame2_Bullet>().ToList();
+        return () => container.GetComponentsInChildren<MiniGame2_Bullet>().Any(b => !flying.Contains(b));
     }
 
     [Test, Order(2)]

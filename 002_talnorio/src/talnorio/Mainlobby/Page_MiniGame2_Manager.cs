@@ -274,6 +274,7 @@ namespace talnorio.Mainlobby
 									// Cancelling before InvokeRepeating keeps repeated resumes
 									// from stacking multiple one-second ticks.
 									ClearInvoke_RefreshMiniGameState();
+									prevTimePhase = -1;
 									InvokeRepeating(
 										"RefreshMiniGameState",
 										0,
@@ -470,6 +471,13 @@ namespace talnorio.Mainlobby
 						.Instance.OnNo = new Action(() =>
 						{
 							listObj[(int)eUIObj.obj_p_pause].SetActive(false);
+							listObj[(int)eUIObj.obj_p_result].SetActive(false);
+							MessageBroker
+								.Default
+								.Publish(new Msg_MiniGame2
+								{
+									gameStep = GameStep.GamePlaying
+								});
 						});
 					string Title = Localization.Get("ui_1218", true);
 					string content = Localization.Get("ui_1219", true);
@@ -646,17 +654,24 @@ namespace talnorio.Mainlobby
 						GameObject rewardicon_go = listSprite[(int)eUISprite.spr_p_rewardicon].gameObject;
 						int _width = listSprite[(int)eUISprite.spr_p_rewardicon].width;
 						int _height = listSprite[(int)eUISprite.spr_p_rewardicon].height;
-						// The sprite is replaced by a UITexture of the same size when the reward
-						// icon is a texture; afterwards the listSprite slot refers to a destroyed
-						// component.
-						UnityEngine.Object.Destroy(listSprite[(int)eUISprite.spr_p_rewardicon]);
-						UITexture tex_rewardicon = rewardicon_go.gameObject.AddComponent<UITexture>();
-						tex_rewardicon.width = _width;
-						tex_rewardicon.height = _height;
+						// The sprite is hidden behind a UITexture of the same size when the reward
+						// icon is a texture; the texture is reused by later results.
+						listSprite[(int)eUISprite.spr_p_rewardicon].enabled = false;
+						UITexture tex_rewardicon = rewardicon_go.GetComponent<UITexture>();
+						if (tex_rewardicon == null)
+						{
+							tex_rewardicon = rewardicon_go.gameObject.AddComponent<UITexture>();
+							tex_rewardicon.width = _width;
+							tex_rewardicon.height = _height;
+						}
+						tex_rewardicon.enabled = true;
 						tex_rewardicon.mainTexture = Singleton<ResMgr>.Instance.Refrence<Texture2D>(icon_key);
 					}
 					else
 					{
+						UITexture tex_old = listSprite[(int)eUISprite.spr_p_rewardicon].GetComponent<UITexture>();
+						if (tex_old != null) tex_old.enabled = false;
+						listSprite[(int)eUISprite.spr_p_rewardicon].enabled = true;
 						listSprite[(int)eUISprite.spr_p_rewardicon].spriteName = icon_key;
 					}
 					listLabel[(int)eUILabel.label_p_highscore].text = BestScore.ToString();
@@ -675,6 +690,13 @@ namespace talnorio.Mainlobby
 		{
 			// The result and pause overlays stay visible, and timeScale stays 0, until the lounge
 			// data request calls back.
+			if (scene_mainlobby.Instance == null)
+			{
+				listObj[(int)eUIObj.obj_p_result].SetActive(false);
+				listObj[(int)eUIObj.obj_p_pause].SetActive(false);
+				Time.timeScale = 1f;
+				return;
+			}
 			scene_mainlobby
 				.Instance
 				.packetManager
