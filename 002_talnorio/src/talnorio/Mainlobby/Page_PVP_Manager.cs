@@ -139,7 +139,7 @@ namespace talnorio.Mainlobby
                         // collects them before a new opponent list is requested.
                         if (timeSpan.TotalSeconds > 0)
                         {
-                            if (scene_mainlobby.Instance.server_pvp.league_result.rewards.Count > 0)
+                            if (scene_mainlobby.Instance.server_pvp.league_result != null && scene_mainlobby.Instance.server_pvp.league_result.rewards.Count > 0)
                             {
                                 ShowRewardPopup();
                             }
