@@ -317,6 +317,7 @@ namespace talnorio.Mainlobby
 					else
 					{
 						this.clickStartBtn = false;
+						this.ShowFleetInfo();
 						this.TreatClickStartBtn();
 					}
 					this.ShowFleetInfo();
@@ -1168,7 +1169,10 @@ namespace talnorio.Mainlobby
 		/// </summary>
 		private void ShowRaidInfo()
 		{
-			this.myRanking = (int)scene_mainlobby.Instance.server_raid.league_result.ranking;
+			if (scene_mainlobby.Instance.server_raid.league_result != null)
+			{
+				this.myRanking = (int)scene_mainlobby.Instance.server_raid.league_result.ranking;
+			}
 			this.nowPhase = 1;
 			// Scans from the last phase backwards. The first phase whose damage has reached its
 			// full durability means the player is in the next phase. With totals {250, 400, 600}
