@@ -116,13 +116,12 @@ public class LobbyTests
         var info = Find(PageName.SetFormation, "view/Layer_Depth_1/middle/info0" + place).transform;
         System.Func<string, string> sprite = name => info.Find(name).GetComponent<UISprite>().spriteName, label = name => info.Find(name).GetComponent<UILabel>().text;
         var icons = new[] { "icon_skill_1", "icon_skill_2", "icon_skill_3", "icon_skill_4" };
-        // The special and passive sprites serve both views.
-        Assert.That(new[] { "spr_p_defaultskill1", "spr_p_defaultskill2", "spr_p_special", "spr_p_passive" }.Select(sprite), Is.EqualTo(icons));
+        Assert.That(new[] { "spr_p_defaultskill1", "spr_p_defaultskill2", "spr_p_defaultspecial", "spr_p_defaultpassive" }.Select(sprite), Is.EqualTo(icons));
         Assert.That(label("label_p_defaultmatchcrewname"), Is.EqualTo("Mental model 1003"));
         RunningGame.Tap(info.Find("btn_p_moreinfo"));
         Assert.That(RunningGame.RunUntil(() => label("label_p_shipname") == "Ship 1003", 100), "its details open");
         Assert.That(new[] { "label_p_mentalmodel_name", "label_p_shiptype", "label_p_nanomaterial" }.Select(label), Is.EqualTo(new[] { "Mental model 1003", "SS", "35" }));
-        Assert.That(new[] { "spr_p_skill1", "spr_p_skill2" }.Select(sprite), Is.EqualTo(icons.Take(2)));
+        Assert.That(new[] { "spr_p_skill1", "spr_p_skill2", "spr_p_special", "spr_p_passive" }.Select(sprite), Is.EqualTo(icons));
         RunningGame.MainPage();
     }
 

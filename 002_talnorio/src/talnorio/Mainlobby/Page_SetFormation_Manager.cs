@@ -723,10 +723,10 @@ namespace talnorio.Mainlobby
 			totalInfo.totalPower += shipPower;
 			listVesselObj[_ShipOrder].listSprite[4].spriteName = shipInfo.skill_icon1;
 			listVesselObj[_ShipOrder].listSprite[5].spriteName = shipInfo.skill_icon2;
-			// Sprites 2 and 3 are shared with SetMoreInfo; only the two skill icons have separate
-			// default sprites, 4 and 5.
-			listVesselObj[_ShipOrder].listSprite[2].spriteName = shipInfo.skill_special;
-			listVesselObj[_ShipOrder].listSprite[3].spriteName = shipInfo.skill_passive;
+			// The default special and passive icons are sprites 6 and 7, separate from the
+			// SetMoreInfo sprites 2 and 3.
+			listVesselObj[_ShipOrder].listSprite[6].spriteName = shipInfo.skill_special;
+			listVesselObj[_ShipOrder].listSprite[7].spriteName = shipInfo.skill_passive;
 		}
 
 		public void btn_Click_OpenMoreInfo(int ShipOrder)
