@@ -95,6 +95,16 @@ namespace talnorio.Mainlobby
             return scene_mainlobby.Instance.server_ships.Find(_x => _x.uid == UID);
         }
 
+        private List<Dormitory.Slot> CopyServerSlots()
+        {
+            return PageBaseManager.ServerDormitory.slots.Select(_s =>
+            {
+                Dormitory.Slot slot = new Dormitory.Slot();
+                slot.Copy(_s);
+                return slot;
+            }).ToList();
+        }
+
         /// <summary>
         /// Decides whether the character with _MentalUID may go into the slot at selectedIndex. It
         /// returns false without a popup when the slot already holds that character. It returns
@@ -222,7 +232,7 @@ namespace talnorio.Mainlobby
                             JObject.Parse(JsonConvert.SerializeObject(PageBaseManager.ServerDormitory));
                         talnorio.databox.Core.data["base"].Value = JsonConvert.SerializeObject(jsonObject);
                         listTempDormitoryMental.Clear();
-                        listTempDormitoryMental = PageBaseManager.ServerDormitory.slots.ToList();
+                        listTempDormitoryMental = CopyServerSlots();
                         ShowDormitoryInfo();
                     }
                 );
@@ -233,7 +243,7 @@ namespace talnorio.Mainlobby
                 .Subscribe(_x =>
                     {
                         listTempDormitoryMental.Clear();
-                        listTempDormitoryMental = PageBaseManager.ServerDormitory.slots.ToList();
+                        listTempDormitoryMental = CopyServerSlots();
                         ShowDormitoryInfo();
                         ShowBuffFoodInfo();
                         ShowFoodInsertInfo();
@@ -344,7 +354,7 @@ namespace talnorio.Mainlobby
                                 () =>
                                 {
                                     listTempDormitoryMental.Clear();
-                                    listTempDormitoryMental = PageBaseManager.ServerDormitory.slots.ToList();
+                                    listTempDormitoryMental = CopyServerSlots();
                                 }
                             );
                         }
