@@ -72,7 +72,7 @@ namespace talnorio.Mainlobby
         
         /// <summary>
         /// A nonzero value starts the per-tick countdown in the Msg_RefreshTime handler. InitData
-        /// sets it only when an upgrade is running.
+        /// sets it when an upgrade is running and clears it otherwise.
         /// </summary>
         long endTime;
         TimeSpan timeSpan;
@@ -192,7 +192,7 @@ namespace talnorio.Mainlobby
             // Condition ExtensionTime
             listLabel[ ( int )eUILabel.label_p_condition_minutetime ].text = listNext[ 3 ].ToString( );
             // When no upgrade is running, the countdown label and its title are hidden.
-            if( _LevelupEndTime == 0 ) { listLabel[ ( int )eUILabel.label_p_leveluptime ].gameObject.SetActive(false); listObj[ ( int )eUIObj.obj_p_leveluptime_title ].SetActive( false ); }
+            if( _LevelupEndTime == 0 ) { endTime = 0; listLabel[ ( int )eUILabel.label_p_leveluptime ].gameObject.SetActive(false); listObj[ ( int )eUIObj.obj_p_leveluptime_title ].SetActive( false ); }
             else
             {
                 endTime = _LevelupEndTime;
