@@ -116,9 +116,8 @@ namespace talnorio.Mainlobby
 				.ThrottleFirst(TimeSpan.FromSeconds(0.5f))
 				.Subscribe( _x => 
 				{
-					// Pages hold 10 ranks, so rank 25 gives page 3 and rank 9 gives page 1. Note
-					// that rank 10 gives page 2.
-					int page = ((int)scene_mainlobby.Instance.server_raid.league_result.ranking / 10) + 1;
+					// Pages hold 10 ranks, so rank 25 gives page 3, and ranks 9 and 10 give page 1.
+					int page = (((int)scene_mainlobby.Instance.server_raid.league_result.ranking - 1) / 10) + 1;
 					scene_mainlobby.Instance.packetManager.Raid_Request_RankingServerdata(page, () => 
 					{
 						ViewObj.SetActive(false);
