@@ -71,12 +71,13 @@ namespace talnorio.Mainlobby
 		}
 
 		/// <summary>
-		/// Shows page 1 from the data already loaded. The caller must have requested that page
-		/// before it publishes the open message.
+		/// Shows the data already loaded, on the page worked out from the rank of its first row.
+		/// The caller must have requested that page before it publishes the open message.
 		/// </summary>
 		private void Init()
 		{
-			nowPage = 1;
+			var list = scene_mainlobby.Instance.server_raid_ranking_list;
+			nowPage = list.Count > 0 ? (int)((list[0].ranking - 1) / 10) + 1 : 1;
 			SetRankingList();
 			SetPage();
 		}
@@ -181,8 +182,8 @@ namespace talnorio.Mainlobby
 				.Subscribe( _x =>
 				{
 					// This uses the same 10-per-page rule as the result popup. It is not clamped
-					// to 10, so a rank of 100 or more gives a page above 10.
-					int page = (raidManager.MyRanking / 10) + 1;
+					// to 10, so a rank above 100 gives a page above 10.
+					int page = ((raidManager.MyRanking - 1) / 10) + 1;
 					nowPage = page;
 
 					scene_mainlobby.Instance.packetManager.Raid_Request_RankingServerdata(page, () =>
