@@ -80,10 +80,12 @@ namespace talnorio.Mainlobby
             SQLMainLobbyQuery.GetSQLDataMulti("select reward_type_idx, reward_idx, crew_grade, item_grade, reward_rate from randombox_group_info where randombox_group_idx=" + _RandomIdx, ref list);
             int rewardType = SQLMainLobbyQuery.StringToInt(list[0].listReturn[0]);
             // The title returned here picks the path; any value other than "crew" or "item" leaves
-            // the labels unchanged.
+            // the labels blank.
             string str = SQLMainLobbyQuery.GetSQLData_One_ToString("select title from reward_info where idx = " + rewardType);
 
             dictProbability.Clear();
+            foreach (eUILabel lbl in Enum.GetValues(typeof(eUILabel)))
+                listLabel[(int)lbl].text = string.Empty;
 
             if (str == "crew")
             {
@@ -141,7 +143,7 @@ namespace talnorio.Mainlobby
 
         /// <summary>
         /// Maps crew grades to fixed label rows, SSR first and N fourth. A grade outside these four
-        /// is counted but never shown, and a row with no matching grade keeps its old text.
+        /// is counted but never shown, and a row with no matching grade is left blank.
         /// </summary>
         void ShowProbability_Crew()           // 크루 뽑기 확률 보여주기.
         {
