@@ -262,7 +262,11 @@ namespace talnorio.Mainlobby
             }
 
             if (buyItemInfo.effPath == null)
+            {
+                if (effObj != null)
+                    effObj.SetActive(false);
                 return;
+            }
 
             if (buyItemInfo.effPath == string.Empty)
                 buyItemInfo.effPath = @"FX\scene_gacha\FX\ui_reward_glow_white_00";
