@@ -95,6 +95,7 @@ namespace talnorio.Mainlobby
                     // server request.
                     if(selectedFleetIdx == _x.FleetIndex_ZeroBase)
                     {
+                        if (showFleetList) RestoreScenarioDepth();
                         showFleetList = false;
                         SetFleetList();
                         this.obj_Screen.SetActive(this.showFleetList);
@@ -107,6 +108,7 @@ namespace talnorio.Mainlobby
                         // The server change is requested before the list closes. The list is not
                         // rebuilt until it is opened again.
                         scene_mainlobby.Instance.packetManager.Challenge_Request_ChangeModeFleet(_x.FleetIndex_ZeroBase, fmMode);
+                        if (showFleetList) RestoreScenarioDepth();
 
                         showFleetList = false;
                         SetFleetList();
@@ -130,6 +132,15 @@ namespace talnorio.Mainlobby
             showFleetList = false;
         }
 
+
+        private void RestoreScenarioDepth()
+        {
+            if (fmMode != FormationModifyMode.Scenario) return;
+            this.gameObject.GetComponent<UISprite>().depth = this.oldDepth;
+            this.label_FleetName.depth = this.oldDepth + 1;
+            this.obj_ArrowDown.GetComponent<UISprite>().depth = this.oldDepth + 2;
+            this.obj_ArrowUp.GetComponent<UISprite>().depth = this.oldDepth + 2;
+        }
 
         private void SetFleetList()
         {
