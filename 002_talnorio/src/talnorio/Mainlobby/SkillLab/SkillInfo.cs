@@ -277,14 +277,14 @@ namespace talnorio.Mainlobby.SkillLab
         }
 
         /// <summary>
-        /// Placeholders %v0%..%v4% map to the fixed keys above. ongoing_time must be an integer in
+        /// Placeholders %v0%..%v4% map to the fixed keys above. ongoing_time is a number of
         /// ms: 1500 becomes "1.5".
         /// </summary>
         public void ReloadDesLabel(Dictionary<string, string> addValList)
         {
             skillDesLabel.text = orgDesStr.Replace("%v0%", addValList["value"])
                 .Replace("%v1%", addValList["passive_rate"])
-                .Replace("%v2%", float.Parse((int.Parse(addValList["ongoing_time"]) * 0.001f).ToString("n2")).ToString())
+                .Replace("%v2%", float.Parse((float.Parse(addValList["ongoing_time"]) * 0.001f).ToString("n2")).ToString())
                 .Replace("%v3%", addValList["passive_condition_value"])
                 .Replace("%v4%", addValList["dot_count"]);
         }
