@@ -13,8 +13,8 @@ namespace talnorio.Mainlobby.SkillLab
     {
         public void SelectFirstItem()
         {
-            // Throws if viewItemList is empty, since the first visible item is read without a
-            // count check.
+            // Nothing is selected when viewItemList is empty.
+            if (viewItemList.Count == 0) return;
             WarehouseCharItem _lastItem = null;
 
             // 마지막 선택된 항목이 있다면
@@ -74,7 +74,9 @@ namespace talnorio.Mainlobby.SkillLab
             // Sort.
             Sort(SortItemType.Sort1_1, SortItemType.Sort2_6); // 별수 높은거에서 낮은거로
 
-            // Throws if there were no ships, because lastItem stays null when the array is empty.
+            // Nothing more to do if there were no ships, because lastItem stays null when the
+            // array is empty.
+            if (lastItem == null) return;
             WarehouseCharItem _lastCharItem = lastItem.GetComponent<WarehouseCharItem>();
             // Runs after Sort has reselected the same ship, so that ship ends up unchosen.
             _lastCharItem.SetChoose(false);
