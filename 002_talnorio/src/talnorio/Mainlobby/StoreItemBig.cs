@@ -345,8 +345,8 @@ namespace talnorio.Mainlobby
             if (sqlFinanceData[0].Equals("cash"))
             {
                 isCash = true;
-                // iapCantBuy is only changed on the cash branch. If a tile is reused for a
-                // non-cash item, the value from the earlier cash item stays set.
+                // iapCantBuy follows the IAP state here. The non-cash branch clears it, so a
+                // reused tile does not keep the value from an earlier cash item.
                 iapCantBuy = !ShopManager.IAPInit;
                 if (iapCantBuy)
                 {
@@ -412,6 +412,8 @@ namespace talnorio.Mainlobby
             else
             {
                 isCash = false;
+                iapCantBuy = false;
+                listObj[(int)eUIObj.obj_u_iaplock].SetActive(false);
                 GetComponent<UIButton>().tweenTarget = listObj[(int)eUIObj.obj_u_nocashframe];
                 listObj[(int)eUIObj.obj_u_cashframe].SetActive(false);
                 listObj[(int)eUIObj.obj_u_nocashframe].SetActive(true);
