@@ -417,6 +417,8 @@ namespace talnorio.Mainlobby
 			else
 			{
 				isCash = false;
+				iapCantBuy = false;
+				listObj[(int)eUIObj.obj_u_iaplock].SetActive(false);
 
 				// UIButton - WA 콜라이더 크기에 액자 트윈을 붙이지 못함
 				gameObject.GetComponent<UIButton>().tweenTarget = listObj[(int)eUIObj.obj_u_nocashframe];
