@@ -328,7 +328,7 @@ namespace talnorio.Mainlobby
                 return;
             }
 
-            labPeriod.gameObject.SetActive(false);
+            labPeriod.gameObject.SetActive(true);
 
             List<string> listSQL = new List<string>();
 
@@ -403,6 +403,7 @@ namespace talnorio.Mainlobby
                 {
                     SendToServer_SelectedIndex(curSelectedIndex);
                 }
+                prevSelectedIndex = curSelectedIndex;
             }
         }
 
