@@ -53,6 +53,7 @@ public class ControllerBreakThroughResult : MonoBehaviour
     public int oldRequireNono;
     public	DefaultAbility oldShipability;
     bool isBaseView = true;
+    IDisposable closeTimer;
 
     Animation compAnim;
 
@@ -249,6 +250,9 @@ public class ControllerBreakThroughResult : MonoBehaviour
 	        oldShipability = _x.oldShipability;
             onCloseEvent = _x.onCloseEvent;
 
+            if (closeTimer != null)
+                closeTimer.Dispose();
+
             // A new open always starts on the summary view, so a later close plays the
             // close-on-base clip.
             isBaseView = true;
@@ -292,16 +296,15 @@ public class ControllerBreakThroughResult : MonoBehaviour
             float length = compAnim[name].length;
 
             // The object is deactivated only after the close clip has had time to play. This timer
-            // is not added to the component, so it still fires if another open arrives first. It
-            // then runs that open's onCloseEvent and hides the new view.
-            Observable.Timer(TimeSpan.FromSeconds(length)).Subscribe(_xx =>
+            // is added to the component and cancelled by the next open, so it cannot hide a new view.
+            closeTimer = Observable.Timer(TimeSpan.FromSeconds(length)).Subscribe(_xx =>
             {
                 // A MsgOpen without onCloseEvent leaves it null, so the check keeps the close from
                 // throwing.
                 if(onCloseEvent != null)
                     onCloseEvent();
                 this.gameObject.SetActive(false);
-            });
+            }).AddTo(this);
         }).AddTo(this);
 
         // The object starts hidden. It stays subscribed, so a later MsgOpen can show it again.

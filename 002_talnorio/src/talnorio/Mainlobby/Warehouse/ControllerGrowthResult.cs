@@ -115,6 +115,7 @@ namespace talnorio.Mainlobby.Warehouse
         /// Tracks which panel is on screen, so that close plays the matching exit clip.
         /// </summary>
         bool isBase = true;
+        IDisposable closeTimer;
         /// <summary>
         /// Never filled in the code here, so no FromToDelta.SetText runs from this class.
         /// </summary>
@@ -241,6 +242,9 @@ namespace talnorio.Mainlobby.Warehouse
                 oldRequireNono = _x.oldRequireNono;
                 oldShipability = _x.oldShipability;
                 onCloseEvent = _x.onCloseEvent;
+
+                if (closeTimer != null)
+                    closeTimer.Dispose();
                 
                 // Each open starts on the base panel, whatever panel was shown when it last
                 // closed.
@@ -301,15 +305,15 @@ namespace talnorio.Mainlobby.Warehouse
                 // The clip length sets the delay, so the callback fires only after the exit
                 // animation ends.
                 float clipTime = compAnim[str].length;
-                // This timer is not bound by AddTo, so it still fires if the object is destroyed
-                // first. A second close before it fires runs the callback twice.
-                Observable.Timer(TimeSpan.FromSeconds(clipTime)).Subscribe(_xx =>
+                // This timer is bound by AddTo and cancelled by the next open, so it cannot hide a
+                // new view. A second close before it fires runs the callback twice.
+                closeTimer = Observable.Timer(TimeSpan.FromSeconds(clipTime)).Subscribe(_xx =>
                 {
                     // Callback may be null; the screen hides whether or not a callback is set.
                     if (onCloseEvent != null)
                         onCloseEvent();
                     gameObject.SetActive(false);
-                });
+                }).AddTo(this);
             }).AddTo(this);
             gameObject.SetActive(false);
         }
