@@ -209,9 +209,11 @@ namespace talnorio.Mainlobby.Warehouse
 			} 
 			catch( NullReferenceException )
 			{
+				BlockScreen.UnBlock( "WarehouseGrowth.OnReinforce" );
 			} 
 			catch( Exception )
 			{
+				BlockScreen.UnBlock( "WarehouseGrowth.OnReinforce" );
 			}
 		}
 		
@@ -339,9 +341,11 @@ namespace talnorio.Mainlobby.Warehouse
 				} 
 				catch( NullReferenceException )
 				{
+					BlockScreen.UnBlock( "WarehouseGrowth.OnBreakthrough" );
 				} 
 				catch( Exception )
 				{
+					BlockScreen.UnBlock( "WarehouseGrowth.OnBreakthrough" );
 				}
 			} 
 			else 

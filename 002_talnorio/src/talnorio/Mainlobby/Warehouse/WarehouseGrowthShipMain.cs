@@ -113,8 +113,8 @@ namespace talnorio.Mainlobby.Warehouse
 			}
 
 			PlayEffectOnce("ef_ui_touch_reinforce_00");
-			// The block is lifted only in the success callback; on error the page changes instead,
-			// and the 60 second timeout is the fallback.
+			// The block is lifted in the success callback or when this throws; on a server error
+			// the page changes instead, and the 60 second timeout is the fallback.
 			BlockScreen.Block("WarehouseGrowth.OnReinforce", 60.0f);
 			long target_ship_uid = Convert.ToInt64(param[0]);
 			long[] source_ship_uids = param.Where(x => x.Contains("s:")).Select(x => Convert.ToInt64(x.Split(':')[1])).ToArray();
@@ -206,8 +206,9 @@ namespace talnorio.Mainlobby.Warehouse
 					});
 				}
 			} catch(NullReferenceException) {
-				// nothing
+				BlockScreen.UnBlock("WarehouseGrowth.OnReinforce");
 			} catch(Exception) {
+				BlockScreen.UnBlock("WarehouseGrowth.OnReinforce");
 			}
 		}
 
@@ -325,8 +326,9 @@ namespace talnorio.Mainlobby.Warehouse
 					});
 				}
 			}catch(NullReferenceException) {
-				// nothing
+				BlockScreen.UnBlock("WarehouseGrowth.OnBreakthrough");
 			} catch(Exception) {
+				BlockScreen.UnBlock("WarehouseGrowth.OnBreakthrough");
 			}
 		}
 
