@@ -105,9 +105,10 @@ namespace talnorio.Mainlobby.Warehouse
         {
             orgItemList.ForEach(item =>
             {
-                // Growth items have no WarehouseCharItem, so script is null for them here and
-                // script.Uid would fail once items exist in orgItemList.
+                // Growth items have no WarehouseCharItem, so script is null for them and they are
+                // skipped here.
                 var script = item.GetComponent<WarehouseCharItem>();
+                if (!script) return;
                 var shipsData = WarehouseDef.GetShipsData(script.Uid);
                 script.Refresh(InfoListTabType.Ship, shipsData);
             });
