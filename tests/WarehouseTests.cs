@@ -72,6 +72,8 @@ public class WarehouseTests
         var growth = page.GetComponentInChildren<WarehouseGrowthShipInfoMain>();
         Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "growth page open");
         var list = page.GetComponentInChildren<WarehouseGrowthShipListMain>();
+        // After the items, the ships that are in no use are offered as material too.
+        Assert.That(list.GetComponentsInChildren<WarehouseCharItem>().Select(c => c.Uid), Is.Not.Empty.And.No.EqualTo(101L), "other ships offered");
         RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().First(i => i.Idx == 3004));
         RunningGame.Tap(list.GetComponentsInChildren<WarehouseGrowthItem>().Single(i => i.Idx == 3010));
         // The preview reckons as the server will (below): level 3, ship 1001's gate, where a third material is refused.

@@ -97,6 +97,10 @@ namespace talnorio.Mainlobby.Warehouse
             orgItemList.ForEach(item =>
             {
                 var script = item.GetComponent<WarehouseCharItem>();
+                if (script == null)
+                {
+                    return;
+                }
                 var shipsData = WarehouseDef.GetShipsData(script.Uid);
                 script.Refresh(InfoListTabType.Ship, shipsData);
             });
@@ -148,10 +152,11 @@ namespace talnorio.Mainlobby.Warehouse
                 return item.GetComponent<WarehouseItemBase>().Idx;
             }).ToList();
 
-            // Ships are not added back below, so after this sort the reinforce view holds only
-            // items.
+            // Ships are added back after the items, so the reinforce view holds items first and
+            // then ships.
             var targetScript = targetItem.GetComponent<WarehouseCharItem>();
             var item_list = viewItemList.Where(item => item.GetComponent<WarehouseGrowthItem>() != null).ToList();
+            var char_list = viewItemList.Where(item => item.GetComponent<WarehouseGrowthItem>() == null).ToList();
             var items_target = item_list.Where(item => item.GetComponent<WarehouseGrowthItem>().ShipKind == targetScript.ShipKind).ToList();
             var items_others = item_list.Where(item => item.GetComponent<WarehouseGrowthItem>().ShipKind != targetScript.ShipKind).ToList();
 
@@ -164,6 +169,7 @@ namespace talnorio.Mainlobby.Warehouse
 
             viewItemList.InsertRange(0, items_target);
             viewItemList.InsertRange(viewItemList.Count, items_others);
+            viewItemList.AddRange(char_list);
         }
 
 
