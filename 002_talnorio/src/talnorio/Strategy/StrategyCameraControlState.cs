@@ -145,7 +145,7 @@ namespace talnorio.Strategy
                         {
                             if (camera.transform.position.y > downMin)
                             {
-                                float i = (downMin - pos.y) / vec.y;
+                                float i = (pos.y - downMin) / vec.y;
                                 camera.transform.position += (vec - vec * i);
                             }
                         }
@@ -180,12 +180,12 @@ namespace talnorio.Strategy
 
             if (pos.y > upMax)
             {
-                float i = (upMax - pos.y) / vec.y;
+                float i = (upMax - camera.transform.position.y) / vec.y;
                 camera.transform.position += vec * i;
             }
             else if (pos.y < downMin)
             {
-                float i = (downMin - pos.y) / vec.y;
+                float i = (downMin - camera.transform.position.y) / vec.y;
                 camera.transform.position += vec * i;
             }
             else
