@@ -149,6 +149,7 @@ namespace talnorio.Strategy
 			{
 			   GameObject.Destroy(child.gameObject);
 			}
+			gridObj.transform.DetachChildren();
 
 			{
 				// 이름
