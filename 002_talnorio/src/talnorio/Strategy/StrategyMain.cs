@@ -1179,7 +1179,7 @@ namespace talnorio.Strategy
 									// Confirming queues a standby battle in attack mode, with a
 									// formation taken from the angle between the facings, and then
 									// starts the encounter.
-									Singleton<StrategyData>.Instance.AddStandByInfo(myShipScript.Data, component.Data, BattleMode.ATTK, Fuc.AtkAngleToFormatType(this.gameObject.transform.forward, posScript.CurShip.transform.forward));
+									Singleton<StrategyData>.Instance.AddStandByInfo(myShipScript.Data, component.Data, BattleMode.ATTK, Fuc.AtkAngleToFormatType(obj.transform.forward, posScript.CurShip.transform.forward));
 									this.OnEncounterEnemy(posScript.CurShip);
 								};
 								PopupBase<PopupYesNo>.Instance.OnNo = delegate
