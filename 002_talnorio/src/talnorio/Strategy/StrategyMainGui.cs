@@ -120,7 +120,8 @@ namespace talnorio.Strategy
 		}
 		/// <summary>
 		/// Disabling always stops the ship info panel; the ship list and reward forms are stopped
-		/// too, then resumed again unless the state is DepolyShip.
+		/// too, then resumed again unless the state is DepolyShip. Enabling resumes the panel and
+		/// the reward form, and the ship list outside DepolyShip.
 		/// </summary>
 		protected void SetEnable( bool _enable ,MainStateType _state)
 		{
@@ -128,6 +129,12 @@ namespace talnorio.Strategy
 			if(isEnable)
 			{
 				myShipInfo.GetComponent<StrategyShipInfo>().Resume();
+				rewardForm.GetComponent<StrategyRewardForm>().Resume();
+				// The ship list stays stopped during DepolyShip, as Init left it.
+				if(_state != MainStateType.DepolyShip)
+				{
+					shipInfoForm.GetComponent<StrategyShipInfoForm>().Resume();
+				}
 			}
 			else
 			{
