@@ -167,14 +167,21 @@ namespace talnorio.Strategy
 			var myFleetInfo = Singleton<StrategyData>.Instance.rootBattleData["strategy"]["my_fleet"][0] as JObject;
 			var shipDataList = myFleetInfo["ship_info"] as JArray;
 
-			// Only ships with is_live == 1 qualify; if none survive, Random.Range(0, 0) returns 0
-			// and the index throws.
+			// Only ships with is_live == 1 qualify; if none survive, the model view is hidden
+			// instead of showing a ship.
 			List<long>	aliveShipIdxList = shipDataList
 								.Where( data => data.Value<int>("is_live") == 1 )
 								.Select( data => data.Value<long>("idx") )
 								.ToList();
 
-			modelViewObj.GetComponent<StrategyModelView>().Show( aliveShipIdxList[UnityEngine.Random.Range(0, aliveShipIdxList.Count)] );
+			if( aliveShipIdxList.Count > 0 )
+			{
+				modelViewObj.GetComponent<StrategyModelView>().Show( aliveShipIdxList[UnityEngine.Random.Range(0, aliveShipIdxList.Count)] );
+			}
+			else
+			{
+				modelViewObj.SetActive(false);
+			}
 
 			// Repositioning comes after every item is added so the grid lays out the final set,
 			// then the scroll view resets to the start.
