@@ -504,6 +504,7 @@ namespace talnorio.Strategy
             JToken rootBattle = Singleton<StrategyData>.Instance.rootBattleData["strategy"];
 
             JArray myFleetData = rootBattle["my_fleet"] as JArray;
+            data["fleet_idx"] = myFleetData.Select(fleet => fleet.Value<long>("fleet_idx")).DefaultIfEmpty(0).Max() + 1;
             myFleetData.Add(data);
 
             // Decoys get no UI parent.
@@ -565,12 +566,17 @@ namespace talnorio.Strategy
         /// <summary>
         /// Returns the ship with the shortest path from the attacker, measured by CreatePath's
         /// return value. Ships on battlefield positions are skipped. On ties the earlier ship wins,
-        /// and the result is null if none qualifies.
+        /// a ship with no path is taken only when no other can be reached, and the result is null
+        /// if none qualifies.
         /// </summary>
         private StrategyShip FindNearTarget(GameObject _atk, List<GameObject> _list)
         {
             StrategyShip nearShip = null;
+            StrategyShip blockedShip = null;
             StrategyShip atkShip = _atk.GetComponent<StrategyShip>();
+            // A probe that finds no path spends the attacker's action, so it is put back after
+            // each probe.
+            int curAct = atkShip.Data.Value<int>("cur_act");
             // Sentinel that any real path length is expected to be below.
             int nearDistance = 999999;
             foreach (GameObject obj in _list)
@@ -582,6 +588,12 @@ namespace talnorio.Strategy
                 }
 
                 int dis = atkShip.CreatePath(obj);
+                atkShip.Data["cur_act"] = curAct;
+                if (dis <= 0)
+                {
+                    if (blockedShip == null) blockedShip = target;
+                    continue;
+                }
                 if (nearDistance > dis)
                 {
                     nearDistance = dis;
@@ -589,7 +601,7 @@ namespace talnorio.Strategy
                 }
             }
 
-            return nearShip;
+            return nearShip != null ? nearShip : blockedShip;
         }
     }
 }
