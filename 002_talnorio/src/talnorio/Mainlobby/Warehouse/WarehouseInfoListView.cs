@@ -109,7 +109,7 @@ namespace talnorio.Mainlobby.Warehouse
                 WarehouseListView<InfoListTabType> uView = obj.GetComponent<WarehouseListView<InfoListTabType>>();
                 if (uView.ViewType == _type)
                 {
-                    uView.RemoveUsedltem();
+                    uView.RemoveUsedItem();
                 }
             });
         }

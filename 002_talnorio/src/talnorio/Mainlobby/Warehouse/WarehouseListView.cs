@@ -103,7 +103,7 @@ namespace talnorio.Mainlobby.Warehouse
         /// Delete items that have been used in the ARMS.
         /// 刪除已經使用於道具欄中的item。
         /// </summary>
-        public void RemoveUsedltem()
+        public void RemoveUsedItem()
         {
             // Checked tiles are collected first because orgItemList cannot be changed while
             // ForEach walks it.
@@ -298,7 +298,7 @@ namespace talnorio.Mainlobby.Warehouse
         /// <param name="_filter2">僅顯示系列為自由國籍的物件</param>
         public virtual void Sort(MMOtherby _orderby, MMSort _sortTarget, MMFilter1 _filter1, MMFilter2 _filter2)
         {
-            // Criteria are stored so RemoveUsedltem can apply them again.
+            // Criteria are stored so RemoveUsedItem can apply them again.
             orderby = _orderby;
             sortTarget = _sortTarget;
             filter1 = _filter1;
