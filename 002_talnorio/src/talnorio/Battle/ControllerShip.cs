@@ -124,8 +124,8 @@ namespace talnorio.Battle
         {
             get
             {
-                int num = SelectQR.QRFirst_int("aggro", "ship_info", "idx=" + this.idx);
-                return num;
+                int aggro = SelectQR.QRFirst_int("aggro", "ship_info", "idx=" + this.idx);
+                return aggro;
             }
         }
 
@@ -154,8 +154,8 @@ namespace talnorio.Battle
 
         public int AvailableAngleCnt(SkillBase.SkillType skt)
         {
-            int num = 0;
-            NodeTurretProjectile[] nodeTurretProjectileArray = (NodeTurretProjectile[]) null;
+            int availableCount = 0;
+            NodeTurretProjectile[] nodeTurretProjectileArray = null;
             switch (skt)
             {
                 case SkillBase.SkillType.CANNON:
@@ -165,27 +165,27 @@ namespace talnorio.Battle
                     nodeTurretProjectileArray = base.GetComponentsInChildren<NodeLaser>();
                     break;
                 case SkillBase.SkillType.MISSILE:
-                    System.Collections.ArrayList arrayList1 = new System.Collections.ArrayList();
+                    System.Collections.ArrayList missileNodes = new System.Collections.ArrayList();
                     foreach (NodeMissile nodeMissile in base.GetComponentsInChildren<NodeMissile>())
                     {
                         if (nodeMissile.SkillType == SkillBase.SkillType.MISSILE)
-                            arrayList1.Add((object)nodeMissile);
+                            missileNodes.Add(nodeMissile);
                     }
-                    nodeTurretProjectileArray = (NodeTurretProjectile[]) arrayList1.ToArray(typeof (NodeTurretProjectile));
+                    nodeTurretProjectileArray = (NodeTurretProjectile[]) missileNodes.ToArray(typeof (NodeTurretProjectile));
                     break;
                 case SkillBase.SkillType.TORPEDO:
-                    System.Collections.ArrayList arrayList2 = new System.Collections.ArrayList();
+                    System.Collections.ArrayList torpedoNodes = new System.Collections.ArrayList();
                     foreach (NodeMissile nodeMissile in base.GetComponentsInChildren<NodeMissile>())
                     {
                         if (nodeMissile.SkillType == SkillBase.SkillType.TORPEDO)
-                            arrayList2.Add((object)nodeMissile);
+                            torpedoNodes.Add(nodeMissile);
                     }
-                    nodeTurretProjectileArray = (NodeTurretProjectile[]) arrayList2.ToArray(typeof (NodeTurretProjectile));
+                    nodeTurretProjectileArray = (NodeTurretProjectile[]) torpedoNodes.ToArray(typeof (NodeTurretProjectile));
                     break;
                 // Skill types without turret nodes count as one available angle, so they are never
                 // blocked by angles.
                 default:
-                    ++num;
+                    ++availableCount;
                     break;
             }
             if (nodeTurretProjectileArray != null)
@@ -193,38 +193,38 @@ namespace talnorio.Battle
                 foreach (NodeTurretProjectile nodeTurretProjectile in nodeTurretProjectileArray)
                 {
                     if (nodeTurretProjectile.IsCanShootDegree)
-                        ++num;
+                        ++availableCount;
                 }
             }
-            return num;
+            return availableCount;
         }
 
         private int GetSameTypeValue(DataRow row, long idx, string val, int reinforcement_count)
         {
-            int num = 0;
+            int total = 0;
             if (row["main_status1_type"].ToString() == val)
             {
                 int qr_val = (int) row["main_status1_value"];
                 // For each slot whose type matches, the reinforcement total for that slot's column
                 // is added on top of the base value.
-                num += qr_val + SelectQR.CrewReinforcementTotal("main_status1_value", idx, reinforcement_count);
+                total += qr_val + SelectQR.CrewReinforcementTotal("main_status1_value", idx, reinforcement_count);
             }
             if (row["main_status2_type"].ToString() == val)
             {
                 int qr_val = (int) row["main_status2_value"];
-                num += qr_val + SelectQR.CrewReinforcementTotal("main_status2_value", idx, reinforcement_count);
+                total += qr_val + SelectQR.CrewReinforcementTotal("main_status2_value", idx, reinforcement_count);
             }
             if (row["sub_status1_type"].ToString() == val)
             {
                 int qr_val = (int) row["sub_status1_value"];
-                num += qr_val + SelectQR.CrewReinforcementTotal("sub_status1_value", idx, reinforcement_count);
+                total += qr_val + SelectQR.CrewReinforcementTotal("sub_status1_value", idx, reinforcement_count);
             }
             if (row["sub_status2_type"].ToString() == val)
             {
                 int qr_val = (int) row["sub_status2_value"];
-                num += qr_val + SelectQR.CrewReinforcementTotal("sub_status2_value", idx, reinforcement_count);
+                total += qr_val + SelectQR.CrewReinforcementTotal("sub_status2_value", idx, reinforcement_count);
             }
-            return num;
+            return total;
         }
 
         public int CrewSum(string val)
@@ -232,12 +232,12 @@ namespace talnorio.Battle
             int sum = 0;
             this.ForeachAllCrew((Action<JToken>) (jCrew =>
             {
-              long int64 = jCrew.Value<long>((object) "idx");
-              int reinforcement_integer = jCrew.Value<int>((object) "reinforcementCount");
-              string sql = string.Format("select main_status1_type, main_status1_value,main_status2_type, main_status2_value,sub_status1_type,  sub_status1_value,sub_status2_type,  sub_status2_value  from crew_info where idx={0}", (object) int64);
+              long crewIdx = jCrew.Value<long>("idx");
+              int reinforcement_integer = jCrew.Value<int>("reinforcementCount");
+              string sql = string.Format("select main_status1_type, main_status1_value,main_status2_type, main_status2_value,sub_status1_type,  sub_status1_value,sub_status2_type,  sub_status2_value  from crew_info where idx={0}", crewIdx);
               // This assumes crew_info has a row for every crew idx. An empty result throws.
               DataRow row = Singleton<SqliteDBMgr>.Instance.Execute(sql).Rows[0];
-              int valFromCrewInfo = this.GetSameTypeValue(row, int64, val, reinforcement_integer);
+              int valFromCrewInfo = this.GetSameTypeValue(row, crewIdx, val, reinforcement_integer);
               sum += valFromCrewInfo;
             }));
             return sum;
@@ -248,11 +248,11 @@ namespace talnorio.Battle
             int sum = 0;
             this.ForeachAllCrew((Action<JToken>) (jCrew =>
             {
-              long int64 = jCrew.Value<long>((object) "idx");
-              int reinforcement_integer = jCrew.Value<int>((object) "reinforcementCount");
-              string sql = string.Format("select  main_status1_value, main_status2_value,  sub_status1_value,  sub_status2_value  from crew_reinforcement_augment where crew_idx={0} and reinforcement_count <={1}", (object) int64, (object) reinforcement_integer);
+              long crewIdx = jCrew.Value<long>("idx");
+              int reinforcement_integer = jCrew.Value<int>("reinforcementCount");
+              string sql = string.Format("select  main_status1_value, main_status2_value,  sub_status1_value,  sub_status2_value  from crew_reinforcement_augment where crew_idx={0} and reinforcement_count <={1}", crewIdx, reinforcement_integer);
               DataTable dataTable = Singleton<SqliteDBMgr>.Instance.Execute(sql);
-              Dictionary<string, string> dictionary = new Dictionary<string, string>()
+              Dictionary<string, string> slotColumns = new Dictionary<string, string>()
               {
                 {
                   "main_status1_type",
@@ -273,16 +273,16 @@ namespace talnorio.Battle
               };
               foreach (DataRow row in dataTable.Rows)
               {
-                int num1 = 0;
-                foreach (KeyValuePair<string, string> keyValuePair in dictionary)
+                int rowSum = 0;
+                foreach (KeyValuePair<string, string> slotColumn in slotColumns)
                 {
                   // The nonzero check asks whether this crew's slot column holds the requested
                   // type. The augment row's value for that column is summed only when it does.
-                  int num2 = SelectQR.QRFirst_int(keyValuePair.Value, "crew_info", string.Format("idx={0} and {1}='{2}'", (object) int64, (object) keyValuePair.Key, (object) val));
-                  if (num2 != 0)
-                    num1 += (int) row[keyValuePair.Value];
+                  int typeMatch = SelectQR.QRFirst_int(slotColumn.Value, "crew_info", string.Format("idx={0} and {1}='{2}'", crewIdx, slotColumn.Key, val));
+                  if (typeMatch != 0)
+                    rowSum += (int) row[slotColumn.Value];
                 }
-                sum += num1;
+                sum += rowSum;
               }
             }));
             return sum;
@@ -312,20 +312,20 @@ namespace talnorio.Battle
 
         private int GetValueFromStatus(string tableName, string keyWord)
         {
-            int num1 = 0;
+            int total = 0;
             string sql = "select main_status1_type, main_status1_value, main_status2_type, main_status2_value,  sub_status1_type,  sub_status1_value,  sub_status2_type,  sub_status2_value from " + tableName + " where idx =" + this.idx;
             foreach (DataRow row in Singleton<SqliteDBMgr>.Instance.Execute(sql).Rows)
             {
                 if (row["main_status1_type"].ToString() == keyWord)
-                    num1 += (int) row["main_status1_value"];
+                    total += (int) row["main_status1_value"];
                 if (row["main_status2_type"].ToString() == keyWord)
-                    num1 += (int) row["main_status2_value"];
+                    total += (int) row["main_status2_value"];
                 if (row["sub_status1_type"].ToString() == keyWord)
-                    num1 += (int) row["sub_status1_value"];
+                    total += (int) row["sub_status1_value"];
                 if (row["sub_status2_type"].ToString() == keyWord)
-                    num1 += (int) row["sub_status2_value"];
+                    total += (int) row["sub_status2_value"];
             }
-            return num1;
+            return total;
         }
 
         private int CrewBaseCritical
@@ -356,8 +356,8 @@ namespace talnorio.Battle
         {
             get
             {
-                int num = this.CrewBaseCritical + this.CrewReinforcementBaseCritical;
-                return num;
+                int total = this.CrewBaseCritical + this.CrewReinforcementBaseCritical;
+                return total;
             }
         }
 
@@ -367,10 +367,10 @@ namespace talnorio.Battle
             {
                 if (this._criticalRate == -1)
                 {
-                    int num = this.LuckCritical + this.BaseCritical + this.CrewCritical;
+                    int rate = this.LuckCritical + this.BaseCritical + this.CrewCritical;
                     // The sum is clamped to 1..100 and cached for the ship's lifetime, so later
                     // changes to luck or crew do not change it.
-                    this._criticalRate = Mathf.Clamp(num, 1, 100);
+                    this._criticalRate = Mathf.Clamp(rate, 1, 100);
                 }
                 return this._criticalRate;
             }
@@ -436,12 +436,12 @@ namespace talnorio.Battle
             {
                 // The int overload of Random.Range excludes the upper bound, so the roll is 1..99.
                 // A rate of 100 always crits, and a rate of 1 crits 1 time in 99.
-                int num = UnityEngine.Random.Range(1, 100);
-                if (num <= this.CriticalRate)
+                int roll = UnityEngine.Random.Range(1, 100);
+                if (roll <= this.CriticalRate)
                 {
                     this.isCriticalDmg = true;
-                    int num2 = this.BaseCriticalDmg + this.CrewCriticalDmg;
-                    return num2;
+                    int critDmg = this.BaseCriticalDmg + this.CrewCriticalDmg;
+                    return critDmg;
                 }
                 this.isCriticalDmg = false;
                 return 0;
@@ -470,19 +470,19 @@ namespace talnorio.Battle
                     {
                         case eTYPE.NORMAL:
                         case eTYPE.BOSS:
-                            int num1 = SelectQR.QRFirst_int("luck", "ship_info", "idx=" + this.idx);
+                            int shipLuck = SelectQR.QRFirst_int("luck", "ship_info", "idx=" + this.idx);
                             int shipLevel = this.GetShipLevel();
-                            int num2 = SelectQR.QRFirst_int("luck", "ship_level_augment", "idx=" + this.idx);
-                            int breakthroughOptional = this.GetShipInfo().Value<int>((object) "breakthrough");
-                            int num3 = SelectQR.BreakThroughTotal("luck", Convert.ToInt64(this.idx), breakthroughOptional);
+                            int luckAugment = SelectQR.QRFirst_int("luck", "ship_level_augment", "idx=" + this.idx);
+                            int breakthroughOptional = this.GetShipInfo().Value<int>("breakthrough");
+                            int breakthroughLuck = SelectQR.BreakThroughTotal("luck", Convert.ToInt64(this.idx), breakthroughOptional);
                             // The level bonus is scaled by 0.01 per level above 1, then the sum is
                             // truncated. For example, luck 50, augment 200 and level 11 give 50 +
                             // 200 * 10 * 0.01 = 70, plus the breakthrough total.
-                            this._BaseLuck = (int) (num1 + num2 * (shipLevel - 1) * 0.01f) + num3;
+                            this._BaseLuck = (int) (shipLuck + luckAugment * (shipLevel - 1) * 0.01f) + breakthroughLuck;
                             break;
                         case eTYPE.RAIDBOSS:
-                            int num4 = SelectQR.QRFirst_int("luck", "raid_boss_info", "idx=" + this.idx);
-                            this._BaseLuck = num4;
+                            int raidLuck = SelectQR.QRFirst_int("luck", "raid_boss_info", "idx=" + this.idx);
+                            this._BaseLuck = raidLuck;
                             break;
                     }
 
@@ -519,8 +519,8 @@ namespace talnorio.Battle
         {
             get
             {
-                int num = this.CrewBaseLuck + this.CrewReinforcementLuck;
-                return num;
+                int total = this.CrewBaseLuck + this.CrewReinforcementLuck;
+                return total;
             }
         }
 
@@ -530,23 +530,23 @@ namespace talnorio.Battle
             {
                 if (this._BaseAccuracy == -1)
                 {
-                    int num1 = SelectQR.QRFirst_int("value", "common_info", "title='accuracy_revision'");
+                    int accuracyRevision = SelectQR.QRFirst_int("value", "common_info", "title='accuracy_revision'");
                     switch (this.eType)
                     {
                         case eTYPE.NORMAL:
                         case eTYPE.BOSS:
-                            int num2 = SelectQR.QRFirst_int("accuracy", "ship_info", "idx=" + this.idx);
+                            int shipAccuracy = SelectQR.QRFirst_int("accuracy", "ship_info", "idx=" + this.idx);
                             int shipLevel = this.GetShipLevel();
-                            int num3 = SelectQR.QRFirst_int("accuracy", "ship_level_augment", "idx=" + this.idx);
-                            int breakthroughOptional = this.GetShipInfo().Value<int>((object) "breakthrough");
-                            int num4 = SelectQR.BreakThroughTotal("accuracy", Convert.ToInt64(this.idx), breakthroughOptional);
+                            int accuracyAugment = SelectQR.QRFirst_int("accuracy", "ship_level_augment", "idx=" + this.idx);
+                            int breakthroughOptional = this.GetShipInfo().Value<int>("breakthrough");
+                            int breakthroughAccuracy = SelectQR.BreakThroughTotal("accuracy", Convert.ToInt64(this.idx), breakthroughOptional);
                             // The common accuracy revision is added before the ship's own
                             // accuracy, for both normal and raid ships.
-                            this._BaseAccuracy = (int) (num1 + (num2 + num3 * (shipLevel - 1) * 0.01f) + num4);
+                            this._BaseAccuracy = (int) (accuracyRevision + (shipAccuracy + accuracyAugment * (shipLevel - 1) * 0.01f) + breakthroughAccuracy);
                             break;
                         case eTYPE.RAIDBOSS:
-                            int num5 = SelectQR.QRFirst_int("accuracy", "raid_boss_info", "idx=" + this.idx);
-                            this._BaseAccuracy = num5 + num1;
+                            int raidAccuracy = SelectQR.QRFirst_int("accuracy", "raid_boss_info", "idx=" + this.idx);
+                            this._BaseAccuracy = raidAccuracy + accuracyRevision;
                             break;
                     }
                 }
@@ -574,8 +574,8 @@ namespace talnorio.Battle
         {
             get
             {
-                int num = this.CrewBaseAccuracy + this.CrewReinforcementAccuracy;
-                return num;
+                int total = this.CrewBaseAccuracy + this.CrewReinforcementAccuracy;
+                return total;
             }
         }
 
@@ -671,40 +671,40 @@ namespace talnorio.Battle
                     switch (this.eType)
                     {
                         case eTYPE.RAIDBOSS:
-                            int int_ = SelectQR.QRFirst_int("avoid", "raid_boss_info", "idx=" + this.idx);
-                            this._BaseAvoid = int_;
+                            int raidAvoid = SelectQR.QRFirst_int("avoid", "raid_boss_info", "idx=" + this.idx);
+                            this._BaseAvoid = raidAvoid;
                             break;
                         case eTYPE.NORMAL:
                         case eTYPE.BOSS:
-                            int num1 = 0;
+                            int shipAvoid = 0;
                             // Each lookup falls back to 0 on any exception. A missing level
                             // therefore makes (0 - 1) a negative multiplier on the augment term.
                             try
                             {
-                                num1 = SelectQR.QRFirst_int("avoid", "ship_info", "idx=" + this.idx);
+                                shipAvoid = SelectQR.QRFirst_int("avoid", "ship_info", "idx=" + this.idx);
                             }
                             catch (Exception)
                             {
                             }
-                            int num2 = 0;
+                            int avoidAugment = 0;
                             try
                             {
-                                num2 = SelectQR.QRFirst_int("avoid", "ship_level_augment", "idx=" + this.idx);
+                                avoidAugment = SelectQR.QRFirst_int("avoid", "ship_level_augment", "idx=" + this.idx);
                             }
                             catch (Exception)
                             {
                             }
-                            int num3 = 0;
+                            int shipLevel = 0;
                             try
                             {
-                                num3 = this.GetShipLevel();
+                                shipLevel = this.GetShipLevel();
                             }
                             catch (Exception)
                             {
                             }
-                            int breakthroughOptional = this.GetShipInfo().Value<int>((object) "breakthrough");
-                            int num4 = SelectQR.BreakThroughTotal("avoid", Convert.ToInt64(this.idx), breakthroughOptional);
-                            this._BaseAvoid = (int) (num1 + num2 * (num3 - 1) * 0.01f + num4);
+                            int breakthroughOptional = this.GetShipInfo().Value<int>("breakthrough");
+                            int breakthroughAvoid = SelectQR.BreakThroughTotal("avoid", Convert.ToInt64(this.idx), breakthroughOptional);
+                            this._BaseAvoid = (int) (shipAvoid + avoidAugment * (shipLevel - 1) * 0.01f + breakthroughAvoid);
                             break;
                     }
                 }
@@ -718,8 +718,8 @@ namespace talnorio.Battle
             {
                 // The sum is divided by 100 with integer truncation. For example, avoid 120 plus
                 // luck 70 gives 1.
-                float num = (float) (this.BaseAvoid + this.BaseLuck);
-                return (int) (num / 100f);
+                float sum = (float) (this.BaseAvoid + this.BaseLuck);
+                return (int) (sum / 100f);
             }
         }
 
@@ -760,19 +760,19 @@ namespace talnorio.Battle
                         ControllerShip.jaShips = JArray.Parse(Core.data["ships"].ToString());
                     }
                     IEnumerable<JToken> source = Enumerable.Where<JToken>(ControllerShip.jaShips, tmp => tmp["uid"].ToString() == this.UID);
-                    JToken t = Enumerable.FirstOrDefault<JToken>(source);
-                    if (t == null)
+                    JToken shipToken = Enumerable.FirstOrDefault<JToken>(source);
+                    if (shipToken == null)
                     {
                         this._favoritebuff = 0;
                     }
                     else
                     {
-                        string s = t["favorability"].ToString();
-                        float num1 = Convert.ToSingle(s);
-                        int num2 = (int) num1;
+                        string favorabilityText = shipToken["favorability"].ToString();
+                        float favorabilityValue = Convert.ToSingle(favorabilityText);
+                        int favorability = (int) favorabilityValue;
                         // Favorability is truncated to int before the range lookup, so 49.9 falls
                         // in the band containing 49.
-                        this._favoritebuff = SelectQR.QRFirst_int("favorability_buff", "favorability_info", " favorability_min <= " + (object) num2 + " and favorability_max >= " + (object) num2);
+                        this._favoritebuff = SelectQR.QRFirst_int("favorability_buff", "favorability_info", " favorability_min <= " + favorability + " and favorability_max >= " + favorability);
                     }
                 }
                 return this._favoritebuff;
@@ -882,10 +882,10 @@ namespace talnorio.Battle
             // forward by offsetFoRandomTarget percent of the length. With a length of 40 and a
             // value of 20, the shift is +8. The result is rotated only; the caller adds the
             // position.
-            Vector3 vector = boxCollider.size * 0.5f;
-            sumVector.x = UnityEngine.Random.Range(-vector.x, vector.x);
+            Vector3 halfSize = boxCollider.size * 0.5f;
+            sumVector.x = UnityEngine.Random.Range(-halfSize.x, halfSize.x);
             sumVector.y = 0;
-            sumVector.z = UnityEngine.Random.Range(-vector.z, vector.z);
+            sumVector.z = UnityEngine.Random.Range(-halfSize.z, halfSize.z);
 
             Vector3 offset = boxCollider.size.z * (offsetFoRandomTarget / 100f) * Vector3.forward;
             sumVector.z += offset.z;
@@ -901,8 +901,8 @@ namespace talnorio.Battle
             {
                 if (this._prefab_SpecialSkill == null)
                 {
-                    string str = SelectQR.QRFirst_string("model_skill column", "ship_info", "idx=" + this.idx);
-                    GameObject original = (GameObject) Singleton<ResMgr>.Instance.Refrence(str, typeof (GameObject));
+                    string prefabPath = SelectQR.QRFirst_string("model_skill column", "ship_info", "idx=" + this.idx);
+                    GameObject original = (GameObject) Singleton<ResMgr>.Instance.Refrence(prefabPath, typeof (GameObject));
                     this._prefab_SpecialSkill = (GameObject) Instantiate(original);
                 }
                 return this._prefab_SpecialSkill;
@@ -1085,13 +1085,13 @@ namespace talnorio.Battle
 
         private void LaunchHealing()
         {
-            string randomTarget = string.Empty;
-            if (string.IsNullOrEmpty(randomTarget))
+            string healTargetUID = string.Empty;
+            if (string.IsNullOrEmpty(healTargetUID))
             {
                 MessageBroker.Default.Publish<NodeTurretBase.MsgUseSkill>(new NodeTurretBase.MsgUseSkill()
                {
                    FromShipUID = this.UID,
-                   ToShipUID = randomTarget,
+                   ToShipUID = healTargetUID,
                    SkillType = SkillBase.SkillType.HEAL
                });
             }
@@ -1156,32 +1156,32 @@ namespace talnorio.Battle
             {
                 return;
             }
-            ControllerPathMove component = base.transform.parent.GetComponent<ControllerPathMove>();
+            ControllerPathMove pathMove = base.transform.parent.GetComponent<ControllerPathMove>();
             // Move speed is stored as a percentage. 250 becomes 2.5.
-            component.SPEED = this.ShipInfo.ship_Info.move_speed / 100f;
+            pathMove.SPEED = this.ShipInfo.ship_Info.move_speed / 100f;
         }
 
         private void AddSpeed(float addDelta)
         {
-            ControllerPathMove component = base.transform.parent.GetComponent<ControllerPathMove>();
-            component.SPEED += addDelta;
+            ControllerPathMove pathMove = base.transform.parent.GetComponent<ControllerPathMove>();
+            pathMove.SPEED += addDelta;
         }
 
         public void InitColor()
         {
-            Color white = Color.white;
-            Color white2 = Color.white;
-            GetColorFromDB(this.idx, ref white, ref white2);
-            this.glowColor = white;
-            this.decalColor = white2;
+            Color glow = Color.white;
+            Color decal = Color.white;
+            GetColorFromDB(this.idx, ref glow, ref decal);
+            this.glowColor = glow;
+            this.decalColor = decal;
         }
 
         private void MakeAutoCannonCooltimer()
         {
-            GameObject gameObject = new GameObject("Node_Cooltimer_Autocannon");
-            gameObject.transform.parent = this.Node_Controllers;
-            gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
-            this.Node_Cooltimer_Autocannon = gameObject.AddComponent<ControllerCooltimer>();
+            GameObject cooltimerObj = new GameObject("Node_Cooltimer_Autocannon");
+            cooltimerObj.transform.parent = this.Node_Controllers;
+            cooltimerObj.layer = LayerMask.NameToLayer("Ignore Raycast");
+            this.Node_Cooltimer_Autocannon = cooltimerObj.AddComponent<ControllerCooltimer>();
             this.Node_Cooltimer_Autocannon.ship = this;
             this.Node_Cooltimer_Autocannon.colType = SkillColType.NONE;
             this.Node_Cooltimer_Autocannon.SkillType = SkillBase.SkillType.AUTOCANNON;
@@ -1205,7 +1205,7 @@ namespace talnorio.Battle
                       isGlobalCooltime = false
                   });
                 }));
-                int num = this.GetTotalFireIndex(SkillBase.SkillType.AUTOCANNON);
+                int totalFireIndex = this.GetTotalFireIndex(SkillBase.SkillType.AUTOCANNON);
                 MessageBroker.Default.Publish<NodeTurretProjectile.MsgShoot>(new NodeTurretProjectile.MsgShoot()
                {
                    FromShipUID = this.UID,
@@ -1307,10 +1307,10 @@ namespace talnorio.Battle
             {
                 return null;
             }
-            GameObject gameObject = new GameObject("Node_Cooltimer_" + sct.ToString());
-            gameObject.transform.parent = this.Node_Controllers;
-            gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
-            ControllerCooltimer controllerCooltimer = gameObject.AddComponent<ControllerCooltimer>();
+            GameObject cooltimerObj = new GameObject("Node_Cooltimer_" + sct.ToString());
+            cooltimerObj.transform.parent = this.Node_Controllers;
+            cooltimerObj.layer = LayerMask.NameToLayer("Ignore Raycast");
+            ControllerCooltimer controllerCooltimer = cooltimerObj.AddComponent<ControllerCooltimer>();
             controllerCooltimer.ship = this;
             controllerCooltimer.colType = sct;
             controllerCooltimer.SkillType = skillType;
@@ -1359,10 +1359,10 @@ namespace talnorio.Battle
 
         private void MakeSpecialCooltimer()
         {
-            GameObject gameObject = new GameObject("Node_Cooltimer_SpecialSkill");
-            gameObject.transform.parent = this.Node_Controllers;
-            gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
-            this.Node_Cooltimer_SpecialSkill = gameObject.AddComponent<ControllerCooltimer>();
+            GameObject cooltimerObj = new GameObject("Node_Cooltimer_SpecialSkill");
+            cooltimerObj.transform.parent = this.Node_Controllers;
+            cooltimerObj.layer = LayerMask.NameToLayer("Ignore Raycast");
+            this.Node_Cooltimer_SpecialSkill = cooltimerObj.AddComponent<ControllerCooltimer>();
             this.Node_Cooltimer_SpecialSkill.colType = SkillColType.special_skill_idx;
             this.Node_Cooltimer_SpecialSkill.SkillType = SkillBase.SkillType.SPECIAL;
             this.Node_Cooltimer_SpecialSkill.ship = this;
@@ -1522,7 +1522,7 @@ namespace talnorio.Battle
             {
                 this.OnClickSpecialSkill();
                 this.idis_specialskill.Dispose();
-                this.idis_specialskill = (IDisposable) null;
+                this.idis_specialskill = null;
             }));
             MessageBroker.Default.Receive<CameraSmoothFollow.MsgNewTarget>().TakeUntilDestroy<CameraSmoothFollow.MsgNewTarget>(this).Subscribe<CameraSmoothFollow.MsgNewTarget>((Action<CameraSmoothFollow.MsgNewTarget>) (x =>
             {
@@ -1595,8 +1595,8 @@ namespace talnorio.Battle
             {
                 if (CameraSmoothFollow.Instance.CurrFocusShipUID == this.UID && this.myTeam == scene_battle.Team.BLUE)
                 {
-                    ControllerShip[] array = Enumerable.ToArray<ControllerShip>(Enumerable.Select<KeyValuePair<string, ControllerShip>, ControllerShip>(Enumerable.Where<KeyValuePair<string, ControllerShip>>(ControllerShip.table, _xx => _xx.Value.myTeam == this.enemyTeam), (_xx => _xx.Value)));
-                    foreach (ControllerShip shipA in array)
+                    ControllerShip[] enemyShips = Enumerable.ToArray<ControllerShip>(Enumerable.Select<KeyValuePair<string, ControllerShip>, ControllerShip>(Enumerable.Where<KeyValuePair<string, ControllerShip>>(ControllerShip.table, _xx => _xx.Value.myTeam == this.enemyTeam), (_xx => _xx.Value)));
+                    foreach (ControllerShip shipA in enemyShips)
                     {
                         shipA.TargetMarkToggle(false);
                     }
@@ -1606,9 +1606,9 @@ namespace talnorio.Battle
             this.ObserveEveryValueChanged<ControllerShip, eSTATE>((Func<ControllerShip, eSTATE>) (_x => this.eState), FrameCountType.Update, false).Where<eSTATE>((Func<eSTATE, bool>) (_x => _x == eSTATE.LIVE)).Subscribe<eSTATE>((Action<eSTATE>) (_x => this.proc_IsBonusShip()));
             this.ObserveEveryValueChanged<ControllerShip, eSTATE>((Func<ControllerShip, eSTATE>) (_x => this.eState), FrameCountType.Update, false).Where<eSTATE>((Func<eSTATE, bool>) (_x =>
             {
-                bool d = true;
+                bool isBonus = true;
                 // A bonus ship sends its reward on each transition to DEATH.
-                return _x == eSTATE.DEATH && this.IsBonusShip() == d;
+                return _x == eSTATE.DEATH && this.IsBonusShip() == isBonus;
             })).Subscribe<eSTATE>((Action<eSTATE>) (_x =>
             {
               if (!this.IsBonusShip())
@@ -1672,7 +1672,7 @@ namespace talnorio.Battle
                 if (this.idis_Low_Duration == null)
                     return;
                 this.idis_Low_Duration.Dispose();
-                this.idis_Low_Duration = (IDisposable) null;
+                this.idis_Low_Duration = null;
             }));
         }
 
@@ -1680,9 +1680,9 @@ namespace talnorio.Battle
         {
             if ((UnityEngine.Object) this._HPUI != (UnityEngine.Object) null)
             {
-                Transform transform = this._HPUI.transform.Find("TargetMark");
-                if ((UnityEngine.Object) transform != (UnityEngine.Object) null)
-                    transform.gameObject.SetActive(bToggle);
+                Transform targetMark = this._HPUI.transform.Find("TargetMark");
+                if ((UnityEngine.Object) targetMark != (UnityEngine.Object) null)
+                    targetMark.gameObject.SetActive(bToggle);
             }
         }
 
@@ -1696,8 +1696,8 @@ namespace talnorio.Battle
 
         private void RefreshTargetMarkToggle()
         {
-            ControllerShip[] array = Enumerable.ToArray<ControllerShip>(Enumerable.Select<KeyValuePair<string, ControllerShip>, ControllerShip>(Enumerable.Where<KeyValuePair<string, ControllerShip>>(ControllerShip.table, _x => _x.Value.myTeam == this.enemyTeam), (_x => _x.Value)));
-            foreach (ControllerShip shipA in array)
+            ControllerShip[] enemyShips = Enumerable.ToArray<ControllerShip>(Enumerable.Select<KeyValuePair<string, ControllerShip>, ControllerShip>(Enumerable.Where<KeyValuePair<string, ControllerShip>>(ControllerShip.table, _x => _x.Value.myTeam == this.enemyTeam), (_x => _x.Value)));
+            foreach (ControllerShip shipA in enemyShips)
             {
                 shipA.TargetMarkToggle(false);
             }
@@ -1722,11 +1722,11 @@ namespace talnorio.Battle
                              where ship.Value.myTeam == this.enemyTeam && ship.Value.eState == eSTATE.LIVE
                              orderby UnityEngine.Vector3.Distance(ship.Value.transform.position, pos)
                              select ship.Value;
-                ControllerShip[] array = source.ToArray<ControllerShip>();
+                ControllerShip[] sortedEnemies = source.ToArray<ControllerShip>();
                 // An empty enemy list throws here. The catch then stops this ship's turrets and
                 // projectiles.
-                ControllerShip shipB = array[0];
-                this.TargetShip = shipB;
+                ControllerShip nearestShip = sortedEnemies[0];
+                this.TargetShip = nearestShip;
             }
             catch (Exception)
             {
@@ -1766,8 +1766,8 @@ namespace talnorio.Battle
 
         protected void ToggleOffClipPlane()
         {
-            Renderer[] componentsInChildren = ((Component) Node_ModelData).GetComponentsInChildren<Renderer>();
-            foreach (Renderer renderer in componentsInChildren)
+            Renderer[] renderers = ((Component) Node_ModelData).GetComponentsInChildren<Renderer>();
+            foreach (Renderer renderer in renderers)
                 renderer.material.SetFloat("_Is_PlaneClipping", 0f);
         }
 
@@ -1780,14 +1780,14 @@ namespace talnorio.Battle
             if ((UnityEngine.Object) this._HPUI != (UnityEngine.Object) null)
             {
                 UnityEngine.Object.Destroy(this._HPUI);
-                this._HPUI = (GameObject) null;
+                this._HPUI = null;
             }
         }
 
         public void ChangeDecalColor()
         {
-            Renderer[] componentsInChildren = ((Component) this.Node_ModelData).GetComponentsInChildren<Renderer>();
-            foreach (Renderer renderer in componentsInChildren)
+            Renderer[] renderers = ((Component) this.Node_ModelData).GetComponentsInChildren<Renderer>();
+            foreach (Renderer renderer in renderers)
             {
                 Material material = renderer.material;
                 material.SetColor("_DecalColor", this.decalColor);
@@ -1802,13 +1802,13 @@ namespace talnorio.Battle
             try
             {
                 // If the UID is not a live enemy, First throws and the current target is kept.
-                KeyValuePair<string, ControllerShip> keyValuePair = ControllerShip.table.Where((_x =>
+                KeyValuePair<string, ControllerShip> targetEntry = ControllerShip.table.Where((_x =>
                 {
                     if (_x.Key == targetUID && _x.Value.eState == eSTATE.LIVE)
                         return _x.Value.myTeam == this.enemyTeam;
                     return false;
                 })).First<KeyValuePair<string, ControllerShip>>();
-                this.TargetShip = keyValuePair.Value;
+                this.TargetShip = targetEntry.Value;
             }
             catch (Exception)
             {
@@ -1823,10 +1823,10 @@ namespace talnorio.Battle
                   return ship.Value.myTeam == this.enemyTeam;
               return false;
             }), ship => ship.Value);
-            int num = Enumerable.Count<ControllerShip>(source);
+            int liveEnemyCount = Enumerable.Count<ControllerShip>(source);
             // With no live enemies, every turret and projectile is stopped, because the null
             // receiver and sender address all of them.
-            if (num == 0)
+            if (liveEnemyCount == 0)
             {
                 MessageBroker.Default.Publish<NodeTurretBase.MsgToggleShoot>(new NodeTurretBase.MsgToggleShoot()
                {
@@ -1834,14 +1834,14 @@ namespace talnorio.Battle
                });
                 MessageBroker.Default.Publish<ControllerProjectileBase.MsgDestroy>(new ControllerProjectileBase.MsgDestroy()
                {
-                   sender = (GameObject) null
+                   sender = null
                });
             }
             else
             {
                 // The highest aggro wins. Aggro runs a query on each read.
-                IOrderedEnumerable<ControllerShip> orderedEnumerable = Enumerable.OrderByDescending<ControllerShip, int>(source, x => x.Aggro);
-                this.TargetShip = Enumerable.FirstOrDefault<ControllerShip>(orderedEnumerable);
+                IOrderedEnumerable<ControllerShip> byAggro = Enumerable.OrderByDescending<ControllerShip, int>(source, x => x.Aggro);
+                this.TargetShip = Enumerable.FirstOrDefault<ControllerShip>(byAggro);
             }
         }
 
@@ -1852,12 +1852,12 @@ namespace talnorio.Battle
 
         private void SwitchToHQShader()
         {
-            MeshRenderer[] componentsInChildren = ((Component) this.Node_ModelData).GetComponentsInChildren<MeshRenderer>();
-            if (componentsInChildren == null)
+            MeshRenderer[] meshRenderers = ((Component) this.Node_ModelData).GetComponentsInChildren<MeshRenderer>();
+            if (meshRenderers == null)
             {
                 return;
             }
-            foreach (MeshRenderer meshRenderer in componentsInChildren)
+            foreach (MeshRenderer meshRenderer in meshRenderers)
             {
                 // This changes the shared shader's LOD, which affects every material using that
                 // shader, not only this ship.
@@ -1867,12 +1867,12 @@ namespace talnorio.Battle
 
         private void SwitchToLQShader()
         {
-            MeshRenderer[] componentsInChildren = ((Component) this.Node_ModelData).GetComponentsInChildren<MeshRenderer>();
-            if (componentsInChildren == null)
+            MeshRenderer[] meshRenderers = ((Component) this.Node_ModelData).GetComponentsInChildren<MeshRenderer>();
+            if (meshRenderers == null)
             {
                 return;
             }
-            foreach (MeshRenderer meshRenderer in componentsInChildren)
+            foreach (MeshRenderer meshRenderer in meshRenderers)
             {
                 meshRenderer.sharedMaterial.shader.maximumLOD = 100;
             }
@@ -1902,10 +1902,10 @@ namespace talnorio.Battle
             {
                 return;
             }
-            int num = this.HP - tmpMsg.dmgDelta;
-            if (num <= 0)
+            int newHP = this.HP - tmpMsg.dmgDelta;
+            if (newHP <= 0)
             {
-                num = 0;
+                newHP = 0;
             }
             
             var kvEnemyShipList = ControllerShip.table.Where((_x => _x.Key == tmpMsg.FromShipUID));
@@ -1916,7 +1916,7 @@ namespace talnorio.Battle
                 // The attacker is credited the full dmgDelta, even the part beyond the HP that
                 // remained.
                 enemyShip.attacked_damage += (long)tmpMsg.dmgDelta;
-                if (num == 0)
+                if (newHP == 0)
                 {
                     enemyShip.destroyed_ship++;
                     if (enemyShip.myTeam == scene_battle.Team.BLUE)
@@ -1929,7 +1929,7 @@ namespace talnorio.Battle
                     }
                 }
             }
-            if (num == 0 && this.myTeam == scene_battle.Team.BLUE)
+            if (newHP == 0 && this.myTeam == scene_battle.Team.BLUE)
             {
                 MessageBroker.Default.Publish<ControllerMentalmodelInfo.MsgBattleDialog>(new ControllerMentalmodelInfo.MsgBattleDialog()
                 {
@@ -1940,8 +1940,8 @@ namespace talnorio.Battle
             // This must run before HP is assigned, so that the back bar animates from the old
             // value toward the new one.
             this.SetHPAni();
-            this.HP = (num);
-            this.MakeDamageUI(tmpMsg.dmgType, (int)tmpMsg.dmgDelta, tmpMsg.hitPos);
+            this.HP = (newHP);
+            this.MakeDamageUI(tmpMsg.dmgType, tmpMsg.dmgDelta, tmpMsg.hitPos);
             MessageBroker.Default.Publish<ControllerUIHitEFF.Msg>(new ControllerUIHitEFF.Msg()
             {
                 ShipUID = this.UID,
@@ -1976,13 +1976,13 @@ namespace talnorio.Battle
 
         public int GetShipLevel()
         {
-            int num = 0;
+            int level = 0;
             JToken shipInfo = this.GetShipInfo();
             if (shipInfo != null && shipInfo["level"] != null)
             {
-                num = shipInfo.Value<int>((object)"level");
+                level = shipInfo.Value<int>("level");
             }
-            return num;
+            return level;
         }
 
         private JToken GetShipInfoFromTable(string category)
@@ -2020,16 +2020,16 @@ namespace talnorio.Battle
 
         public void ForeachAllCrew(Action<JToken> perCrewAction)
         {
-            JArray jArray = this.CrewList();
-            if (jArray == null)
+            JArray crews = this.CrewList();
+            if (crews == null)
             {
                 return;
             }
-            foreach (JToken jToken in jArray)
+            foreach (JToken crew in crews)
             {
                 if (perCrewAction != null)
                 {
-                    perCrewAction(jToken);
+                    perCrewAction(crew);
                 }
             }
         }
@@ -2054,11 +2054,11 @@ namespace talnorio.Battle
 
         public int CrewLevel(int index)
         {
-            JToken jToken = this.CrewValue(index);
+            JToken crew = this.CrewValue(index);
             int result = -1;
-            if (jToken != null)
+            if (crew != null)
             {
-                result = jToken.Value<int>("level");
+                result = crew.Value<int>("level");
             }
             return result;
         }
@@ -2067,11 +2067,11 @@ namespace talnorio.Battle
         {
             JArray result = null;
             string key = this.myTeam == scene_battle.Team.BLUE ? "my_ship" : "enemy_ship";
-            JToken array = Singleton<StrToTacData>.Instance.shipData[key];
-            JToken jToken = Enumerable.FirstOrDefault<JToken>(array, tmp => tmp.Value<int>("is_live") == 1 && tmp.Value<int>("fleet_pos") == (int)Position);
-            if (jToken != null)
+            JToken teamShips = Singleton<StrToTacData>.Instance.shipData[key];
+            JToken liveShip = Enumerable.FirstOrDefault<JToken>(teamShips, tmp => tmp.Value<int>("is_live") == 1 && tmp.Value<int>("fleet_pos") == (int)Position);
+            if (liveShip != null)
             {
-                result = (jToken["crew_info"] as JArray);
+                result = (liveShip["crew_info"] as JArray);
             }
             return result;
         }
@@ -2080,14 +2080,14 @@ namespace talnorio.Battle
         {
             JToken result = null;
             string key = this.myTeam == scene_battle.Team.BLUE ? "my_ship" : "enemy_ship";
-            JToken array = Singleton<StrToTacData>.Instance.shipData[key];
-            JToken jToken = Enumerable.FirstOrDefault<JToken>(array, tmp => tmp.Value<int>("is_live") == 1 && tmp.Value<int>("fleet_pos") == (int)Position);
-            if (jToken != null)
+            JToken teamShips = Singleton<StrToTacData>.Instance.shipData[key];
+            JToken liveShip = Enumerable.FirstOrDefault<JToken>(teamShips, tmp => tmp.Value<int>("is_live") == 1 && tmp.Value<int>("fleet_pos") == (int)Position);
+            if (liveShip != null)
             {
-                JToken jToken2 = jToken["crew_info"];
-                if (jToken2 != null)
+                JToken crewInfo = liveShip["crew_info"];
+                if (crewInfo != null)
                 {
-                    result = Enumerable.FirstOrDefault<JToken>(jToken2, tmp => tmp.Value<int>("PartIdx") == slotIdx);
+                    result = Enumerable.FirstOrDefault<JToken>(crewInfo, tmp => tmp.Value<int>("PartIdx") == slotIdx);
                 }
             }
             return result;
@@ -2095,29 +2095,29 @@ namespace talnorio.Battle
 
         public string CrewUID(int index)
         {
-            JToken jToken = this.CrewValue(index);
+            JToken crew = this.CrewValue(index);
             string result = string.Empty;
-            if (jToken != null)
+            if (crew != null)
             {
-                result = jToken.Value<string>("uid");
+                result = crew.Value<string>("uid");
             }
             return result;
         }
 
         private void CreateHPUI()
         {
-            Transform transform = scene_battle.Instance.uiRoot.transform.Find("Layer_Depth_1/Middle");
+            Transform hpUIParent = scene_battle.Instance.uiRoot.transform.Find("Layer_Depth_1/Middle");
             if (this.myTeam == scene_battle.Team.RED)
             {
-                this._HPUI = GameObject.Instantiate<GameObject>(scene_battle.Instance.prefab_EnemyTeam_HPUI, transform);
+                this._HPUI = GameObject.Instantiate<GameObject>(scene_battle.Instance.prefab_EnemyTeam_HPUI, hpUIParent);
             }
             else
             {
-                this._HPUI = GameObject.Instantiate<GameObject>(scene_battle.Instance.prefab_MyTeam_HPUI, transform);
+                this._HPUI = GameObject.Instantiate<GameObject>(scene_battle.Instance.prefab_MyTeam_HPUI, hpUIParent);
             }
-            talnorio.Battle.UI.ControllerPotrait component = this._HPUI.transform.Find("TexPotrait").GetComponent<talnorio.Battle.UI.ControllerPotrait>();
-            component.SizeType = talnorio.Battle.UI.ControllerPotrait.SIZETYPE.MINI;
-            component.UID = this.UID;
+            talnorio.Battle.UI.ControllerPotrait portrait = this._HPUI.transform.Find("TexPotrait").GetComponent<talnorio.Battle.UI.ControllerPotrait>();
+            portrait.SizeType = talnorio.Battle.UI.ControllerPotrait.SIZETYPE.MINI;
+            portrait.UID = this.UID;
             this._HPLeftArrow = this._HPUI.transform.Find("Img_Left").gameObject;
             this._HPRightArrow = this._HPUI.transform.Find("Img_Right").gameObject;
             this._HPMiddleArrow = this._HPUI.transform.Find("Img_Middle").gameObject;
@@ -2223,9 +2223,9 @@ namespace talnorio.Battle
             
             // The marker scale is 450 / distance, clamped to 0.65..1. A distance of 900 gives
             // 0.65.
-            float localScaleSizeByCamToTrgDist2 = 450 / camToTrgDist;
-            localScaleSizeByCamToTrgDist2 = Mathf.Clamp(localScaleSizeByCamToTrgDist2, 0.65f, 1f);
-            _HPUI.transform.localScale = Vector3.one * localScaleSizeByCamToTrgDist2;
+            float markerScaleByCamToTrgDist = 450 / camToTrgDist;
+            markerScaleByCamToTrgDist = Mathf.Clamp(markerScaleByCamToTrgDist, 0.65f, 1f);
+            _HPUI.transform.localScale = Vector3.one * markerScaleByCamToTrgDist;
 
 
             if (myTeam == scene_battle.Team.RED)
@@ -2241,10 +2241,10 @@ namespace talnorio.Battle
                 }
             }
 
-            float sf = (float) HP / (float) MAXHP;
+            float hpRatio = (float) HP / (float) MAXHP;
             if (this._HPUIProgress != null)
             {
-                this._HPUIProgress.value = sf;
+                this._HPUIProgress.value = hpRatio;
             }
             // The back bar lerps from its value at the last hit to the current ratio over
             // hpBackTimeDuration seconds.
@@ -2254,7 +2254,7 @@ namespace talnorio.Battle
             }
             if (this._HPUIProgressBack != null)
             {
-                this._HPUIProgressBack.value = Mathf.Lerp(this.hpProgressStart, sf, this.hpBackTimeNow / this.hpBackTimeDuration);
+                this._HPUIProgressBack.value = Mathf.Lerp(this.hpProgressStart, hpRatio, this.hpBackTimeNow / this.hpBackTimeDuration);
             }
         }
 
@@ -2427,8 +2427,8 @@ namespace talnorio.Battle
             {
                 // When the followed ship dies, focus moves to the first other live BLUE ship. If
                 // none is left, the exception is swallowed.
-                ControllerShip[] componentsInChildren = scene_battle.Instance.node_blueteam.GetComponentsInChildren<ControllerShip>();
-                var pool = from ship in componentsInChildren
+                ControllerShip[] blueShips = scene_battle.Instance.node_blueteam.GetComponentsInChildren<ControllerShip>();
+                var pool = from ship in blueShips
                            where ship.eState == eSTATE.LIVE && ship.shipCam != this.shipCam
                            select ship;
                 try
@@ -2458,15 +2458,15 @@ namespace talnorio.Battle
             iTween.MoveTo(this.Node_ModelData.gameObject, iTween.Hash(new object[]
             {
                 "time",
-                (object) 2f,
+                2f,
                 "position",
-                (object) localPosition,
+                localPosition,
                 "islocal",
-                (object) true,
+                true,
                 "oncompletetarget",
-                (object) this.gameObject,
+                this.gameObject,
                 "oncomplete",
-                (object) "CheckFinishCondition_VisibleOff"
+                "CheckFinishCondition_VisibleOff"
             }));
         }
 

@@ -39,27 +39,27 @@ namespace talnorio.Battle
 			{
 				return;
 			}
-			int num = NodeTurretBase.ResearchValue(casterShip.UID, ControllerShip.SkillColType.special_skill_idx, "value");
-			if (num == -1)
+			int skillValue = NodeTurretBase.ResearchValue(casterShip.UID, ControllerShip.SkillColType.special_skill_idx, "value");
+			if (skillValue == -1)
 			{
-				num = SelectQR.QRFirst_int("value", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
+				skillValue = SelectQR.QRFirst_int("value", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
 			}
 			// value_type is always read from the skill table, unlike the other values, which
 			// prefer research values.
-			int num2 = SelectQR.QRFirst_int("value_type", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
+			int valueType = SelectQR.QRFirst_int("value_type", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
 			// dot_count and dot_interval each fall back to the skill table when the research value
 			// returns -1.
-			int num3 = NodeTurretBase.ResearchValue(casterShip.UID, ControllerShip.SkillColType.special_skill_idx, "dot_count");
-			if (num3 == -1)
+			int dotCount = NodeTurretBase.ResearchValue(casterShip.UID, ControllerShip.SkillColType.special_skill_idx, "dot_count");
+			if (dotCount == -1)
 			{
-				num3 = SelectQR.QRFirst_int("dot_count", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
+				dotCount = SelectQR.QRFirst_int("dot_count", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
 			}
-			int num4 = NodeTurretBase.ResearchValue(casterShip.UID, ControllerShip.SkillColType.special_skill_idx, "dot_interval");
-			if (num4 == -1)
+			int dotInterval = NodeTurretBase.ResearchValue(casterShip.UID, ControllerShip.SkillColType.special_skill_idx, "dot_interval");
+			if (dotInterval == -1)
 			{
-				num4 = SelectQR.QRFirst_int("dot_interval", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
+				dotInterval = SelectQR.QRFirst_int("dot_interval", "mentalmodel_skill", new object[] { "idx="+casterShip.GetSkillIDX(ControllerShip.SkillColType.special_skill_idx) });
 			}
-			float levelAugmentValue = NodeTurretBase.GetLevelAugmentValue(casterShip, ControllerShip.SkillColType.special_skill_idx, num, num2);
+			float levelAugmentValue = NodeTurretBase.GetLevelAugmentValue(casterShip, ControllerShip.SkillColType.special_skill_idx, skillValue, valueType);
 			int dmg = Mathf.CeilToInt(levelAugmentValue);
 			this.idis_handle = Observable.Timer(TimeSpan.FromSeconds(0.5)).Subscribe(delegate(long _x)
 			{
@@ -70,8 +70,8 @@ namespace talnorio.Battle
 				{
 					ControllerDotDamage.DotDmgData dotDmgData = default(ControllerDotDamage.DotDmgData);
 					dotDmgData.dmg = dmg;
-					dotDmgData.count = num3;
-					dotDmgData.interval = num4;
+					dotDmgData.count = dotCount;
+					dotDmgData.interval = dotInterval;
 					MessageBroker.Default.Publish<NodeRaiden.MsgUseDotDmg>(new NodeRaiden.MsgUseDotDmg
 					{
 						FromShipUID = casterShip.UID,

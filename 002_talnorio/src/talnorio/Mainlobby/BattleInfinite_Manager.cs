@@ -48,9 +48,9 @@ namespace talnorio.Mainlobby
 		/// </summary>
 		protected override void InitUIObj()
 		{
-			GameObject gameObject = GameObject.Find("UIPage_Battle");
-			GameObject parent = gameObject.Child("view/Layer_Depth_1/BattleInfinite");
-			IEnumerable<GameObject> enumerable = from x in parent.Descendants(null)
+			GameObject battlePage = GameObject.Find("UIPage_Battle");
+			GameObject parent = battlePage.Child("view/Layer_Depth_1/BattleInfinite");
+			IEnumerable<GameObject> uiObjects = from x in parent.Descendants(null)
 			where x.name.StartsWith("btn_p") || x.name.StartsWith("label_p") || x.name.StartsWith("tex_p") || x.name.StartsWith("obj_p")
 			select x;
 			// Clearing first keeps a second call from appending duplicates after the first set.
@@ -58,29 +58,29 @@ namespace talnorio.Mainlobby
 			listLabel.Clear();
 			listTexture.Clear();
 			listObj.Clear();
-			using (IEnumerator<GameObject> enumerator = enumerable.GetEnumerator())
+			using (IEnumerator<GameObject> enumerator = uiObjects.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					GameObject gameObject2 = enumerator.Current;
-					if (gameObject2.name.StartsWith("btn_p"))
+					GameObject uiObj = enumerator.Current;
+					if (uiObj.name.StartsWith("btn_p"))
 					{
-						UIButton component = gameObject2.GetComponent<UIButton>();
-						listBtn.Add(component);
+						UIButton button = uiObj.GetComponent<UIButton>();
+						listBtn.Add(button);
 					}
-					else if (gameObject2.name.StartsWith("label_p"))
+					else if (uiObj.name.StartsWith("label_p"))
 					{
-						UILabel component2 = gameObject2.GetComponent<UILabel>();
-						listLabel.Add(component2);
+						UILabel label = uiObj.GetComponent<UILabel>();
+						listLabel.Add(label);
 					}
-					else if (gameObject2.name.StartsWith("tex_p"))
+					else if (uiObj.name.StartsWith("tex_p"))
 					{
-						UITexture component3 = gameObject2.GetComponent<UITexture>();
-						listTexture.Add(component3);
+						UITexture texture = uiObj.GetComponent<UITexture>();
+						listTexture.Add(texture);
 					}
-					else if (gameObject2.name.StartsWith("obj_p"))
+					else if (uiObj.name.StartsWith("obj_p"))
 					{
-						listObj.Add(gameObject2);
+						listObj.Add(uiObj);
 					}
 				}
 			}
@@ -117,15 +117,15 @@ namespace talnorio.Mainlobby
 			{
 				// The language code is used as the column name, so stage_text needs one column per
 				// language.
-				string sQL = "select " + Localization.language + " from stage_text where code = 'challenge_2'";
-				string sQLData_One_ToString = SQLMainLobbyQuery.GetSQLData_One_ToString(sQL);
-				int num = (int)scene_mainlobby.Instance.server_challenge_infinite.available_extra_ticket;
-				int num2 = (int)scene_mainlobby.Instance.server_challenge_infinite.max_extra_ticket;
+				string query = "select " + Localization.language + " from stage_text where code = 'challenge_2'";
+				string title = SQLMainLobbyQuery.GetSQLData_One_ToString(query);
+				int extraTicketsLeft = (int)scene_mainlobby.Instance.server_challenge_infinite.available_extra_ticket;
+				int maxExtraTickets = (int)scene_mainlobby.Instance.server_challenge_infinite.max_extra_ticket;
 				// When no extra tickets remain, only an OK notice is shown and the battle is not
 				// started.
-				if (num <= 0)
+				if (extraTicketsLeft <= 0)
 				{
-					PopupBase<PopupOk>.Instance.TITLE = sQLData_One_ToString;
+					PopupBase<PopupOk>.Instance.TITLE = title;
 					PopupBase<PopupOk>.Instance.TEXT = Localization.Get("ui_653", true);
 					PopupBase<PopupOk>.Instance.OnOk = delegate()
 					{
@@ -133,21 +133,21 @@ namespace talnorio.Mainlobby
 					PopupBase<PopupOk>.Instance.Open();
 					return;
 				}
-				PopupBase<PopupYesNo>.Instance.TITLE = sQLData_One_ToString;
-				string text = Localization.Get("ui_652", true);
-				int data_One_ToInt = 0;
+				PopupBase<PopupYesNo>.Instance.TITLE = title;
+				string popupText = Localization.Get("ui_652", true);
+				int price = 0;
 				// The price column is picked by how many extra tickets are already used. For
 				// example, with 8 left the query reads reset_price3. This assumes at most 10 extra
 				// tickets, so that the suffix stays at 1 or above.
-				string text2 = "reset_price" + (11 - num).ToString();
-				sQL = "select " + text2 + " from challenge_info where name = 'challenge_infinite'";
-				data_One_ToInt = SQLMainLobbyQuery.GetSQLData_One_ToInt(sQL);
+				string priceColumn = "reset_price" + (11 - extraTicketsLeft).ToString();
+				query = "select " + priceColumn + " from challenge_info where name = 'challenge_infinite'";
+				price = SQLMainLobbyQuery.GetSQLData_One_ToInt(query);
 				// Placeholders 0, 1 and 2 in ui_652 take the price, the extra tickets left and the
 				// maximum extra tickets.
-				Singleton<MainLobbyUtilManager>.Instance.ReplaceString(0, ref text, data_One_ToInt.ToString());
-				Singleton<MainLobbyUtilManager>.Instance.ReplaceString(1, ref text, num.ToString());
-				Singleton<MainLobbyUtilManager>.Instance.ReplaceString(2, ref text, num2.ToString());
-				PopupBase<PopupYesNo>.Instance.TEXT = text;
+				Singleton<MainLobbyUtilManager>.Instance.ReplaceString(0, ref popupText, price.ToString());
+				Singleton<MainLobbyUtilManager>.Instance.ReplaceString(1, ref popupText, extraTicketsLeft.ToString());
+				Singleton<MainLobbyUtilManager>.Instance.ReplaceString(2, ref popupText, maxExtraTickets.ToString());
+				PopupBase<PopupYesNo>.Instance.TEXT = popupText;
 				PopupBase<PopupYesNo>.Instance.OnYes = delegate()
 				{
 					this.GoBattle(false, 0, string.Empty, 0);
@@ -195,13 +195,13 @@ namespace talnorio.Mainlobby
 			{
 				if (scene_mainlobby.Instance.server_challenge_infinite.available_ticket <= 0L)
 				{
-					string sQL = "select " + Localization.language + " from stage_text where code = 'challenge_2'";
-					string sQLData_One_ToString = SQLMainLobbyQuery.GetSQLData_One_ToString(sQL);
-					int num = (int)scene_mainlobby.Instance.server_challenge_infinite.available_extra_ticket;
-					int num2 = (int)scene_mainlobby.Instance.server_challenge_infinite.max_extra_ticket;
-					if (num <= 0)
+					string query = "select " + Localization.language + " from stage_text where code = 'challenge_2'";
+					string title = SQLMainLobbyQuery.GetSQLData_One_ToString(query);
+					int extraTicketsLeft = (int)scene_mainlobby.Instance.server_challenge_infinite.available_extra_ticket;
+					int maxExtraTickets = (int)scene_mainlobby.Instance.server_challenge_infinite.max_extra_ticket;
+					if (extraTicketsLeft <= 0)
 					{
-						PopupBase<PopupOk>.Instance.TITLE = sQLData_One_ToString;
+						PopupBase<PopupOk>.Instance.TITLE = title;
 						PopupBase<PopupOk>.Instance.TEXT = Localization.Get("ui_653", true);
 						PopupBase<PopupOk>.Instance.OnOk = delegate()
 						{
@@ -209,16 +209,16 @@ namespace talnorio.Mainlobby
 						PopupBase<PopupOk>.Instance.Open();
 						return;
 					}
-					PopupBase<PopupYesNo>.Instance.TITLE = sQLData_One_ToString;
-					string text = Localization.Get("ui_652", true);
-					int data_One_ToInt = 0;
-					string text2 = "reset_price" + (11 - num).ToString();
-					sQL = "select " + text2 + " from challenge_info where name = 'challenge_infinite'";
-					data_One_ToInt = SQLMainLobbyQuery.GetSQLData_One_ToInt(sQL);
-					Singleton<MainLobbyUtilManager>.Instance.ReplaceString(0, ref text, data_One_ToInt.ToString());
-					Singleton<MainLobbyUtilManager>.Instance.ReplaceString(1, ref text, num.ToString());
-					Singleton<MainLobbyUtilManager>.Instance.ReplaceString(2, ref text, num2.ToString());
-					PopupBase<PopupYesNo>.Instance.TEXT = text;
+					PopupBase<PopupYesNo>.Instance.TITLE = title;
+					string popupText = Localization.Get("ui_652", true);
+					int price = 0;
+					string priceColumn = "reset_price" + (11 - extraTicketsLeft).ToString();
+					query = "select " + priceColumn + " from challenge_info where name = 'challenge_infinite'";
+					price = SQLMainLobbyQuery.GetSQLData_One_ToInt(query);
+					Singleton<MainLobbyUtilManager>.Instance.ReplaceString(0, ref popupText, price.ToString());
+					Singleton<MainLobbyUtilManager>.Instance.ReplaceString(1, ref popupText, extraTicketsLeft.ToString());
+					Singleton<MainLobbyUtilManager>.Instance.ReplaceString(2, ref popupText, maxExtraTickets.ToString());
+					PopupBase<PopupYesNo>.Instance.TEXT = popupText;
 					PopupBase<PopupYesNo>.Instance.OnYes = delegate()
 					{
 						this.GoBattle(true, this.battleInfiniteUIInfo.breakGold, this.battleInfiniteUIInfo.nextStageName, (int)this.battleInfiniteUIInfo.listReward[0].rewardCount);
@@ -250,13 +250,13 @@ namespace talnorio.Mainlobby
 					battleInfiniteRanking.destroyShip = this.battleInfiniteUIInfo.maxDestroyShip_Total.ToString() + Localization.Get("ui_1097", true);
 					long shipIdxByUid = SQLMainLobbyQuery.GetShipIdxByUid(scene_mainlobby.Instance.server_account.main_mentalmodel);
 					battleInfiniteRanking.pathMental = SQLMainLobbyQuery.GetShip_face_2d_strategyByIdx(shipIdxByUid);
-					List<BattleInfiniteRanking> list = new List<BattleInfiniteRanking>();
-					SQLMainLobbyQuery.GetInfiniteRankingList(scene_mainlobby.Instance.server_challenge_infinite_ranking_list, ref list);
-					this.pageManager.rankingManager.SetInfiniteRankingInfo(battleInfiniteRanking, list);
-					MsgGoRanking value = new MsgGoRanking();
-					value.IsOpen = true;
-					value.rankingSpecies = RankingSpecies.infinite;
-					MessageBroker.Default.Publish<MsgGoRanking>(value);
+					List<BattleInfiniteRanking> rankingList = new List<BattleInfiniteRanking>();
+					SQLMainLobbyQuery.GetInfiniteRankingList(scene_mainlobby.Instance.server_challenge_infinite_ranking_list, ref rankingList);
+					this.pageManager.rankingManager.SetInfiniteRankingInfo(battleInfiniteRanking, rankingList);
+					MsgGoRanking msg = new MsgGoRanking();
+					msg.IsOpen = true;
+					msg.rankingSpecies = RankingSpecies.infinite;
+					MessageBroker.Default.Publish<MsgGoRanking>(msg);
 				}, arpeggio.net.Connector.QueryCmd.Get);
 			});
 		}

@@ -84,38 +84,38 @@ namespace talnorio.Mainlobby
 
 		private void InitUIObj()
 		{
-			GameObject gameObject = GameObject.Find("UIPage_Battle");
-			GameObject parent = gameObject.Child("view/Layer_Depth_1/BattleRanking");
-			IEnumerable<GameObject> enumerable = from x in parent.Descendants(null)
+			GameObject battlePage = GameObject.Find("UIPage_Battle");
+			GameObject parent = battlePage.Child("view/Layer_Depth_1/BattleRanking");
+			IEnumerable<GameObject> uiObjects = from x in parent.Descendants(null)
 			where x.name.StartsWith("btn_p") || x.name.StartsWith("label_p") || x.name.StartsWith("obj_p") || x.name.StartsWith("tex_p")
 			select x;
 			this.listBtn.Clear();
 			this.listLabel.Clear();
 			this.listTexture.Clear();
 			this.listObj.Clear();
-			using (IEnumerator<GameObject> enumerator = enumerable.GetEnumerator())
+			using (IEnumerator<GameObject> enumerator = uiObjects.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					GameObject gameObject2 = enumerator.Current;
-					if (gameObject2.name.StartsWith("btn_p"))
+					GameObject uiObj = enumerator.Current;
+					if (uiObj.name.StartsWith("btn_p"))
 					{
-						UIButton component = gameObject2.GetComponent<UIButton>();
-						this.listBtn.Add(component);
+						UIButton button = uiObj.GetComponent<UIButton>();
+						this.listBtn.Add(button);
 					}
-					else if (gameObject2.name.StartsWith("label_p"))
+					else if (uiObj.name.StartsWith("label_p"))
 					{
-						UILabel component2 = gameObject2.GetComponent<UILabel>();
-						this.listLabel.Add(component2);
+						UILabel label = uiObj.GetComponent<UILabel>();
+						this.listLabel.Add(label);
 					}
-					else if (gameObject2.name.StartsWith("tex_p"))
+					else if (uiObj.name.StartsWith("tex_p"))
 					{
-						UITexture component3 = gameObject2.GetComponent<UITexture>();
-						this.listTexture.Add(component3);
+						UITexture texture = uiObj.GetComponent<UITexture>();
+						this.listTexture.Add(texture);
 					}
-					else if (gameObject2.name.StartsWith("obj_p"))
+					else if (uiObj.name.StartsWith("obj_p"))
 					{
-						this.listObj.Add(gameObject2);
+						this.listObj.Add(uiObj);
 					}
 				}
 			}
@@ -127,10 +127,10 @@ namespace talnorio.Mainlobby
 			// none, which the infinite filter ignores.
 			this.listBtn[0].OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.5)).Subscribe(delegate(Unit _x)
 			{
-				MsgGoRanking value = new MsgGoRanking();
-				value.IsOpen = false;
-				value.rankingSpecies = this.rankingSpecies;
-				MessageBroker.Default.Publish<MsgGoRanking>(value);
+				MsgGoRanking msg = new MsgGoRanking();
+				msg.IsOpen = false;
+				msg.rankingSpecies = this.rankingSpecies;
+				MessageBroker.Default.Publish<MsgGoRanking>(msg);
 			});
 		}
 

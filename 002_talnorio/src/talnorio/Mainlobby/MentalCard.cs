@@ -94,35 +94,35 @@ namespace talnorio.Mainlobby
             this.listSprite.Clear();
             this.listProgressBar.Clear();
             this.listTexture.Clear();
-            foreach (GameObject obj2 in source)
+            foreach (GameObject child in source)
             {
-                if (obj2.name.StartsWith(("btn_u_")))
+                if (child.name.StartsWith(("btn_u_")))
                 {
-                    UIButton item = obj2.GetComponent<UIButton>();
-                    this.listBtn.Add(item);
+                    UIButton button = child.GetComponent<UIButton>();
+                    this.listBtn.Add(button);
                 }
-                else if (obj2.name.StartsWith(("label_u_")))
+                else if (child.name.StartsWith(("label_u_")))
                 {
-                    UILabel label = obj2.GetComponent<UILabel>();
+                    UILabel label = child.GetComponent<UILabel>();
                     this.listLabel.Add(label);
                 }
-                else if (obj2.name.StartsWith(("obj_u_")))
+                else if (child.name.StartsWith(("obj_u_")))
                 {
-                    this.listObj.Add(obj2);
+                    this.listObj.Add(child);
                 }
-                else if (obj2.name.StartsWith(("spr_u_")))
+                else if (child.name.StartsWith(("spr_u_")))
                 {
-                    UISprite sprite = obj2.GetComponent<UISprite>();
+                    UISprite sprite = child.GetComponent<UISprite>();
                     this.listSprite.Add(sprite);
                 }
-                else if (obj2.name.StartsWith(("tex_u_")))
+                else if (child.name.StartsWith(("tex_u_")))
                 {
-                    UITexture texture = obj2.GetComponent<UITexture>();
+                    UITexture texture = child.GetComponent<UITexture>();
                     this.listTexture.Add(texture);
                 }
-                else if (obj2.name.StartsWith(("pgs_u_")))
+                else if (child.name.StartsWith(("pgs_u_")))
                 {
-                    UIProgressBar bar = obj2.GetComponent<UIProgressBar>();
+                    UIProgressBar bar = child.GetComponent<UIProgressBar>();
                     this.listProgressBar.Add(bar);
                 }
             }
@@ -204,19 +204,19 @@ namespace talnorio.Mainlobby
             this.listBtn[1].gameObject.SetActive(false);
             this.listBtn[2].gameObject.SetActive(false);
             Ships ships = new Ships();
-            bool flag = false;
+            bool shipFound = false;
             // Linear search of the server ship list by uid. If the ship is missing, the occupied
             // button is already shown but the texts keep their old values.
             for (int i = 0; i < scene_mainlobby.Instance.server_ships.Count; i++)
             {
                 if (scene_mainlobby.Instance.server_ships[i].uid == _Slot.uid)
                 {
-                    flag = true;
+                    shipFound = true;
                     ships = scene_mainlobby.Instance.server_ships[i];
                     break;
                 }
             }
-            if (!flag)
+            if (!shipFound)
             {
                 return;
             }
@@ -227,38 +227,38 @@ namespace talnorio.Mainlobby
             // _Out[0..2] follow the select order: mentalmodel_name, grade, head_2d. The name is
             // looked up in the text table column for the current language.
             this.listLabel[4].text = SQLMainLobbyQuery.GetSQLData_One_ToString("select " + Localization.language + " from MM_text where code='" + (_Out[0] ?? string.Empty).Replace("'", "''") + "'");
-            int num = 0;
-            string text = string.Empty;
-            Texture texture = null;
+            int starCount = 0;
+            string cardSpriteName = string.Empty;
+            Texture backgroundTexture = null;
             // Grade maps to star count: R gives 3, SR gives 4, SSR gives 5. Any other grade gives
             // 0 stars, an empty sprite name and a null background.
             switch (_Out[1])
             {
                 case "R":
-                    num = 3;
-                    text = "base_card_01";
-                    texture = (Texture)ResLinker.Get("ResLinker").Copy("Domitorybg_00");
+                    starCount = 3;
+                    cardSpriteName = "base_card_01";
+                    backgroundTexture = (Texture)ResLinker.Get("ResLinker").Copy("Domitorybg_00");
                     break;
 
                 case "SR":
-                    num = 4;
-                    text = "base_card_02";
-                    texture = (Texture)ResLinker.Get("ResLinker").Copy("Domitorybg_01");
+                    starCount = 4;
+                    cardSpriteName = "base_card_02";
+                    backgroundTexture = (Texture)ResLinker.Get("ResLinker").Copy("Domitorybg_01");
                     break;
 
                 case "SSR":
-                    num = 5;
-                    text = "base_card_03";
-                    texture = (Texture)ResLinker.Get("ResLinker").Copy("Domitorybg_02");
+                    starCount = 5;
+                    cardSpriteName = "base_card_03";
+                    backgroundTexture = (Texture)ResLinker.Get("ResLinker").Copy("Domitorybg_02");
                     break;
             }
-            this.listSprite[0].spriteName = text;
-            this.listTexture[1].mainTexture = texture;
-            // Exactly num of the five stars are shown; for SR, stars 0 to 3 are on and star 4 is
+            this.listSprite[0].spriteName = cardSpriteName;
+            this.listTexture[1].mainTexture = backgroundTexture;
+            // Exactly starCount of the five stars are shown; for SR, stars 0 to 3 are on and star 4 is
             // off.
             for (int j = 0; j < 5; j++)
             {
-                if (j < num)
+                if (j < starCount)
                 {
                     this.arrayStar[j].SetActive(true);
                     continue;
@@ -274,14 +274,14 @@ namespace talnorio.Mainlobby
                 this.listLabel[0].text = ships.condition.ToString();
             }
             // Experience left to the next level, e.g. max_exp 500 minus exp 320 gives 180.
-            long num3 = ships.max_exp - ships.exp;
-            if (num3 == 0L)
+            long expToNextLevel = ships.max_exp - ships.exp;
+            if (expToNextLevel == 0L)
             {
                 this.listLabel[1].text = "0";
             }
             else
             {
-                this.listLabel[1].text = num3.ToString();
+                this.listLabel[1].text = expToNextLevel.ToString();
             }
             if (_ExpPerHour == 0L)
             {

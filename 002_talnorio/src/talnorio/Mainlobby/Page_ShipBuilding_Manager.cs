@@ -599,13 +599,13 @@ namespace talnorio.Mainlobby
                         continue;
                     }
 
-                    GameObject obj = GameObject.Instantiate(prefab_dock);
-                    obj.name = "prefab_dock";
-                    obj.transform.parent = listDocking[i].transform;
-                    obj.transform.localPosition = Vector3.zero;
-                    obj.transform.localScale = Vector3.one;
+                    GameObject newDockObj = GameObject.Instantiate(prefab_dock);
+                    newDockObj.name = "prefab_dock";
+                    newDockObj.transform.parent = listDocking[i].transform;
+                    newDockObj.transform.localPosition = Vector3.zero;
+                    newDockObj.transform.localScale = Vector3.one;
 
-                    DockManager manager = obj.GetComponent<DockManager>();
+                    DockManager manager = newDockObj.GetComponent<DockManager>();
                     listDockManager.Add(manager);
                 }
             }
@@ -686,17 +686,17 @@ namespace talnorio.Mainlobby
             // shown.
             if (timeSpan.Hours > 0)
             {
-                string text = string.Format("{0}", timeSpan.Hours.ToString("D2"));
-                time += text + "h";
-                text = string.Format("{0}", timeSpan.Minutes.ToString("D2"));
-                time += text + 'm';
+                string timePart = string.Format("{0}", timeSpan.Hours.ToString("D2"));
+                time += timePart + "h";
+                timePart = string.Format("{0}", timeSpan.Minutes.ToString("D2"));
+                time += timePart + 'm';
             }
             else
             {
-                string text = string.Format("{0}", timeSpan.Minutes.ToString("D2"));
-                time += text + "m";
-                text = string.Format("{0}", timeSpan.Seconds.ToString("D2"));
-                time += text + "s";
+                string timePart = string.Format("{0}", timeSpan.Minutes.ToString("D2"));
+                time += timePart + "m";
+                timePart = string.Format("{0}", timeSpan.Seconds.ToString("D2"));
+                time += timePart + "s";
             }
             return time;
         }
@@ -781,10 +781,10 @@ namespace talnorio.Mainlobby
         {
             int fixGap = 3;
             // Bars are laid end to end with a 3-pixel gap. fixWidth takes off four gaps for a
-            // split bar, and fixWidth2 takes off two gaps for a single bar filling the whole
+            // split bar, and fullTrackWidth takes off two gaps for a single bar filling the whole
             // track. Example: track width 300 gives 288 and 294.
             int fixWidth = (listObj[(int)eUIObj.obj_p_probability].GetComponent<UISprite>().width - fixGap * 4);
-            int fixWidth2 = listObj[(int)eUIObj.obj_p_probability].GetComponent<UISprite>().width - fixGap * 2;
+            int fullTrackWidth = listObj[(int)eUIObj.obj_p_probability].GetComponent<UISprite>().width - fixGap * 2;
 
             percentR = 0;
             percentSR = 0;
@@ -811,28 +811,28 @@ namespace talnorio.Mainlobby
                     case "R":
                         percentR = 10000;
                         listSprite[(int)eUISprite.spr_p_probability_r].gameObject.SetActive(true);
-                        Vector3 vector = listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition;
-                        vector.x = fixGap;
-                        listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition = vector;
-                        listSprite[(int)eUISprite.spr_p_probability_r].width = fixWidth2;
+                        Vector3 rBarPos = listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition;
+                        rBarPos.x = fixGap;
+                        listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition = rBarPos;
+                        listSprite[(int)eUISprite.spr_p_probability_r].width = fullTrackWidth;
                         listLabel[(int)eUILabel.label_p_probability_r].gameObject.SetActive(true);
                         break;
                     case "SR":
                         percentSR = 10000;
                         listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.SetActive(true);
-                        Vector3 vector2 = listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition;
-                        vector2.x = fixGap;
-                        listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition = vector2;
-                        listSprite[(int)eUISprite.spr_p_probability_sr].width = fixWidth2;
+                        Vector3 srBarPos = listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition;
+                        srBarPos.x = fixGap;
+                        listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition = srBarPos;
+                        listSprite[(int)eUISprite.spr_p_probability_sr].width = fullTrackWidth;
                         listLabel[(int)eUILabel.label_p_probability_sr].gameObject.SetActive(true);
                         break;
                     case "SSR":
                         percentSSR = 10000;
                         listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.SetActive(true);
-                        Vector3 vector3 = listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition;
-                        vector3.x = fixGap;
-                        listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition = vector3;
-                        listSprite[(int)eUISprite.spr_p_probability_ssr].width = fixWidth2;
+                        Vector3 ssrBarPos = listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition;
+                        ssrBarPos.x = fixGap;
+                        listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition = ssrBarPos;
+                        listSprite[(int)eUISprite.spr_p_probability_ssr].width = fullTrackWidth;
                         listLabel[(int)eUILabel.label_p_probability_ssr].gameObject.SetActive(true);
                         break;
                     default:
@@ -874,13 +874,13 @@ namespace talnorio.Mainlobby
                 if (percentR != 0)
                 {
                     listSprite[(int)eUISprite.spr_p_probability_r].gameObject.SetActive(true);
-                    Vector3 vector = listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition;
-                    vector.x = fixGap;
-                    listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition = vector;
+                    Vector3 rBarPos = listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition;
+                    rBarPos.x = fixGap;
+                    listSprite[(int)eUISprite.spr_p_probability_r].gameObject.transform.localPosition = rBarPos;
 
                     if (percentR == 10000)
                     {
-                        listSprite[(int)eUISprite.spr_p_probability_r].width = fixWidth2;
+                        listSprite[(int)eUISprite.spr_p_probability_r].width = fullTrackWidth;
                     }
                     else
                     {
@@ -912,13 +912,13 @@ namespace talnorio.Mainlobby
                 if (percentSR != 0)
                 {
                     listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.SetActive(true);
-                    Vector3 vector2 = listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition;
-                    vector2.x = lastGageStartPos;
-                    listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition = vector2;
+                    Vector3 srBarPos = listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition;
+                    srBarPos.x = lastGageStartPos;
+                    listSprite[(int)eUISprite.spr_p_probability_sr].gameObject.transform.localPosition = srBarPos;
 
                     if (percentSR == 10000)
                     {
-                        listSprite[(int)eUISprite.spr_p_probability_sr].width = fixWidth2;
+                        listSprite[(int)eUISprite.spr_p_probability_sr].width = fullTrackWidth;
                     }
                     else
                     {
@@ -947,13 +947,13 @@ namespace talnorio.Mainlobby
                 if (percentSSR != 0)
                 {
                     listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.SetActive(true);
-                    Vector3 vector3 = listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition;
-                    vector3.x = lastGageStartPos;
-                    listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition = vector3;
+                    Vector3 ssrBarPos = listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition;
+                    ssrBarPos.x = lastGageStartPos;
+                    listSprite[(int)eUISprite.spr_p_probability_ssr].gameObject.transform.localPosition = ssrBarPos;
 
                     if (percentSSR == 10000)
                     {
-                        listSprite[(int)eUISprite.spr_p_probability_ssr].width = fixWidth2;
+                        listSprite[(int)eUISprite.spr_p_probability_ssr].width = fullTrackWidth;
                     }
                     else
                     {
@@ -1075,15 +1075,15 @@ namespace talnorio.Mainlobby
             listLabel[(int)eUILabel.label_p_item03].text = nowShipBuildInfo.arrayNeedMaterial[0].itemName;
             haveItem3 = GetItemNCurrencyCount(nowShipBuildInfo.arrayNeedMaterial[0].type, nowShipBuildInfo.arrayNeedMaterial[0].idx);
             listLabel[(int)eUILabel.label_p_item03count].text = haveItem3 + "/" + nowShipBuildInfo.arrayNeedMaterial[0].needCount;
-            bool item01 = false;
+            bool hasMaterial1 = false;
             if (haveItem3 >= nowShipBuildInfo.arrayNeedMaterial[0].needCount)
             {
-                item01 = true;
+                hasMaterial1 = true;
                 listLabel[(int)eUILabel.label_p_item03count].color = colorWhite;
             }
             else
             {
-                item01 = false;
+                hasMaterial1 = false;
                 listLabel[(int)eUILabel.label_p_item03count].color = colorRed;
             }
 
@@ -1092,15 +1092,15 @@ namespace talnorio.Mainlobby
             listLabel[(int)eUILabel.label_p_item04].text = nowShipBuildInfo.arrayNeedMaterial[1].itemName;
             haveItem4 = GetItemNCurrencyCount(nowShipBuildInfo.arrayNeedMaterial[1].type, nowShipBuildInfo.arrayNeedMaterial[1].idx);
             listLabel[(int)eUILabel.label_p_item04count].text = haveItem4 + "/" + nowShipBuildInfo.arrayNeedMaterial[1].needCount;
-            bool item02 = false;
+            bool hasMaterial2 = false;
             if (haveItem4 >= nowShipBuildInfo.arrayNeedMaterial[1].needCount)
             {
-                item02 = true;
+                hasMaterial2 = true;
                 listLabel[(int)eUILabel.label_p_item04count].color = colorWhite;
             }
             else
             {
-                item02 = false;
+                hasMaterial2 = false;
                 listLabel[(int)eUILabel.label_p_item04count].color = colorRed;
             }
 
@@ -1109,26 +1109,26 @@ namespace talnorio.Mainlobby
             listLabel[(int)eUILabel.label_p_item05].text = nowShipBuildInfo.arrayNeedMaterial[2].itemName;
             haveItem5 = GetItemNCurrencyCount(nowShipBuildInfo.arrayNeedMaterial[2].type, nowShipBuildInfo.arrayNeedMaterial[2].idx);
             listLabel[(int)eUILabel.label_p_item05count].text = haveItem5 + "/" + nowShipBuildInfo.arrayNeedMaterial[2].needCount;
-            bool item03 = false;
+            bool hasMaterial3 = false;
             if (haveItem5 >= nowShipBuildInfo.arrayNeedMaterial[2].needCount)
             {
-                item03 = true;
+                hasMaterial3 = true;
                 listLabel[(int)eUILabel.label_p_item05count].color = colorWhite;
             }
             else
             {
-                item03 = false;
+                hasMaterial3 = false;
                 listLabel[(int)eUILabel.label_p_item05count].color = colorRed;
             }
 
             // Material slot 3 is always treated as the currency cost. It is checked by currency
             // title, not through the item storage.
-            bool item04 = IsCanMakeCurrency();
+            bool hasCurrency = IsCanMakeCurrency();
             canMake = false;
             // Building requires the core and blueprint minimums, all three materials, and the
             // currency cost in slot 3. When canMake is false the sliders are capped at zero by the
             // GetMaxGauge methods.
-            canMake = canBuildCore && canBuildBlueprint && item01 && item02 && item03 && item04;
+            canMake = canBuildCore && canBuildBlueprint && hasMaterial1 && hasMaterial2 && hasMaterial3 && hasCurrency;
 
             if (canMake)
             {
@@ -1136,7 +1136,7 @@ namespace talnorio.Mainlobby
                 listBtn[(int)eUIBtn.btn_p_make].gameObject.SetActive(true);
                 listSprite[(int)eUISprite.spr_p_item06].spriteName = nowShipBuildInfo.arrayNeedMaterial[3].imgName;
                 listLabel[(int)eUILabel.label_p_item06count].text = nowShipBuildInfo.arrayNeedMaterial[3].needCount.ToString();
-                if (item04)
+                if (hasCurrency)
                 {
                     listLabel[(int)eUILabel.label_p_item06count].color = colorYellow;
                 }
@@ -1151,7 +1151,7 @@ namespace talnorio.Mainlobby
                 listBtn[(int)eUIBtn.btn_p_make].gameObject.SetActive(false);
                 listSprite[(int)eUISprite.spr_p_item07].spriteName = nowShipBuildInfo.arrayNeedMaterial[3].imgName;
                 listLabel[(int)eUILabel.label_p_item07count].text = nowShipBuildInfo.arrayNeedMaterial[3].needCount.ToString();
-                if (item04)
+                if (hasCurrency)
                 {
                     listLabel[(int)eUILabel.label_p_item07count].color = colorYellow;
                 }

@@ -54,27 +54,27 @@ namespace talnorio.Mainlobby
                 this.listLabel[0].text = _x.nowBaseLevel.ToString();
                 this.listLabel[1].text = (_x.nowBaseLevel + 1).ToString();
                 this.listLabel[2].text = SQLMainLobbyQuery.GetSQLData_One_ToString("select " + Localization.language + " from base_text where code='" + (_Out[2] ?? string.Empty).Replace("'", "''") + "'");
-                bool flag = false;
+                bool levelTooLow = false;
                 this.listLabel[3].text = _Out[0];
-                int num = SQLMainLobbyQuery.StringToInt(_Out[0]);
-                // flag means the player's level is too low; flag2 below means there is not enough
+                int requiredLevel = SQLMainLobbyQuery.StringToInt(_Out[0]);
+                // levelTooLow means the player's level is too low; goldTooLow below means there is not enough
                 // gold.
-                if (scene_mainlobby.Instance.server_account.level < num)
+                if (scene_mainlobby.Instance.server_account.level < requiredLevel)
                 {
                     this.listLabel[3].color = this.noColor;
-                    flag = true;
+                    levelTooLow = true;
                 }
                 else
                 {
                     this.listLabel[3].color = this.okColor;
                 }
-                bool flag2 = false;
+                bool goldTooLow = false;
                 this.listLabel[4].text = _Out[1];
-                int num2 = SQLMainLobbyQuery.StringToInt(_Out[1]);
-                if (scene_mainlobby.Instance.server_finance.gold < num2)
+                int requiredGold = SQLMainLobbyQuery.StringToInt(_Out[1]);
+                if (scene_mainlobby.Instance.server_finance.gold < requiredGold)
                 {
                     this.listLabel[4].color = this.noColor;
-                    flag2 = true;
+                    goldTooLow = true;
                 }
                 else
                 {
@@ -83,7 +83,7 @@ namespace talnorio.Mainlobby
                 this.listLabel[5].text = "Lv." + _x.nowBaseLevel.ToString();
                 // If either requirement fails, the dim overlay replaces the level-up button, so no
                 // request can be sent.
-                if (flag2 || flag)
+                if (goldTooLow || levelTooLow)
                 {
                     this.listObj[1].SetActive(true);
                     this.listBtn[0].gameObject.SetActive(false);
@@ -148,35 +148,35 @@ namespace talnorio.Mainlobby
             this.listSprite.Clear();
             this.listProgressBar.Clear();
             this.listTexture.Clear();
-            foreach (GameObject obj2 in source)
+            foreach (GameObject child in source)
             {
-                if (obj2.name.StartsWith(("btn_p_")))
+                if (child.name.StartsWith(("btn_p_")))
                 {
-                    UIButton item = obj2.GetComponent<UIButton>();
-                    this.listBtn.Add(item);
+                    UIButton button = child.GetComponent<UIButton>();
+                    this.listBtn.Add(button);
                 }
-                else if (obj2.name.StartsWith(("label_p_")))
+                else if (child.name.StartsWith(("label_p_")))
                 {
-                    UILabel label = obj2.GetComponent<UILabel>();
+                    UILabel label = child.GetComponent<UILabel>();
                     this.listLabel.Add(label);
                 }
-                else if (obj2.name.StartsWith(("obj_p_")))
+                else if (child.name.StartsWith(("obj_p_")))
                 {
-                    this.listObj.Add(obj2);
+                    this.listObj.Add(child);
                 }
-                else if (obj2.name.StartsWith(("spr_p_")))
+                else if (child.name.StartsWith(("spr_p_")))
                 {
-                    UISprite sprite = obj2.GetComponent<UISprite>();
+                    UISprite sprite = child.GetComponent<UISprite>();
                     this.listSprite.Add(sprite);
                 }
-                else if (obj2.name.StartsWith(("tex_p")))
+                else if (child.name.StartsWith(("tex_p")))
                 {
-                    UITexture texture = obj2.GetComponent<UITexture>();
+                    UITexture texture = child.GetComponent<UITexture>();
                     this.listTexture.Add(texture);
                 }
-                else if (obj2.name.StartsWith(("pgs_p_")))
+                else if (child.name.StartsWith(("pgs_p_")))
                 {
-                    UIProgressBar bar = obj2.GetComponent<UIProgressBar>();
+                    UIProgressBar bar = child.GetComponent<UIProgressBar>();
                     this.listProgressBar.Add(bar);
                 }
             }

@@ -72,10 +72,10 @@ namespace talnorio.Mainlobby.UserInfoPage
             grade.text = dataTable[0]["grade"].ToString();
             // Stars run from the lower grade_num down; grade_num 1 lights 6 stars and 4 lights 2.
             // Stars past starList.Count are never shown.
-            int num = 6 - int.Parse(dataTable[0]["grade_num"].ToString());
+            int starCount = 6 - int.Parse(dataTable[0]["grade_num"].ToString());
             for (int i = 0; i < starList.Count; i++)
             {
-                if (i < num)
+                if (i < starCount)
                 {
                     starList[i].SetActive(true);
                 }
@@ -86,9 +86,9 @@ namespace talnorio.Mainlobby.UserInfoPage
             }
             // All badges are cleared first so a lower grade never keeps slots left from a higher
             // one; an unknown grade text shows none.
-            gradeObjList.ForEach(delegate (GameObject obj)
+            gradeObjList.ForEach(delegate (GameObject gradeObj)
             {
-                obj.SetActive(false);
+                gradeObj.SetActive(false);
             });
             switch (grade.text)
             {
@@ -115,14 +115,14 @@ namespace talnorio.Mainlobby.UserInfoPage
                     gradeObjList[2].GetComponent<UISprite>().spriteName = "Icon_Class_R01";
                     break;
             }
-            int num2 = shipsData.Value<int>("favorability");
+            int favorability = shipsData.Value<int>("favorability");
             // Picks the tier whose inclusive min..max range holds the affection value; with no
             // matching tier the row read below throws.
-            DataTable dataTable2 = Singleton<SqliteDBMgr>.Instance.Execute("SELECT favorability_buff, favorability_image_detail FROM favorability_info WHERE favorability_min <= " + num2 + " AND favorability_max >= " + num2);
-            heartIcon.GetComponent<UISprite>().spriteName = dataTable2[0]["favorability_image_detail"].ToString();
-            heartIcon.GetComponent<UIButton>().normalSprite = dataTable2[0]["favorability_image_detail"].ToString();
-            heartLabel1.text = num2.ToString();
-            heartLabel2.text = dataTable2[0]["favorability_buff"].ToString();
+            DataTable favorabilityTable = Singleton<SqliteDBMgr>.Instance.Execute("SELECT favorability_buff, favorability_image_detail FROM favorability_info WHERE favorability_min <= " + favorability + " AND favorability_max >= " + favorability);
+            heartIcon.GetComponent<UISprite>().spriteName = favorabilityTable[0]["favorability_image_detail"].ToString();
+            heartIcon.GetComponent<UIButton>().normalSprite = favorabilityTable[0]["favorability_image_detail"].ToString();
+            heartLabel1.text = favorability.ToString();
+            heartLabel2.text = favorabilityTable[0]["favorability_buff"].ToString();
             // Only a positive bonus gets the "+" and "%" form; zero or negative stays as the bare
             // number. A non-integer buff makes int.Parse throw.
             if (int.Parse(heartLabel2.text) > 0)
