@@ -549,7 +549,7 @@ namespace talnorio.Strategy
 			shipScript.ShowArrow();
 			StrategyShipPos posScript = shipScript.CurPosObj.GetComponent<StrategyShipPos>();
 			// A node's buff is applied only while cur_buff_cnt is 0 and the skill icon is showing.
-			// Line 570 sets it to 1, so each node pays out once.
+			// The buff sets it to 1 below, so each node pays out once.
 			int curBuffCnt = int.Parse(posScript.Data["cur_buff_cnt"].ToString());
 			if (curBuffCnt == 0 && posScript.IsShowIcon(ShipPosIconType.Skill))
 			{
