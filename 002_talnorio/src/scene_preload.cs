@@ -179,10 +179,6 @@ public class scene_preload : MonoBehaviour
             // A timeout from Init offers a retry whose completion ends the wait; any other
             // exception is rethrown.
             arpeggio.net.protocol.TimeoutException te = e as arpeggio.net.protocol.TimeoutException;
-            if (te == null)
-            {
-                throw;
-            }
             if (te != null)
             {
                 MessageBroker.Default.Publish(new MsgErrorPopup
@@ -195,6 +191,10 @@ public class scene_preload : MonoBehaviour
                             .Subscribe(_ => { }, () => iscomplete = true);
                     }
                 });
+            }
+            else
+            {
+                throw;
             }
         }
 
