@@ -57,14 +57,10 @@ namespace talnorio.Battle
                 fx.transform.parent = scene_battle.Instance.node_fx;
                 fx.transform.position = this.transform.position;
                 Destroy(fx, fx.GetComponentInChildren<ParticleSystem>().main.duration);
-                // OnDispose destroys the object only at the end of the frame, so the fade still
-                // runs until then.
-                OnDispose();
             }
             else
             {
                 MakeWaveFX();
-                OnDispose();
             }
             var tmpLineDecreaseDuration = fadeWidthDuration * 2.0f;
             accumTime = 0;
@@ -150,7 +146,8 @@ namespace talnorio.Battle
                 }
             }
 
-
+            // Disposed only once the fade has run: the object's destruction ends this coroutine.
+            OnDispose();
             yield return null;
         }
 
