@@ -69,13 +69,12 @@ namespace talnorio.Battle.UI
             // position.
             levelUpFX = (GameObject)Singleton<ResMgr>.Instance.Copy(levelUpFXPath, typeof(GameObject));
 
-            levelUpFX.transform.parent = this.transform;
-            levelUpFX.transform.localPosition = Vector3.zero;
-            levelUpFX.transform.localRotation = Quaternion.identity;
-            levelUpFX.transform.localScale = Vector3.one;
-
             if (levelUpFX != null)
             {
+                levelUpFX.transform.parent = this.transform;
+                levelUpFX.transform.localPosition = Vector3.zero;
+                levelUpFX.transform.localRotation = Quaternion.identity;
+                levelUpFX.transform.localScale = Vector3.one;
                 levelUpFX.gameObject.SetActive(false);
             }
 
