@@ -24,6 +24,16 @@ public class ArrangeEffectTests
         var rows = view.GetComponentsInChildren<ArrangeEffectItemManager>();
         Assert.That(rows.Select(r => r.transform.Find("label_name").GetComponent<UILabel>().text), Is.EqualTo(new[] { "Formation buff 1", "Formation buff 2" }));
         Assert.That(rows.Select(r => r.transform.Find("lock").gameObject.activeSelf), Is.EqualTo(new[] { false, true }), "the second still locked");
+        // The filter menu lists the locked effects alone, then those the player can use (open, and the ships can form it).
+        System.Func<string[]> listed = () => PvpTests.Rows<ArrangeEffectItemManager>(view).Select(r => r.transform.Find("label_name").GetComponent<UILabel>().text).ToArray();
+        RunningGame.Tap(view.Find("btn_p_filter"));
+        RunningGame.Tap(view.Find("btn_p_lock"));
+        Assert.That(listed(), Is.EqualTo(new[] { "Formation buff 2" }), "locked only");
+        RunningGame.Tap(view.Find("btn_p_canuse"));
+        Assert.That(listed(), Is.EqualTo(new[] { "Formation buff 1" }), "usable only");
+        RunningGame.Tap(view.Find("btn_p_all"));
+        rows = PvpTests.Rows<ArrangeEffectItemManager>(view);
+        Assert.That(rows.Length, Is.EqualTo(2), "all again");
         var confirm = BaseTests.Popup("Popup_ArrangeEffectConfirm");
         RunningGame.Tap(rows[1]);
         Assert.That(confirm.gameObject.activeSelf, Is.False, "a locked effect is not offered");

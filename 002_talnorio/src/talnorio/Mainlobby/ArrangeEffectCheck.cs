@@ -554,7 +554,8 @@ namespace talnorio.Mainlobby
 
         /// <summary>
         /// Adds one display entry per bonus row onto the list passed in and does not clear it
-        /// first. Locked rows get lock text; unlocked rows get flavour and content.
+        /// first. Locked rows get lock text; unlocked rows get flavour and content. Each row's
+        /// canLocate tells whether the ships passed can form it.
         /// </summary>
         public void GetArangeEffectList(ref List<ArrangeEffectItemInfo> _ListAEItemInifo, List<ShipUidNIdx> _ListShipUidNIdx, FormationModifyMode _FMMode, long _SelectedBuffIndex)
         {
@@ -618,6 +619,7 @@ namespace talnorio.Mainlobby
                 {
                     AEII.arrayTexMatch[j] = listArrangeEffect[i].arrayMatchType[j].match_icon;
                 }
+                CheckCanLocate(i, ref AEII, _ListShipUidNIdx);
 
                 _ListAEItemInifo.Add(AEII);
             }

@@ -182,6 +182,13 @@ namespace talnorio.Mainlobby
         }
       }
 
+      // Only the effects that the filter picks are listed: usable ones are open and can be formed
+      // from the player's ships.
+      ListAEItemInfo2.RemoveAll(x => (filterState == FilterState.Fliter_CanUse && (x.isLock || !x.canLocate))
+        || (filterState == FilterState.Fliter_CantUse && !x.isLock && x.canLocate)
+        || (filterState == FilterState.Filter_Lock && !x.isLock)
+        || (filterState == FilterState.Filter_Unlock && x.isLock));
+
       // スクロールリストの生成
       for (int i = 0; i < ListAEItemInfo2.Count; ++i)
       {
