@@ -213,15 +213,18 @@ namespace talnorio.Mainlobby.SkillLab
                     int researchCnt = researchCntList.ContainsKey(infoType) ? researchCntList[infoType] : 0;
 
                     SkillAbilityInfoItem infoStatItem = infoStatObj.GetComponent<SkillAbilityInfoItem>();
-                    // The only type_ability kind that gets a row set up is type_ability_target.
-                    // Any other type_ability row is created but never reloaded, so its Type stays
-                    // empty.
+                    // type_ability_target shows its target's name; any other type_ability kind shows
+                    // its research value. Each row gets its Type, which AddValue looks up.
                     if (infoType.Contains("type_ability"))
                     {
                         if (infoType == "type_ability_target")
                         {
                             int idx = int.Parse(infoTable.Rows[i]["research_value"].ToString());
                             infoStatItem.Reload(infoType, infoTable.Rows[i]["name"].ToString(), Localization.Get(SkillLabDef.typeAbilityTargetList[idx]), Localization.Get(infoTable.Rows[i]["unit_text"].ToString()), researchCnt);
+                        }
+                        else
+                        {
+                            infoStatItem.Reload(infoType, infoTable.Rows[i]["name"].ToString(), infoTable.Rows[i]["research_value"].ToString(), Localization.Get(infoTable.Rows[i]["unit_text"].ToString()), researchCnt);
                         }
                     }
                     else
