@@ -157,6 +157,17 @@ public class ToolsTests
         images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, RunningGame.Game.Address + "/files/tools_none.png", t => { answered = true; missing = t; });
         Assert.That(RunningGame.RunUntil(() => answered, 300), "a missing image is answered, after those");
         Assert.That(missing, Is.Null);
+
+        // A request with no callback frees the loader too; an empty address queued is answered with null, and what
+        // was queued after it is served.
+        images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, url, null);
+        Assert.That(RunningGame.RunUntil(() => File.Exists(Application.persistentDataPath + "/Temp/tools_banner.png"), 300), "loaded with no callback");
+        Texture2D last = null, empty = first;
+        images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, RunningGame.Game.Address + "/files/tools_other.png", t => { });
+        images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, "", t => empty = t);
+        images.SetDownLoadImage(DownLoadImageManager.DownLoadContentsType.None, url, t => last = t);
+        Assert.That(RunningGame.RunUntil(() => last != null, 300), "the request queued after the empty one");
+        Assert.That(empty, Is.Null, "the empty one answered with null");
     }
 
     // ---- the sound managers ----

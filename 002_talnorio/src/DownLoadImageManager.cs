@@ -73,10 +73,18 @@ public class DownLoadImageManager : Singleton<DownLoadImageManager>
     //리스트에 있는 컨텐츠 다운로드 해줌
     private IEnumerator DownLoadImage(DownLoadInfo _info)
     {
-        // An empty URL exits before isLoading is set and before the queue is advanced. Any queued
-        // entries wait until the next SetDownLoadImage call.
+        // An empty URL loads nothing: it is answered with null, as a failed download is, and
+        // leaves the queue for the next entry.
         if (string.IsNullOrEmpty(_info.downLoadURL))
+        {
+            if (_info.onCallBack != null)
+                _info.onCallBack(null);
+            Remove_DownLoadInfo(_info);
+            DownLoadInfo queued = GetNextDownLoadInfo();
+            if (queued != null)
+                StartCoroutine(DownLoadImage(queued));
             yield break;
+        }
 
         isLoading = true;     // 로딩중 UID
 
@@ -127,14 +135,11 @@ public class DownLoadImageManager : Singleton<DownLoadImageManager>
             texture.name = fileName;
         }
 
-        // isLoading is only reset inside this branch. A request with a null callback leaves it
-        // true, and later requests then only queue.
         if (_info.onCallBack != null)
         {
             _info.onCallBack(texture);
-
-            isLoading = false;
         }
+        isLoading = false;
 
         // The finished item is removed before the front of the list is taken, so the next
         // coroutine starts on a different entry.
