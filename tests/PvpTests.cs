@@ -235,6 +235,12 @@ public class PvpTests
         var row = Rows<HistoryItemManager>(history)[0].transform;
         Assert.That(new[] { "labelName", "labelLevel", "labelPower", "labelLoseScore" }.Select(l => Text(row, l)), Is.EqualTo(new[] { "Rival", "Lv.5", "2,550", "-20P" }), "the battle given up, newest first");
         Assert.That(row.Find("objLose").gameObject.activeSelf && !row.Find("objWin").gameObject.activeSelf, "as a loss");
+        // The drop-down's defence tab shows the defence list (none yet); the history opened again starts on the offence list.
+        RunningGame.Tap(history.Find("btnDropDown"));
+        RunningGame.Tap(history.Find("btnDefense"));
+        Assert.That(Rows<HistoryItemManager>(history), Is.Empty, "no defence yet");
+        RunningGame.Tap(page.Find("btn_p_history"));
+        Assert.That(RunningGame.RunUntil(() => Rows<HistoryItemManager>(history).Length > 0 && history.Find("objOffenseOn").gameObject.activeSelf, 300), "the offence list under the offence tab");
 
         RunningGame.Tap(page.Find("btn_p_help"));
         var rules = page.Find("obj_p_helplist");

@@ -39,10 +39,9 @@ namespace talnorio.Mainlobby
 
 		public void Init()
 		{
-			// The list is built while bShowOffense still has its current value. InitSortBtn then
-			// resets the flag to offense without rebuilding the list.
-			SetHistoryList();
+			// InitSortBtn puts the tab back to offense first, so the list built is the offense list.
 			InitSortBtn();
+			SetHistoryList();
 		}
 
 		void SetHistoryList()
