@@ -238,7 +238,8 @@ namespace talnorio.Strategy
             string arg = @"{ ""battle"": { ""type"": " + Singleton<StrategyData>.Instance.rootBattleData["type"] + @", ""stage_idx"": " 
             				+ Singleton<StrategyData>.Instance.rootBattleData["stage_idx"] + 
             				@", ""strategy"": { ""result"": 1 } }, ""chapter"":{ ""chapter_idx"":" + chapter.Value<string>("chapter_idx") + @", ""cmd"": 2 } }";
-			// The error handler is empty, so a failed REWARD query leaves the result panel unset.
+			// A failed REWARD query offers a retry, which asks for the reward again, as a failed
+			// battle upload does.
 			arpeggio.net.Connector.instance.queryGameData( arg 
                                                                        , arpeggio.net.Connector.QueryCmd.REWARD )
                                            .Subscribe( data => {
@@ -247,6 +248,12 @@ namespace talnorio.Strategy
                                                 sr.SetData(this, dataread);
                                            }
                                                        , ex => {
+                                           var popup = talnorio.Global.UI.PopupYesNo.Instance;
+                                           popup.TITLE = "Error";
+                                           popup.TEXT = "Retry Request to Server?";
+                                           popup.OnYes = () => { ShowResult(); };
+                                           popup.OnNo = () => { };
+                                           popup.Open();
                                        });
 		}
 		protected void ShowFadeInOut( StrategySceneFadeInOut.FadeType _type )
