@@ -113,12 +113,19 @@ public class WarehouseTests
     [Test]
     public void ReinforceWithTooLittleGoldOnTheServerIsRefusedAndSendsThePlayerToTheMainPage()
     {
-        var before = RunningGame.Game.Data;
+        // Eleven units of a stack with no uid, as the server adds items, and a stack of uid 1: each unit a material of its own.
         var page = OpenWarehouse();
+        var enhancement = RunningGame.Game.Data["item_storage"]["enhancement"];
+        System.Action<JToken> keep = e => talnorio.databox.Core.data["item_storage"].Value = Store("item_storage", new JObject { { "enhancement", e } });
+        keep(JObject.Parse("{ max_slot: 100, list: [ { type: 2, idx: 3004, count: 11 }, { type: 2, uid: 1, idx: 3010, count: 1 } ] }"));
+        var before = RunningGame.Game.Data;
         Tap(page.GetComponentInChildren<WarehouseDetailInfoMain>(), "reinforceBtn");
         var growth = page.GetComponentInChildren<WarehouseGrowthShipInfoMain>();
         Assert.That(RunningGame.RunUntil(() => growth.gameObject.activeInHierarchy, 100), "growth page open");
-        RunningGame.Tap(page.GetComponentInChildren<WarehouseGrowthShipListMain>().GetComponentsInChildren<WarehouseGrowthItem>().First());
+        var units = page.GetComponentInChildren<WarehouseGrowthShipListMain>().GetComponentsInChildren<WarehouseGrowthItem>();
+        RunningGame.Tap(units.Single(i => i.Idx == 3010));
+        RunningGame.Tap(units.Where(i => i.Idx == 3004).ElementAt(10));
+        Assert.That(growth.GetComponentInChildren<WarehouseGrowthInfoView>().GetSelectedItemUids(), Does.Match("^[0-9]+,i:3010,i:3004$"), "both chosen");
         Store("finance", new JObject { { "gold", 100 } }); // spent elsewhere: the client still counts its gold and lets the tap through
         Tap(growth, "reinforceOkBtn");
         // The client's answer to the refusal (NOT_ENOUGH_GOLD): no popup, the lobby's main page.
@@ -127,6 +134,7 @@ public class WarehouseTests
         Assert.That((long)data["finance"]["gold"], Is.EqualTo(100), "no gold taken");
         Assert.That(JToken.DeepEquals(data["ships"], before["ships"]) && JToken.DeepEquals(data["item_storage"], before["item_storage"]), "ships and items unchanged");
         Store("finance", new JObject { { "gold", before["finance"]["gold"] } });
+        keep(enhancement);
     }
 
     [Test]

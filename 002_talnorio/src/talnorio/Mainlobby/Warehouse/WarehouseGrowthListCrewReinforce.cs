@@ -65,14 +65,14 @@ namespace talnorio.Mainlobby.Warehouse
                 // 카테고리 3 : seed품
                 if (category == 3)
                 {
-                    // One entry for each unit in the stack; the id is the stack uid with the index
-                    // appended as digits, e.g. uid 12 with i = 3 gives 123.
+                    // One entry for each unit in the stack; the id is its place in the list,
+                    // negative so that it is unlike any other unit's and any crew's uid.
                     for (var i = 0; i < info.Value<int>("count"); i++)
                     {
                         var item = CreateItem(ItemType.Growth);
                         item.transform.parent = transform;
                         var rscript = item.GetComponent<WarehouseGrowthItem>();
-                        rscript.Refresh(info, long.Parse(info.Value<string>("uid") + i));
+                        rscript.Refresh(info, -(orgItemList.Count + 1));
 
                         orgItemList.Add(item);
                     }
@@ -95,7 +95,7 @@ namespace talnorio.Mainlobby.Warehouse
                         var item = CreateItem(ItemType.Growth);
                         item.transform.parent = transform;
                         var rscript = item.GetComponent<WarehouseGrowthItem>();
-                        rscript.Refresh(info, long.Parse(info.Value<string>("uid") + i));
+                        rscript.Refresh(info, -(orgItemList.Count + 1));
 
                         orgItemList.Add(item);
                     }

@@ -74,9 +74,9 @@ namespace talnorio.Mainlobby.Warehouse
                         item.transform.parent = this.transform;
 
                         var script = item.GetComponent<WarehouseGrowthItem>();
-                        // The per-unit id is the uid text with j appended as digits. For example
-                        // uid "57" gives 570, 571, 572. A long uid can overflow long.Parse.
-                        script.Refresh(i, long.Parse(i.Value<string>("uid") + j));
+                        // Each unit's id is its place in the list, negative so that it is unlike any
+                        // other unit's and any ship's uid.
+                        script.Refresh(i, -(orgItemList.Count + 1));
                         orgItemList.Add(item);
                     }
                 }

@@ -66,9 +66,9 @@ namespace talnorio.Mainlobby.Warehouse
                         item.transform.parent = this.transform;
 
                         var script = item.GetComponent<WarehouseGrowthItem>();
-                        // The per-unit id is uid text plus j digits, so uid "9" with a count of 2
-                        // gives 90 and 91.
-                        script.Refresh(i, long.Parse(i.Value<string>("uid") + j));
+                        // Each unit's id is its place in the list, negative so that it is unlike any
+                        // other unit's and any ship's uid.
+                        script.Refresh(i, -(orgItemList.Count + 1));
                         orgItemList.Add(item);
                     }
                 }
