@@ -446,7 +446,7 @@ public class PacketManager {
             { "mailbox", 1}
         };
         BlockScreen.Block("PacketManager.Global_Request_MainlobbyDailyRefresh");
-        // After this request the event, note and mailbox sections are stored from the reply.
+        // After this request the event, note, mission and mailbox sections are stored from the reply.
         Connector.instance.queryGameData(j, Connector.QueryCmd.Get)
         .Subscribe(
 		    data =>
@@ -461,9 +461,8 @@ public class PacketManager {
 				databox.Core.data["note"].Value = data.resJson["note"].ToString();
 				scene_mainlobby.Instance.RefreshServerData_Note();
 				scene_mainlobby.Instance.EventManager.RefreshServerData_Note();
-				// This parses mission from the current store rather than from the reply, because
-				// the request asks for mission but never writes it back. The parsed data is
-				// therefore whatever was last stored.
+				// mission data, stored from the reply before it is parsed
+				databox.Core.data["mission"].Value = data.resJson["mission"].ToString();
 				scene_mainlobby.Instance.server_missions = JsonConvert.DeserializeObject<Mission> (databox.Core.data["mission"].ToString());
 				// Subscribers are told that every mission category changed.
 				MessageBroker.Default.Publish(new MsgServerDataChange() { key = EServerDataKey.mission, missionkey = EServerDataMissionKey.AllMission });
