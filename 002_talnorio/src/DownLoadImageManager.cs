@@ -73,27 +73,19 @@ public class DownLoadImageManager : Singleton<DownLoadImageManager>
     //리스트에 있는 컨텐츠 다운로드 해줌
     private IEnumerator DownLoadImage(DownLoadInfo _info)
     {
-        // An empty URL loads nothing: it is answered with null, as a failed download is, and
-        // leaves the queue for the next entry.
-        if (string.IsNullOrEmpty(_info.downLoadURL))
-        {
-            if (_info.onCallBack != null)
-                _info.onCallBack(null);
-            Remove_DownLoadInfo(_info);
-            DownLoadInfo queued = GetNextDownLoadInfo();
-            if (queued != null)
-                StartCoroutine(DownLoadImage(queued));
-            yield break;
-        }
-
         isLoading = true;     // 로딩중 UID
 
         string fileName = System.IO.Path.GetFileName(_info.downLoadURL);
         Texture2D texture = null;
 
+        // An empty URL loads nothing: its texture stays null, as after a failed download, and it
+        // is answered and leaves the queue below like any other.
+        if (string.IsNullOrEmpty(_info.downLoadURL))
+        {
+        }
         // IsExistImageFile also deletes every other file in the content type's folder, so each
         // folder keeps at most one cached image.
-        if (IsExistImageFile(_info.contentsType, fileName))    // 다운로드 된 파일인지 확인
+        else if (IsExistImageFile(_info.contentsType, fileName))    // 다운로드 된 파일인지 확인
         {
             // 해당 이미지 메모리에 있는지 확인 
             if (dictLoadCompImage.TryGetValue(fileName, out texture))
